@@ -1,0 +1,12 @@
+namespace App.Collections
+{
+    internal class NodeColors
+    {
+        public const byte Black = (byte) 0;
+        public const byte Red = (byte) 1;
+
+        public NodeColors()
+        {
+        } // end NodeColors
+    } // end class NodeColors
+}

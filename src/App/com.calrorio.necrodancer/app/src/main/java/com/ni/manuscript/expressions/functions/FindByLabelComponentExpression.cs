@@ -1,0 +1,85 @@
+using ni.utils.str;
+using ni.utils.math;
+
+using UnityEngine;
+
+using C = App.Data;
+using S = ni.manuscript;
+using U = ni.serialization;
+
+namespace ni.manuscript.expressions.functions {
+    public class FindByLabelComponentExpression : BinaryFunctionExpression {
+        private string myGoto;
+        private string myTimeout;
+        private float myTimeoutFloat;
+        private float myCurrentTimeout;
+
+        public FindByLabelComponentExpression() : base("findByLabel") {}
+
+        public override S.IManuscriptExpression create() {
+            return new FindByLabelComponentExpression();
+        }
+
+        public override S.IManuscriptExpression clone() {
+            FindByLabelComponentExpression v = (FindByLabelComponentExpression) base.clone();
+            v.myGoto = myGoto;
+            v.myTimeout = myTimeout;
+            v.myTimeoutFloat = myTimeoutFloat;
+
+            return v;
+        }
+
+        public override void serialize(U.JsonSerializer serializer) {
+            base.serialize(serializer);
+
+            if(!string.IsNullOrEmpty(myGoto)) serializer.add("goto", myGoto);
+            if(!string.IsNullOrEmpty(myTimeout)) serializer.add("timeout", myTimeout);
+        }
+
+        public override void unSerialize(U.JsonSerializer serializer) {
+            myGoto = serializer.getString("goto", string.Empty);
+            myTimeout = serializer.getString("timeout", string.Empty);
+
+            if(string.IsNullOrEmpty(myTimeout)) {
+                myTimeoutFloat = 0;
+            } else if(myTimeout == "-1"){
+                myTimeoutFloat = float.MaxValue;
+            } else {
+                myTimeoutFloat = NIMathUtils.ParseToFloat(myTimeout)/1000.0f;
+            }
+
+            base.unSerialize(serializer);
+        }
+
+        public override bool execute(Manuscript script, float deltaTime) {
+            S.VarExpression v1 = script.getVar(myVar1);
+            var obj = C.GroupMembership.GetFirstEntity(Str.create(v1.getValue()));
+            if(obj != null) {
+                S.VarExpression result = script.getVar(myResultVarName);
+                result.setObjectValue(obj);
+                this.clear();
+                return true;
+            }
+
+            myCurrentTimeout += deltaTime;
+
+            if(myCurrentTimeout >= myTimeoutFloat) {
+                if(!string.IsNullOrEmpty(myGoto)) {
+                    S.VarExpression varLabel = script.getVar(myGoto);
+                    this.clear();
+                    return script.gotoLabel(varLabel.getValue());
+                } else {
+                    this.clear();
+                    return true;
+                }
+            }
+
+            return false;
+        }
+
+        public override void clear() {
+            base.clear();
+            myCurrentTimeout = 0;
+        }
+    }
+}

@@ -1,0 +1,6 @@
+using ni.events;
+
+namespace Events {
+    public class EditorEvent : AbstractEvent {
+    }
+}

@@ -1,0 +1,8 @@
+namespace ni.animation
+{
+    public enum AnimatorType
+    {
+        meshAnimator = 0,
+        splineAnimator = 1,
+    }
+}

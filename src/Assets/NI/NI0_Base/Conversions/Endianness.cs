@@ -1,0 +1,8 @@
+namespace ni.utils.conversions
+{
+    public enum Endianness
+    {
+        LittleEndian = 0,
+        BigEndian = 1,
+    }
+}

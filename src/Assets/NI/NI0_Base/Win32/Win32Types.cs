@@ -1,0 +1,50 @@
+using System;
+
+namespace ni.utils.win32
+{
+    //=========================================
+    //				CWPSTRUCT
+    //=========================================
+    public struct CWPSTRUCT
+    {
+        public IntPtr lParam;
+        public IntPtr wParam;
+        public WM message;
+        public IntPtr hwnd;
+    }
+
+    public delegate bool EnumThreadDelegate(IntPtr Hwnd, IntPtr lParam);
+    public delegate IntPtr HookProc(int code, IntPtr wParam, ref MSG lParam);
+
+    public enum HookType
+    {
+        WH_JOURNALRECORD = 0,
+        WH_JOURNALPLAYBACK = 1,
+        WH_KEYBOARD = 2,
+        WH_GETMESSAGE = 3,
+        WH_CALLWNDPROC = 4,
+        WH_CBT = 5,
+        WH_SYSMSGFILTER = 6,
+        WH_MOUSE = 7,
+        WH_HARDWARE = 8,
+        WH_DEBUG = 9,
+        WH_SHELL = 10,
+        WH_FOREGROUNDIDLE = 11,
+        WH_CALLWNDPROCRET = 12,
+        WH_KEYBOARD_LL = 13,
+        WH_MOUSE_LL = 14,
+    }
+
+    //=========================================
+    //				MSG
+    //=========================================
+    public struct MSG
+    {
+        public IntPtr hwnd;
+        public WM message;
+        public IntPtr wParam;
+        public IntPtr lParam;
+        public ushort time;
+        public POINT pt;
+    }
+}

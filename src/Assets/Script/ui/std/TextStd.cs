@@ -1,0 +1,33 @@
+using App.Math;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace ni.ui.std {
+public class TextStd : Text, IControlStd {
+	private RectTransform myRectTransform;
+	public RectTransform getRectTransform() {
+		if (myRectTransform == null) {
+			myRectTransform = GetComponent<RectTransform>();
+		}
+		return myRectTransform;
+	}
+	
+	public void setRectTransform(Vector2 position, Vector2 size) {
+		UIHelper.setRectTransform(getRectTransform(), position, size);
+	}
+	public void setRectTransformOffsets(Vector2 offsetMin, Vector2 offsetMax) {
+		UIHelper.setRectTransformOffsets(getRectTransform(), offsetMin, offsetMax);
+	}
+	public void setAlignment(AlignmentStd alignment) {
+		UIHelper.setAlignment(getRectTransform(), alignment);
+	}
+	public void setPivot(Vector2 pivot) {
+		UIHelper.setPivot(getRectTransform(), pivot);
+	}
+	public void addChild(IControlStd control) {
+		TransformUtils.addChild(gameObject, control.getGameObject(), false);
+	}
+	public GameObject getGameObject() {
+		return gameObject;
+	}
+}}

@@ -1,0 +1,72 @@
+using System.Collections.Generic;
+using Events;
+
+namespace ni.ai.b3
+{
+    public class Selector : NodeCollection
+    {
+        public Selector(string name) : base(name)
+        {
+        }
+
+        public Selector(string name, Node[] nodes) : base(name, nodes)
+        {
+        }
+
+        public Selector(string name, List<Node> nodes) : base(name, nodes)
+        {
+        }
+
+
+        public override NodeResult doJob(Entity entity, Blackboard blackboard, NodeResult childResult = NodeResult.Running)
+        {
+            Blackboard.StackEntry stackEntry = blackboard.getCurrentNode();
+
+            if (stackEntry.myNodes == null)
+            {
+                stackEntry.myNodes = this.getNodes();
+                stackEntry.myInt = 0;
+            }
+
+            if (childResult == NodeResult.Success)
+            {
+                return NodeResult.Success;
+            }
+            else if (childResult == NodeResult.Failure)
+            {
+                stackEntry.myInt = stackEntry.myInt + 1;
+            }
+
+            List<Node> nodes = stackEntry.myNodes;
+
+            int size = nodes.Count;
+
+            for (int i = stackEntry.myInt; i < size; i++)
+            {
+                stackEntry.myInt = i;
+
+                Node node = nodes[i];
+
+                blackboard.pushStackEntry(node);
+
+                NodeResult result = node.doJob(entity, blackboard);
+
+                if (result == NodeResult.Running)
+                {
+                    return NodeResult.Running;
+                }
+                else if (result == NodeResult.Success)
+                {
+                    blackboard.popStackEntry(node);
+                    return NodeResult.Success;
+                }
+                else
+                {
+                    blackboard.popStackEntry(node);
+                }
+            }
+
+            return NodeResult.Failure;
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using UnityEngine;
+using App.Math;
+
+namespace HsvColorPicker.Components
+{
+    [AddComponentMenu("HsvColorPicker/Color Graphic")]
+    [RequireComponent(typeof (UnityEngine.UI.Graphic))]
+    public class ColorGraphic : lr
+    {
+        public bool Grayscale;
+        private UnityEngine.UI.Graphic graphic;
+
+        public override void A()
+        {
+            this.graphic = this.GetComponent<UnityEngine.UI.Graphic>();
+        }
+
+        public override void b()
+        {
+            this.graphic.color = !this.Grayscale ? cqo.GetColor() : ColorMath.A(cqo.GetColor());
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace App.Caching
+{
+	[Serializable]
+	public class IdleChange
+	{
+		public IdleChange()
+		{
+		}
+	}
+}

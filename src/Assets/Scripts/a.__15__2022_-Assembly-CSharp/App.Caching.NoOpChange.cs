@@ -1,0 +1,12 @@
+using System;
+
+namespace App.Caching
+{
+	[Serializable]
+	public class NoOpChange
+	{
+		public NoOpChange()
+		{
+		}
+	}
+}

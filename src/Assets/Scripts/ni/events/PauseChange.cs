@@ -1,0 +1,6 @@
+namespace App.Data;
+
+using ni.events;
+
+public class PauseChangedEvent : AbstractEvent
+{}

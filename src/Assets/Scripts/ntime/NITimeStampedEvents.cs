@@ -1,0 +1,14 @@
+namespace Events
+{
+	using ni.events;
+
+	public class PauseChangedEvent : AbstractEvent
+	{
+		public PauseChangedEvent(bool paused)
+		{
+			this.Paused = paused;
+		}
+
+		public bool Paused;
+	}
+}

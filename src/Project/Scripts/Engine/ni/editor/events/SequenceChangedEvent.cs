@@ -1,0 +1,9 @@
+using ni.events;
+
+namespace Events
+{
+    public class SequenceChangedEvent : AbstractEvent
+    {
+        public SequenceChangedEvent() { }
+    }
+}

@@ -1,0 +1,11 @@
+using ni.events;
+
+namespace ni.game.logic.workqueue
+{
+    public class CantDoActionsEvent : AbstractEvent
+    {
+        public CantDoActionsEvent()
+        {
+        }
+    }
+}

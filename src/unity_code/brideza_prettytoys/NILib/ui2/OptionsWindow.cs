@@ -1,0 +1,106 @@
+using ni.events;
+using UnityEngine;
+using ni.game.based;
+using ni.game.based.ui;
+using ni.parsers;
+using ni.manuscript;
+using ni.game.based.config;
+using ni.text;
+using ni.utils.str;
+using AppGlobals;
+using App.Collections;
+
+namespace ni.ui
+{
+	public class OptionsWindow : UIWindowBase
+	{
+		private NIProgressbarMesh mySoundBar;
+		private NIProgressbarMesh myMusicBar;
+		private NIButtonMesh myAuthorsButton;
+
+		protected override void onCreated()
+		{
+			base.onCreated();
+
+			myAuthorsButton = getChildByName<NIButtonMesh>("AuthorsButton");
+
+			var soundScroll = getChildByName<NIScrollMesh>("SoundScroll");
+			mySoundBar = soundScroll.getChildByName<NIProgressbarMesh>("scrollProgress");
+			soundScroll.setPercentage(Globals.Objects.getGlobalVolume());
+			mySoundBar.setValue(Globals.Objects.getGlobalVolume(), false);
+			soundScroll.setChangeScrollDelegate(delegate
+			{
+				var val = soundScroll.getPercentage();
+				Globals.Objects.setGlobalVolume(val);
+				mySoundBar.setValue(val, false);
+			});
+			soundScroll.setChangeCompletedScrollDelegate(delegate
+			{
+				Globals.Objects.playSound("Menu click", false, 8, false);
+			});
+
+			var musicScroll = getChildByName<NIScrollMesh>("MusicScroll");
+			myMusicBar = musicScroll.getChildByName<NIProgressbarMesh>("scrollProgress");
+			musicScroll.setPercentage(Globals.Objects.getMusicVolume());
+			myMusicBar.setValue(Globals.Objects.getMusicVolume(), false);
+			musicScroll.setChangeScrollDelegate(delegate
+			{
+				var val = musicScroll.getPercentage();
+				Globals.Objects.setMusicVolume(val);
+				myMusicBar.setValue(val, false);
+			});
+			musicScroll.setChangeCompletedScrollDelegate(delegate
+			{
+				Globals.Objects.playSound("Menu click", false, 8, false);
+			});
+
+			var fullscreenCheckbox = getChildByName<NICheckboxMesh>("fullscreenCheckbox");
+			fullscreenCheckbox.setChecked(Screen.fullScreen);
+			fullscreenCheckbox.addListener(checkbox => {
+				Globals.Windows.setFullscreen(fullscreenCheckbox.isChecked());
+			});
+
+			var hintsCheckbox = getChildByName<NICheckboxMesh>("hintsCheckbox");
+			hintsCheckbox.setChecked(Globals.Tracker.getBool("CURRENT_HINT_CHECKBOX_STATE", GameSettings.ShowHints()));
+
+			addDestroyHandler(delegate
+			{
+				var levelObject = LevelObject.getLevelObject();
+				if (levelObject == null || levelObject.getLevelNum() <= 0) {
+					ManuscriptEngine.enableScriptsForType("tutorial", hintsCheckbox.isChecked());
+				}
+				lastTutorialScriptsState = hintsCheckbox.isChecked();
+
+				Globals.Tracker.set("CURRENT_HINT_CHECKBOX_STATE", hintsCheckbox.isChecked());
+				Globals.Tracker.save(false);
+			});
+
+			var cursorCheckbox = getChildByName<NICheckboxMesh>("cursorCheckbox");
+			if (cursorCheckbox != null) {
+				cursorCheckbox.setChecked(Globals.Tracker.getBool("CUSTOM_CURSOR_CHECKBOX_STATE", true));
+				cursorCheckbox.addListener(checkbox => {
+					if (cursorCheckbox.isChecked()) {
+						Globals.Cursor.setCursor(0);
+					} else {
+						Globals.Cursor.resetCursor();
+					}
+					Globals.Tracker.set("CUSTOM_CURSOR_CHECKBOX_STATE", cursorCheckbox.isChecked());
+					Globals.Tracker.save(false);
+				});
+			}
+		}
+		
+		protected override void onSetActive(bool isActive)
+		{
+			base.onSetActive(isActive);
+
+			if (isActive) {
+				if (myAuthorsButton != null) {
+					myAuthorsButton.setEnabled(true);
+				}
+			}
+		}
+
+		public static bool lastTutorialScriptsState;
+	}
+}
