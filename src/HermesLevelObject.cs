@@ -1,10 +1,6 @@
 using ni.game.based;
-using ni.logging;
 using ni.utils;
-using ni.console;
-using ni.json;
 using ni.manuscript;
-using ni.manuscript.symtab;
 
 namespace hermes
 {

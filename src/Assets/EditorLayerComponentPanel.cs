@@ -9,7 +9,6 @@ using App.Collections;
 using App.Data;
 using ni.utils;
 using ni.utils.str;
-using StrBuilderComponentI = ni.utils.str.StrBuilderBase<ni.game.based.based_ComponentI>;
 using filesystem = ni.utils.io.filesystem;
 using Path = ni.utils.io.Path;
 using ni.game;

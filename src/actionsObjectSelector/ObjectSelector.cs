@@ -392,7 +392,7 @@ namespace ni.game.logic
 			
 			string path = "Assets" + "/" + "Resources/Common/Config/objectSelectorRegistry" + ".txt";
 			TextFileWriter fileTools = new TextFileWriter(path);
-			fileTools.writeData(root.serialize());	
+			fileTools.write(root.serialize());	
 		}
 		
 		public static ObjectSelectorRegistryItem getObjectSelectorRegistryItem(Str name)

@@ -226,7 +226,7 @@ namespace ni.game.based
 
             if (isHoverable)
             {
-                myCollider = TransformUtils.add<BoxCollider>(this);
+                myCollider = TransformUtils.GetOrAddComponent<BoxCollider>(this);
 
                 setColliderSize(getSize().x, getSize().y);
 

@@ -502,7 +502,7 @@ namespace ni.animation.mesh
             name = "SA: " + myName;
 
             processFrames(this, serializer);
-            myRendererHolder = new SplineRendererHolder(TransformUtils._getComponent<MeshRenderer>(myFrames.Add(0)), this);
+            myRendererHolder = new SplineRendererHolder(TransformUtils.GetOrAddComponent<MeshRenderer>(myFrames.Add(0)), this);
         }
 
         public override Collider getCollider()
@@ -510,7 +510,7 @@ namespace ni.animation.mesh
             recalculateBounds();
             if (myCollider == null)
             {
-                myCollider = TransformUtils._getComponent<MeshCollider>(this);
+                myCollider = TransformUtils.GetOrAddComponent<MeshCollider>(this);
                 myCollider.cookingOptions = MeshColliderCookingOptions.None;
                 var meshFilter = this.addComponent<MeshFilter>();
                 meshFilter.mesh = myMesh;
@@ -643,7 +643,7 @@ namespace ni.animation.mesh
 
                 float z = splineAnimator._sys_transform.position.z - 0.0001f * frameData.getFloat("order");
                 _sys_transform.localPosition = new Vector3(x, y, 0);
-                TransformUtils._setPositionZ(_sys_transform, z);
+                TransformUtils.SetPositionZ(_sys_transform, z);
                 TransformDataComponent.SetPosition(_sys_transform.localPosition);
             }
 

@@ -65,8 +65,8 @@ namespace hermes.ui
 
                 float totalHeight = h1 + h2 + lineSpacing;
 
-                achieveName.transform.localPosition = TransformUtils.CloneVector3(achieveName.transform.localPosition, totalHeight / 2 - h1);
-                achieveDesc.transform.localPosition = TransformUtils.CloneVector3(achieveDesc.transform.localPosition, -totalHeight / 2 + h2);
+                achieveName.transform.localPosition = TransformUtils.WithY(achieveName.transform.localPosition, totalHeight / 2 - h1);
+                achieveDesc.transform.localPosition = TransformUtils.WithY(achieveDesc.transform.localPosition, -totalHeight / 2 + h2);
 
                 achieveName.TransformDataComponent.PositionY = totalHeight / 2 - h1;
                 achieveDesc.TransformDataComponent.PositionY = -totalHeight / 2 + h2;
@@ -82,7 +82,7 @@ namespace hermes.ui
                 achieveDesc.setTextAsIs("Achieve" + id + " is not defined");
             }
 
-            TransformUtils.SetLayerMask(obj.transform, LayerMask.NameToLayer("SlideArea"));
+            TransformUtils.SetLayer(obj.transform, LayerMask.NameToLayer("SlideArea"));
         }
     }
 }

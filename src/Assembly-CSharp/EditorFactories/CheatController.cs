@@ -5,16 +5,13 @@ using UnityEngine;
 using ni.ui.shortcuts;
 using UnityEngine.UI;
 using ni.utils;
-using ni.ui.std.events;
 using ni.ui.std;
 using ni.game.logic;
 using ni.game.based;
 using ni.game.gameresources.events;
 using ni.game.gameresources;
-using ni.events.geevents;
 using ni.utils.str;
 using System.IO;
-using ni.game.realspot;
 using ni.camera;
 
 namespace EditorFactories {
@@ -475,7 +472,7 @@ namespace EditorFactories {
             }
             resourcesBalancePanel = ResourcesBalancePanel.create();
             resourcesBalancePanel.setAlignment(AlignmentStd.TopLeft);
-            global::App.Math.TransformUtils.A(canvas, resourcesBalancePanel.gameObject);
+            global::App.Math.TransformUtils.AttachChild(canvas, resourcesBalancePanel.gameObject);
         }
 
         private static void AddResources() {

@@ -5,7 +5,6 @@ using AppGlobals;
 using EditorFactories;
 using Events;
 using ni;
-using ni.debug;
 using ni.events;
 using ni.game.based;
 using ni.game.based.text;
@@ -170,7 +169,7 @@ namespace ni.game.briefings {
 
                 float balloonOffsetX = !string.IsNullOrEmpty(frame.myLeftText) ? -0.5f : 0.5f;
                 myBalloon.transform.localScale = new Vector3(0.7f, 0.7f, 1f);
-                TransformUtils.setX(myBalloon.transform, myBalloonStartPosition.x + balloonOffsetX);
+                TransformUtils.SetPositionX(myBalloon.transform, myBalloonStartPosition.x + balloonOffsetX);
 
                 var xScaleTween = new FloatTween(0.25f, 0.7f, 1.06f, SmoothCurves.ELASTIC_EASE_OUT, delegate (System.Object value) {
                     var newValue = (float)value;
@@ -213,12 +212,12 @@ namespace ni.game.briefings {
                 {
                     myBalloon.setPartHeight(2, multiline.getBounds().size.y - 1.47f);
                     myBalloon.applyModifications();
-                    TransformUtils.setLocalY(multiline.transform, -myBalloon.getWindowHeight() / 2f);
+                    TransformUtils.SetLocalY(multiline.transform, -myBalloon.getWindowHeight() / 2f);
                 }
             }
 
             if (myBalloon != null) {
-                TransformUtils.setLocalY(myBalloon.transform, 0.64f + myBalloon.getWindowHeight() / 2f);
+                TransformUtils.SetLocalY(myBalloon.transform, 0.64f + myBalloon.getWindowHeight() / 2f);
             }
         }
 

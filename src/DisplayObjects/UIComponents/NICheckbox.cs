@@ -78,7 +78,7 @@ namespace ni.game.based.ui {
                 mySprites[i] = asset.Asset();
             }
 
-            TransformUtils.ForceUpdateMesh<SpriteRenderer>(this);
+            TransformUtils.GetOrAddComponent<SpriteRenderer>(this);
 
             setState(NIButtonStates.up);
             setSprite(mySprites[0]);

@@ -68,7 +68,7 @@ namespace EditorPanels
         private static void OnPositionZChanged(float value)
         {
             Dot localDot = CheatController.GetKeyCheats().boh;
-            if (localDot != null) localDot.myPosition = TransformUtils.B(localDot.myPosition, value);
+            if (localDot != null) localDot.myPosition = TransformUtils.WithZ(localDot.myPosition, value);
         }
 
         public void ShowDot(Dot dot)

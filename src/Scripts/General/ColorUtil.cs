@@ -27,7 +27,7 @@ namespace ni.utils.color
             return new Color32(r, g, b, a);
         }
 
-        public static Color getGrayscaleColor(Color color)
+        public static Color getGrayscaleColor(this Color color)
         {
             float grayValue = color.grayscale;
             return new Color(grayValue, grayValue, grayValue, color.a);

@@ -269,7 +269,7 @@ namespace ni.game.based.text
         {
             if (myTextMesh == null)
             {
-                myTextMesh = TransformUtils.getComponent<TextMeshPro>(this);
+                myTextMesh = TransformUtils.GetOrAddComponent<TextMeshPro>(this);
                 myTextMesh.enableWordWrapping = true;
                 setRectTransformHeight(0.1f);
             }

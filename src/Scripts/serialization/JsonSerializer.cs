@@ -139,7 +139,7 @@ namespace ni.serialization
 
         public object getValue(String key)
         {
-            String valueStr = (String)myObject[key];
+            String valueStr = (String)myObject.getValue(key);
 
             if (valueStr.IndexOf(".") == -1)
             {
@@ -285,7 +285,7 @@ namespace ni.serialization
 
         public JsonSerializer getObject(String key)
         {
-            JSONNode jsonValue = myObject[key];
+            JSONNode jsonValue = myObject.getValue(key);
             if (jsonValue == null)
             {
                 return null;
@@ -372,7 +372,7 @@ namespace ni.serialization
 
         public Array getArray(String key)
         {
-            JSONArray jsonArray = myObject[key] as JSONArray;
+            JSONArray jsonArray = myObject.getValue(key) as JSONArray;
             if (jsonArray == null)
             {
                 return null;
@@ -426,7 +426,7 @@ namespace ni.serialization
                     return null;
                 throw new System.IO.FileNotFoundException("Cannot find file: " + filePath);
             }
-            var text = file.readString();
+            var text = file.read();
             var serializer = new JsonSerializer();
             serializer.unSerialize(text);
             return serializer;

@@ -2,7 +2,6 @@ using AppGlobals;
 using EditorFactories;
 using ni.game.based;
 using ni.game.tutorial;
-using ni.quest;
 using ni.ui;
 using ni.utils.str;
 using UnityEngine;

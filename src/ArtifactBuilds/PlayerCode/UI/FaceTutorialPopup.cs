@@ -3,7 +3,6 @@ using ni.game.based.text;
 using ni.ui;
 using ni.utils.str;
 using ni;
-using ni.quest;
 using ni.utils.math;
 using UnityEngine;
 
@@ -48,11 +47,11 @@ namespace hermes.ui
             myMultilineBack.applyModifications();
 
             float indent = myMultilineBack.getWindowWidth() / 2f;
-            myText.transform.localPosition = TransformUtils.SetX(myText.transform.localPosition, indent);
+            myText.transform.localPosition = TransformUtils.WithX(myText.transform.localPosition, indent);
             myText.TransformDataComponent.PositionX = indent;
 
             float yIndent = - myMultilineBack.getWindowHeight() / 2f + 0.22f;
-            myText.transform.localPosition = TransformUtils.SetY(myText.transform.localPosition, yIndent);
+            myText.transform.localPosition = TransformUtils.WithY(myText.transform.localPosition, yIndent);
             myText.TransformDataComponent.PositionY = yIndent;
         }
     }

@@ -1,6 +1,5 @@
 using ni.game.based.text_field;
 using ni.game.based;
-using ni.jqb.kids.game;
 using ni.game.based.ui;
 using App.Collections;
 using AppGlobals;

@@ -1,5 +1,4 @@
 using System;
-using ni.entities;
 using ni.events;
 using ni.game.based;
 using ni.utils;
@@ -63,7 +62,7 @@ namespace ni.ui {
             for (int i = 0, len = myWindows.Count; i < len; i++) {
                 BaseObject obj = myWindows[i];
                 if (obj != null)
-                    TransformUtils.setZ(obj.transform, myZOffset - (i << 1));
+                    TransformUtils.SetPositionZ(obj.transform, myZOffset - (i << 1));
             }
         }
 

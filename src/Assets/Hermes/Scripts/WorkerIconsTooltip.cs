@@ -55,7 +55,7 @@ namespace hermes.ui
                 if(isActive && TutorialManager.isDarkenMode)
                     TutorialManager.setDarkenHSBA(myIcons[i].getEntity());
             }
-            myIconsContainer.transform.localPosition = TransformUtils.OffsetX(myIconsContainer.transform.localPosition, -workersAmount * xOffset / 2f);
+            myIconsContainer.transform.localPosition = TransformUtils.IncrementX(myIconsContainer.transform.localPosition, -workersAmount * xOffset / 2f);
         }
 
         public static void growPool(int size)

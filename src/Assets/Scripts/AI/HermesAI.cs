@@ -1,4 +1,3 @@
-using mm2o.mm2;
 using ni.ai.b3;
 using ni.ai.b3.nodes;
 using ni.game.logic;

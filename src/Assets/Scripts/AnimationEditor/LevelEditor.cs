@@ -706,7 +706,7 @@ namespace AnimationEditor
 				TextFileWriter file = new TextFileWriter(text);
 				JsonSerializer jsonSerializer = new JsonSerializer();
 				eelevelObject.serialize(jsonSerializer);
-				file.a(jsonSerializer.serialize());
+				file.write(jsonSerializer.serialize());
 				LevelEditor.undoSnapshots.Add(LevelEditor.snapshotCounter);
 				LevelEditor.snapshotCounter++;
 			}
@@ -1122,7 +1122,7 @@ namespace AnimationEditor
 			handler.spot.name = handler.dot.myId.ToString();
 			SpotHelper.AddSpotToObject(handler.entity, handler.spot);
 			handler.spot.transform.localPosition = new Vector3(x, y, handler.dot.myPosition.z);
-			TransformUtils.A(handler.spot.transform, 0f);
+			TransformUtils.SetPositionZ(handler.spot.transform, 0f);
 			handler.spot.addCollider();
 			handler.spot.enableDD(true);
 			handler.spot.setDDListeners(null, new DragDropHelper.DragDelegate(handler.OnDotDragged), this.CreateDotDragHandler(handler.entity, handler.dot, handler.spot, meshAnimation));
@@ -1143,7 +1143,7 @@ namespace AnimationEditor
 				scaleHandler.animator = AnimatorRegistry.createFromResource(value, false, false);
 				scaleHandler.animator.setSequence(scaleHandler.animator.getDefaultSequence(), false);
 				handler.spot.addChild(scaleHandler.animator, default(Vector3), false);
-				TransformUtils.A(scaleHandler.animator.transform, meshAnimation.Animator.transform.position.z + 0.001f);
+				TransformUtils.SetPositionZ(scaleHandler.animator.transform, meshAnimation.Animator.transform.position.z + 0.001f);
 				scaleHandler.animator.removeCollider();
 				scaleHandler.transformComponent = handler.entity.a<TransformController>(TransformController.TypeId);
 				scaleHandler.sizeComponent = handler.entity.a<GroupMembership>(GroupMembership.TypeId);
@@ -1214,7 +1214,7 @@ namespace AnimationEditor
 					vector = dot.myPosition;
 				}
 			}
-			handler.clonedEntity.a<TransformController>(TransformController.TypeId).SetPosition(-TransformUtils.B(vector, -0.01f));
+			handler.clonedEntity.a<TransformController>(TransformController.TypeId).SetPosition(-TransformUtils.WithZ(vector, -0.01f));
 			animator.removeCollider();
 			spot.addDestroyHandler(new HookHandler(handler.OnRemoveRequested), null);
 		}

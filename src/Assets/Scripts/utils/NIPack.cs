@@ -83,7 +83,7 @@ namespace EditorFactories
 
 			TextFileWriter writer = new TextFileWriter(outputFolder + "/" + atlas.name + ".txt");
 
-			writer.Write(serializer.serializeWithoutIndent());
+			writer.write(serializer.serializeWithoutIndent());
 
 			ni.utils.generators.EnumGenerator.generateEnum("AtlasEnum", "SandboxAtlasEnum", textureNames, null);
 

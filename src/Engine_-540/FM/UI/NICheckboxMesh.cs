@@ -86,7 +86,7 @@ namespace ni.game.based.ui
 
         public static string[] getCheckboxSkinNames()
         {
-            var files = Directory.GetFiles(AssetPaths.getResourcesPath() + "/ui/checkboxes/", "*.png");
+            var files = Directory.GetFiles(AssetPaths.GetTexturesPath() + "/ui/checkboxes/", "*.png");
             for (int i = 0; i < files.Length; i++)
             {
                 files[i] = Path.GetFileNameWithoutExtension(files[i]);

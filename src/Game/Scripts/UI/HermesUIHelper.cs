@@ -3,7 +3,6 @@ using ni.game.based;
 using ni.game.based.text;
 using ni.ui;
 using ni.camera;
-using ni.utils.obj;
 using App.Math;
 
 // ReSharper disable once CheckNamespace
@@ -31,14 +30,14 @@ namespace hermes.ui
 				background.setPartWidth(2, width);
 				background.applyModifications();
 
-				background.transform.position = TransformUtils.SetX(background.transform.position, -background.getWindowWidth() / 2f);
+				background.transform.position = TransformUtils.WithX(background.transform.position, -background.getWindowWidth() / 2f);
 				background.TransformDataComponent.UseLocalSpace = false;
 				background.TransformDataComponent.PositionX     = -background.getWindowWidth() / 2f;
 			}
 
 			if (infoText != null)
 			{
-				infoText.transform.localPosition = TransformUtils.SetX(infoText.transform.localPosition, background.getWindowWidth() / 2f);
+				infoText.transform.localPosition = TransformUtils.WithX(infoText.transform.localPosition, background.getWindowWidth() / 2f);
 				infoText.TransformDataComponent.PositionX = -background.getWindowWidth() / 2f;
 			}
 		}

@@ -17,7 +17,7 @@ namespace hermes.ui
 		
 		public void fitToWidth()
 		{
-			myBorder.transform.localScale   = TransformUtils.SetX(myBorder.transform.localScale, CameraUtils.getMaxX21x9() / 9.6f);
+			myBorder.transform.localScale   = TransformUtils.WithX(myBorder.transform.localScale, CameraUtils.getMaxX21x9() / 9.6f);
 			myBorder.TransformDataComponent.SetScaleX(CameraUtils.getMaxX21x9() /  9.6f);
 		}
 	}

@@ -3,21 +3,17 @@ using UnityEngine;
 
 using ni;
 using ni.utils.str;
-using ni.utils.obj;
 using ni.ui;
 using ni.ui.tooltip;
 using ni.game.based;
-using ni.game.based.animators;
 using ni.game.based.ui;
 using ni.utils.math;
 using ni.animation.mesh;
 using ni.game.based.text;
 using ni.utils;
-using ni.constants;
 using ni.utils.calc;
 using ni.camera;
 using ni.game.logic;
-using ni.game.system;
 using ni.serialization;
 
 using AppGlobals;
@@ -447,7 +443,7 @@ namespace hermes.ui
         {
 			if (myBorder != null)
 			{
-				myBorder.transform.localScale   = TransformUtils.SetX(myBorder.transform.localScale, CameraUtils.getMaxX21x9() / 9.6f);
+				myBorder.transform.localScale   = TransformUtils.WithX(myBorder.transform.localScale, CameraUtils.getMaxX21x9() / 9.6f);
 				myBorder.TransformDataComponent.SetScaleX(CameraUtils.getMaxX21x9() / 9.6f);
 			}
 		}

@@ -554,7 +554,7 @@ namespace AppGlobals
                 AddFiles(musicArray, text2, "*.ogg");
             }
             TextFileWriter writer = new TextFileWriter(fileName);
-            writer.Write(jsonSerializer.serialize());
+            writer.write(jsonSerializer.serialize());
         }
 
         static void AddFiles(JsonSerializer.Array array, string folder, string pattern)
@@ -657,9 +657,9 @@ namespace AppGlobals
         {
             string ffs;
             var file = new TextFileWriter("Assets/Resources/Common/Config/SoundsRegistry.txt");
-            if (file.Exists())
+            if (file.exists())
             {
-                ffs = file.Read(Encoding.UTF8).Replace("\r", string.Empty);
+                ffs = file.read(Encoding.UTF8).Replace("\r", string.Empty);
             }
             else
             {

@@ -434,7 +434,7 @@ namespace ni.core
         {
             if (isVisible)
             {
-                myDebugStats = TransformUtils.addComponent<DebugStats>(gameObject);
+                myDebugStats = TransformUtils.GetOrAddComponent<DebugStats>(gameObject);
             }
             else if (myDebugStats != null)
             {

@@ -185,7 +185,7 @@ namespace ni.ui {
             int width = Screen.width;
             int height = Screen.height;
             UnityEngine.Camera camera = Globals.MainCamera();
-            RapidBlurEffect blurEffect = TransformUtils.A<RapidBlurEffect>(camera.gameObject);
+            RapidBlurEffect blurEffect = TransformUtils.GetOrAddComponent<RapidBlurEffect>(camera.gameObject);
             blurEffect.DownSampleNum = 3;
             blurEffect.BlurSpreadSize = 0.0f;
             blurEffect.BlurIterations = 4;
@@ -240,7 +240,7 @@ namespace ni.ui {
             fogScreen.transform.position = new Vector3(0.0f, 0.0f, popupWindow.transform.localPosition.z + 1f);
             fogScreen.TransformDataComponent.A(0.0f, 0.0f, popupWindow.transform.localPosition.z + 1);
             popupWindow.setActive(true);
-            TransformUtils.c(popupWindow.transform, -0.3f);
+            TransformUtils.SetLocalY(popupWindow.transform, -0.3f);
             popupWindow.TransformDataComponent.aro = -0.3f;
             IDisposableHandle[] tweenos1 = new IDisposableHandle[] {
                 new FloatTween(0.5f, 0.6f, 1.06f, SmoothCurves.a, (value) => {

@@ -1034,7 +1034,7 @@ namespace Events {
 
             string filePath = "Assets/Resources/Common/Config/transformDataRegistry.txt";
             global::EditorFactories.TextFileWriter writer = new global::EditorFactories.TextFileWriter(filePath);
-            writer.a(jsonSerializer.serialize());
+            writer.write(jsonSerializer.serialize());
         }
 
         public static global::App.Caching.TransformData GetOrCreateTransformData(ni.utils.str.Str name) {

@@ -101,7 +101,7 @@ namespace EditorPanels
 					additionalWindow.show();
 				}
 				float num = EditorConfig.GetFloat("AdditionalWindowPositionX", CameraUtils.getRightTopPoint().x - additionalWindow.getWindowSize().x / 2f);
-				additionalWindow.transform.position = TransformUtils.A(additionalWindow.transform.position, num);
+				additionalWindow.transform.position = TransformUtils.WithX(additionalWindow.transform.position, num);
 				EditorConfig.SetFloat("AdditionalWindowPositionX", num, true);
 			}
 		}
@@ -117,7 +117,7 @@ namespace EditorPanels
 			SpriteObject t = BaseObject.createObject<SpriteObject>();
 			t.setSprite(Str.create("Textures/editor/plus_icon"));
 			showEditorButton.addChild(t, Vector3.zero);
-			TransformUtils.a(t.transform, -0.001f);
+			TransformUtils.SetPositionZ(t.transform, -0.001f);
 			parentWindow.addChild(showEditorButton, Vector3.zero);
 			showEditorButton.setActive(false);
 			if (showEditorButton != null)
@@ -240,11 +240,11 @@ namespace EditorPanels
 			Vector3 position = transform.position;
 			if (position.x <= 0f)
 			{
-				transform.position = TransformUtils.A(position, CameraUtils.getLeftBottomPoint().x + getWindowSize().x / 2f);
+				transform.position = TransformUtils.WithX(position, CameraUtils.getLeftBottomPoint().x + getWindowSize().x / 2f);
 			}
 			else
 			{
-				transform.position = TransformUtils.A(position, CameraUtils.getRightTopPoint().x - getWindowSize().x / 2f);
+				transform.position = TransformUtils.WithX(position, CameraUtils.getRightTopPoint().x - getWindowSize().x / 2f);
 			}
 		}
 
@@ -407,14 +407,14 @@ namespace EditorPanels
 	    private void OnMoveToolbarPressed(NIButtonBase j)
 	    {
 	        Vector3 position = transform.position;
-	        transform.position = TransformUtils.A(position, -position.x);
+	        transform.position = TransformUtils.WithX(position, -position.x);
 	    }
 
 	    private void OnDefaultPositionToolbarPressed(NIButtonBase j)
 	    {
 	        if (additionalWindow != null)
 	        {
-	            additionalWindow.transform.position = TransformUtils.A(additionalWindow.transform.position, CameraUtils.getRightTopPoint().x - additionalWindow.getWindowSize().x / 2f);
+	            additionalWindow.transform.position = TransformUtils.WithX(additionalWindow.transform.position, CameraUtils.getRightTopPoint().x - additionalWindow.getWindowSize().x / 2f);
 	            EditorConfig.SetFloat("AdditionalWindowPositionX", CameraUtils.getRightTopPoint().x - additionalWindow.getWindowSize().x / 2f, true);
 	        }
 	    }

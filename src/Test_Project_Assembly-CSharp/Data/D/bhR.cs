@@ -32,8 +32,8 @@ namespace EditorPanels
 					Bounds bounds = infoText.getBounds();
 					infoMultiline.setPartHeight(2, bounds.size.y);
 					infoMultiline.applyModifications();
-					TransformUtils.c(infoText.transform, -infoMultiline.getWindowHeight() / 2f);
-					TransformUtils.c(infoMultiline.transform, infoMultiline.getWindowHeight() + 0.32f);
+					TransformUtils.SetLocalY(infoText.transform, -infoMultiline.getWindowHeight() / 2f);
+					TransformUtils.SetLocalY(infoMultiline.transform, infoMultiline.getWindowHeight() + 0.32f);
 				}
 			}
 		}

@@ -12,8 +12,6 @@ using ni.events;
 using ni.game;
 using ni.game.based;
 using ni.game.based.text;
-using ni.game.diplomacy_age;
-using ni.game.diplomacy_age.ui;
 using ni.game.logic;
 using ni.game.logic.actions;
 using ni.game.logic.workqueue;
@@ -132,7 +130,7 @@ namespace hermes.ui {
                     tooltip.setActive(true);
                     tooltip.setAlpha(1);
                     IDisposableHandle seq = new TweenSequence(new IDisposableHandle[] {
-                        TweenFactory.CreateMoveTween(tooltip.transform, TransformUtils.withY(tooltip.transform.position, targetPosition.y + 1), true, 0.8f),
+                        TweenFactory.CreateMoveTween(tooltip.transform, TransformUtils.WithY(tooltip.transform.position, targetPosition.y + 1), true, 0.8f),
                         new FloatTween(0.25f, 1, 0, EaseCurves2.defaultCurve, delegate(object value) {
                             tooltip.setAlpha((float)value);
                         }, false)

@@ -70,7 +70,7 @@ namespace ni.game.based.ui
 
         public static string[] getSkinNames()
         {
-            string dir = AssetPaths.getPath() + "/ui/hoverable_sprites/";
+            string dir = AssetPaths.GetTexturesPath() + "/ui/hoverable_sprites/";
             if (System.IO.Directory.Exists(dir))
             {
                 string[] skins = System.IO.Directory.GetFiles(dir, "*.png");

@@ -86,7 +86,7 @@ namespace ni.manuscript.expressions.functions {
             SteeringVelocityUtils.lookAtDirection(dirToBalloon, arrow.transform, 360f);
             var pos3 = (Vector3) (pos - dirToBalloon);
 
-            arrow.transform.position = TransformUtils.withDepth(pos3, -1f);
+            arrow.transform.position = TransformUtils.WithZ(pos3, -1f);
 
             arrow.setup(myDistance);
             

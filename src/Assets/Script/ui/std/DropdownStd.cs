@@ -17,7 +17,7 @@ public class DropdownStd : Dropdown, IControlStd {
 	public void _init() {
 		setPivot(new Vector2(0, 1));
 		label = UIHelper.createText("Label");
-		TransformUtils.addChild(gameObject, label.gameObject, false);
+		TransformUtils.AttachChild(gameObject, label.gameObject, false);
 		label.setAlignment(AlignmentStd.StretchStretch);
 		label.setRectTransformOffsets(new Vector2(10, 6), new Vector2(25, 7));
 		label.color = new Color(0.25f, 0.25f, 0.25f, 1);
@@ -26,7 +26,7 @@ public class DropdownStd : Dropdown, IControlStd {
 
 		image = gameObject.AddComponent<ImageStd>();
 		ImageStd arrow = UIHelper.createImage("Arrow");
-		TransformUtils.addChild(gameObject, arrow.gameObject, false);
+		TransformUtils.AttachChild(gameObject, arrow.gameObject, false);
 		arrow.setPivot(new Vector2(.5f, .5f));
 		arrow.setAlignment(AlignmentStd.MiddleRight);
 		arrow.setRectTransform(new Vector2(-15, 0), new Vector2(20, 20));
@@ -35,7 +35,7 @@ public class DropdownStd : Dropdown, IControlStd {
 
 		ScrollRectStd template = UIHelper.createScrollRect("Template");
 		template.scrollSensitivity = 15;
-		TransformUtils.addChild(gameObject, template.gameObject, false);
+		TransformUtils.AttachChild(gameObject, template.gameObject, false);
 		template.setPivot(new Vector2(.5f, 1));
 		template.setAlignment(AlignmentStd.BottomStretch);
 		template.setRectTransform(new Vector2(0, +2), new Vector2(0, 150));
@@ -132,7 +132,7 @@ public class DropdownStd : Dropdown, IControlStd {
 	}
 
 	public void addChild(IControlStd control) {
-		TransformUtils.addChild(gameObject, control.getGameObject(), false);
+		TransformUtils.AttachChild(gameObject, control.getGameObject(), false);
 	}
 
 	public GameObject getGameObject() {

@@ -30,7 +30,7 @@ public class ImageStd : Image, IControlStd {
 		UIHelper.setPivot(getRectTransform(), pivot);
 	}
 	public void addChild(IControlStd control) {
-		TransformUtils.addChild(gameObject, control.getGameObject(), false);
+		TransformUtils.AttachChild(gameObject, control.getGameObject(), false);
 	}
 	public GameObject getGameObject() {
 		return gameObject;

@@ -31,7 +31,7 @@ public class ScrollRectStd : ScrollRect, IControlStd {
 		UIHelper.setPivot(getRectTransform(), pivot);
 	}
 	public void addChild(IControlStd control) {
-		TransformUtils.addChild(gameObject, control.getGameObject(), false);
+		TransformUtils.AttachChild(gameObject, control.getGameObject(), false);
 	}
 	public GameObject getGameObject() {
 		return gameObject;

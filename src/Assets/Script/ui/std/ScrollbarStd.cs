@@ -48,7 +48,7 @@ public class ScrollbarStd : Scrollbar, IControlStd {
 		UIHelper.setPivot(getRectTransform(), pivot);
 	}
 	public void addChild(IControlStd control) {
-		TransformUtils.addChild(gameObject, control.getGameObject(), false);
+		TransformUtils.AttachChild(gameObject, control.getGameObject(), false);
 	}
 	public GameObject getGameObject() {
 		return gameObject;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ni.ai.b3;
 using System;
 using System.Xml.Serialization;
 using ni.utils.str;

@@ -330,7 +330,7 @@ namespace ni.game.based
                 window.loadFromFile(windowPath);
             }
 
-            TransformUtils.A(window.transform, 900.0f);
+            TransformUtils.SetPositionZ(window.transform, 900.0f);
             window.TransformDataComponent.arp = 900.0f;
             Globals.Windows.addWindow(window, WindowType.Main);
 
@@ -383,7 +383,7 @@ namespace ni.game.based
                 Globals.Errors.registerException(exception, string.Empty);
             }
 
-            TransformUtils.A(levelObject.transform, 900.0f);
+            TransformUtils.SetPositionZ(levelObject.transform, 900.0f);
             levelObject.TransformDataComponent.arp = 900.0f;
 
             levelObject.setScaleForZ(150.0f);

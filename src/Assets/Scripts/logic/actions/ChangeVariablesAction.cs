@@ -44,7 +44,7 @@ namespace ni.game.logic.actions
             {
                 vary1 = Globals.MainLogic.getVariable(Str.create(values[1].Substring(1)));
                 varyRule = new CalcVarFloat(Str.create(values[0]), TypeConvert.asFloat(vary1.getValue()), 0f, string.Empty);
-                CalcRule rule = logicManager.addRule(strRule, vary1, varyRule);
+                CalcRule rule = logicManager.addRule(strRule, new CalcVarBase[] { vary1 }, varyRule);
                 rule.delegateCalcFunction = () => { return TypeConvert.asFloat(vary1.getValue()); };
             }
             else

@@ -174,7 +174,7 @@ namespace ni.game.logic.actions
                     Vector3 entityPos = transCont.GetPosition();
                     Vector3 startPos = smallSelector == null ? entityPos : entityPos + smallSelector.myPosition;
                     Vector3 endPos = DotRegistry.GetDotPosition((App.Caching.Entity)entity, myDot);
-                    TransformUtils.createPositionVectorZ(startPos, endPos.z + myZOffset);
+                    TransformUtils.WithZ(startPos, endPos.z + myZOffset);
                     IDisposableHandle tween = TweenFactory.CreateEntityMoveTween((App.Caching.Entity)newEntity, startPos, endPos, true, 0.3f);
 
                     void FinishProduce()
@@ -205,7 +205,7 @@ namespace ni.game.logic.actions
                         ParticlesObject trailAnimation = trailParticleSystem();
                         newTransCont.BaseObject.addChild(trailAnimation);
                         trailAnimation.transform.localPosition =
-                            TransformUtils.createPositionVectorZ(trailAnimation.transform.localPosition, -100);
+                            TransformUtils.WithZ(trailAnimation.transform.localPosition, -100);
                         particlesContainer.SetParticles(Str.create("test"), trailAnimation);
                         trailAnimation.play();
                     }

@@ -57,13 +57,13 @@ public static class CameraUtils
 
     public static float getMainCameraSaturation()
     {
-        var shader = TransformUtils.getScript<HsbaEffect>(Globals.MainCamera().gameObject);
+        var shader = TransformUtils.GetOrAddComponent<HsbaEffect>(Globals.MainCamera().gameObject);
         return shader.HslaAdjust.y;
     }
 
     public static void setMainCameraSaturation(float saturation)
     {
-        var shader = TransformUtils.getScript<HsbaEffect>(Globals.MainCamera().gameObject);
+        var shader = TransformUtils.GetOrAddComponent<HsbaEffect>(Globals.MainCamera().gameObject);
         shader.HslaAdjust = new Vector4(0, saturation, 0, 1f);
         shader.updateShader();
     }

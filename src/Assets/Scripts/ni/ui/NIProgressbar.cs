@@ -141,7 +141,7 @@ public class NIProgressbar : SpriteObject {
 	
 	public static string[] getSkinNames()
 	{
-		string[] skinPaths = Directory.GetFiles(AssetPaths.pathToGameRoot() + "/ui/progressbars/" , "*.png"); // Getting Control textures
+		string[] skinPaths = Directory.GetFiles(AssetPaths.GetTexturesPath() + "/ui/progressbars/" , "*.png"); // Getting Control textures
 		
 		for (int i = 0; i < skinPaths.Length; i++) {
 			skinPaths[i] = Path.GetFileNameWithoutExtension( skinPaths[i]);

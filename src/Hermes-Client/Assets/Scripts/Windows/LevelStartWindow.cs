@@ -59,7 +59,7 @@ namespace hermes.ui
                 myDescriptionText.setText(description);
             }
 
-            myDescriptionText.transform.localPosition = TransformUtils.setNewY(myDescriptionTextPosition, myDescriptionTitle.transform.localPosition.y - myDescriptionTitle.getTextHeight() - myHeigthBetweenLines);
+            myDescriptionText.transform.localPosition = TransformUtils.WithY(myDescriptionTextPosition, myDescriptionTitle.transform.localPosition.y - myDescriptionTitle.getTextHeight() - myHeigthBetweenLines);
 
             string iconName = level.getLevelWindowIcon();
             MeshAnimatorObject mesh = getChildByName<MeshAnimatorObject>("Icon");

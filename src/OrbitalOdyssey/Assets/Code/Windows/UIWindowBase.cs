@@ -1,17 +1,9 @@
 using ni.camera;
-using ni.communication;
-using ni.communication.sent_request;
-using ni.entities;
-using ni.entities.user;
 using ni.game.based;
 using ni.game.based.text_field;
 using ni.game.based.ui;
-using ni.orbitalodyssey.assets;
 using ni.serialization;
-using ni.ta;
-using ni.ui.localization;
 using ni.utils;
-using ni.utils.file;
 using App.Math;
 using Events;
 using UnityEngine;
@@ -65,7 +57,7 @@ public class UIWindowBase : UIWindowBaseObject
     {
         if (myBackButton != null)
         {
-            TransformUtils.setX(myBackButton.transform, CameraUtils.getMinX16x9() + myBackButton.getSize().x / 2);
+            TransformUtils.SetPositionX(myBackButton.transform, CameraUtils.getMinX16x9() + myBackButton.getSize().x / 2);
         }      
     }
 

@@ -2,10 +2,6 @@ using ni.game.based;
 using ni.utils;
 using UnityEngine;
 using ni.camera;
-using ni.orbitalodyssey.assets;
-using ni.orbitalodyssey.shaders;
-using ni.jqb.kids.game;
-using ni.orbitalodyssey.ui;
 using App.Math;
 using EditorFactories;
 using EditorPanels;
@@ -40,7 +36,7 @@ namespace ni.ui
             blurComponent.Resolution = 2000;
             blurComponent.updateShader();
 
-            TransformUtils.setLocalZ(cameraTex.transform, 11);
+            TransformUtils.SetLocalZ(cameraTex.transform, 11);
 
             var tweenBrightness = TweenManager.AddTween(new TweenSequence(new IDisposableHandle[]
             {
@@ -81,7 +77,7 @@ namespace ni.ui
             var nextButton = getChildByName<SpriteObject>("ButtonBackground");
             if (nextButton != null)
             {
-                TransformUtils.setX(nextButton.transform, CameraUtils.getMaxX16x9() - nextButton.getSize().x / 2);
+                TransformUtils.SetPositionX(nextButton.transform, CameraUtils.getMaxX16x9() - nextButton.getSize().x / 2);
             }
         }
     }

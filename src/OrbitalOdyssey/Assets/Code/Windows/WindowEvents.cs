@@ -1,8 +1,6 @@
-using ni.entities;
 using ni.events;
 using ni.game.based;
 using ni.utils;
-using ni.utils.obj;
 using ni.utils.str;
 using UnityEngine;
 

@@ -1,8 +1,6 @@
 using ni.game.based;
 using ni.utils;
 using UnityEngine;
-using ni.orbitalodyssey.ui;
-using ni.jqb.kids.game;
 using ni.game.based.ui;
 using ni.utils.math;
 using ni.utils.str;
@@ -133,7 +131,7 @@ public class UIWindowBaseObject : SceneBaseObject
         myWindowSize = size;
         if (myWindowSize != Vector2.zero)
         {
-            myCollider = TransformUtils.getOrAddComponent<BoxCollider>(this);
+            myCollider = TransformUtils.GetOrAddComponent<BoxCollider>(this);
             myCollider.size = new Vector3(getWindowSize().x, getWindowSize().y, 0);
             
             registerHoverCollider(myCollider);

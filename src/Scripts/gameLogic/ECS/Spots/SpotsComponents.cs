@@ -176,7 +176,7 @@ namespace App.Data
                 s.add("deleted", true);
             }
             TextFileWriter saver = new TextFileWriter(dotsConfigDir + toSave.myId.ToString() + ".txt");
-            saver.setText(s.serialize());
+            saver.write(s.serialize());
             SaveGlobalDots();
         }
 
@@ -192,7 +192,7 @@ namespace App.Data
             }
             string globalConfigPath = "Assets/Resources/Common/Config/dotsConfig.txt";
             TextFileWriter saver = new TextFileWriter(globalConfigPath);
-            saver.setText(s.serialize());
+            saver.write(s.serialize());
         }
         public static bool IsMoved(Dot dotChanged)
         {
@@ -400,7 +400,7 @@ namespace App.Data
                 }
             }
             TextFileWriter saver = new TextFileWriter(globalDotsConfigPath);
-            saver.setText(s.serialize());
+            saver.write(s.serialize());
         }
     }
 }

@@ -108,7 +108,7 @@ namespace hermes.ui {
 			
 			private void arrangeComponents () {
 				this.myTaskLine.transform.localPosition = new Vector3(NIMathUtils.roundXdigits(taskTextPosition.x + this.myTaskText.getTextWidth() / 2, 2), taskLinePosition.y, taskLinePosition.z);
-				this.myTaskLine.transform.localScale = TransformUtils.setX(myTaskLine.transform.localScale, (myTaskText.getTextWidth() + 0.3f) / this.myTaskLine.getBoundsSize().x);
+				this.myTaskLine.transform.localScale = TransformUtils.WithX(myTaskLine.transform.localScale, (myTaskText.getTextWidth() + 0.3f) / this.myTaskLine.getBoundsSize().x);
 				this.myTaskArrowApply.transform.localPosition = new Vector3(NIMathUtils.roundXdigits(taskTextPosition.x + this.myTaskText.getTextWidth() + 0.3f, 2), taskArrowPosition.y, taskArrowPosition.z);
 			}
 			
@@ -303,7 +303,7 @@ namespace hermes.ui {
 			myTasksBack.applyModifications();
 			
 			var roundingXPosition = -myTasksBack.getWindowWidth() / 2;
-			myTasksBack.transform.position = TransformUtils.setX(myTasksBack.transform.position, roundingXPosition);
+			myTasksBack.transform.position = TransformUtils.WithX(myTasksBack.transform.position, roundingXPosition);
 			myTasksBack.TransformDataComponent.posX = roundingXPosition;
 
 			if (myHermesLevel != null) {

@@ -65,7 +65,7 @@ namespace hermes.ui {
 			var starSpeed = 2.0f;
 			for (var i = 0; i < 3; i++) {
 				var innerI = i;
-				myStars[innerI].transform.localPosition = TransformUtils.setZ(myStarLocalPositions[innerI], myStarLocalPositions[innerI].z + 0.1f);
+				myStars[innerI].transform.localPosition = TransformUtils.WithZ(myStarLocalPositions[innerI], myStarLocalPositions[innerI].z + 0.1f);
 				if (i < starsIndex) {
 					var star = myStars[i];
 					star.setActive(true);

@@ -1304,13 +1304,13 @@ namespace ni.game.based
 			return myAlignmentHolder;
 		}
 		private void absoluteXSetter(IComparable value) {
-			transform.position = TransformUtils.SetX(transform.position, (float)value - getAABB().min.x);
+			transform.position = TransformUtils.WithX(transform.position, (float)value - getAABB().min.x);
 		}
 		private IComparable absoluteXGetter() {
 			return transform.position.x + getAABB().min.x;
 		}
 		private void absoluteYSetter(IComparable value) {
-			transform.position = TransformUtils.SetY(transform.position, -(float)value + getAABB().min.y);
+			transform.position = TransformUtils.WithY(transform.position, -(float)value + getAABB().min.y);
 		}
 		private IComparable absoluteYGetter() {
 			return -transform.position.y - getAABB().min.y;

@@ -62,7 +62,7 @@ namespace App.Editor.Panels
 			{
 				num = ni.camera.CameraUtils.getLeftTopPoint().x;
 			}
-			transform.position = TransformUtils.setPositionX(transform.position, num);
+			transform.position = TransformUtils.WithX(transform.position, num);
 			EditorConfig.SetFloat("AdditionalWindowPositionX", num);
 		}
 

@@ -36,7 +36,7 @@ namespace ni.ui
         {
             base.onCreated();
 			myUserNameInputField = getChildByName<ni.game.based.ui.InputFieldObject>("UserNameInputField");
-            myUserNameInputField.setText(Globals.Platform.Localize(NEW_PLAYER_NAME));
+            myUserNameInputField.setText(Globals.Platform.LocalizeKey(NEW_PLAYER_NAME));
 
             myCorrectFieldL = getChildByName<ni.game.based.MeshAnimatorObject>("correctFieldL");
             myCorrectFieldR = getChildByName<ni.game.based.MeshAnimatorObject>("correctFieldR");
@@ -76,7 +76,7 @@ namespace ni.ui
                         }
                         else
                         {
-                            setErrorText(string.Format(Globals.Platform.Localize(PLAYER_ALREADY_EXISTS), inputText));
+                            setErrorText(string.Format(Globals.Platform.LocalizeKey(PLAYER_ALREADY_EXISTS), inputText));
                         }
                     }
                     else

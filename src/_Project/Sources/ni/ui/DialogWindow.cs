@@ -6,7 +6,6 @@ namespace ni.ui
     using EditorFactories;
     using game.based;
     using game.based.text;
-    using game.briefings;
     using utils.str;
     using UnityEngine;
 

@@ -38,7 +38,7 @@ namespace ni.ui
             myResourceCount = createObject<TextObjectTMP>();
             addChild(myResourceCount, default(Vector3), false);
             myResourceCount.name = "ResourceCount";
-            TransformUtils.SetRectScale(myResourceCount.getRectTransform(), 1f);
+            TransformUtils.SetScale(myResourceCount.getRectTransform(), 1f);
             myResourceCount.setAlignment("Right");
             myResourceCount.setFontStyle(str_FlyingResourceCountWindowFontStyle);
         }

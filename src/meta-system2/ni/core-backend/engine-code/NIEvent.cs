@@ -1,5 +1,3 @@
-using ni.utils.reflection;
-
 namespace ni.events
 {
     //=========================================

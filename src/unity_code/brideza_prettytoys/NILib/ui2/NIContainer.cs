@@ -24,7 +24,7 @@ namespace ni.ui
 
 		protected virtual Collider createColliderFabric() 
 		{
-			return TransformUtils.addComponent<BoxCollider>(this);
+			return TransformUtils.GetOrAddComponent<BoxCollider>(this);
 		}
 
 		public override void serialize(JsonSerializer serializer) 

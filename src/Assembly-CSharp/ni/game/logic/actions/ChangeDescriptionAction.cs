@@ -4,7 +4,6 @@ using ni.game.based;
 using ni.game.logic.features;
 using ni.serialization;
 using ni.utils;
-using ni.utils.localization;
 using ni.utils.math;
 using ni.utils.str;
 using App.Collections;

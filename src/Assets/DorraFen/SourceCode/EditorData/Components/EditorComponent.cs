@@ -135,10 +135,10 @@ namespace EditorPanels
 
         public void SetWidth(float width)
         {
-            myUnfoldingButtonBig.transform.localScale = TransformUtils.SetX(myUnfoldingButtonBig.transform.localScale,
+            myUnfoldingButtonBig.transform.localScale = TransformUtils.WithX(myUnfoldingButtonBig.transform.localScale,
                 width / myUnfoldingButtonBig.getBoundsSize().x);
             myUnfoldingButtonSmall.transform.localPosition =
-                TransformUtils.SetX(myUnfoldingButtonSmall.transform.localPosition,
+                TransformUtils.WithX(myUnfoldingButtonSmall.transform.localPosition,
                     width / 2f - myUnfoldingButtonSmall.getBoundsSize().x / 2f);
         }
 

@@ -32,11 +32,11 @@ namespace ni.utils.calc
     /// </summary>
     public class LessCalcCondition : BinaryCalcCondition
     {
-        public LessCalcCondition(LogicManager logicManager, CalcVarBase var, IComparable value) : base(logicManager, var, value, ">")
+        public LessCalcCondition(LogicManager logicManager, CalcVarBase var, IComparable value) : base(logicManager, var, value, "<")
         {
         }
 
-        public LessCalcCondition(LogicManager logicManager) : base(logicManager, ">")
+        public LessCalcCondition(LogicManager logicManager) : base(logicManager, "<")
         {
         }
 

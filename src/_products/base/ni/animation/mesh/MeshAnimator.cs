@@ -246,7 +246,7 @@ public class MeshAnimator : BaseObjectHolder {
         DDHelper.myStopDragDelegate = stopDD;
     }
     public virtual Collider getCollider() {
-        MeshCollider v = TransformUtils.AddComponent< MeshCollider >( this );
+        MeshCollider v = TransformUtils.GetOrAddComponent< MeshCollider >( this );
         v.cookingOptions = MeshColliderCookingOptions.None;
         
 		return v;

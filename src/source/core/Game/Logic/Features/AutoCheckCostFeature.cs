@@ -37,7 +37,7 @@ namespace ni.game.logic.features
                     ulong f_ListenerId = Globals.MainLogic.getVariable(f_CalcVarName.getName()).addValueListener(listener);
                     myUnbinders.Add(new VoidCallback(() =>
                     {
-                        f_CalcVarName.removeValueListener(f_ListenerId);
+                        Globals.MainLogic.getVariable(f_CalcVarName.getName()).removeValueListener(f_ListenerId);
                     }));
                 }
 

@@ -633,7 +633,7 @@ namespace hermes
 			{
 				myStartLevelText = createObject<TextObjectTMP>(null, true);
 				myStartLevelText.name = "ClickToStartText";
-				TransformUtils.setLocalScaleAll(myStartLevelText.getRectTransform(), 1f);
+				TransformUtils.SetScale(myStartLevelText.getRectTransform(), 1f);
 				myStartLevelText.setAlignment("Center");
 				myStartLevelText.setFontStyle(Str.create("BrushtypeSemiboldNormalWhite44_OutlineDarkGreen"));
 				myStartLevelText.setText("%click_to_continue%", string.Empty);

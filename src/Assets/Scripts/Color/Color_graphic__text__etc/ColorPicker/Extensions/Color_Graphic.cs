@@ -1,5 +1,6 @@
 using UnityEngine;
 using App.Math;
+using ni.utils.color;
 
 namespace HsvColorPicker.Components
 {
@@ -17,7 +18,7 @@ namespace HsvColorPicker.Components
 
         public override void b()
         {
-            this.graphic.color = !this.Grayscale ? cqo.GetColor() : ColorMath.A(cqo.GetColor());
+            this.graphic.color = !this.Grayscale ? cqo.GetColor() : cqo.GetColor().getGrayscaleColor();
         }
     }
 }

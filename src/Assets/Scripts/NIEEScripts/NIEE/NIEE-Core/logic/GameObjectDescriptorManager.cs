@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using ni.utils.geom;
 using ni.serialization;
 using ni.utils.math;
 using ni.utils.str;

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ni.log;
-using ni.debug;
 using ni.utils.math;
 using ni.serialization;
 using ni.utils.str;

@@ -83,7 +83,7 @@ namespace EditorPanels {
 			var tPlusIcon = global::ni.game.based.BaseObject.createObject<global::ni.game.based.SpriteObject>(null, true);
 			tPlusIcon.setSprite(Str.create("Textures/editor/plus_icon"));
 			showEditorUIButton.addChild(tPlusIcon);
-			global::App.Math.TransformUtils.SetZ(tPlusIcon.transform, -0.001f);
+			global::App.Math.TransformUtils.SetPositionZ(tPlusIcon.transform, -0.001f);
 
 			parentWindow.addChild(showEditorUIButton);
 

@@ -1,7 +1,6 @@
 namespace ni.game.spots {
     using ni.utils;
     using ni.utils.str;
-    using ni.decl;
     using UnityEngine;
     using ni.events;
 

@@ -1,22 +1,17 @@
 namespace ni.game.tutorial {
 	using ni.game.logic.components;
-	using ni.game.units.craftvehicle;
 	using UnityEngine;
 	using UnityEngine.UI;
 	using ni.game.logic.features;
 	using ni.events;
-	using ni.decl;
 	using ni.utils;
 	using ni.serialization;
 	using ni.algo.graph;
 	using ni.ai.b3;
 	using ni.animation.mesh;
 	using ni.animation.easings;
-	using ni.asset;
 	using ni.game.based;
 	using ni.game.gameresources;
-	using ni.math;
-	using ni.game.ui;
 	using ni.game.gameresources.events;
 	using ni.ui;
 	using ni.game.spots;

@@ -10,6 +10,7 @@ using ni.serialization;
 using ni.utils.calc;
 using ni.utils.math;
 using ni.utils.str;
+using ni.utils.debug;
 using UnityEngine;
 
 #endregion

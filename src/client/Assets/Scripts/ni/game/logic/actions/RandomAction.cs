@@ -3,7 +3,6 @@ using Events;
 using ni.game.logic.features;
 using ni.serialization;
 using ni.utils;
-using ni.utils.collections.random;
 using ni.utils.math;
 using ni.utils.str;
 

@@ -5,7 +5,6 @@ using ni.game.based;
 using ni.game.logic.features;
 using ni.serialization;
 using ni.utils;
-using ni.utils.math.geometry;
 using ni.utils.str;
 using UnityEngine;
 

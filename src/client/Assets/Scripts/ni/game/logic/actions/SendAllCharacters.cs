@@ -8,11 +8,9 @@ using ni.game.based;
 using ni.game.gameresources;
 using ni.game.logic.features;
 using ni.game.logic.workqueue;
-using ni.game.spots.world;
 using ni.game.units;
 using ni.serialization;
 using ni.utils;
-using ni.utils.collections;
 using ni.utils.str;
 
 namespace ni.game.logic.actions {

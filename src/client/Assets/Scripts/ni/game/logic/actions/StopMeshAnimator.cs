@@ -1,7 +1,6 @@
 using App.Collections;
 using App.Data;
 using Events;
-using ni.extensions;
 using ni.game.based;
 using ni.game.logic.features;
 using ni.serialization;

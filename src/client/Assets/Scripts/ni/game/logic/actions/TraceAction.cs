@@ -1,6 +1,5 @@
 using App.Collections;
 using Events;
-using ni.extensions;
 using ni.game.logic.features;
 using ni.serialization;
 using ni.utils;

@@ -6,7 +6,6 @@ using ni.game.based;
 using ni.game.logic.features;
 using ni.serialization;
 using ni.utils;
-using ni.utils.collections.random;
 using ni.utils.math;
 using ni.utils.str;
 using UnityEngine;

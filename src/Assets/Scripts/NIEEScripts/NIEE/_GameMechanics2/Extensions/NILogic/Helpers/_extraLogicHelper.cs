@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using ni.log;
-using ni.utils.time;
 using ni.utils.math;
 using ni.utils.str;
 using ni.serialization;

@@ -1,0 +1,39 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace ni.ui.std {
+public class ButtonStd : Button, IControlStd {
+	private RectTransform myRectTransform;
+
+	public void _init() {
+		setPivot(new Vector2(0,1));
+	}
+
+	#region IControlStd implementation
+	public RectTransform getRectTransform() {
+		if (myRectTransform == null) {
+			myRectTransform = GetComponent<RectTransform>();
+		}
+		return myRectTransform;
+	}
+
+	public void setRectTransform(Vector2 position, Vector2 size) {
+		UIHelper.setRectTransform(getRectTransform(), position, size);
+	}
+	public void setRectTransformOffsets(Vector2 offsetMin, Vector2 offsetMax) {
+		UIHelper.setRectTransformOffsets(getRectTransform(), offsetMin, offsetMax);
+	}
+	public void setAlignment(AlignmentStd alignment) {
+		UIHelper.setAlignment(getRectTransform(), alignment);
+	}
+	public void setPivot(Vector2 pivot) {
+		UIHelper.setPivot(getRectTransform(), pivot);
+	}
+	public void addChild(IControlStd control) {
+		control.getGameObject().transform.SetParent(transform, false);
+	}
+	public GameObject getGameObject() {
+		return gameObject;
+	}
+	#endregion
+}}

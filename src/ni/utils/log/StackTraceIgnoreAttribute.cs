@@ -1,0 +1,9 @@
+using System;
+
+namespace ni.utils.log
+{
+	[AttributeUsage(AttributeTargets.Method)]
+	public class StackTraceIgnoreAttribute : Attribute
+	{
+	}
+}

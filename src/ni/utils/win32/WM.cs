@@ -1,0 +1,6 @@
+namespace ni.utils.win32
+{
+	public enum WM : uint
+	{
+	}
+}

@@ -1,0 +1,9 @@
+// A plain stand-in for Unity's engine.
+namespace TMPro
+{
+	public class TMP_TextInfo
+	{
+		public int characterCount;
+		public TMP_LineInfo[] lineInfo;
+	}
+}

@@ -1,0 +1,9 @@
+// A plain stand-in for Unity's engine.
+namespace UnityEngine
+{
+	public enum AudioDataLoadState
+	{
+		Loading,
+		Loaded
+	}
+}

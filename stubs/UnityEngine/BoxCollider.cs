@@ -1,0 +1,14 @@
+// A plain stand-in for Unity's engine.
+namespace UnityEngine
+{
+	public class BoxCollider : Collider
+	{
+		public Vector3 size { get; set; } = new Vector3(1f, 1f, 1f);
+
+		internal override bool TryGetWorldBounds(out Bounds result)
+		{
+			result = WorldBounds(new Vector3(0f, 0f, 0f), size);
+			return true;
+		}
+	}
+}

@@ -1,0 +1,7 @@
+// A plain stand-in for Unity's engine.
+namespace UnityEngine
+{
+	public class Font : Object
+	{
+	}
+}

@@ -1,0 +1,46 @@
+// A plain stand-in for Unity's engine.
+namespace UnityEngine
+{
+	public enum KeyCode
+	{
+		None,
+		Space,
+		Escape,
+		Delete,
+		Insert,
+		Home,
+		End,
+		UpArrow,
+		DownArrow,
+		LeftArrow,
+		RightArrow,
+		LeftBracket,
+		RightBracket,
+		LeftShift,
+		RightShift,
+		LeftControl,
+		RightControl,
+		LeftAlt,
+		RightAlt,
+		Alpha0,
+		Alpha1,
+		Alpha2,
+		Alpha3,
+		Alpha4,
+		Alpha5,
+		Alpha6,
+		Alpha7,
+		Alpha8,
+		Alpha9,
+		A,
+		C,
+		F,
+		H,
+		I,
+		O,
+		S,
+		T,
+		V,
+		Z
+	}
+}

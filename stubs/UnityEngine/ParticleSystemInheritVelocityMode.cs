@@ -1,0 +1,8 @@
+// A plain stand-in for Unity's engine.
+namespace UnityEngine
+{
+	public enum ParticleSystemInheritVelocityMode
+	{
+		Initial
+	}
+}

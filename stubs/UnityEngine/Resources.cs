@@ -1,0 +1,90 @@
+// A plain stand-in for Unity's engine.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+	public static class Resources
+	{
+		private static readonly string[] TextExtensions = { ".txt", ".json", ".bytes" };
+		private static readonly Dictionary<string, Object> myBuiltinResources = new Dictionary<string, Object>();
+
+		public static Object Load(string path)
+		{
+			return LoadText(path);
+		}
+
+		public static T Load<T>(string path) where T : Object
+		{
+			return typeof(T).IsAssignableFrom(typeof(TextAsset)) ? (T)(Object)LoadText(path) : null;
+		}
+
+		public static T[] LoadAll<T>(string path) where T : Object
+		{
+			List<T> assets = new List<T>();
+			if (!typeof(T).IsAssignableFrom(typeof(TextAsset)))
+			{
+				return assets.ToArray();
+			}
+			TextAsset single = LoadText(path);
+			if (single != null)
+			{
+				assets.Add((T)(Object)single);
+			}
+			string folder = Path.Combine(Root(), path);
+			if (Directory.Exists(folder))
+			{
+				List<string> files = new List<string>(Directory.GetFiles(folder, "*", SearchOption.AllDirectories));
+				files.Sort(StringComparer.Ordinal);
+				foreach (string file in files)
+				{
+					if (Array.IndexOf(TextExtensions, Path.GetExtension(file).ToLowerInvariant()) >= 0)
+					{
+						assets.Add((T)(Object)new TextAsset(Path.GetFileNameWithoutExtension(file), File.ReadAllBytes(file)));
+					}
+				}
+			}
+			return assets.ToArray();
+		}
+
+		// Loaded assets are plain managed objects: nothing is held here to release.
+		public static void UnloadUnusedAssets()
+		{
+		}
+
+		public static void UnloadAsset(Object assetToUnload)
+		{
+		}
+
+		public static Object GetBuiltinResource(Type type, string path)
+		{
+			string key = type.FullName + "/" + path;
+			if (!myBuiltinResources.TryGetValue(key, out Object resource))
+			{
+				resource = (Object)Activator.CreateInstance(type, true);
+				resource.name = Path.GetFileNameWithoutExtension(path);
+				myBuiltinResources[key] = resource;
+			}
+			return resource;
+		}
+
+		private static string Root()
+		{
+			return Path.Combine(Application.dataPath, "Resources");
+		}
+
+		private static TextAsset LoadText(string path)
+		{
+			foreach (string extension in TextExtensions)
+			{
+				string file = Path.Combine(Root(), path + extension);
+				if (File.Exists(file))
+				{
+					return new TextAsset(Path.GetFileName(path), File.ReadAllBytes(file));
+				}
+			}
+			return null;
+		}
+	}
+}
