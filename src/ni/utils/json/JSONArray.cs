@@ -7,11 +7,6 @@ namespace ni.utils.json
 	{
 		private readonly List<JSONNode> myNodes = new List<JSONNode>();
 
-		public override JSONNodeType Tag
-		{
-			get { return JSONNodeType.Array; }
-		}
-
 		public override string Value
 		{
 			get { return ToString(); }

@@ -12,11 +12,6 @@ namespace ni.utils.json
 			myValue = value;
 		}
 
-		public override JSONNodeType Tag
-		{
-			get { return JSONNodeType.Number; }
-		}
-
 		public override string Value
 		{
 			get { return myValue.ToString(CultureInfo.InvariantCulture); }

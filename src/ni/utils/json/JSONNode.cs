@@ -6,8 +6,6 @@ namespace ni.utils.json
 {
 	public abstract class JSONNode
 	{
-		public abstract JSONNodeType Tag { get; }
-
 		public abstract string Value { get; }
 
 		protected virtual double toDouble()

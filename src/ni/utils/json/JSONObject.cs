@@ -8,11 +8,6 @@ namespace ni.utils.json
 		private readonly List<string> myKeys = new List<string>();
 		private readonly Dictionary<string, JSONNode> myNodes = new Dictionary<string, JSONNode>();
 
-		public override JSONNodeType Tag
-		{
-			get { return JSONNodeType.Object; }
-		}
-
 		public override string Value
 		{
 			get { return ToString(); }

@@ -11,11 +11,6 @@ namespace ni.utils.json
 			myValue = value;
 		}
 
-		public override JSONNodeType Tag
-		{
-			get { return myValue == null ? JSONNodeType.NullValue : JSONNodeType.String; }
-		}
-
 		public override string Value
 		{
 			get { return myValue; }
