@@ -9,8 +9,6 @@ using App.Collections;
 using App.Data;
 using ni.utils;
 using ni.utils.str;
-using filesystem = ni.utils.io.filesystem;
-using Path = ni.utils.io.Path;
 using ni.game;
 using ni.game.based.ui;
 

@@ -25,7 +25,7 @@ namespace EditorFactories
 			state.endAlpha = 1f;
 			IDisposableHandle[] steps = new IDisposableHandle[]
 			{
-				new FloatTween(1f, state.startTime, state.endTime, scaleFadeEasing = ((scaleFadeEasing != null) ? scaleFadeEasing : new FloatCombiner(SmoothCurves.a)), new ObjectAction(state.ApplyScaleAndAlpha), false)
+				new FloatTween(1f, state.startTime, state.endTime, scaleFadeEasing = ((scaleFadeEasing != null) ? scaleFadeEasing : new FloatCombiner(SmoothCurves.InOutSine)), new ObjectAction(state.ApplyScaleAndAlpha), false)
 			};
 			return new TweenSequence(steps, false);
 		}
@@ -40,12 +40,12 @@ namespace EditorFactories
 			state.target.transform.localPosition = new Vector3(state.position.x, state.position.y - 0.3f, state.position.z);
 			IDisposableHandle[] steps = new IDisposableHandle[]
 			{
-				new FloatTween(0.5f, 0.6f, 1.06f, popupGrowEasing = ((popupGrowEasing != null) ? popupGrowEasing : new FloatCombiner(SmoothCurves.a)), new ObjectAction(state.ApplyScale), false),
-				new FloatTween(0.1f, 1.06f, 1f, popupSettleEasing = ((popupSettleEasing != null) ? popupSettleEasing : new FloatCombiner(EasingFunctions.A)), new ObjectAction(state.ApplyScaleSecondary), false)
+				new FloatTween(0.5f, 0.6f, 1.06f, popupGrowEasing = ((popupGrowEasing != null) ? popupGrowEasing : new FloatCombiner(SmoothCurves.InOutSine)), new ObjectAction(state.ApplyScale), false),
+				new FloatTween(0.1f, 1.06f, 1f, popupSettleEasing = ((popupSettleEasing != null) ? popupSettleEasing : new FloatCombiner(EasingFunctions.Sine)), new ObjectAction(state.ApplyScaleSecondary), false)
 			};
 			state.scaleTween = TweenManager.AddTween(new TweenSequence(steps, false));
 			state.offsetTween = TweenManager.AddTween(new FloatTween(0.5f, -0.3f, 0f, null, new ObjectAction(state.ApplyVerticalOffset), false));
-			state.scaleTween.A(new ClearAction(state.Finish));
+			state.scaleTween.SetCompletedCallback(new ClearAction(state.Finish));
 		}
 		
 		private sealed class ScaleTweenState

@@ -42,7 +42,7 @@ namespace EditorFactories
 			for (int i = tweens.Count - 1; i >= 0; i--)
 			{
 				IDisposableHandle tween = tweens[i];
-				if (tween.C())
+				if (tween.IsRunning())
 				{
 					tweens.RemoveAt(i);
 					tweenSet.Remove(tween);
@@ -60,14 +60,14 @@ namespace EditorFactories
 			while (updateIndex >= 0)
 			{
 				IDisposableHandle tween = tweens[updateIndex];
-				if (tween == null || tween.B())
+				if (tween == null || tween.IsCompleted())
 				{
 					tweens.RemoveAt(updateIndex);
 					tweenSet.Remove(tween);
 				}
 				else
 				{
-					tween.A(false);
+					tween.Play(false);
 				}
 				float num = watcher.Stop();
 				if (num >= 0.01f)

@@ -166,7 +166,7 @@ namespace Events {
     /// <param name="fontName">Name of file.</param>
     public static Font LoadFont(Str fontName) {
       if (fontName.String != "Arial") {
-        var tFont = Globals.Scene.load<Font>(Str.create("Fonts/" + fontName.String));
+        var tFont = Globals.Scene.TryGetAsset<Font>(Str.create("Fonts/" + fontName.String));
         if (tFont != null) {
           return tFont.Asset();
         }

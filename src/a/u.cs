@@ -103,7 +103,7 @@ namespace App.Collections
         /// </summary>
         public int Count()
         {
-            return jobs.Count();
+            return jobs.Count;
         }
         
         private Job Schedule(long time, Job job)

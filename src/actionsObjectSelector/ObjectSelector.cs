@@ -18,6 +18,7 @@ using AppGlobals;
 using EditorFactories;
 using Events;
 using Entity = Events.Entity;
+using TweenManager = EditorFactories.TweenManager;
 
 namespace ni.game.logic
 {
@@ -225,30 +226,30 @@ namespace ni.game.logic
 				selectTween.destroy(false);
 				if (objMA.isAlive())
 				{
-					parentTween.stop(false);
+					parentTween.Stop(false);
 					parentTween.destroy(false);
 				}
 			}));
 			
 			objMA.addDestroyHandler(new HookHandler(() =>
 			{
-				parentTween.stop(false);
+				parentTween.Stop(false);
 				parentTween.destroy(false);
 			}));
 			
 			Job job = null;
-			job = Globals.SecondaryTicker.schedule(100, () =>
+			job = Globals.SecondaryTicker.CreateJob(100, () =>
 			{
 				if (!entity.isAlive() || selectorMA == null || !selectorMA.isAlive())
 				{
-					Globals.SecondaryTicker.cancel(job);
+					Globals.SecondaryTicker.AddJob(job);
 					return;
 				}
 				Str newSequenceName = checkPathAndAction(entity, objMAComponent, out showSmallSelector);
 				
 				if (newSequenceName == null)
 				{
-					Globals.SecondaryTicker.cancel(job);
+					Globals.SecondaryTicker.AddJob(job);
 					removeObjectSelector(selectorName, entity);
 				}
 				else
@@ -273,7 +274,7 @@ namespace ni.game.logic
 			Job jobKey = checkers.GetValue(entity);
 			if (jobKey != null)
 			{
-				Globals.SecondaryTicker.cancel(jobKey);
+				Globals.SecondaryTicker.AddJob(jobKey);
 				checkers.SetValue(entity, null);
 			}
 			var selects = getSelects(selectorName);
@@ -283,7 +284,7 @@ namespace ni.game.logic
 				selects.SetValue((Entity)entity.GetTail(), null);
 				var hf = selectedObject.GetComponentById<ConditionalModifier>(ConditionalModifier.TypeId);
 				if (hf != null) hf.apply(selectedObject);
-				Globals.Text.destroy(selectedObject);
+				Globals.Text.DestroyEntity(selectedObject);
 			}
 		}
 

@@ -65,7 +65,7 @@ namespace ni.game.based
                 uvPoints[i] = new Vector2(val + 0.02f, 0.5f);
             }
 
-            CachedAsset<Texture> item = Globals.Scene.getItem<Texture>(str_Textures_temp_spots);
+            CachedAsset<Texture> item = Globals.Scene.TryGetAsset<Texture>(str_Textures_temp_spots);
 
             myRenderer = addComponent<MeshRenderer>();
 
@@ -116,7 +116,7 @@ namespace ni.game.based
             {
                 setFrame(0);
 
-                CachedAsset<Texture> item = Globals.Scene.getItem<Texture>(str_Textures_temp_white);
+                CachedAsset<Texture> item = Globals.Scene.TryGetAsset<Texture>(str_Textures_temp_white);
                 myMaterial.mainTexture = item.Asset();
                 myRenderer.material = myMaterial;
 

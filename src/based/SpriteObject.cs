@@ -2,7 +2,6 @@ using App.Collections;
 using App.Math;
 using AppGlobals;
 using EditorFactories;
-using ni.io;
 using ni.serialization;
 using ni.utils.debug;
 using ni.utils.material;
@@ -168,11 +167,11 @@ namespace ni.game.based
             CachedAsset<Sprite> item;
             if (isCommon)
             {
-                item = Globals.Scene.getItemInCommonBundle<Sprite>(pathName);
+                item = Globals.Scene.GetOrLoadCommon<Sprite>(pathName);
             }
             else
             {
-                item = Globals.Scene.getItem<Sprite>(pathName);
+                item = Globals.Scene.TryGetAsset<Sprite>(pathName);
             }
 
             if (item != null && item.Asset() != null)

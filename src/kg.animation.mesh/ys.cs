@@ -493,7 +493,7 @@ namespace ni.animation.mesh
             myTotalTime = serializer.getFloat("t");
             Str texturePath = serializer.getStr("atlas");
 
-            CachedAsset<Texture> textureObject = Globals.Scene.getObject<Texture>(texturePath);
+            CachedAsset<Texture> textureObject = Globals.Scene.TryGetAsset<Texture>(texturePath);
             if (textureObject != null)
             {
                 material.mainTexture = textureObject.Asset();

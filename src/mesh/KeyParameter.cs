@@ -55,8 +55,8 @@ namespace ni.animation.mesh
                 TransformParameter startTweenTransform = (TransformParameter)startTweenParam;
                 TransformParameter finishTweenTransform = (TransformParameter)finishTweenParam;
 
-                float newX = EasingFunctions.A(frame, framesCount, startTweenTransform.X, finishTweenTransform.X - startTweenTransform.X);
-                float newY = EasingFunctions.A(frame, framesCount, startTweenTransform.Y, finishTweenTransform.Y - startTweenTransform.Y);
+                float newX = EasingFunctions.Sine(frame, framesCount, startTweenTransform.X, finishTweenTransform.X - startTweenTransform.X);
+                float newY = EasingFunctions.Sine(frame, framesCount, startTweenTransform.Y, finishTweenTransform.Y - startTweenTransform.Y);
                 float newZ;
                 if (mySuppressZ)
                 {
@@ -64,12 +64,12 @@ namespace ni.animation.mesh
                 }
                 else
                 {
-                    newZ = EasingFunctions.A(frame, framesCount, startTweenTransform.Z, finishTweenTransform.Z - startTweenTransform.Z);
+                    newZ = EasingFunctions.Sine(frame, framesCount, startTweenTransform.Z, finishTweenTransform.Z - startTweenTransform.Z);
                 }
-                float newScaleX = EasingFunctions.A(frame, framesCount, startTweenTransform.ScaleX, finishTweenTransform.ScaleX - startTweenTransform.ScaleX);
-                float newScaleY = EasingFunctions.A(frame, framesCount, startTweenTransform.ScaleY, finishTweenTransform.ScaleY - startTweenTransform.ScaleY);
-                float newAngle = EasingFunctions.A(frame, framesCount, startTweenTransform.Angle, finishTweenTransform.Angle - startTweenTransform.Angle);
-                float newXZAngle = EasingFunctions.A(frame, framesCount, startTweenTransform.myXZAngle, finishTweenTransform.myXZAngle - startTweenTransform.myXZAngle);
+                float newScaleX = EasingFunctions.Sine(frame, framesCount, startTweenTransform.ScaleX, finishTweenTransform.ScaleX - startTweenTransform.ScaleX);
+                float newScaleY = EasingFunctions.Sine(frame, framesCount, startTweenTransform.ScaleY, finishTweenTransform.ScaleY - startTweenTransform.ScaleY);
+                float newAngle = EasingFunctions.Sine(frame, framesCount, startTweenTransform.Angle, finishTweenTransform.Angle - startTweenTransform.Angle);
+                float newXZAngle = EasingFunctions.Sine(frame, framesCount, startTweenTransform.myXZAngle, finishTweenTransform.myXZAngle - startTweenTransform.myXZAngle);
 
                 ma.transform.localPosition = new Vector3(newX, newY, newZ);
                 ma.transform.localScale = new Vector3(newScaleX, newScaleY, 1);
@@ -121,16 +121,16 @@ namespace ni.animation.mesh
                 ColorParameter startTweenColor = (ColorParameter)startTweenParam;
                 ColorParameter finishTweenColor = (ColorParameter)finishTweenParam;
 
-                float newAlpha = EasingFunctions.A(frame, framesCount, startTweenColor.Alpha, finishTweenColor.Alpha - startTweenColor.Alpha);
+                float newAlpha = EasingFunctions.Sine(frame, framesCount, startTweenColor.Alpha, finishTweenColor.Alpha - startTweenColor.Alpha);
 
-                float newHue = EasingFunctions.A(frame, framesCount, startTweenColor.Hue, finishTweenColor.Hue - startTweenColor.Hue);
-                float newSaturation = EasingFunctions.A(frame, framesCount, startTweenColor.Saturation, finishTweenColor.Saturation - startTweenColor.Saturation);
-                float newBrightness = EasingFunctions.A(frame, framesCount, startTweenColor.Brightness, finishTweenColor.Brightness - startTweenColor.Brightness);
+                float newHue = EasingFunctions.Sine(frame, framesCount, startTweenColor.Hue, finishTweenColor.Hue - startTweenColor.Hue);
+                float newSaturation = EasingFunctions.Sine(frame, framesCount, startTweenColor.Saturation, finishTweenColor.Saturation - startTweenColor.Saturation);
+                float newBrightness = EasingFunctions.Sine(frame, framesCount, startTweenColor.Brightness, finishTweenColor.Brightness - startTweenColor.Brightness);
 
-                float newRedTint = EasingFunctions.A(frame, framesCount, startTweenColor.RedTint, finishTweenColor.RedTint - startTweenColor.RedTint);
-                float newGreenTint = EasingFunctions.A(frame, framesCount, startTweenColor.GreenTint, finishTweenColor.GreenTint - startTweenColor.GreenTint);
-                float newBlueTint = EasingFunctions.A(frame, framesCount, startTweenColor.BlueTint, finishTweenColor.BlueTint - startTweenColor.BlueTint);
-                float newTint = EasingFunctions.A(frame, framesCount, startTweenColor.Tint, finishTweenColor.Tint - startTweenColor.Tint);
+                float newRedTint = EasingFunctions.Sine(frame, framesCount, startTweenColor.RedTint, finishTweenColor.RedTint - startTweenColor.RedTint);
+                float newGreenTint = EasingFunctions.Sine(frame, framesCount, startTweenColor.GreenTint, finishTweenColor.GreenTint - startTweenColor.GreenTint);
+                float newBlueTint = EasingFunctions.Sine(frame, framesCount, startTweenColor.BlueTint, finishTweenColor.BlueTint - startTweenColor.BlueTint);
+                float newTint = EasingFunctions.Sine(frame, framesCount, startTweenColor.Tint, finishTweenColor.Tint - startTweenColor.Tint);
 
                 Vector4 hsba = new Vector4(newHue, newSaturation, newBrightness, newAlpha);
                 Vector4 rgbt = new Vector4(newRedTint, newGreenTint, newBlueTint, newTint);

@@ -57,11 +57,11 @@ namespace ni.game.tutorial
 		override protected void onSetup(BaseObject tooltipOwner)
 		{
 			myHideTutorialsCheckbox = getChildByName<NICheckboxMesh>("HideTutorialsCheckbox");
-			myHideTutorialsCheckbox.setChecked(!Globals.Tracker.getBool("CURRENT_HINT_CHECKBOX_STATE", GameSettings.ShowHints()));
+			myHideTutorialsCheckbox.setChecked(!Globals.Tracker.GetBool("CURRENT_HINT_CHECKBOX_STATE", GameSettings.ShowHints()));
 			myHideTutorialsCheckbox.addListener((NIButtonBaseMesh btn) =>
 			{
-			    Globals.Tracker.setBool("CURRENT_HINT_CHECKBOX_STATE", !myHideTutorialsCheckbox.isChecked());
-				Globals.Tracker.saveSettings(false);
+			    Globals.Tracker.SetBool("CURRENT_HINT_CHECKBOX_STATE", !myHideTutorialsCheckbox.isChecked());
+				Globals.Tracker.Save(false);
 			});
 			myHideTutorialsCheckbox.addOnHoverEnterDelegate(
 			    delegate

@@ -101,7 +101,7 @@ namespace ni.game.tutorial
 
         public static void setDarkenHSBA(Entity entity)
         {
-            RendererReference rendererComponent = entity.getComponent<RendererReference>(RendererReference.TypeId);
+            RendererReference rendererComponent = entity.GetComponentById<RendererReference>(RendererReference.TypeId);
 
             RendererHolder rendererHolder = rendererComponent.Renderer;
             if (rendererComponent.Renderer == null)
@@ -110,7 +110,7 @@ namespace ni.game.tutorial
             }
             IDisposableHandle tween = TweenFactory.CreateHsbaScaleTween(rendererHolder, false, finishHSBA, 0f, 1f, 1f, EaseCurves2.EaseInOut);
             EditorFactories.TweenManager.AddTween(tween);
-            Events.TweenManager taskRunner = entity.getComponent<Events.TweenManager>(Events.TweenManager.TypeId);
+            Events.TweenManager taskRunner = entity.GetComponentById<Events.TweenManager>(Events.TweenManager.TypeId);
             taskRunner.AddTween(SystemStrings.str_tutorialDarkenHSBA, tween);
 
             IDisposableHandle tween2 = TweenFactory.CreateRgbtLerpTween(rendererHolder, false, finishRGBT, 0f, 1f, 1f, EaseCurves2.EaseInOut);
@@ -120,7 +120,7 @@ namespace ni.game.tutorial
 
         public static void addObject(Entity entity, bool allowTween = true)
         {
-            MeshAnimation rendererComponent = entity.getComponent<MeshAnimation>(MeshAnimation.TypeId);
+            MeshAnimation rendererComponent = entity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
             if(rendererComponent == null)
             {
                 return;
@@ -133,7 +133,7 @@ namespace ni.game.tutorial
             {
                 return;
             }
-            Events.TweenManager taskRunner = entity.getComponent<Events.TweenManager>(Events.TweenManager.TypeId);
+            Events.TweenManager taskRunner = entity.GetComponentById<Events.TweenManager>(Events.TweenManager.TypeId);
             if (taskRunner == null)
             {
                 return;
@@ -151,7 +151,7 @@ namespace ni.game.tutorial
             else
             {
                 EditorFactories.TweenManager.RemoveTween(tween);
-                tween.reset();
+                tween.Play(true);
             }            
             EditorFactories.TweenManager.AddTween(tween);
         }
@@ -160,13 +160,13 @@ namespace ni.game.tutorial
         {
             if (entity != null)
             {
-                MeshAnimation rendererComponent = entity.getComponent<MeshAnimation>(MeshAnimation.TypeId);
+                MeshAnimation rendererComponent = entity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
                 if (rendererComponent != null)
                 {
                     setDarkenHSBA(entity);
                     myObjects.Remove(rendererComponent.Animator);
                     myTutorialWindow.removeFromDispatcherPump(rendererComponent.Animator);
-                    Events.TweenManager taskRunner = entity.getComponent<Events.TweenManager>(Events.TweenManager.TypeId);
+                    Events.TweenManager taskRunner = entity.GetComponentById<Events.TweenManager>(Events.TweenManager.TypeId);
                     taskRunner.destroyTween(str_tutorial_brightness_effect);
                 }
                 myEntities.Remove(entity);
@@ -212,7 +212,7 @@ namespace ni.game.tutorial
             for (int i = 0; i < myEntities.Count; ++i)
             {
                 Entity entity = myEntities[i];
-                MeshAnimation rendererComponent = entity.getComponent<MeshAnimation>(MeshAnimation.TypeId);
+                MeshAnimation rendererComponent = entity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
                 if (rendererComponent != null)
                 {
                     if(!closing)
@@ -224,7 +224,7 @@ namespace ni.game.tutorial
                     {
                         myTutorialWindow.removeFromDispatcherPump(bo);
                     }
-                    Events.TweenManager taskRunner = entity.getComponent<Events.TweenManager>(Events.TweenManager.TypeId);
+                    Events.TweenManager taskRunner = entity.GetComponentById<Events.TweenManager>(Events.TweenManager.TypeId);
                     taskRunner.destroyTween(str_tutorial_brightness_effect);                    
                 }
             }

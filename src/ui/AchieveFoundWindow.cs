@@ -12,6 +12,7 @@ using ni.manuscript;
 using ni.utils;
 using ni.utils.math;
 using ni.ui;
+using TweenManager = EditorFactories.TweenManager;
 
 namespace hermes.ui
 {
@@ -63,7 +64,7 @@ namespace hermes.ui
                         break;
                     case "levelCompleted":
 
-                        Globals.PrimaryTicker.delay(0, () =>
+                        Globals.PrimaryTicker.CreateJob(0, () =>
                         {
                             cancelShow();
                         }, "CancelShowAchieveFoundWindowJob");
@@ -90,7 +91,7 @@ namespace hermes.ui
         {
             if (myShowQueueJob == null)
             {
-                myShowQueueJob = Globals.SecondaryTicker.delay(2500, () =>
+                myShowQueueJob = Globals.SecondaryTicker.CreateJob(2500, () =>
                 {
                     if (!isWindowShown && !GameTime.Paused() && !ni.game.tutorial.TutorialManager.isTutorialActive())
                     {
@@ -109,7 +110,7 @@ namespace hermes.ui
 
         private void destroyShowJob()
         {
-            Globals.SecondaryTicker.cancel(myShowQueueJob);
+            Globals.SecondaryTicker.AddJob(myShowQueueJob);
             myShowQueueJob = null;
         }
 
@@ -140,7 +141,7 @@ namespace hermes.ui
                 myTween1 = new TweenSequence(tweens, false);
             }
 
-            myTween1.play();
+            myTween1.Play();
             TweenManager.AddTween(myTween1);
 
             if (myTween2 == null)
@@ -151,7 +152,7 @@ namespace hermes.ui
                 }, false);
             }
 
-            myTween2.play();
+            myTween2.Play();
             TweenManager.AddTween(myTween2);
         }
 
@@ -171,7 +172,7 @@ namespace hermes.ui
         {
             ManuscriptEngine.allowExecution(false);
             GameTime.SetPaused(true);
-            GameTime.AllowManuscriptInput(false);
+            GameTime.SetPauseAllowed(false);
 
             myAchieveName.setText(achieve.getNameKey());
             myCollectedAchievesText.setTextAsIs(string.Format(myCollectedString, AchieveManager.getCompletedAchievesCount() + "/" + AchieveManager.getAchievesCount()));
@@ -181,17 +182,17 @@ namespace hermes.ui
                 myAchieveIcon.setMesh(achieve.getIcon());
             }
 
-            Globals.Objects.play("achiev_recieved", false, 8, false);
+            Globals.Objects.TryPlaySound("achiev_recieved", false, 8, false);
 
             showNow();
             isWindowShown = true;
 
             if (myCancelShowAchieveTooltipJob != null)
             {
-                Globals.PrimaryTicker.cancel(myCancelShowAchieveTooltipJob);
+                Globals.PrimaryTicker.AddJob(myCancelShowAchieveTooltipJob);
             }
 
-            myCancelShowAchieveTooltipJob = Globals.PrimaryTicker.delay(AppConfig.TimeToShowAchieveFoundPopup(), () =>
+            myCancelShowAchieveTooltipJob = Globals.PrimaryTicker.CreateJob(AppConfig.TimeToShowAchieveFoundPopup(), () =>
             {
                 cancelShow();
             }, "CancelShowAchieveTooltipJob");
@@ -203,14 +204,14 @@ namespace hermes.ui
             {
                 if (myCancelShowAchieveTooltipJob != null)
                 {
-                    Globals.PrimaryTicker.cancel(myCancelShowAchieveTooltipJob);
+                    Globals.PrimaryTicker.AddJob(myCancelShowAchieveTooltipJob);
                     myCancelShowAchieveTooltipJob = null;
                 }
 
                 hideNow();
                 isWindowShown = false;
 
-                GameTime.AllowManuscriptInput(true);
+                GameTime.SetPauseAllowed(true);
                 GameTime.SetPaused(false);
                 ManuscriptEngine.allowExecution(true);
             }

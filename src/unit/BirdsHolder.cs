@@ -41,7 +41,7 @@ namespace ni.game.units
 		{
 			if(myJob!=null)
 			{
-				Globals.SecondaryTicker.destroyAction(myJob);
+				Globals.SecondaryTicker.AddJob(myJob);
 				myJob = null;
 			}
 			for (int i = 0; i < myBirds.Count; ++i)
@@ -49,7 +49,7 @@ namespace ni.game.units
 				Entity bird = myBirds[i];
 				if(bird.isAlive())
 				{
-					MeshAnimation mac = bird.getComponent<MeshAnimation>(MeshAnimation.TypeId);
+					MeshAnimation mac = bird.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
 					MeshAnimator ma = mac.Animator;
 					ma.setActive(false);
 				}
@@ -61,14 +61,14 @@ namespace ni.game.units
 		{
 			if(myJob!=null)
 			{
-				Globals.SecondaryTicker.destroyAction(myJob);
+				Globals.SecondaryTicker.AddJob(myJob);
 				myJob = null;
 			}
 			
-			myJob = Globals.SecondaryTicker.schedule(NIMathUtils.randomNormal(myMinTimeAppearance, myMaxTimeAppearance), () => 
+			myJob = Globals.SecondaryTicker.CreateJob(NIMathUtils.randomNormal(myMinTimeAppearance, myMaxTimeAppearance), () => 
 			{                
 				Entity bird = getBird();
-				PathFollower moveToComponent = bird.getComponent<PathFollower>(PathFollower.TypeId);
+				PathFollower moveToComponent = bird.GetComponentById<PathFollower>(PathFollower.TypeId);
 				moveToComponent.Reset();
 				moveToComponent.IsFollowing = true;
 				int r = NIMathUtils.rndInt() % 4;
@@ -79,12 +79,12 @@ namespace ni.game.units
 				    r -= 4;
 				}
 
-				MeshAnimation mac = bird.getComponent<MeshAnimation>(MeshAnimation.TypeId);
+				MeshAnimation mac = bird.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
 				MeshAnimator ma = mac.Animator;
 				ma.setActive(true);
 				ma.setSequence(myBirdSequence);
 				
-				TransformController positionComponent = bird.getComponent<TransformController>(TransformController.TypeId);
+				TransformController positionComponent = bird.GetComponentById<TransformController>(TransformController.TypeId);
 				positionComponent.SetPosition(getRandomPoint(r));
 				positionComponent.ApplyTransform();
 				activate();
@@ -95,11 +95,11 @@ namespace ni.game.units
 		{
 			return () =>
 				{
-					MeshAnimation mac = character.getComponent<MeshAnimation>(MeshAnimation.TypeId);
+					MeshAnimation mac = character.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
 					MeshAnimator ma = mac.Animator;
 					ma.setActive(false);
 					
-					PathFollower moveToComponent = character.getComponent<PathFollower>(PathFollower.TypeId);
+					PathFollower moveToComponent = character.GetComponentById<PathFollower>(PathFollower.TypeId);
 					moveToComponent.Reset();
 				};
 		}
@@ -140,7 +140,7 @@ namespace ni.game.units
 			for (int i = 0; i < myBirds.Count; ++i)
 			{
 				Entity b = myBirds[i];
-				MeshAnimation mac = b.getComponent<MeshAnimation>(MeshAnimation.TypeId);
+				MeshAnimation mac = b.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
 				MeshAnimator ma = mac.Animator;
 				if (!ma.isActive())
 				{
@@ -153,17 +153,17 @@ namespace ni.game.units
 							bird = new MeshAnimatorSerializer(myBirdAnimator, myBirdSequence).createEntity();
 							myBirds.Add(bird);
 						
-							MeshAnimation mac = bird.getComponent<MeshAnimation>(MeshAnimation.TypeId);
+							MeshAnimation mac = bird.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
 							MeshAnimator ma = mac.Animator;
 							float scl = (myMaxScale - myMinScale) * NIMathUtils.rndFloat() + myMinScale;
-							ma.TransformDataComponent.addScale(scl, scl);
+							ma.TransformDataComponent.SetScale(scl, scl);
 							ma.getShadow().setActive(false);
 							myPark.addChild(ma);
 							
-							ValueProvider speedComponent = bird.getComponent<ValueProvider>(ValueProvider.TypeId);
+							ValueProvider speedComponent = bird.GetComponentById<ValueProvider>(ValueProvider.TypeId);
 							if(speedComponent == null)
 							{
-								speedComponent = bird.addComponent<ValueProvider>(Globals.Text.createComponent<ValueProvider>());
+								speedComponent = bird.AddAndGetComponent<ValueProvider>(Globals.Text.CreateComponent<ValueProvider>());
 							}
 							UnitsManager.insertBrain(bird, AIEngine.getBTree(SystemStrings.str_pathFollowing));
 							speedComponent.Getter = delegate 
@@ -176,8 +176,8 @@ namespace ni.game.units
 				UnitsManager.setTaskToBrain(bird, AIEngine.getBTree(SystemStrings.str_pathFollowing));
 			}
 
-			WorkBlackboard blackboard = bird.getComponent<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
-			blackboard.values.set(Str.create("actionsAtPlace"), birdAtPlace(bird));
+			WorkBlackboard blackboard = bird.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
+			blackboard.values.SetValue(Str.create("actionsAtPlace"), birdAtPlace(bird));
 			return bird;
 		}
 

@@ -16,16 +16,16 @@ namespace ni.game.units
 	{
 		public static void insertBrain(Events.Entity entity, ni.ai.b3.Node startBrainTask)
 		{
-			entity.addComponent<DirectionSector>(Globals.Text.createComponent<DirectionSector>());
-			entity.addComponent<PathFollower>(Globals.Text.createComponent<PathFollower>());
-			NodeBlackboardHolder brainComponent = entity.addComponent<NodeBlackboardHolder>(Globals.Text.createComponent<NodeBlackboardHolder>());
+			entity.AddAndGetComponent<DirectionSector>(Globals.Text.CreateComponent<DirectionSector>());
+			entity.AddAndGetComponent<PathFollower>(Globals.Text.CreateComponent<PathFollower>());
+			NodeBlackboardHolder brainComponent = entity.AddAndGetComponent<NodeBlackboardHolder>(Globals.Text.CreateComponent<NodeBlackboardHolder>());
 			brainComponent.blackboard = new Blackboard(entity,null);
 			brainComponent.blackboard.setRootTask(startBrainTask);
 		}
 
 		public static void setTaskToBrain(Events.Entity entity, ni.ai.b3.Node startBrainTask)
 		{
-			NodeBlackboardHolder brainComponent = entity.getComponent<NodeBlackboardHolder>(NodeBlackboardHolder.BlackboardTypeIdValue);
+			NodeBlackboardHolder brainComponent = entity.GetComponentById<NodeBlackboardHolder>(NodeBlackboardHolder.BlackboardTypeIdValue);
 			brainComponent.blackboard.setRootTask(startBrainTask);
 		}
 

@@ -608,7 +608,7 @@ namespace App.Collections
         /** Visits a subtree in preorder.*/
         private void Traverse(IOptionsHandler visitor, HeapNode node)
         {
-            visitor.A(node); // preorder traversal
+            visitor.Handle(node); // preorder traversal
             if (node.left != sentinel)
                 Traverse(visitor, node.left);
             if (node.right != sentinel)

@@ -126,7 +126,7 @@ namespace EditorFactories {
             IListenerHolder levelLoadListener = null;
             levelLoadListener = global::AppGlobals.Globals.Events.registerListener<LevelLoadedEvent>((LevelLoadedEvent loadedEvent)=>{
                 levelLoadListener.unlisten();
-                global::EditorFactories.GameTime.A(true);
+                global::EditorFactories.GameTime.SetPaused(true);
                 global::EditorFactories.CheatController.levelEditor.ToggleEditor();
                 global::EditorFactories.CheatController.levelEditor.SaveTempLevelSnapshot(false);
             }, false);
@@ -483,9 +483,9 @@ namespace EditorFactories {
         }
 
         private static void AddGlobalFaithInGods() {
-            int faith = global::AppGlobals.Globals.Tracker.A(global::AppGlobals.Globals.GetCurrentMode() + "_GLOBAL_FAITH_IN_GODS");
-            global::AppGlobals.Globals.Tracker.A(global::AppGlobals.Globals.GetCurrentMode() + "_GLOBAL_FAITH_IN_GODS", faith + 50);
-            global::AppGlobals.Globals.Tracker.A(false);
+            int faith = global::AppGlobals.Globals.Tracker.GetInt(global::AppGlobals.Globals.GetCurrentMode() + "_GLOBAL_FAITH_IN_GODS");
+            global::AppGlobals.Globals.Tracker.SetInt(global::AppGlobals.Globals.GetCurrentMode() + "_GLOBAL_FAITH_IN_GODS", faith + 50);
+            global::AppGlobals.Globals.Tracker.Save(false);
         }
 
         private static void ToggleUi() {

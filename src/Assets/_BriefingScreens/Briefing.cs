@@ -13,6 +13,7 @@ using ni.ui;
 using ni.utils.material;
 using ni.utils.str;
 using UnityEngine;
+using TweenManager = EditorFactories.TweenManager;
 
 namespace ni.game.briefings {
     public class BriefingFrame : ISerializable {
@@ -139,7 +140,7 @@ namespace ni.game.briefings {
                     if (myBalloon != null) {
                         myBalloon.setTexture(str_Textures_briefing_txtbar_1);
                     }
-                    framePopup.setText("Text", Globals.Platform.localize(Str.create(frame.myLeftText)), string.Empty);
+                    framePopup.setText("Text", Globals.Platform.LocalizeKey(Str.create(frame.myLeftText)), string.Empty);
                     resizeBalloon();
                     var rend = rightHero.GetComponent<Renderer>();
                     rend.sharedMaterial = myTransparent;
@@ -150,7 +151,7 @@ namespace ni.game.briefings {
                     if (myBalloon != null) {
                         myBalloon.setTexture(str_Textures_briefing_txtbar_2);
                     }
-                    framePopup.setText("Text", Globals.Platform.localize(Str.create(frame.myRightText)), string.Empty);
+                    framePopup.setText("Text", Globals.Platform.LocalizeKey(Str.create(frame.myRightText)), string.Empty);
                     resizeBalloon();
                     var rend = leftHero.GetComponent<Renderer>();
                     rend.sharedMaterial = myTransparent;
@@ -176,7 +177,7 @@ namespace ni.game.briefings {
                     myBalloon.transform.localScale = new Vector3(newValue, newValue, 1);
                 }, false);
 
-                var yScaleTween = new FloatTween(0.1f, 1.06f, 1f, EasingFunctions.EASE_OUT, delegate (System.Object value) {
+                var yScaleTween = new FloatTween(0.1f, 1.06f, 1f, EasingFunctions.Sine, delegate (System.Object value) {
                     var newValue = (float)value;
                     myBalloon.transform.localScale = new Vector3(newValue, newValue, 1);
                 }, false);
@@ -192,7 +193,7 @@ namespace ni.game.briefings {
                     tween2.destroy(false);
                 }));
 
-                myBriefingJob = Globals.PrimaryTicker.addJob(frame.myTime, new VoidAction(delegate {
+                myBriefingJob = Globals.PrimaryTicker.CreateJob(frame.myTime, new VoidAction(delegate {
                     startNextFrame();
                 }), "BriefingJob", false, 0);
             }
@@ -228,7 +229,7 @@ namespace ni.game.briefings {
 
         public void cancelJob() {
             if (myBriefingJob != null) {
-                Globals.PrimaryTicker.cancelJob(myBriefingJob);
+                Globals.PrimaryTicker.AddJob(myBriefingJob);
             }
         }
     }
@@ -325,7 +326,7 @@ namespace ni.game.briefings {
 
                 framePopup.initialize();
 
-                myComicsJob = Globals.PrimaryTicker.addJob(myFrames[myCurrentFrame].myTime, new VoidAction(delegate {
+                myComicsJob = Globals.PrimaryTicker.CreateJob(myFrames[myCurrentFrame].myTime, new VoidAction(delegate {
                     startNextFrame();
                 }), "ComicsJob", false, 0);
             }
@@ -372,7 +373,7 @@ namespace ni.game.briefings {
 
         public void cancelJob() {
             if (myComicsJob != null) {
-                Globals.PrimaryTicker.cancelJob(myComicsJob);
+                Globals.PrimaryTicker.AddJob(myComicsJob);
                 myComicsJob = null;
             }
         }
@@ -380,10 +381,10 @@ namespace ni.game.briefings {
         public void setTimerPause(bool isPaused) {
             if (myComicsJob != null) {
                 if (isPaused) {
-                    Globals.PrimaryTicker.cancelJob(myComicsJob);
+                    Globals.PrimaryTicker.AddJob(myComicsJob);
                 }
                 else {
-                    Globals.PrimaryTicker.resumeJob(myComicsJob);
+                    Globals.PrimaryTicker.Remove(myComicsJob);
                 }
             }
         }

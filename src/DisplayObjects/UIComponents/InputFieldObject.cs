@@ -86,7 +86,7 @@ namespace ni.game.based.ui {
                 }
             });
 
-            Globals.PrimaryTicker.Schedule(1000, () => {
+            Globals.PrimaryTicker.CreateJob(1000, () => {
                 if (myTMPInputField != null) {
                     EventSystem.current.SetSelectedGameObject(myTMPInputField.gameObject, null);
                     myTMPInputField.OnPointerClick(new PointerEventData(EventSystem.current));
@@ -170,7 +170,7 @@ namespace ni.game.based.ui {
         }
 
         public static TMPro.TMP_FontAsset getFontAssetByName(ni.utils.str.Str fontName) {
-            var asset = Globals.Scene.GetAsset<TMPro.TMP_FontAsset>(ni.utils.str.Str.create("Fonts/FontAssets/" + fontName.String));
+            var asset = Globals.Scene.TryGetAsset<TMPro.TMP_FontAsset>(ni.utils.str.Str.create("Fonts/FontAssets/" + fontName.String));
 
             if (asset != null) {
                 return asset.Asset();
@@ -183,7 +183,7 @@ namespace ni.game.based.ui {
             FontStyle.Value = fontStyle;
             if (fontStyle != myOldFontStyle) {
                 myOldFontStyle = fontStyle;
-                myFontStyle = Globals.FontStyleSet.GetFontSettings(ni.utils.str.Str.create(fontStyle));
+                myFontStyle = Globals.FontStyleSet.FindSettings(ni.utils.str.Str.create(fontStyle));
                 myFontAsset = getFontAssetByName(ni.utils.str.Str.create(myFontStyle.FontAsset.name + " SDF"));
             }
 

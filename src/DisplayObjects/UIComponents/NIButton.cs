@@ -64,7 +64,7 @@ namespace ni.game.based.ui {
 
             myPath = ni.utils.str.Str.create(pathTo4StateImage + "_0");
             for (int i = 0; i < mySprites.Length; i++) {
-                var asset = Globals.Scene.LoadAsset<Sprite>(ni.utils.str.Str.create(pathTo4StateImage + "_" + i));
+                var asset = Globals.Scene.TryGetAsset<Sprite>(ni.utils.str.Str.create(pathTo4StateImage + "_" + i));
                 mySprites[i] = asset.Asset();
             }
 
@@ -90,9 +90,9 @@ namespace ni.game.based.ui {
         protected override void onBeforeClick() {
             base.onBeforeClick();
             if (!string.IsNullOrEmpty(myClickSound)) {
-                Globals.Objects.Play(myClickSound, false, 0, false);
+                Globals.Objects.TryPlaySound(myClickSound, false, 0, false);
             } else {
-                Globals.Objects.Play(GameSettings.DefaultButtonClickSound(), false, 0, false);
+                Globals.Objects.TryPlaySound(GameSettings.DefaultButtonClickSound(), false, 0, false);
             }
         }
 
@@ -100,9 +100,9 @@ namespace ni.game.based.ui {
             base.onHoverEnter();
 
             if (!string.IsNullOrEmpty(myHoverSound)) {
-                Globals.Objects.Play(myHoverSound, false, 0, false);
+                Globals.Objects.TryPlaySound(myHoverSound, false, 0, false);
             } else {
-                Globals.Objects.Play(GameSettings.DefaultButtonHoverSound(), false, 0, false);
+                Globals.Objects.TryPlaySound(GameSettings.DefaultButtonHoverSound(), false, 0, false);
             }
         }
     }

@@ -64,7 +64,7 @@ namespace ni.game.based.ui {
 
             addDestroyHandler(() => {
                 if (myButtonPressedJob != null)
-                    Globals.PrimaryTicker.Cancel(myButtonPressedJob);
+                    Globals.PrimaryTicker.AddJob(myButtonPressedJob);
             }, null);
         }
 
@@ -164,9 +164,9 @@ namespace ni.game.based.ui {
             string fullName = getFullnameAsWindowControl();
 
             if (myButtonPressedJob != null) {
-                Globals.PrimaryTicker.Cancel(myButtonPressedJob);
+                Globals.PrimaryTicker.AddJob(myButtonPressedJob);
             }
-            myButtonPressedJob = Globals.PrimaryTicker.Schedule(myTimeBetweenClicksInMilliseconds, () => {
+            myButtonPressedJob = Globals.PrimaryTicker.CreateJob(myTimeBetweenClicksInMilliseconds, () => {
                 // Fire ui events and handlers
                 WindowEvent.btnClick(this, () => {
                     if (myBlockRepeatedClick)

@@ -44,9 +44,9 @@ namespace ni.game.based.ui {
             setChecked(!myChecked);
 
             if (!string.IsNullOrEmpty(myClickSound)) {
-                Globals.Objects.Play(myClickSound, false, 0, false);
+                Globals.Objects.TryPlaySound(myClickSound, false, 0, false);
             } else {
-                Globals.Objects.Play(GameSettings.DefaultCheckboxClickSound(), false, 0, false);
+                Globals.Objects.TryPlaySound(GameSettings.DefaultCheckboxClickSound(), false, 0, false);
             }
         }
 
@@ -74,7 +74,7 @@ namespace ni.game.based.ui {
 
             myPath = ni.utils.str.Str.create(pathTo8StateImage + "_0");
             for (int i = 0; i < mySprites.Length; i++) {
-                var asset = Globals.Scene.LoadAsset<Sprite>(ni.utils.str.Str.create(pathTo8StateImage + "_" + i));
+                var asset = Globals.Scene.TryGetAsset<Sprite>(ni.utils.str.Str.create(pathTo8StateImage + "_" + i));
                 mySprites[i] = asset.Asset();
             }
 
@@ -108,9 +108,9 @@ namespace ni.game.based.ui {
             base.onHoverEnter();
 
             if (!string.IsNullOrEmpty(myHoverSound)) {
-                Globals.Objects.Play(myHoverSound, false, 0, false);
+                Globals.Objects.TryPlaySound(myHoverSound, false, 0, false);
             } else {
-                Globals.Objects.Play(GameSettings.DefaultCheckboxHoverSound(), false, 0, false);
+                Globals.Objects.TryPlaySound(GameSettings.DefaultCheckboxHoverSound(), false, 0, false);
             }
         }
     }

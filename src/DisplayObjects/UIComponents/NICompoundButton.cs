@@ -58,15 +58,15 @@ namespace ni.game.based.ui {
         private void cameraOn() {
             myDisableCamera = false;
             if (disableCameraJob != null)
-                Globals.PrimaryTicker.Cancel(disableCameraJob);
+                Globals.PrimaryTicker.AddJob(disableCameraJob);
             myCameraTexture.getCamera().enabled = true;
             myCameraOn = true;
         }
 
         private void cameraOff() {
             if (!myDisableCamera) {
-                disableCameraJob = Globals.PrimaryTicker.Schedule(0, () => {
-                    disableCameraJob = Globals.PrimaryTicker.Schedule(0, () => {
+                disableCameraJob = Globals.PrimaryTicker.CreateJob(0, () => {
+                    disableCameraJob = Globals.PrimaryTicker.CreateJob(0, () => {
                         myDisableCamera = true;
                     }, "off camera", false, 0);
                 }, "off camera", false, 0);

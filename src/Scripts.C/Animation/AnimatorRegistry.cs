@@ -34,6 +34,48 @@ namespace ni.animation
 			return myCategoriesMap.GetValue(category);
 		}
 
+		public static string getCategory(Str objectName)
+		{
+			string category = getObjectCategoryFromRegistry(objectName);
+			if (category == string.Empty)
+			{
+				JsonSerializer json = getJson(objectName);
+				if (json != null)
+				{
+					category = json.getString("category", string.Empty);
+				}
+			}
+
+			return category;
+		}
+
+		public static List<string> getCategories()
+		{
+			List<string> categories = new List<string>();
+			foreach (HashMap<string, List<Str>>.HashEntry entry in myCategoriesMap)
+			{
+				categories.Add(entry.Key);
+			}
+
+			categories.Sort(StringComparer.Ordinal);
+			return categories;
+		}
+
+		public static List<string> getNotEmptyCategories()
+		{
+			List<string> categories = new List<string>();
+			foreach (HashMap<string, List<Str>>.HashEntry entry in myCategoriesMap)
+			{
+				if (entry.Value != null && entry.Value.Count > 0)
+				{
+					categories.Add(entry.Key);
+				}
+			}
+
+			categories.Sort(StringComparer.Ordinal);
+			return categories;
+		}
+
 		public static MeshAnimator createFromJson(JsonSerializer json, bool gameplayTime, Str name = null)
 		{
 			return _createFromJson(json, gameplayTime, name);
@@ -632,7 +674,7 @@ namespace ni.animation
 			List<JsonSerializer> objectsPostProcess = new List<JsonSerializer>();
 			List<string> nameParts = new List<string>();
 
-			loadObjectsData(Globals.LocaleProvider.getInstance().getLocale(), objectsParts, nameParts, objectsPostProcess, engineOnly);
+			loadObjectsData(Globals.Platform.CurrentLocale().GetCacheKey(), objectsParts, nameParts, objectsPostProcess, engineOnly);
 			loadObjectsData(Str.create("Common"), objectsParts, nameParts, objectsPostProcess, engineOnly);
 
 

@@ -6,6 +6,7 @@ using ni.animation.mesh;
 using ni.utils.str;
 using App.Data;
 using UnityEngine;
+using Entity = App.Caching.Entity;
 
 namespace EditorFactories
 {

@@ -9,6 +9,7 @@ namespace EditorFactories
     using NIMathUtils = ni.utils.math.NIMathUtils;
     using MeshAnimator = ni.animation.mesh.MeshAnimator;
     using Str = ni.utils.str.Str;
+    using Entity = App.Caching.Entity;
 
     public static class TweenFactory
     {
@@ -56,13 +57,13 @@ namespace EditorFactories
             if (overshoot)
             {
                 tweens = new IDisposableHandle[]
-                {new FloatTween(duration, 0.6f, 1.06f, pulseGrowEasing ?? (pulseGrowEasing = new FloatCombiner(EaseCurves2.B)), (instance) =>
+                {new FloatTween(duration, 0.6f, 1.06f, pulseGrowEasing ?? (pulseGrowEasing = new FloatCombiner(EasingFunctions.Linear)), (instance) =>
                 {
                     float x = (float) instance;
                     target.TransformDataComponent.SetScale(startScaleX * x, startScaleY * x);
                     target.TransformDataComponent.ApplyTransform();
                 }, unscaled),
-                new FloatTween(0.1f, 1.06f, 1f, pulseSettleEasing ?? (pulseSettleEasing = new FloatCombiner(EaseCurves2.B)), (instance) =>
+                new FloatTween(0.1f, 1.06f, 1f, pulseSettleEasing ?? (pulseSettleEasing = new FloatCombiner(EasingFunctions.Linear)), (instance) =>
                 {
                     float x = (float) instance;
                     target.TransformDataComponent.SetScale(startScaleX * x, startScaleY * x);
@@ -73,7 +74,7 @@ namespace EditorFactories
             else
             {
                 tweens = new IDisposableHandle[]
-                {new FloatTween(duration, 0.6f, 1f, pulseSimpleEasing ?? (pulseSimpleEasing = new FloatCombiner(EaseCurves2.B)), (instance) =>
+                {new FloatTween(duration, 0.6f, 1f, pulseSimpleEasing ?? (pulseSimpleEasing = new FloatCombiner(EasingFunctions.Linear)), (instance) =>
                 {
                     float x = (float) instance;
                     target.TransformDataComponent.SetScale(startScaleX * x, startScaleY * x);
@@ -87,7 +88,7 @@ namespace EditorFactories
         public static IDisposableHandle CreateValueOffsetTween(BaseObject target, bool unscaled, float duration = 0.5f)
         {
             float startOffset = target.TransformDataComponent.PositionY;
-            FloatTween tween = new FloatTween(duration, -0.3f, 0f, valueOffsetEasing ?? (valueOffsetEasing = new FloatCombiner(EaseCurves2.B)), (value) =>
+            FloatTween tween = new FloatTween(duration, -0.3f, 0f, valueOffsetEasing ?? (valueOffsetEasing = new FloatCombiner(EasingFunctions.Linear)), (value) =>
             {
                 float x = (float) value;
                 target.TransformDataComponent.PositionY = startOffset + x;
@@ -106,12 +107,12 @@ namespace EditorFactories
             float startScaleY = target.localScale.y;
             IDisposableHandle[] tweens =
             {
-                new FloatTween(0.5f, 0.6f, 1.2f, transformScaleGrowEasing ?? (transformScaleGrowEasing = new FloatCombiner(EaseCurves2.B)), (value) =>
+                new FloatTween(0.5f, 0.6f, 1.2f, transformScaleGrowEasing ?? (transformScaleGrowEasing = new FloatCombiner(EasingFunctions.Linear)), (value) =>
                 {
                     float x = (float) value;
                     target.localScale = new Vector3(startScaleX*x, startScaleY * x, 1f);
                 }, unscaled),
-                new FloatTween(0.1f, 1.2f, 1f, transformScaleSettleEasing ?? (transformScaleSettleEasing = new FloatCombiner(EasingFunctions.A)), (value) =>
+                new FloatTween(0.1f, 1.2f, 1f, transformScaleSettleEasing ?? (transformScaleSettleEasing = new FloatCombiner(EasingFunctions.Sine)), (value) =>
                 {
                     float x = (float) value;
                     target.localScale = new Vector3(startScaleX*x, startScaleY * x, 1f);
@@ -130,7 +131,7 @@ namespace EditorFactories
             float startScaleY = target.localScale.y;
             IDisposableHandle[] tweens =
             {
-                new FloatTween(0.5f, 0.01f, 1f, transformScaleSingleEasing ?? (transformScaleSingleEasing = new FloatCombiner(SmoothCurves.a)), (value) =>
+                new FloatTween(0.5f, 0.01f, 1f, transformScaleSingleEasing ?? (transformScaleSingleEasing = new FloatCombiner(SmoothCurves.InOutSine)), (value) =>
                 {
                     float x = (float) value;
                     if (target != null)
@@ -145,7 +146,7 @@ namespace EditorFactories
         public static IDisposableHandle CreateLocalScaleTween(BaseObject target)
         {
             Vector3 startScale = target.transform.localScale;
-            FloatTween tween = new FloatTween(0.9f, 0.6f, 1f, localScaleEasing ?? (localScaleEasing = new FloatCombiner(SmoothCurves.a)), (value) =>
+            FloatTween tween = new FloatTween(0.9f, 0.6f, 1f, localScaleEasing ?? (localScaleEasing = new FloatCombiner(SmoothCurves.InOutSine)), (value) =>
             {
                 float x = (float) value;
                 target.transform.localScale = new Vector3(startScale.x*x, startScale.y*x, startScale.z);
@@ -161,7 +162,7 @@ namespace EditorFactories
             float startX = target.position.x;
             float startY = target.position.y;
             float startZ = target.position.z;
-            FloatTween tween = new FloatTween(duration, 0f, 1f, moveEasing ?? (moveEasing = new FloatCombiner(SmoothCurves.a)), (value) =>
+            FloatTween tween = new FloatTween(duration, 0f, 1f, moveEasing ?? (moveEasing = new FloatCombiner(SmoothCurves.InOutSine)), (value) =>
             {
                 float x = (float) value;
                 target.position = new Vector3((float)NIMathUtils.roundXdigits(startX + (destination.x - startX) *x, 2),
@@ -178,7 +179,7 @@ namespace EditorFactories
             float startX = target.position.x;
             float startY = target.position.y;
             float startZ = target.position.z;
-            FloatTween tween = new FloatTween(duration, 0f, 1f, arcMoveEasing ?? (arcMoveEasing = new FloatCombiner(SmoothCurves.a)), (value) =>
+            FloatTween tween = new FloatTween(duration, 0f, 1f, arcMoveEasing ?? (arcMoveEasing = new FloatCombiner(SmoothCurves.InOutSine)), (value) =>
             {
                 float x = (float) value;
                 target.position = new Vector3((float)NIMathUtils.roundXdigits(startX + (destination.x - startX) *x, 2),
@@ -188,7 +189,7 @@ namespace EditorFactories
         }
         public static IDisposableHandle CreateVector2MoveTween(Transform target, Vector2 from, Vector2 to, bool unscaled = false, float duration = 0.5f, FloatCombiner easing = null)
         {
-            easing = easing ?? (vector2MoveEasing ?? (vector2MoveEasing = new FloatCombiner(EasingFunctions.A)));
+            easing = easing ?? (vector2MoveEasing ?? (vector2MoveEasing = new FloatCombiner(EasingFunctions.Sine)));
             FloatTween tween = new FloatTween(duration, 0f, 1f, easing, (value) =>
             {
                 float x = (float) value;
@@ -199,7 +200,7 @@ namespace EditorFactories
         }
         public static IDisposableHandle CreateRendererAlphaTween(ni.animation.RendererHolder renderer, bool unscaled, float from, float to, float duration = 0.5f, FloatCombiner easing = null)
         {
-            easing = easing ?? (rendererAlphaEasing ?? (rendererAlphaEasing = new FloatCombiner(EasingFunctions.A)));
+            easing = easing ?? (rendererAlphaEasing ?? (rendererAlphaEasing = new FloatCombiner(EasingFunctions.Sine)));
 
             return new FloatTween(duration, from, to, easing, (value) =>
             {
@@ -213,7 +214,7 @@ namespace EditorFactories
         }
         public static IDisposableHandle CreateRendererBrightnessTween(ni.animation.RendererHolder renderer, bool unscaled, float from, float to, float duration = 0.5f, FloatCombiner easing =  null)
         {
-            easing = easing ?? (rendererBrightnessEasing ?? (rendererBrightnessEasing = new FloatCombiner(EasingFunctions.A)));
+            easing = easing ?? (rendererBrightnessEasing ?? (rendererBrightnessEasing = new FloatCombiner(EasingFunctions.Sine)));
 
             return new FloatTween(duration, from, to, easing, (value) =>
             {
@@ -229,7 +230,7 @@ namespace EditorFactories
         public static IDisposableHandle CreateHsbaScaleTween(ni.animation.RendererHolder renderer, bool unscaled, Vector3 hsbaScale, float from, float to,
             float duration = 0.5f, FloatCombiner easing = null)
         {
-            easing = easing ?? (hsbaScaleEasing ?? (hsbaScaleEasing = new FloatCombiner(EasingFunctions.A)));
+            easing = easing ?? (hsbaScaleEasing ?? (hsbaScaleEasing = new FloatCombiner(EasingFunctions.Sine)));
 
             Vector4 startHsba = renderer.getHSBA();
 
@@ -242,7 +243,7 @@ namespace EditorFactories
         public static IDisposableHandle CreateHsbaLerpTween(ni.animation.RendererHolder renderer, bool unscaled, Vector3 endHsba, float from, float to,
             float duration = 0.5f, FloatCombiner easing = null)
         {
-            easing = easing ?? (hsbaLerpEasing ?? (hsbaLerpEasing = new FloatCombiner(EasingFunctions.A)));
+            easing = easing ?? (hsbaLerpEasing ?? (hsbaLerpEasing = new FloatCombiner(EasingFunctions.Sine)));
 
             Vector4 startHsba = renderer.getHSBA();
 
@@ -256,7 +257,7 @@ namespace EditorFactories
         public static IDisposableHandle CreateRgbtLerpTween(ni.animation.RendererHolder renderer, bool unscaled, Vector4 endRgbt, float from, float to,
             float duration = 0.5f, FloatCombiner easing = null)
         {
-            easing = easing ?? (rgbtLerpEasing ?? (rgbtLerpEasing = new FloatCombiner(EasingFunctions.A)));
+            easing = easing ?? (rgbtLerpEasing ?? (rgbtLerpEasing = new FloatCombiner(EasingFunctions.Sine)));
 
             Vector4 startRgbt = renderer.getRGBT();
 
@@ -271,7 +272,7 @@ namespace EditorFactories
         {
             Vector3 startEuler = target.localRotation.eulerAngles;
 
-            FloatTween tween = new FloatTween(duration, 0f, turns, rotationEasing ?? (rotationEasing = new FloatCombiner(EaseCurves2.B)), instance =>
+            FloatTween tween = new FloatTween(duration, 0f, turns, rotationEasing ?? (rotationEasing = new FloatCombiner(EasingFunctions.Linear)), instance =>
             {
                 float x = (float) instance;
                 target.localRotation = Quaternion.Euler(startEuler.x, startEuler.y, startEuler.z + x * 360);
@@ -303,7 +304,7 @@ namespace EditorFactories
             bool fadeAlpha = meshAnimation.Animator != null;
             IDisposableHandle[] tweens =
             {
-                new FloatTween(0.5f, 0.6f, 1.2f, entityScaleAlphaEasing ?? (entityScaleAlphaEasing = new FloatCombiner(EaseCurves2.B)), instance =>
+                new FloatTween(0.5f, 0.6f, 1.2f, entityScaleAlphaEasing ?? (entityScaleAlphaEasing = new FloatCombiner(EasingFunctions.Linear)), instance =>
                 {
                     float x = (float) instance;
                     if (transformController != null)
@@ -353,7 +354,7 @@ namespace EditorFactories
             IDisposableHandle[] tweens =
             {
                 new FloatTween(0.5f, from, to * 1.05f,
-                    entityScaleFadeGrowEasing ?? (entityScaleFadeGrowEasing = new FloatCombiner(EaseCurves2.B)), 
+                    entityScaleFadeGrowEasing ?? (entityScaleFadeGrowEasing = new FloatCombiner(EasingFunctions.Linear)), 
                     instance =>
                 {
                     float x = (float) instance;
@@ -374,7 +375,7 @@ namespace EditorFactories
                     }
                 }, unscaled), 
                 new FloatTween(0.1f, to*1.05f, to, 
-                    entityScaleFadeSettleEasing ?? (entityScaleFadeSettleEasing = new FloatCombiner(EaseCurves2.B)), 
+                    entityScaleFadeSettleEasing ?? (entityScaleFadeSettleEasing = new FloatCombiner(EasingFunctions.Linear)), 
                     instance =>
                 {
                     float x = (float) instance;
@@ -414,7 +415,7 @@ namespace EditorFactories
             Vector3 delta = to - from;
             IDisposableHandle[] tweens =
             {
-                new FloatTween(duration, 0f, 1f, entityMoveEasing ?? (entityMoveEasing = new FloatCombiner(EaseCurves2.B)), instance =>
+                new FloatTween(duration, 0f, 1f, entityMoveEasing ?? (entityMoveEasing = new FloatCombiner(EasingFunctions.Linear)), instance =>
                 {
                     float x = (float) instance;
                     if (transformController != null)
@@ -447,7 +448,7 @@ namespace EditorFactories
             }
             IDisposableHandle[] tweens =
             {
-                new FloatTween(0.5f, 1f, 1.2f, entityScaleGrowEasing ?? (entityScaleGrowEasing = new FloatCombiner(EaseCurves2.B)), (value) =>
+                new FloatTween(0.5f, 1f, 1.2f, entityScaleGrowEasing ?? (entityScaleGrowEasing = new FloatCombiner(EasingFunctions.Linear)), (value) =>
                 {
                     float x = (float) value;
                     if (transformController != null)
@@ -460,7 +461,7 @@ namespace EditorFactories
                         meshAnimation.Animator.transform.localScale = new Vector3(startScaleX*x, startScaleY * x, 1f);
                     }
                 }, unscaled),
-                new FloatTween(0.5f, 1.2f, 1f, entityScaleShrinkEasing ?? (entityScaleShrinkEasing = new FloatCombiner(EaseCurves2.B)), (value) =>
+                new FloatTween(0.5f, 1.2f, 1f, entityScaleShrinkEasing ?? (entityScaleShrinkEasing = new FloatCombiner(EasingFunctions.Linear)), (value) =>
                 {
                     float x = (float) value;
                     if (transformController != null)
@@ -475,7 +476,7 @@ namespace EditorFactories
                 }, unscaled)
             };
 
-            return new TweenSequence(tweens, unscaled).B(true);
+            return new TweenSequence(tweens, unscaled).SetLoop(true);
         }
         public static IDisposableHandle CreateLocalScaleOnlyTween(Transform target, bool unscaled)
         {
@@ -487,7 +488,7 @@ namespace EditorFactories
 
             IDisposableHandle[] tweens =
             {
-                new FloatTween(0.5f, 1f, 1.2f, localScaleOnlyGrowEasing ?? (localScaleOnlyGrowEasing = new FloatCombiner(EaseCurves2.B)), (value) =>
+                new FloatTween(0.5f, 1f, 1.2f, localScaleOnlyGrowEasing ?? (localScaleOnlyGrowEasing = new FloatCombiner(EasingFunctions.Linear)), (value) =>
                 {
                     float x = (float) value;
                     if (target != null)
@@ -495,7 +496,7 @@ namespace EditorFactories
                         target.localScale = new Vector3(startScale.x * x, startScale.y * x, startScale.z);
                     }
                 }, unscaled),
-                new FloatTween(0.5f, 1.2f, 1f, localScaleOnlyShrinkEasing ?? (localScaleOnlyShrinkEasing = new FloatCombiner(EaseCurves2.B)), (value) =>
+                new FloatTween(0.5f, 1.2f, 1f, localScaleOnlyShrinkEasing ?? (localScaleOnlyShrinkEasing = new FloatCombiner(EasingFunctions.Linear)), (value) =>
                 {
                     float x = (float) value;
                     if (target != null)
@@ -505,7 +506,7 @@ namespace EditorFactories
                 }, unscaled),
             };
 
-            return new TweenSequence(tweens, unscaled).B(true);
+            return new TweenSequence(tweens, unscaled).SetLoop(true);
         }
         public static IDisposableHandle CreateEntityScaleOnlyTween(Entity entity, bool unscaled)
         {
@@ -528,7 +529,7 @@ namespace EditorFactories
             }
             IDisposableHandle[] tweens =
             {
-                new FloatTween(0.1f, 1f, 1.4f, entityScaleOnlyGrowEasing ?? (entityScaleOnlyGrowEasing = new FloatCombiner(EaseCurves2.B)), (value) =>
+                new FloatTween(0.1f, 1f, 1.4f, entityScaleOnlyGrowEasing ?? (entityScaleOnlyGrowEasing = new FloatCombiner(EasingFunctions.Linear)), (value) =>
                 {
                     float x = (float) value;
                     if (transformController != null)
@@ -541,7 +542,7 @@ namespace EditorFactories
                         meshAnimation.Animator.transform.localScale = new Vector3(startScaleX*x, startScaleY * x, 1f);
                     }
                 }, unscaled),
-                new FloatTween(0.1f, 1.4f, 1f, entityScaleOnlyShrinkEasing ?? (entityScaleOnlyShrinkEasing = new FloatCombiner(EaseCurves2.B)), (value) =>
+                new FloatTween(0.1f, 1.4f, 1f, entityScaleOnlyShrinkEasing ?? (entityScaleOnlyShrinkEasing = new FloatCombiner(EasingFunctions.Linear)), (value) =>
                 {
                     float x = (float) value;
                     if (transformController != null)
@@ -579,7 +580,7 @@ namespace EditorFactories
             }
             IDisposableHandle[] tweens =
             {
-                new FloatTween(0.1f, 1f, 0.8f, entityScaleThreeShrinkEasing ?? (entityScaleThreeShrinkEasing = new FloatCombiner(EaseCurves2.B)), (value) =>
+                new FloatTween(0.1f, 1f, 0.8f, entityScaleThreeShrinkEasing ?? (entityScaleThreeShrinkEasing = new FloatCombiner(EasingFunctions.Linear)), (value) =>
                 {
                     float x = (float) value;
                     if (transformController != null)
@@ -592,7 +593,7 @@ namespace EditorFactories
                         meshAnimation.Animator.transform.localScale = new Vector3(startScaleX*x, startScaleY * x, 1f);
                     }
                 }, unscaled),
-                new FloatTween(0.2f, 0.8f, 1.1f, entityScaleThreeGrowEasing ?? (entityScaleThreeGrowEasing = new FloatCombiner(EaseCurves2.B)), (value) =>
+                new FloatTween(0.2f, 0.8f, 1.1f, entityScaleThreeGrowEasing ?? (entityScaleThreeGrowEasing = new FloatCombiner(EasingFunctions.Linear)), (value) =>
                 {
                     float x = (float) value;
                     if (transformController != null)
@@ -605,7 +606,7 @@ namespace EditorFactories
                         meshAnimation.Animator.transform.localScale = new Vector3(startScaleX*x, startScaleY * x, 1f);
                     }
                 }, unscaled),
-                new FloatTween(0.1f, 1.1f, 1f, entityScaleThreeSettleEasing ?? (entityScaleThreeSettleEasing = new FloatCombiner(EaseCurves2.B)), (value) =>
+                new FloatTween(0.1f, 1.1f, 1f, entityScaleThreeSettleEasing ?? (entityScaleThreeSettleEasing = new FloatCombiner(EasingFunctions.Linear)), (value) =>
                 {
                     float x = (float) value;
                     if (transformController != null)
@@ -631,7 +632,7 @@ namespace EditorFactories
             }
             IDisposableHandle[] tweens =
             {
-                new FloatTween(0.5f, 0, 0.4f, meshHsbaRiseEasing ?? (meshHsbaRiseEasing = new FloatCombiner(EaseCurves2.B)), (value) =>
+                new FloatTween(0.5f, 0, 0.4f, meshHsbaRiseEasing ?? (meshHsbaRiseEasing = new FloatCombiner(EasingFunctions.Linear)), (value) =>
                 {
                     if (animator != null)
                     {
@@ -639,7 +640,7 @@ namespace EditorFactories
                         animator.RendererHolder.setEffectHSBA(new Vector4(hsba.x, hsba.y, (float)value, hsba.w));
                     }
                 }, unscaled),
-                new FloatTween(0.5f, 0.4f, 0, meshHsbaFallEasing ?? (meshHsbaFallEasing = new FloatCombiner(EaseCurves2.B)), (value) =>
+                new FloatTween(0.5f, 0.4f, 0, meshHsbaFallEasing ?? (meshHsbaFallEasing = new FloatCombiner(EasingFunctions.Linear)), (value) =>
                 {
                     if (animator != null)
                     {
@@ -649,7 +650,7 @@ namespace EditorFactories
                 }, unscaled)
             };
 
-            return new TweenSequence(tweens, unscaled).B(true);
+            return new TweenSequence(tweens, unscaled).SetLoop(true);
         }
     }
 }

@@ -45,7 +45,7 @@ namespace ni.game.based.text
             TMP_FontAsset fontAsset = myFontAssets.GetValue(fontAssetPath);
             if (fontAsset == null)
             {
-                var loadedFontAsset = Globals.Scene.batchLoadAsset<TMP_FontAsset>(fontAssetPath);
+                var loadedFontAsset = Globals.Scene.TryGetAsset<TMP_FontAsset>(fontAssetPath);
                 if (loadedFontAsset != null)
                 {
                     fontAsset = loadedFontAsset.Asset();
@@ -214,7 +214,7 @@ namespace ni.game.based.text
             base.serialize(serializer);
             serializer.add("text", myText);
             serializer.add("fontStyle", getFontStyle().String);
-            serializer.add("alignment", AlignmentList.value);
+            serializer.add("alignment", AlignmentList.Value);
 
             if (myFitToWidth > 0)
             {
@@ -245,9 +245,9 @@ namespace ni.game.based.text
 
             getRectTransform().pivot = new Vector2(serializer.getFloat("rectTransform.pivot.x", 0.5f), serializer.getFloat("rectTransform.pivot.y", 0.5f));
             setAlignment(serializer.getString("alignment", string.Empty));
-            FontStyle.value = serializer.getStr("fontStyle").String;
+            FontStyle.Value = serializer.getStr("fontStyle").String;
             myFitToWidth = serializer.getInt("fitToWidth", 0);
-            setFontStyle(Str.create(FontStyle.value));
+            setFontStyle(Str.create(FontStyle.Value));
             setLineSpacing(myFontStyle.LineSpacing);
             myIsDarkable = serializer.getBool("isDarkable", true);
             setText(myText);
@@ -310,7 +310,7 @@ namespace ni.game.based.text
             for (int i = 0; i < localizationKeys.Length; ++i)
             {
                 var localizationKey = localizationKeys[i];
-                myText += Globals.Platform.localize(localizationKey);
+                myText += Globals.Platform.Localize(localizationKey);
                 if (i < localizationKeys.Length - 1)
                 {
                     myText += "\n";
@@ -428,15 +428,15 @@ namespace ni.game.based.text
 
         public Str getFontStyle()
         {
-            return Str.create(FontStyle.value);
+            return Str.create(FontStyle.Value);
         }
         public void setFontStyle(Str fontStyle)
         {
-            FontStyle.value = fontStyle.String;
+            FontStyle.Value = fontStyle.String;
             if (fontStyle != myOldFontStyle)
             {
                 myOldFontStyle = fontStyle;
-                myFontStyle = Globals.FontStyleSet.getFontStyle(fontStyle);
+                myFontStyle = Globals.FontStyleSet.FindSettings(fontStyle);
                 myFontAsset = getFontAssetByName(Str.create(myFontStyle.FontAsset.name + " SDF"));
             }
 
@@ -447,7 +447,7 @@ namespace ni.game.based.text
             textMesh.fontSize = myFontStyle.FontSize / 10f;
 
             transform.localScale = new Vector3(1, 1, 1);
-            TransformDataComponent.setScale(1f, 1f);
+            TransformDataComponent.SetScale(1f, 1f);
 
             createOwnMaterial(fontStyle);
 
@@ -485,16 +485,16 @@ namespace ni.game.based.text
         }
         public void applyAlignment()
         {
-            getTextMesh().alignment = NITextAlignmentOptions.fromString(AlignmentList.value).Value;
+            getTextMesh().alignment = NITextAlignmentOptions.fromString(AlignmentList.Value).Value;
         }
         public void setAlignment(string alignment)
         {
-            AlignmentList.value = alignment;
+            AlignmentList.Value = alignment;
             getTextMesh().alignment = NITextAlignmentOptions.fromString(alignment).Value;
         }
         public void setAlignment(NITextAlignmentOptions alignment)
         {
-            AlignmentList.value = alignment.ToString();
+            AlignmentList.Value = alignment.ToString();
             getTextMesh().alignment = alignment.Value;
         }
         public TextAlignmentOptions getAlignment()
@@ -514,7 +514,7 @@ namespace ni.game.based.text
 
         protected override void onApplyModifications()
         {
-            setFontStyle(Str.create(FontStyle.value));
+            setFontStyle(Str.create(FontStyle.Value));
             setLineSpacing(myFontStyle.LineSpacing);
             setText(myText);
             fitToWidth(myFitToWidth);

@@ -15,7 +15,7 @@ namespace EditorFactories {
 		}
 
 		public void UnloadUnusedAssets() {
-			global::AppGlobals.Globals.LocaleProvider.GetCurrentCache().UnloadAll();
+			global::AppGlobals.Globals.Platform.CurrentLocale().UnloadAll();
 			this.commonCache.UnloadAll();
 			Resources.UnloadUnusedAssets();
 			System.GC.Collect();
@@ -23,12 +23,12 @@ namespace EditorFactories {
 
 		public void UnloadAsset(Str key) {
 			Resources.UnloadAsset(this.TryGetAsset<UnityEngine.Sprite>(key).Asset());
-			global::AppGlobals.Globals.LocaleProvider.GetCurrentCache().assetsByKey.Remove(key);
+			global::AppGlobals.Globals.Platform.CurrentLocale().assetsByKey.Remove(key);
 			this.commonCache.assetsByKey.Remove(key);
 		}
 
 		public void ListSplashAssets() {
-			foreach (Str key in global::AppGlobals.Globals.LocaleProvider.GetCurrentCache().assetsByKey.Keys) {
+			foreach (Str key in global::AppGlobals.Globals.Platform.CurrentLocale().assetsByKey.Keys) {
 				if (key.String.Contains("splash")) {
 				}
 			}
@@ -65,7 +65,7 @@ namespace EditorFactories {
 		}
 
 		public CachedAsset<T>[] LoadAssets<T>(Str key) where T : UnityEngine.Object {
-			AssetCache localeCache = global::AppGlobals.Globals.LocaleProvider.GetCurrentCache();
+			AssetCache localeCache = global::AppGlobals.Globals.Platform.CurrentLocale();
 			CachedAsset<T>[] result = this.LoadAllAssets<T>(localeCache, key);
 			if (result.Length == 0) {
 				return this.LoadAllAssets<T>(this.commonCache, key);
@@ -110,7 +110,7 @@ namespace EditorFactories {
 		}
 
 		private CachedAsset<T> LoadAsset<T>(Str key, int attempt) where T : UnityEngine.Object {
-			AssetCache localeCache = global::AppGlobals.Globals.LocaleProvider.GetCurrentCache();
+			AssetCache localeCache = global::AppGlobals.Globals.Platform.CurrentLocale();
 			if (localeCache == null || localeCache.GetCacheKey().String.Length == 0) {
 				throw new ModuleStateException("locale == null || locale.Length == 0 ===> " + key);
 			}

@@ -174,23 +174,23 @@ namespace ni.serialization
         {
             if (entity == null)
             {
-                myEntity = (Entity)Globals.Text.createEntity();
-                myEntity.AddComponent(Globals.Text.create<TransformController>());
+                myEntity = (Entity)Globals.Text.CreateEntity();
+                myEntity.AddComponent(Globals.Text.CreateComponent<TransformController>());
             }
             else
                 myEntity = entity;
 
-            myEntity.AddComponent(Globals.Text.create<NameBinding>());
-            myEntity.AddComponent(Globals.Text.create<LabelData>());
-            myEntity.AddComponent(Globals.Text.create<GroupMembership>());
-            myEntity.AddComponent(Globals.Text.create<ResetCounter>());
-            myEntity.AddComponent(Globals.Text.create<WorkBlackboard>());
-            myEntity.AddComponent(Globals.Text.create<FlagData>());
+            myEntity.AddComponent(Globals.Text.CreateComponent<NameBinding>());
+            myEntity.AddComponent(Globals.Text.CreateComponent<LabelData>());
+            myEntity.AddComponent(Globals.Text.CreateComponent<GroupMembership>());
+            myEntity.AddComponent(Globals.Text.CreateComponent<ResetCounter>());
+            myEntity.AddComponent(Globals.Text.CreateComponent<WorkBlackboard>());
+            myEntity.AddComponent(Globals.Text.CreateComponent<FlagData>());
 
-            ConditionalModifier destroyModifier = myEntity.AddAndGetComponent<ConditionalModifier>(Globals.Text.create<ConditionalModifier>());
+            ConditionalModifier destroyModifier = myEntity.AddAndGetComponent<ConditionalModifier>(Globals.Text.CreateComponent<ConditionalModifier>());
             destroyModifier.Modifiers.Add(_DestroyEntityPolicy);
 
-            SerializerReference serializerReference = myEntity.AddAndGetComponent<SerializerReference>(Globals.Text.create<SerializerReference>());
+            SerializerReference serializerReference = myEntity.AddAndGetComponent<SerializerReference>(Globals.Text.CreateComponent<SerializerReference>());
             serializerReference.Serializer = this;
             return myEntity;
         }

@@ -12,6 +12,7 @@ using ni.utils.str;
 using System.Collections.Generic;
 using UnityEngine;
 using ni.camera;
+using TweenManager = EditorFactories.TweenManager;
 
 namespace hermes.logic.actions
 {
@@ -82,7 +83,7 @@ namespace hermes.logic.actions
             particlesObject.transform.localPosition = new Vector3(entityPosition.x, entityPosition.y, 110f);
 
             IDisposableHandle tween = TweenFactory.CreateArcMoveTween(particlesObject.transform, new Vector3(CameraUtils.getMaxX21x9() - 1f, CameraUtils.getMaxY() - 0.9f, 110f), true, 1.5f);
-            tween.setOnCompleteHandler(() =>
+            tween.SetCompletedCallback(() =>
             {
                 particlesObject.stop();
                 myActiveParticlesObjects.Remove(particlesObject);

@@ -15,6 +15,7 @@ using ni.game.logic.actions;
 using ni.utils.calc;
 using ni.game.logic;
 using ni.game.logic.workqueue;
+using TweenManager = EditorFactories.TweenManager;
 
 namespace hermes.logic.actions
 {
@@ -172,7 +173,7 @@ namespace hermes.logic.actions
                         }
                     }, false);
 
-                    var gameplayPauseEventListenerHolder = Globals.Events.registerListener<PauseChangedEvent>((evt) =>
+                    var gameplayPauseEventListenerHolder = Globals.Events.registerListener<Events.PauseChangedEvent>((evt) =>
                     {
                         if (evt.Paused)
                         {
@@ -238,26 +239,26 @@ namespace hermes.logic.actions
 
         private void cancelAllJobs()
         {
-            Globals.SecondaryTicker.cancel(myShowJob);
-            Globals.SecondaryTicker.cancel(myHideIconJob);
-            Globals.SecondaryTicker.cancel(myHideBackJob);
+            Globals.SecondaryTicker.AddJob(myShowJob);
+            Globals.SecondaryTicker.AddJob(myHideIconJob);
+            Globals.SecondaryTicker.AddJob(myHideBackJob);
         }
 
         private void cancelIconsShow()
         {
-            Globals.SecondaryTicker.cancel(myShowJob);
+            Globals.SecondaryTicker.AddJob(myShowJob);
 
             if (myHideIconJob != null)
             {
                 myHideIconJob.Run();
-                Globals.SecondaryTicker.cancel(myHideIconJob);
+                Globals.SecondaryTicker.AddJob(myHideIconJob);
                 myHideIconJob = null;
             }
 
             if (myHideBackJob != null)
             {
                 myHideBackJob.Run();
-                Globals.SecondaryTicker.cancel(myHideBackJob);
+                Globals.SecondaryTicker.AddJob(myHideBackJob);
                 myHideBackJob = null;
             }
         }
@@ -274,15 +275,15 @@ namespace hermes.logic.actions
                 return;
             }
 
-            Globals.SecondaryTicker.cancel(myShowJob);
+            Globals.SecondaryTicker.AddJob(myShowJob);
 
-            myShowJob = Globals.SecondaryTicker.delay(NIMathUtils.randomNormal(5000, 7000),
+            myShowJob = Globals.SecondaryTicker.CreateJob(NIMathUtils.randomNormal(5000, 7000),
             () =>
             {
                 if (!canBeShown())
                 {
-                    Globals.SecondaryTicker.cancel(myShowJob);
-                    myShowJob = Globals.SecondaryTicker.delay(2000,
+                    Globals.SecondaryTicker.AddJob(myShowJob);
+                    myShowJob = Globals.SecondaryTicker.CreateJob(2000,
                     () =>
                     {
                         startIconsShow(buildingOwner);
@@ -293,8 +294,8 @@ namespace hermes.logic.actions
                 updateIconsToShowList();
                 if (myIconsToShow.Count == 0)
                 {
-                    Globals.SecondaryTicker.cancel(myShowJob);
-                    myShowJob = Globals.SecondaryTicker.delay(2000,
+                    Globals.SecondaryTicker.AddJob(myShowJob);
+                    myShowJob = Globals.SecondaryTicker.CreateJob(2000,
                     () =>
                     {
                         startIconsShow(buildingOwner);
@@ -320,15 +321,15 @@ namespace hermes.logic.actions
                     EntityUtils.addTweenToTweenComponent(buildingOwner, Str.create("showIconTween"), myShowIconTween, false);
                 }
 
-                myShowIconTween.play();
+                myShowIconTween.Play();
                 TweenManager.AddTween(myShowIconTween);
 
-                myHideIconJob = Globals.SecondaryTicker.delay(3000,
+                myHideIconJob = Globals.SecondaryTicker.CreateJob(3000,
                 () =>
                 {
                     if (myHideIconTween == null)
                     {
-                        myHideIconTween = new FloatTween(0.5f, 1.0f, 0, EaseCurves2.Linear, (value) =>
+                        myHideIconTween = new FloatTween(0.5f, 1.0f, 0, EasingFunctions.Linear, (value) =>
                         { 
                             float v = (float)value;
                             Vector4 hsb = myIcon.myMeshAnimator.RendererHolder.getHSBA();
@@ -336,18 +337,18 @@ namespace hermes.logic.actions
                         }, true);
                         EntityUtils.addTweenToTweenComponent(buildingOwner, Str.create("hideIconTween"), myHideIconTween, false);
                     }
-                    myHideIconTween.play();
+                    myHideIconTween.Play();
                     TweenManager.AddTween(myHideIconTween);
                 }, "HideIconJob", false);
 
-                myHideBackJob = Globals.SecondaryTicker.delay(3000,
+                myHideBackJob = Globals.SecondaryTicker.CreateJob(3000,
                 () =>
                 {
                     if (myHideBackTween == null)
                     {
                         myHideBackTween = TweenFactory.CreateEntityScaleAlphaTween((App.Caching.Entity)myIconBackground.getEntity(), true);
                         EntityUtils.addTweenToTweenComponent(buildingOwner, Str.create("hideIconBackTween"), myHideBackTween, false);
-                        myHideBackTween.setOnCompleteHandler(() =>
+                        myHideBackTween.SetCompletedCallback(() =>
                         {
                             myIconBackground.setActive(false);
                             myCurrentIndex++;
@@ -355,7 +356,7 @@ namespace hermes.logic.actions
                             startIconsShow(buildingOwner);
                         });
                     }
-                    myHideBackTween.play();
+                    myHideBackTween.Play();
                     TweenManager.AddTween(myHideBackTween);
                 }, "HideBackJob", false);
             }, "ShowJob", false);

@@ -31,8 +31,7 @@ namespace hermes.ui
             {
                 FaceTutorialPopup window = Globals.Windows.openWindow<FaceTutorialPopup>(str_DataWindows_FaceTutorialPopup, WindowType.Tooltip, default(Vector3), null);
                 window.transform.localRotation = Quaternion.Euler(0, 0, 10);
-                window.TransformDataComponent.HasRotation = true;
-                window.TransformDataComponent.SetRotationZ(10);
+                window.TransformDataComponent.SetZRotation(10);
                 window.setText(myText);
                 content.addChild(window, new Vector3(0f, 0.7f + window.getSize().y, -0.1f), false);
 

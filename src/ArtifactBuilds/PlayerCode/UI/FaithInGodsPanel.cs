@@ -68,7 +68,7 @@ namespace hermes.ui
                     EntityUtils.addTweenToTweenComponent(getEntity(), Str.create("IconTween"), myIconTween, false);
                 }
 
-                myIconTween.Restart();
+                myIconTween.Play(true);
                 TweenManager.AddTween(myIconTween);
             }
         }

@@ -5,6 +5,7 @@ using ni.game.based;
 using ni.game.based.ui;
 using ni.utils.str;
 using UnityEngine;
+using TweenManager = EditorFactories.TweenManager;
 
 namespace ni.ui
 {
@@ -32,7 +33,7 @@ namespace ni.ui
             uint count = 0;
             while (true)
             {
-                if (Globals.Platform.a(Str.create("%CREDITS_" + (count + 1) + "%")) == "%CREDITS_" + (count + 1) + "%") break;
+                if (Globals.Platform.LocalizeKey(Str.create("%CREDITS_" + (count + 1) + "%")) == "%CREDITS_" + (count + 1) + "%") break;
                 count++;
             }
 
@@ -51,9 +52,9 @@ namespace ni.ui
             });
             
             IDisposableHandle tween =
-                new TweenSequence(new FloatTween((float)myItemsCount * 1.2f, 0, 1, EasingFunctions.A, value => {
+                new TweenSequence(new FloatTween((float)myItemsCount * 1.2f, 0, 1, EasingFunctions.Sine, value => {
                     if(mySlider != null && mySlider.isAlive()) mySlider.setContentPosition((float) value);
-                }, false), false).B(true);
+                }, false), false).SetLoop(true);
 
             TweenManager.AddTween(tween);
 

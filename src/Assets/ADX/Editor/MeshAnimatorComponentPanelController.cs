@@ -7,6 +7,7 @@ using App.Caching;
 using App.Data;
 using AppGlobals;
 using Events;
+using Entity = Events.Entity;
 
 namespace EditorPanels {
 public class MeshAnimatorComponentPanel : FoldablePanel {

@@ -87,34 +87,34 @@ namespace ni.game.logic.features
                 return;
             }
 
-            WorkBlackboard blackboardComponent = entity.getComponent<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
-            MeshAnimation meshAnimatorComponent = entity.getComponent<MeshAnimation>(MeshAnimation.TypeId);
+            WorkBlackboard blackboardComponent = entity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
+            MeshAnimation meshAnimatorComponent = entity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
 
             if (isSpeedChanged)
             {
-                ValueProvider speedComponent = entity.getComponent<ValueProvider>(ValueProvider.TypeId);
+                ValueProvider speedComponent = entity.GetComponentById<ValueProvider>(ValueProvider.TypeId);
                 speedComponent.Getter = () =>
                 {
-                    WorkBlackboard bc = entity.getComponent<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
+                    WorkBlackboard bc = entity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
                     if (bc != null)
                     {
-                        if (bc.values.get(SystemStrings.str_disableMoving) != null || bc.values.get(SystemStrings.str_acceptedForWork) != null)
+                        if (bc.values.GetValue(SystemStrings.str_disableMoving) != null || bc.values.GetValue(SystemStrings.str_acceptedForWork) != null)
                             return 0;
                     }
                     return mySpeed;
                 };
             }
 
-            blackboardComponent.values.set(str_SpotA, spotA);
-            blackboardComponent.values.set(str_SpotB, spotB);
+            blackboardComponent.values.SetValue(str_SpotA, spotA);
+            blackboardComponent.values.SetValue(str_SpotB, spotB);
 
-            PathFollower pathFollowerComponent = entity.getComponent<PathFollower>(PathFollower.TypeId);
+            PathFollower pathFollowerComponent = entity.GetComponentById<PathFollower>(PathFollower.TypeId);
 
-            FloatCallback taskToRemoveC = blackboardComponent.values.get(str_listenerPatrol) as FloatCallback;
+            FloatCallback taskToRemoveC = blackboardComponent.values.GetValue(str_listenerPatrol) as FloatCallback;
 
             if (taskToRemoveC != null)
             {
-                Globals.SecondaryTicker.removeTask(taskToRemoveC);
+                Globals.SecondaryTicker.RemoveListener(taskToRemoveC);
             }
 
             Job idleJob = null;
@@ -126,28 +126,28 @@ namespace ni.game.logic.features
             {
                 if (!pathFollowerComponent.IsFollowing)
                 {
-                    Globals.SecondaryTicker.removeTask(listenerA);
+                    Globals.SecondaryTicker.RemoveListener(listenerA);
 
                     System.Collections.Generic.List<Node<SpotNode>> path = getPathToSpot(lo, spotA, spotB);
 
                     if (myWaitTime > 0)
                     {
                         setIdleSequence(meshAnimatorComponent, blackboardComponent);
-                        idleJob = Globals.SecondaryTicker.addDelayed(myWaitTime, new VoidAction(() =>
+                        idleJob = Globals.SecondaryTicker.CreateJob(myWaitTime, new VoidAction(() =>
                         {
                             sendOnPath(pathFollowerComponent, path);
                             setRunSequence(meshAnimatorComponent);
-                            blackboardComponent.values.set(str_listenerPatrol, listenerB);
-                            Globals.SecondaryTicker.addTask(listenerB);
+                            blackboardComponent.values.SetValue(str_listenerPatrol, listenerB);
+                            Globals.SecondaryTicker.AddListener(listenerB);
                         }), "idleJobPatrol");
-                        blackboardComponent.values.set(str_idleJobPatrol, idleJob);
+                        blackboardComponent.values.SetValue(str_idleJobPatrol, idleJob);
                     }
                     else
                     {
                         sendOnPath(pathFollowerComponent, path);
                         setRunSequence(meshAnimatorComponent);
-                        blackboardComponent.values.set(str_listenerPatrol, listenerB);
-                        Globals.SecondaryTicker.addTask(listenerB);
+                        blackboardComponent.values.SetValue(str_listenerPatrol, listenerB);
+                        Globals.SecondaryTicker.AddListener(listenerB);
                     }
                 }
             });
@@ -156,39 +156,39 @@ namespace ni.game.logic.features
             {
                 if (!pathFollowerComponent.IsFollowing)
                 {
-                    Globals.SecondaryTicker.removeTask(listenerB);
+                    Globals.SecondaryTicker.RemoveListener(listenerB);
 
                     System.Collections.Generic.List<Node<SpotNode>> path = getPathToSpot(lo, spotB, spotA);
 
                     if (myWaitTime > 0)
                     {
                         setIdleSequence(meshAnimatorComponent, blackboardComponent);
-                        idleJob = Globals.SecondaryTicker.addDelayed(myWaitTime, new VoidAction(() =>
+                        idleJob = Globals.SecondaryTicker.CreateJob(myWaitTime, new VoidAction(() =>
                         {
                             sendOnPath(pathFollowerComponent, path);
                             setRunSequence(meshAnimatorComponent);
-                            blackboardComponent.values.set(str_listenerPatrol, listenerA);
-                            Globals.SecondaryTicker.addTask(listenerA);
+                            blackboardComponent.values.SetValue(str_listenerPatrol, listenerA);
+                            Globals.SecondaryTicker.AddListener(listenerA);
                         }), "idleJobPatrol");
-                        blackboardComponent.values.set(str_idleJobPatrol, idleJob);
+                        blackboardComponent.values.SetValue(str_idleJobPatrol, idleJob);
                     }
                     else
                     {
                         sendOnPath(pathFollowerComponent, path);
                         setRunSequence(meshAnimatorComponent);
-                        blackboardComponent.values.set(str_listenerPatrol, listenerA);
-                        Globals.SecondaryTicker.addTask(listenerA);
+                        blackboardComponent.values.SetValue(str_listenerPatrol, listenerA);
+                        Globals.SecondaryTicker.AddListener(listenerA);
                     }
                 }
             });
-            TransformController pointComponent = entity.getComponent<TransformController>(TransformController.TypeId);
+            TransformController pointComponent = entity.GetComponentById<TransformController>(TransformController.TypeId);
             Spot startSpot = lo.findNearestSpot(pointComponent.GetPosition());
 
             System.Collections.Generic.List<Node<SpotNode>> pathToStart = getPathToSpot(lo, startSpot, spotA);
             sendOnPath(pathFollowerComponent, pathToStart);
             setRunSequence(meshAnimatorComponent);
-            blackboardComponent.values.set(str_listenerPatrol, listenerA);
-            Globals.SecondaryTicker.addTask(listenerA);
+            blackboardComponent.values.SetValue(str_listenerPatrol, listenerA);
+            Globals.SecondaryTicker.AddListener(listenerA);
         }
 
         private void setRunSequence(MeshAnimation meshAnimatorComponent)
@@ -215,13 +215,13 @@ namespace ni.game.logic.features
                         int delay = myIdleSequencesTime[idleSequenceIndex];
                         if (delay > 0)
                         {
-                            Globals.SecondaryTicker.removeTask(blackboardComponent.values.get(str_idleSequenceDelayJobPatrol) as Job);
+                            Globals.SecondaryTicker.AddJob(blackboardComponent.values.GetValue(str_idleSequenceDelayJobPatrol) as Job);
 
-                            Job idleSequenceDelayJob = Globals.SecondaryTicker.addDelayed(delay, new VoidAction(() =>
+                            Job idleSequenceDelayJob = Globals.SecondaryTicker.CreateJob(delay, new VoidAction(() =>
                             {
                                 setIdleSequence(meshAnimatorComponent, blackboardComponent, idleSequenceIndex + 1);
                             }), "SequenceDelayJob");
-                            blackboardComponent.values.set(str_idleSequenceDelayJobPatrol, idleSequenceDelayJob);
+                            blackboardComponent.values.SetValue(str_idleSequenceDelayJobPatrol, idleSequenceDelayJob);
                         }
                         else
                         {
@@ -271,20 +271,20 @@ namespace ni.game.logic.features
         {
             base.unbind(entity);
 
-            WorkBlackboard blackboardComponent = entity.getComponent<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
+            WorkBlackboard blackboardComponent = entity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
 
-            FloatCallback taskToRemoveC = blackboardComponent.values.get(str_listenerPatrol) as FloatCallback;
+            FloatCallback taskToRemoveC = blackboardComponent.values.GetValue(str_listenerPatrol) as FloatCallback;
             if (taskToRemoveC != null)
             {
-                Globals.SecondaryTicker.removeTask(taskToRemoveC);
+                Globals.SecondaryTicker.RemoveListener(taskToRemoveC);
             }
-            blackboardComponent.values.remove(str_listenerPatrol);
+            blackboardComponent.values.Remove(str_listenerPatrol);
 
-            Globals.SecondaryTicker.removeTask(blackboardComponent.values.get(str_idleJobPatrol) as Job);
-            blackboardComponent.values.remove(str_idleJobPatrol);
+            Globals.SecondaryTicker.AddJob(blackboardComponent.values.GetValue(str_idleJobPatrol) as Job);
+            blackboardComponent.values.Remove(str_idleJobPatrol);
 
-            Globals.SecondaryTicker.removeTask(blackboardComponent.values.get(str_idleSequenceDelayJobPatrol) as Job);
-            blackboardComponent.values.remove(str_idleSequenceDelayJobPatrol);
+            Globals.SecondaryTicker.AddJob(blackboardComponent.values.GetValue(str_idleSequenceDelayJobPatrol) as Job);
+            blackboardComponent.values.Remove(str_idleSequenceDelayJobPatrol);
         }
     }
 }

@@ -154,7 +154,7 @@ namespace AnimationEditor
 
 		public void SetEntityFrozen(BaseEntity entity, bool collidersEnabled)
 		{
-			MeshAnimation meshAnimation = entity.a<MeshAnimation>(MeshAnimation.TypeId);
+			MeshAnimation meshAnimation = entity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
 			if (meshAnimation != null)
 			{
 				MeshAnimator animator = meshAnimation.Animator;
@@ -167,7 +167,7 @@ namespace AnimationEditor
 					animator.addCollider(null);
 				}
 			}
-			SpotReference spotReference = entity.a<SpotReference>(SpotReference.TypeId);
+			SpotReference spotReference = entity.GetComponentById<SpotReference>(SpotReference.TypeId);
 			if (spotReference != null)
 			{
 				Spot spot = spotReference.Spot;
@@ -228,13 +228,13 @@ namespace AnimationEditor
 
 		public void SetEntityHidden(BaseEntity entity, bool visible)
 		{
-			MeshAnimation meshAnimation = entity.a<MeshAnimation>(MeshAnimation.TypeId);
+			MeshAnimation meshAnimation = entity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
 			if (meshAnimation != null)
 			{
 				MeshAnimator animator = meshAnimation.Animator;
 				animator.setActive(visible);
 			}
-			SpotReference spotReference = entity.a<SpotReference>(SpotReference.TypeId);
+			SpotReference spotReference = entity.GetComponentById<SpotReference>(SpotReference.TypeId);
 			if (spotReference != null)
 			{
 				Spot spot = spotReference.Spot;
@@ -258,10 +258,10 @@ namespace AnimationEditor
 			for (int i = 0; i < LevelEditor.clipboard.Count(); i++)
 			{
 				Entity entity = LevelEditor.clipboard.Add(i);
-				ConditionalModifier modifier = entity.a<ConditionalModifier>(ConditionalModifier.app);
+				ConditionalModifier modifier = entity.GetComponentById<ConditionalModifier>(ConditionalModifier.TypeId);
 				modifier.CanApply = true;
 				modifier.apply(entity);
-				Globals.Text.a(entity);
+				Globals.Text.DestroyEntity(entity);
 			}
 			this.CloneSelection(Vector2.zero, false, false);
 			EELevelObject eelevelObject = (EELevelObject)LevelObject.getLevelObject();
@@ -269,14 +269,14 @@ namespace AnimationEditor
 			for (int j = 0; j < this.selectedEntities.Count; j++)
 			{
 				Entity entity = this.selectedEntities[j];
-				TransformController transform = entity.a<TransformController>(TransformController.TypeId);
+				TransformController transform = entity.GetComponentById<TransformController>(TransformController.TypeId);
 				if (transform != null)
 				{
 					LevelEditor.clipboard.Add(entity);
 					eelevelObject.removeEntity(entity);
 					transform.BaseObject.setActive(false);
 					LevelEditor.GetClipboardHolder().addChild(transform.BaseObject, transform.GetPosition(), false);
-					ConditionalModifier modifier = entity.a<ConditionalModifier>(ConditionalModifier.app);
+					ConditionalModifier modifier = entity.GetComponentById<ConditionalModifier>(ConditionalModifier.TypeId);
 					modifier.CanApply = false;
 				}
 			}
@@ -293,11 +293,11 @@ namespace AnimationEditor
 				Entity entity = this.CloneEntity(LevelEditor.clipboard.Add(i), default(Vector2));
 				graphHandler.levelObject.addEntity(this.currentLayer, entity);
 				this.Select(entity, false, false);
-				TransformController transform = entity.a<TransformController>(TransformController.TypeId);
+				TransformController transform = entity.GetComponentById<TransformController>(TransformController.TypeId);
 				if (transform != null)
 				{
 					transform.BaseObject.setActive(true);
-					ConditionalModifier modifier = entity.a<ConditionalModifier>(ConditionalModifier.app);
+					ConditionalModifier modifier = entity.GetComponentById<ConditionalModifier>(ConditionalModifier.TypeId);
 					modifier.CanApply = true;
 				}
 			}
@@ -317,7 +317,7 @@ namespace AnimationEditor
 			if (keyDownEvent.myKeyCode == KeyCode.Delete && selected != null && this.selectedDot != null)
 			{
 				this.RemoveDotSpot(this.selectedDot);
-				selected.a<DotRegistry>(DotRegistry.TypeId).ReplaceDot(this.selectedDot);
+				selected.GetComponentById<DotRegistry>(DotRegistry.TypeId).ReplaceDot(this.selectedDot);
 				this.ClearSelectedDot();
 				this.editorWindow.RevealAdditionalWindow();
 				this.SaveTempLevelSnapshot(true);
@@ -327,12 +327,12 @@ namespace AnimationEditor
 			{
 				if (selected != null)
 				{
-					DotRegistry registry = selected.a<DotRegistry>(DotRegistry.TypeId);
+					DotRegistry registry = selected.GetComponentById<DotRegistry>(DotRegistry.TypeId);
 					if (registry != null)
 					{
 						Dot dot = new Dot();
 						dot.myId = Globals.GetElapsedNanoseconds();
-						SerializerReference reference = selected.a<SerializerReference>(SerializerReference.TypeId);
+						SerializerReference reference = selected.GetComponentById<SerializerReference>(SerializerReference.TypeId);
 						dot.myOwner = reference.Serializer.getObjectType();
 						registry.AddDot(dot);
 						this.CreateSpotForDot(selected, dot, this);
@@ -417,30 +417,30 @@ namespace AnimationEditor
 			{
 				this.Deselect(entity, this.selectedEntities.Count == 1);
 				eelevelObject.removeEntity(entity);
-				TransformController transform = entity.a<TransformController>(TransformController.TypeId);
+				TransformController transform = entity.GetComponentById<TransformController>(TransformController.TypeId);
 				transform.BaseObject.destroy();
 				eelevelObject.updateZOrder();
-				Globals.Text.a(entity);
+				Globals.Text.DestroyEntity(entity);
 				this.SaveTempLevelSnapshot(true);
 				break;
 			}
 			case KeyCode.Home:
 			{
-				TransformController transform = entity.a<TransformController>(TransformController.TypeId);
+				TransformController transform = entity.GetComponentById<TransformController>(TransformController.TypeId);
 				transform.PositionX = -transform.PositionX;
 				this.SaveTempLevelSnapshot(true);
 				break;
 			}
 			case KeyCode.End:
 			{
-				TransformController transform = entity.a<TransformController>(TransformController.TypeId);
+				TransformController transform = entity.GetComponentById<TransformController>(TransformController.TypeId);
 				transform.PositionY = -transform.PositionY;
 				this.SaveTempLevelSnapshot(true);
 				break;
 			}
 			case KeyCode.H:
 			{
-				MeshAnimation meshAnimation = entity.a<MeshAnimation>(MeshAnimation.TypeId);
+				MeshAnimation meshAnimation = entity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
 				((MeshAnimatorImpl)meshAnimation.Animator).tiling(150f, 180f);
 				this.SaveTempLevelSnapshot(true);
 				break;
@@ -456,7 +456,7 @@ namespace AnimationEditor
 				dx *= 10f;
 				dy *= 10f;
 			}
-			TransformController transform = entity.a<TransformController>(TransformController.TypeId);
+			TransformController transform = entity.GetComponentById<TransformController>(TransformController.TypeId);
 			transform.PositionX += dx;
 			transform.PositionY += dy;
 		}
@@ -562,7 +562,7 @@ namespace AnimationEditor
 					Entity entity = this.CreateEntity(type);
 					if (vector == zero)
 					{
-						MeshAnimation meshAnimation = entity.a<MeshAnimation>(MeshAnimation.TypeId);
+						MeshAnimation meshAnimation = entity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
 						MeshAnimator animator = meshAnimation.Animator;
 						vector = animator.getHoverCollider().bounds.size;
 					}
@@ -587,7 +587,7 @@ namespace AnimationEditor
 			Vector3 position = LevelObject.getLevelObject().transform.position;
 			LevelObject.getLevelObject().transform.localScale = Vector3.one;
 			eelevelObject.addEntity(this.currentLayer, entity);
-			TransformController transform = entity.a<TransformController>(TransformController.TypeId);
+			TransformController transform = entity.GetComponentById<TransformController>(TransformController.TypeId);
 			transform.PositionX = (x - position.x) / LevelEditor.zoom;
 			transform.PositionY = (y - position.y) / LevelEditor.zoom;
 			this.SetupEntityInteraction(entity);
@@ -618,9 +618,9 @@ namespace AnimationEditor
 			else
 			{
 				entity = new MeshAnimatorSerializer(type).createEntity(null);
-				SerializerReference reference = entity.a<SerializerReference>(SerializerReference.TypeId);
+				SerializerReference reference = entity.GetComponentById<SerializerReference>(SerializerReference.TypeId);
 				reference.Serializer.isDecor = EditorConfig.GetBool("DefaultDecor", true);
-				MeshAnimation meshAnimation = entity.a<MeshAnimation>(MeshAnimation.TypeId);
+				MeshAnimation meshAnimation = entity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
 				MeshAnimator animator = meshAnimation.Animator;
 				animator.setSequence(animator.getDefaultSequence(), false);
 				animator.addCollider(null);
@@ -638,7 +638,7 @@ namespace AnimationEditor
 			IIndexedCollection<BaseEntity> levelSpots = eelevelObject.getSpots();
 			for (int i = 0; i < levelSpots.Count(); i++)
 			{
-				SpotReference spotReference = levelSpots.Add(i).a<SpotReference>(SpotReference.TypeId);
+				SpotReference spotReference = levelSpots.Add(i).GetComponentById<SpotReference>(SpotReference.TypeId);
 				spotReference.Spot.setFrame(spotReference.Spot.getType());
 			}
 		}
@@ -722,10 +722,10 @@ namespace AnimationEditor
 
 		private Entity CloneEntity(Entity entity, Vector2 offset = default(Vector2))
 		{
-			Entity clone = (Entity)entity.a<SerializerReference>(SerializerReference.TypeId).Serializer.cloneEntity();
+			Entity clone = (Entity)entity.GetComponentById<SerializerReference>(SerializerReference.TypeId).Serializer.cloneEntity();
 			SpotHelper.SetHoverColliderEnabled(clone, true);
-			TransformController transform = entity.a<TransformController>(TransformController.TypeId);
-			TransformController cloneTransform = clone.a<TransformController>(TransformController.TypeId);
+			TransformController transform = entity.GetComponentById<TransformController>(TransformController.TypeId);
+			TransformController cloneTransform = clone.GetComponentById<TransformController>(TransformController.TypeId);
 			cloneTransform.PositionX = transform.PositionX + offset.x;
 			cloneTransform.PositionY = transform.PositionY + offset.y;
 			this.SetupEntityInteraction(clone);
@@ -741,7 +741,7 @@ namespace AnimationEditor
 			{
 				for (int i = 0; i < list.Count; i++)
 				{
-					ResetCounter layer = list[i].a<ResetCounter>(ResetCounter.TypeId);
+					ResetCounter layer = list[i].GetComponentById<ResetCounter>(ResetCounter.TypeId);
 					Entity clone = this.CloneEntity(list[i], default(Vector2));
 					eelevelObject.addEntity(layer.Value, clone);
 					this.Select(clone, false, false);
@@ -786,7 +786,7 @@ namespace AnimationEditor
 		{
 			for (int i = this.selectedEntities.Count - 1; i >= 0; i--)
 			{
-				if (this.selectedEntities[i].a<ResetCounter>(ResetCounter.TypeId).Value == layer)
+				if (this.selectedEntities[i].GetComponentById<ResetCounter>(ResetCounter.TypeId).Value == layer)
 				{
 					this.Deselect(this.selectedEntities[i], false);
 				}
@@ -841,7 +841,7 @@ namespace AnimationEditor
 		{
 			if (!showHotzone || EditorConfig.GetBool("ShowHotzoneCheckbox", false))
 			{
-				MeshAnimation meshAnimation = entity.a<MeshAnimation>(MeshAnimation.TypeId);
+				MeshAnimation meshAnimation = entity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
 				if (meshAnimation != null)
 				{
 					List<SequencePart> parts = meshAnimation.Animator.getParts();
@@ -894,7 +894,7 @@ namespace AnimationEditor
 
 		private bool IsSelectable(BaseEntity entity)
 		{
-			ResetCounter layer = entity.a<ResetCounter>(ResetCounter.TypeId);
+			ResetCounter layer = entity.GetComponentById<ResetCounter>(ResetCounter.TypeId);
 			return !this.IsLayerFrozen(layer.Value) && this.IsLayerHidden(layer.Value);
 		}
 
@@ -1104,7 +1104,7 @@ namespace AnimationEditor
 			{
 				return;
 			}
-			MeshAnimation meshAnimation = handler.entity.a<MeshAnimation>(MeshAnimation.TypeId);
+			MeshAnimation meshAnimation = handler.entity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
 			float x = handler.dot.myPosition.x;
 			float y = handler.dot.myPosition.y;
 			handler.spot = BaseObject.createObject<Spot>(null, true);
@@ -1145,8 +1145,8 @@ namespace AnimationEditor
 				handler.spot.addChild(scaleHandler.animator, default(Vector3), false);
 				TransformUtils.SetPositionZ(scaleHandler.animator.transform, meshAnimation.Animator.transform.position.z + 0.001f);
 				scaleHandler.animator.removeCollider();
-				scaleHandler.transformComponent = handler.entity.a<TransformController>(TransformController.TypeId);
-				scaleHandler.sizeComponent = handler.entity.a<GroupMembership>(GroupMembership.TypeId);
+				scaleHandler.transformComponent = handler.entity.GetComponentById<TransformController>(TransformController.TypeId);
+				scaleHandler.sizeComponent = handler.entity.GetComponentById<GroupMembership>(GroupMembership.TypeId);
 				scaleHandler.isSmallSelector = handler.dot.myData == SystemStrings.str_smallSelector;
 				scaleHandler.UpdateSelectorScale();
 				scaleHandler.sizeComponent.Changed = new VoidCallback(scaleHandler.UpdateSelectorScale);
@@ -1170,7 +1170,7 @@ namespace AnimationEditor
 
 		public void AttachActionObject(BaseEntity entity, Spot spot, Str createObjectName, Str dotName)
 		{
-			MeshAnimation meshAnimation = entity.a<MeshAnimation>(MeshAnimation.TypeId);
+			MeshAnimation meshAnimation = entity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
 			string value = meshAnimation.Animator.getName().String + "#" + meshAnimation.Animator.getCurrentSequenceName(false);
 			GameObjectDescriptor gameObjectDescriptor = Globals.Descriptors.getGameObjectDescriptor(Str.create(value));
 			if (gameObjectDescriptor == null)
@@ -1191,8 +1191,8 @@ namespace AnimationEditor
 			handler.clonedEntity = createObjectAction.createNewEntity(false);
 			if (createObjectAction.getCopyFlip())
 			{
-				TransformController cloneTransform = handler.clonedEntity.a<TransformController>(TransformController.TypeId);
-				TransformController ownerTransform = entity.a<TransformController>(TransformController.TypeId);
+				TransformController cloneTransform = handler.clonedEntity.GetComponentById<TransformController>(TransformController.TypeId);
+				TransformController ownerTransform = entity.GetComponentById<TransformController>(TransformController.TypeId);
 				if (ownerTransform.GetScaleX() < 0f)
 				{
 					cloneTransform.SetScaleX(-cloneTransform.GetScaleX());
@@ -1202,10 +1202,10 @@ namespace AnimationEditor
 					cloneTransform.SetScaleY(-cloneTransform.GetScaleY());
 				}
 			}
-			MeshAnimator animator = handler.clonedEntity.a<MeshAnimation>(MeshAnimation.TypeId).Animator;
+			MeshAnimator animator = handler.clonedEntity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId).Animator;
 			spot.addChild(animator, default(Vector3), false);
 			Vector3 vector = Vector3.zero;
-			DotRegistry registry = handler.clonedEntity.a<DotRegistry>(DotRegistry.TypeId);
+			DotRegistry registry = handler.clonedEntity.GetComponentById<DotRegistry>(DotRegistry.TypeId);
 			if (registry != null)
 			{
 				Dot dot = registry.FindDotByData(SystemStrings.str_pivot);
@@ -1214,7 +1214,7 @@ namespace AnimationEditor
 					vector = dot.myPosition;
 				}
 			}
-			handler.clonedEntity.a<TransformController>(TransformController.TypeId).SetPosition(-TransformUtils.WithZ(vector, -0.01f));
+			handler.clonedEntity.GetComponentById<TransformController>(TransformController.TypeId).SetPosition(-TransformUtils.WithZ(vector, -0.01f));
 			animator.removeCollider();
 			spot.addDestroyHandler(new HookHandler(handler.OnRemoveRequested), null);
 		}
@@ -1269,7 +1269,7 @@ namespace AnimationEditor
 				if (num != -1)
 				{
 					IIndexedCollection<BaseEntity> levelSpots = eelevelObject.getSpots();
-					SpotReference spotReference = levelSpots.Add(num).a<SpotReference>(SpotReference.TypeId);
+					SpotReference spotReference = levelSpots.Add(num).GetComponentById<SpotReference>(SpotReference.TypeId);
 					spotReference.Spot.setFrame(3);
 				}
 			}
@@ -1427,7 +1427,7 @@ namespace AnimationEditor
 		{
 			if (this.selectedEntities.Count == 1)
 			{
-				if (this.selectedEntities[0].a<SpotReference>(SpotReference.TypeId) != null)
+				if (this.selectedEntities[0].GetComponentById<SpotReference>(SpotReference.TypeId) != null)
 				{
 					return;
 				}
@@ -1565,7 +1565,7 @@ namespace AnimationEditor
 			public void MoveLayerDown()
 			{
 				BaseEntity entity = CheatController.GetKeyCheats().GetSingleSelected();
-				int num = entity.a<ResetCounter>(ResetCounter.TypeId).Value;
+				int num = entity.GetComponentById<ResetCounter>(ResetCounter.TypeId).Value;
 				if (num > 0)
 				{
 					EELevelObject eelevelObject = (EELevelObject)LevelObject.getLevelObject();
@@ -1580,7 +1580,7 @@ namespace AnimationEditor
 			public void MoveLayerUp()
 			{
 				BaseEntity entity = CheatController.GetKeyCheats().GetSingleSelected();
-				int num = entity.a<ResetCounter>(ResetCounter.TypeId).Value;
+				int num = entity.GetComponentById<ResetCounter>(ResetCounter.TypeId).Value;
 				if (num < GameSettings.LayersNumber() - 1)
 				{
 					EELevelObject eelevelObject = (EELevelObject)LevelObject.getLevelObject();
@@ -1702,7 +1702,7 @@ namespace AnimationEditor
 					for (int j = 0; j < entities.Count; j++)
 					{
 						Entity entity = entities[j];
-						TransformController transform = entity.a<TransformController>(TransformController.TypeId);
+						TransformController transform = entity.GetComponentById<TransformController>(TransformController.TypeId);
 						if (selectionEvent.bounds.Contains(Globals.MainCamera().WorldToViewportPoint(transform.BaseObject.transform.position)))
 						{
 							if (flag)
@@ -1825,7 +1825,7 @@ namespace AnimationEditor
 						this.owner.Select(this.entity, false, true);
 						if (EditorConfig.GetBool("AutoSelectLayer", true))
 						{
-							this.owner.SetCurrentLayer(this.entity.a<ResetCounter>(ResetCounter.TypeId).Value, true);
+							this.owner.SetCurrentLayer(this.entity.GetComponentById<ResetCounter>(ResetCounter.TypeId).Value, true);
 						}
 					}
 				}
@@ -1882,7 +1882,7 @@ namespace AnimationEditor
 				for (int i = 0; i < this.owner.selectedEntities.Count; i++)
 				{
 					BaseEntity selected = this.owner.selectedEntities[i];
-					TransformController transform = selected.a<TransformController>(TransformController.TypeId);
+					TransformController transform = selected.GetComponentById<TransformController>(TransformController.TypeId);
 					transform.PositionX += movement.x / LevelEditor.zoom;
 					transform.PositionY += movement.y / LevelEditor.zoom;
 					this.owner.editorWindow.ShowPropertiesWindowIfOpen();
@@ -2026,7 +2026,7 @@ namespace AnimationEditor
 
 			public void OnRemoveRequested()
 			{
-				Globals.Text.a(this.clonedEntity);
+				Globals.Text.DestroyEntity(this.clonedEntity);
 			}
 		}
 

@@ -22,6 +22,7 @@ namespace AppGlobals
     {
         Ok = 0,
         Error = 1,
+        None = 2,
     }
 
     public enum ModeKind
@@ -37,6 +38,9 @@ namespace AppGlobals
         Objects = 2,
         Effects = 3,
         Overlay = 4,
+        Blob = 5,
+        DateTime = 6,
+        String = 7,
     }
 
     public enum PhaseKind
@@ -111,6 +115,15 @@ namespace AppGlobals
         string Description { get; }
         void Validate();
         int Version { get; }
+        IFieldHandler GetKeyHandler();
+        IndexKey GetFirstKey();
+        IndexKey GetSecondKey();
+        IndexKey Lookup(IndexKey key);
+        void GetAll(IntArrayList rowIds);
+        void GetRange(IntArrayList rowIds, IndexKey from, IndexKey to);
+        void GetMatches(IntArrayList rowIds, IndexKey key, IComparer comparer);
+        void AddRow(HashMap<string, object> values, int rowId);
+        void RemoveRow(HashMap<string, object> values, int rowId);
     }
 
     //=========================================

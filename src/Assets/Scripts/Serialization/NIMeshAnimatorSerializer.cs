@@ -15,9 +15,9 @@ namespace ni.serialization
 	using ni.game.logic;
 	using ni.utils;
 	using ni.utils.math;
-	using ni.utils.renderer;
 	using ni.utils.str;
 	using UnityEngine;
+	using Entity = Events.Entity;
 
 	public class MeshAnimatorSerializer : CommonSerializer
 	{
@@ -76,7 +76,7 @@ namespace ni.serialization
 		{
 			base.unSerialize(serializer);
 
-			MeshAnimation animatorComponent = myEntity.get<MeshAnimation>(MeshAnimation.TypeId);
+			MeshAnimation animatorComponent = myEntity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
 
 			Str name = serializer.getStr("name");
 
@@ -104,7 +104,7 @@ namespace ni.serialization
 
 			float serializedAlpha = NumericConversions.CentsToFloat(serializer.getInt("alpha", 100));
 
-			RendererHolderBase rendererHolder = myMeshAnimator.RendererHolder;
+			RendererHolder rendererHolder = myMeshAnimator.RendererHolder;
 
 			rendererHolder.setHSBA(new Vector4(serializedHue, serializedSaturation, serializedLightness, serializedAlpha));
 
@@ -118,14 +118,14 @@ namespace ni.serialization
 
 			rendererHolder.setRGBT(new Vector4(serializedRedTint, serializedGreenTint, serializedBlueTint, serializedAlphaTint));
 
-			NameBinding nameComponent = myEntity.get<NameBinding>(NameBinding.TypeId);
+			NameBinding nameComponent = myEntity.GetComponentById<NameBinding>(NameBinding.TypeId);
 
 			nameComponent.SetEntityName(myEntity, serializer.getStr("nameComponentData"));
 			nameComponent.PendingName = serializer.getStr("name.locale");
 
 			setObjectSelectorScale();
 
-			GroupMembership labelComponent = myEntity.get<GroupMembership>(GroupMembership.TypeId);
+			GroupMembership labelComponent = myEntity.GetComponentById<GroupMembership>(GroupMembership.TypeId);
 
 			Str[] labels = serializer.getStr("labelComponentData").split(';');
 
@@ -139,11 +139,11 @@ namespace ni.serialization
 				labelComponent.AddToGroup(myEntity, label);
 			}
 
-			ResetCounter layerComponent = myEntity.get<ResetCounter>(ResetCounter.TypeId);
+			ResetCounter layerComponent = myEntity.GetComponentById<ResetCounter>(ResetCounter.TypeId);
 
 			layerComponent.Value = serializer.getInt("layerNumber", 0);
 
-			TransformController rotationAndTranslationComponent = myEntity.get<TransformController>(TransformController.TypeId);
+			TransformController rotationAndTranslationComponent = myEntity.GetComponentById<TransformController>(TransformController.TypeId);
 
 			rotationAndTranslationComponent.PositionX = serializer.getFloat("x", 0);
 			rotationAndTranslationComponent.PositionY = serializer.getFloat("y", 0);
@@ -205,11 +205,11 @@ namespace ni.serialization
 
 		void setObjectSelectorScale()
         {
-			SerializerReference selectorReference = myEntity.get<SerializerReference>(SerializerReference.TypeId);
+			SerializerReference selectorReference = myEntity.GetComponentById<SerializerReference>(SerializerReference.TypeId);
 
 			Str objectType = selectorReference.Serializer.getObjectType();
 
-			GroupMembership labelComponent = myEntity.get<GroupMembership>(GroupMembership.TypeId);
+			GroupMembership labelComponent = myEntity.GetComponentById<GroupMembership>(GroupMembership.TypeId);
 
 			ObjectSelectorRegistryItem registeredObject = ObjectSelector.getObjectSelectorRegistryItem(objectType);
 
@@ -222,13 +222,13 @@ namespace ni.serialization
 		{
 			base.serialize(serializer);
 
-			ResetCounter layerComponent = myEntity.get<ResetCounter>(ResetCounter.TypeId);
+			ResetCounter layerComponent = myEntity.GetComponentById<ResetCounter>(ResetCounter.TypeId);
 
-			MeshAnimation animatorComponent = myEntity.get<MeshAnimation>(MeshAnimation.TypeId);
+			MeshAnimation animatorComponent = myEntity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
 
-			TransformController translationScaleAndRotationComponent = myEntity.get<TransformController>(TransformController.TypeId);
+			TransformController translationScaleAndRotationComponent = myEntity.GetComponentById<TransformController>(TransformController.TypeId);
 
-			NameBinding nameComponent = myEntity.get<NameBinding>(NameBinding.TypeId);
+			NameBinding nameComponent = myEntity.GetComponentById<NameBinding>(NameBinding.TypeId);
 
 			MeshAnimator meshAnimator = animatorComponent.Animator;
 
@@ -248,7 +248,7 @@ namespace ni.serialization
 				serializer.add("name.locale", nameComponent.PendingName.String);
 			}
 
-			GroupMembership labelComponent = myEntity.get<GroupMembership>(GroupMembership.TypeId);
+			GroupMembership labelComponent = myEntity.GetComponentById<GroupMembership>(GroupMembership.TypeId);
 
 			string labels = string.Empty;
 
@@ -428,36 +428,36 @@ namespace ni.serialization
 
 			base.createEntity(myMeshAnimator.getEntity());
 
-			TransformController translationScaleAndRotationComponent = myEntity.get<TransformController>(TransformController.TypeId);
+			TransformController translationScaleAndRotationComponent = myEntity.GetComponentById<TransformController>(TransformController.TypeId);
 
 			translationScaleAndRotationComponent.BaseObject = myMeshAnimator;
 
 			translationScaleAndRotationComponent.Enabled = true;
 
-			NameBinding nameComponent = myEntity.get<NameBinding>(NameBinding.TypeId);
+			NameBinding nameComponent = myEntity.GetComponentById<NameBinding>(NameBinding.TypeId);
 
 			nameComponent.DefaultName = myMeshAnimatorObjectName;
 			nameComponent.PendingName = myMeshAnimatorObjectNameLocale;
 
-			ResetCounter layerComponent = myEntity.get<ResetCounter>(ResetCounter.TypeId);
+			ResetCounter layerComponent = myEntity.GetComponentById<ResetCounter>(ResetCounter.TypeId);
 
 			layerComponent.Value = myLayerNumber;
 
-			DotRegistry dotRegistry = myEntity.get<DotRegistry>(Globals.Text.GetTypeId<DotRegistry>());
+			DotRegistry dotRegistry = myEntity.GetComponentById<DotRegistry>(Globals.Text.GetTypeId<DotRegistry>());
 
 			dotRegistry.Reset();
 
 			addGlobalDots();
 
-			FlagData flagData = myEntity.get<FlagData>(FlagData.TypeId);
+			FlagData flagData = myEntity.GetComponentById<FlagData>(FlagData.TypeId);
 
 			flagData.Flag = true;
 
-			MeshAnimation animatorComponent = myEntity.get<MeshAnimation>(Globals.Text.GetTypeId<MeshAnimation>());
+			MeshAnimation animatorComponent = myEntity.GetComponentById<MeshAnimation>(Globals.Text.GetTypeId<MeshAnimation>());
 
 			animatorComponent.Animator = myMeshAnimator;
 
-			RendererReference rendererHolderComponent = myEntity.get<RendererReference>(RendererReference.TypeId);
+			RendererReference rendererHolderComponent = myEntity.GetComponentById<RendererReference>(RendererReference.TypeId);
 
 			rendererHolderComponent.Renderer = animatorComponent.Animator.RendererHolder;
 			
@@ -528,7 +528,7 @@ namespace ni.serialization
 
 		override public void setClickDelegate(VoidCallback clickDelegate)
 		{
-			MeshAnimation animatorComponent = myEntity.get<MeshAnimation>(MeshAnimation.TypeId);
+			MeshAnimation animatorComponent = myEntity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
 			
 			MeshAnimator meshAnimator = animatorComponent.Animator;
 
@@ -537,9 +537,9 @@ namespace ni.serialization
 		
 		override public string getInfo()
 		{
-			ResetCounter layerComponent = myEntity.get<ResetCounter>(ResetCounter.TypeId);
+			ResetCounter layerComponent = myEntity.GetComponentById<ResetCounter>(ResetCounter.TypeId);
 			
-			MeshAnimation animatorComponent = myEntity.get<MeshAnimation>(MeshAnimation.TypeId);
+			MeshAnimation animatorComponent = myEntity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
 
 			MeshAnimator meshAnimator = animatorComponent.Animator;
 
@@ -547,7 +547,7 @@ namespace ni.serialization
 			res += "layer: " + layerComponent.Value + "\r\n";
 			res += "sequence: " + meshAnimator.getCurrentSequenceName(false).replace("\n", string.Empty).replace("\r", string.Empty) + "\r\n";
 
-			NameBinding nameComponent = myEntity.get<NameBinding>(NameBinding.TypeId);
+			NameBinding nameComponent = myEntity.GetComponentById<NameBinding>(NameBinding.TypeId);
 
 			if (!Str.isNullOrEmpty(nameComponent.BoundName))
 			{

@@ -37,18 +37,18 @@ namespace hermes.ui
             myPlayedTime.Text.setText(string.Empty, string.Empty);
             myBestTime.Text.setText(string.Empty, string.Empty);
 
-            string timeStr = Globals.Platform.getText(LEVEL_NOT_AVAILABLE);
+            string timeStr = Globals.Platform.LocalizeKey(LEVEL_NOT_AVAILABLE);
             if (levelNumber <= LogicHelper.getFirstNotPassedLevel() ||
                 (GameSettings.DebugMode() && GameSettings.CheatMode()))
             {
-                int timesPlayed = Globals.Tracker.getValueInt(profileId + "_PLAY_TIMES_LEVEL_" + levelNumber);
-                timeStr = string.Format(Globals.Platform.getText(LEVEL_PLAYED_TIMES), StringUtils.formatInt(timesPlayed));
+                int timesPlayed = Globals.Tracker.GetInt(profileId + "_PLAY_TIMES_LEVEL_" + levelNumber);
+                timeStr = string.Format(Globals.Platform.LocalizeKey(LEVEL_PLAYED_TIMES), StringUtils.formatInt(timesPlayed));
                 myPlayedTime.Text.setText(timeStr, string.Empty);
 
                 if (Globals.IsCurrentModeFlagged())
                 {
-                    string bestTimeStr = string.Format(Globals.Platform.getText(best_time_with_value),
-                        StringUtils.millisecondsToTimeString(Globals.Tracker.getValueInt(profileId + "_BEST_TIME_LEVEL_" + levelNumber)));
+                    string bestTimeStr = string.Format(Globals.Platform.LocalizeKey(best_time_with_value),
+                        StringUtils.millisecondsToTimeString(Globals.Tracker.GetInt(profileId + "_BEST_TIME_LEVEL_" + levelNumber)));
                     myBestTime.Text.setText(bestTimeStr, string.Empty);
                 }
             }

@@ -15,7 +15,7 @@ namespace App.Caching
 
 		public void apply()
 		{
-            this.button.setSprites("Textures/ui/buttons/" + this.button.Skin.Name);
+            this.button.setSprites("Textures/ui/buttons/" + this.button.Skin.Value);
 		}
 	}
 }

@@ -244,7 +244,7 @@ namespace App.Caching
 
 		internal void Build(ICommandContext context)
 		{
-			Table createdTable = (Table)context.CreateTable(GetName(), this);
+			Table createdTable = (Table)context.OpenTable(GetName(), this);
 			table = createdTable;
 			foreach (ColumnDefinition column in columns.Values)
 			{
@@ -255,7 +255,7 @@ namespace App.Caching
 					IViewModel index = new FileIndex(createdTable, column.GetName(), field.CreateHandler(), field.CreateSerializer(), null, null);
 					try
 					{
-						index.Load();
+						index.Open();
 					}
 					catch (IndexCorruptedException)
 					{
@@ -284,13 +284,13 @@ namespace App.Caching
 				SerialField firstField = createdTable.GetColumn(key);
 				string secondName = (string)pairs[key];
 				SerialField secondField = createdTable.GetColumn(secondName);
-				KeyHandler firstHandler = firstField.CreateHandler();
-				KeyHandler secondHandler = secondField.CreateHandler();
+				IFieldHandler firstHandler = firstField.CreateHandler();
+				IFieldHandler secondHandler = secondField.CreateHandler();
 				string indexName = key + "#" + secondName;
 				IViewModel pairIndex = new FileIndex(createdTable, indexName, new PairKeyHandler(firstHandler, secondHandler), new CompositeKey(), firstField.CreateSerializer(), secondField.CreateSerializer());
 				try
 				{
-					pairIndex.Load();
+					pairIndex.Open();
 				}
 				catch (IndexCorruptedException)
 				{

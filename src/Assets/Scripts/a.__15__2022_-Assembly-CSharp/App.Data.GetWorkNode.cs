@@ -17,14 +17,14 @@ namespace App.Data
 
 		public override NodeResult doJob(global::Events.Entity blackboards, ni.ai.b3.Blackboard bb, NodeResult result = NodeResult.Running)
 		{
-			global::Events.WorkQueueFeature workQueue = blackboards.GetFeature<global::Events.WorkQueueFeature>(global::Events.WorkQueueFeature.TypeId);
+			global::Events.WorkQueueFeature workQueue = blackboards.GetComponentById<global::Events.WorkQueueFeature>(global::Events.WorkQueueFeature.TypeId);
 
 			if (workQueue.AddEntityEvent != null && !workQueue.IsQueued && workQueue.AddEntityEvent.myQueueForWorkAction.myResult == "bag")
 			{
 				return NodeResult.Failure;
 			}
 
-			FeatureCallbackRegistry registry = blackboards.GetFeature<FeatureCallbackRegistry>(FeatureCallbackRegistry.TypeId);
+			FeatureCallbackRegistry registry = blackboards.GetComponentById<FeatureCallbackRegistry>(FeatureCallbackRegistry.TypeId);
 			Str role = registry.descriptor.getRole();
 
 			float cooldownValue = 0.25f;

@@ -11,7 +11,7 @@ namespace App.Data
 
         public override NodeResult doJob(global::Events.Entity blackboards, Blackboard bb, NodeResult result = NodeResult.Running)
         {
-            PathFollower follower = blackboards.GetFeature<PathFollower>(PathFollower.TypeId);
+            PathFollower follower = blackboards.GetComponentById<PathFollower>(PathFollower.TypeId);
             if (!follower.IsFollowing)
             {
                 return NodeResult.Success;
@@ -29,7 +29,7 @@ namespace App.Data
 
         public override NodeResult doJob(global::Events.Entity blackboards, Blackboard bb, NodeResult result = NodeResult.Running)
         {
-            FeatureCallbackRegistry registry = blackboards.GetFeature<FeatureCallbackRegistry>(FeatureCallbackRegistry.TypeId);
+            FeatureCallbackRegistry registry = blackboards.GetComponentById<FeatureCallbackRegistry>(FeatureCallbackRegistry.TypeId);
 
             if (ni.game.logic.workqueue.UnitWorkQueue.isThereWork(registry.descriptor.getRole()))
             {
@@ -48,7 +48,7 @@ namespace App.Data
 
         public override NodeResult doJob(global::Events.Entity blackboards, Blackboard bb, NodeResult result = NodeResult.Running)
         {
-            global::Events.WorkQueueFeature workQueue = blackboards.GetFeature<global::Events.WorkQueueFeature>(global::Events.WorkQueueFeature.TypeId);
+            global::Events.WorkQueueFeature workQueue = blackboards.GetComponentById<global::Events.WorkQueueFeature>(global::Events.WorkQueueFeature.TypeId);
 
             if (workQueue.IsQueued)
             {
@@ -70,7 +70,7 @@ namespace App.Data
 
         public override NodeResult doJob(global::Events.Entity blackboards, Blackboard bb, NodeResult result = NodeResult.Running)
         {
-            global::Events.WorkQueueFeature workQueue = blackboards.GetFeature<global::Events.WorkQueueFeature>(global::Events.WorkQueueFeature.TypeId);
+            global::Events.WorkQueueFeature workQueue = blackboards.GetComponentById<global::Events.WorkQueueFeature>(global::Events.WorkQueueFeature.TypeId);
 
             if (workQueue.AddEntityEvent != null && workQueue.AddEntityEvent.myQueueForWorkAction.myResult == expectedResult)
             {
@@ -105,7 +105,7 @@ namespace App.Data
 
         public override NodeResult doJob(global::Events.Entity blackboards, Blackboard bb, NodeResult result = NodeResult.Running)
         {
-            global::Events.WorkQueueFeature workQueue = blackboards.GetFeature<global::Events.WorkQueueFeature>(global::Events.WorkQueueFeature.TypeId);
+            global::Events.WorkQueueFeature workQueue = blackboards.GetComponentById<global::Events.WorkQueueFeature>(global::Events.WorkQueueFeature.TypeId);
 
             ni.game.units.UnitsManager.sendCharacterToBase(blackboards, workQueue.Worker.myWorkerBaseEntity, ni.utils.str.Str.create(workQueue.Worker.myDot));
 
@@ -125,7 +125,7 @@ namespace App.Data
 
         public override NodeResult doJob(global::Events.Entity blackboards, Blackboard bb, NodeResult result = NodeResult.Running)
         {
-            PathFollower follower = blackboards.GetFeature<PathFollower>(PathFollower.TypeId);
+            PathFollower follower = blackboards.GetComponentById<PathFollower>(PathFollower.TypeId);
             follower.IsFollowing = this.follow;
             return NodeResult.Success;
         }

@@ -71,12 +71,12 @@ namespace App.Data
 			return (double)GetValue(name);
 		}
 
-		Stream IStateStore.GetStream(string name)
+		Stream IStateStore.GetBlob(string name)
 		{
 			return (Stream)GetValue(name);
 		}
 
-		DateTime IStateStore.GetDateTime(string name)
+		DateTime IStateStore.GetDate(string name)
 		{
 			return (DateTime)GetValue(name);
 		}

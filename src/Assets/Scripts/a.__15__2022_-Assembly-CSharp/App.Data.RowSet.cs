@@ -24,7 +24,7 @@ namespace App.Data
 
 		private int count;
 
-		private RowIdList rowIds;
+		private IntArrayList rowIds;
 
 		private ModeKind order;
 
@@ -38,7 +38,7 @@ namespace App.Data
 
 		private SortState sortState;
 
-		public RowSet(Table table, RowIdList rowIds)
+		public RowSet(Table table, IntArrayList rowIds)
 		{
 			position = -1;
 			sortState = new SortState(fromKey, toKey);
@@ -52,9 +52,9 @@ namespace App.Data
 		{
 			position = -1;
 			Initialize(table, columnName, order);
-			rowIds = new RowIdList();
+			rowIds = new IntArrayList();
 			index.GetAll(rowIds);
-			if (order == ModeKind.Descending)
+			if (order == ModeKind.Inverted)
 			{
 				rowIds.Reverse();
 			}
@@ -69,9 +69,9 @@ namespace App.Data
 			toKey = index.GetKeyHandler().CreateKey();
 			fromKey.SetValue(from);
 			toKey.SetValue(to);
-			rowIds = new RowIdList();
+			rowIds = new IntArrayList();
 			index.GetRange(rowIds, fromKey, toKey);
-			if (order == ModeKind.Descending)
+			if (order == ModeKind.Inverted)
 			{
 				rowIds.Reverse();
 			}
@@ -93,7 +93,7 @@ namespace App.Data
 				sortState.SetFirst(fromKey);
 				sortState.SetSecond(toKey);
 				compositeKey.SetValue(sortState);
-				rowIds = new RowIdList();
+				rowIds = new IntArrayList();
 				index.GetMatches(rowIds, compositeKey, null);
 				count = rowIds.Count;
 			}
@@ -108,19 +108,19 @@ namespace App.Data
 				IndexKey found = index.Lookup(fromKey);
 				if (found != null)
 				{
-					rowIds = new RowIdList(found.GetIds());
+					rowIds = new IntArrayList(found.GetIds());
 					count = rowIds.Count;
 				}
 				else
 				{
-					rowIds = new RowIdList(0);
+					rowIds = new IntArrayList(0);
 					count = 0;
 				}
 			}
 		}
 
 		[SpecialName]
-		internal RowIdList GetRowIds()
+		internal IntArrayList GetRowIds()
 		{
 			return rowIds;
 		}
@@ -175,6 +175,14 @@ namespace App.Data
 		public IStateStore GetItem(int itemIndex)
 		{
 			return table.GetRecord(rowIds.GetAt(itemIndex));
+		}
+
+		IStateStore IItemCollection.this[int itemIndex]
+		{
+			get
+			{
+				return GetItem(itemIndex);
+			}
 		}
 
 		void IEnumerator.Reset()

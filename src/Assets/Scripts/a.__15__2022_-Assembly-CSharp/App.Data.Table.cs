@@ -37,7 +37,7 @@ namespace App.Data
 
 		private LruCache recordCache;
 
-		private RowIdList emptyRowIds = new RowIdList();
+		private IntArrayList emptyRowIds = new IntArrayList();
 
 		private HashMap<string, object> openStreams = new HashMap<string, object>();
 
@@ -54,7 +54,7 @@ namespace App.Data
 			this.database = database;
 			this.schema = schema;
 			recordCache = new LruCache(database.GetCacheSize());
-			string path = PageCacheFiles.GetTablePath(this.database.GetPath(), this.database.GetName(), GetName());
+			string path = PageCacheFiles.GetTablePath(this.database.Path, this.database.Name, GetName());
 			BufferedStream stream;
 			PageCacheFiles.OpenBuffered(path, FileMode.OpenOrCreate, out fileStream, out stream);
 			reader = new BinaryReader(stream);
@@ -72,7 +72,7 @@ namespace App.Data
 		[SpecialName]
 		public int GetVersion()
 		{
-			return database.GetVersion();
+			return database.Version;
 		}
 
 		[SpecialName]
@@ -180,7 +180,7 @@ namespace App.Data
 		public void RegisterIndex(string name, IViewModel index)
 		{
 			pairIndexes.Put(name, index);
-			namedIndexes.Put(index.GetName(), index);
+			namedIndexes.Put(index.Name, index);
 			OnIndexesChanged();
 		}
 
@@ -266,10 +266,10 @@ namespace App.Data
 			IStateStore result = null;
 			try
 			{
-				rows = Select(name, value, ModeKind.Ascending, PhaseKind.Equal);
+				rows = Select(name, value, ModeKind.Normal, PhaseKind.Equal);
 				if (((ICollection)rows).Count > 0)
 				{
-					result = rows.GetItem(0);
+					result = rows[0];
 				}
 			}
 			finally
@@ -303,7 +303,7 @@ namespace App.Data
 				{
 					searchIds.Sort();
 				}
-				RowIdList matches = new RowIdList();
+				IntArrayList matches = new IntArrayList();
 				foreach (int rowId in forCycle.GetRowIds())
 				{
 					if (searchIds.BinarySearch(rowId) >= 0)
@@ -327,7 +327,7 @@ namespace App.Data
 			{
 				if (firstValue.Equals(secondValue))
 				{
-					return new RowSet(this, firstColumn, firstValue, ModeKind.Ascending, PhaseKind.Equal);
+					return new RowSet(this, firstColumn, firstValue, ModeKind.Normal, PhaseKind.Equal);
 				}
 				return new RowSet(this, emptyRowIds);
 			}
@@ -342,7 +342,7 @@ namespace App.Data
 				IndexKey result = index.Lookup(searchKey);
 				if (result != null)
 				{
-					RowIdList rowIds = new RowIdList(result.GetIds());
+					IntArrayList rowIds = new IntArrayList(result.GetIds());
 					return new RowSet(this, rowIds);
 				}
 				return new RowSet(this, emptyRowIds);
@@ -350,7 +350,7 @@ namespace App.Data
 			RowSet first = null;
 			try
 			{
-				first = new RowSet(this, firstColumn, firstValue, ModeKind.Ascending, PhaseKind.Equal);
+				first = new RowSet(this, firstColumn, firstValue, ModeKind.Normal, PhaseKind.Equal);
 				int firstCount = first.Count;
 				if (firstCount == 0)
 				{
@@ -358,7 +358,7 @@ namespace App.Data
 					first = null;
 					return new RowSet(this, emptyRowIds);
 				}
-				RowSet second = new RowSet(this, secondColumn, secondValue, ModeKind.Ascending, PhaseKind.Equal);
+				RowSet second = new RowSet(this, secondColumn, secondValue, ModeKind.Normal, PhaseKind.Equal);
 				int secondCount = second.Count;
 				if (secondCount == 0)
 				{
@@ -387,7 +387,7 @@ namespace App.Data
 		public IItemCollection SelectByIds(ArrayList ids)
 		{
 			Monitor.Enter(this);
-			RowIdList rowIds = new RowIdList(ids);
+			IntArrayList rowIds = new IntArrayList(ids);
 			return new RowSet(this, rowIds);
 		}
 
@@ -414,7 +414,7 @@ namespace App.Data
 			object found = pairIndexes.GetValue(firstColumn + "#" + secondColumn);
 			if (found != null)
 			{
-				RowIdList rowIds = new RowIdList();
+				IntArrayList rowIds = new IntArrayList();
 				IViewModel index = (IViewModel)found;
 				SortState lower = new SortState();
 				lower.First = index.GetFirstKey().With(firstValue);
@@ -428,12 +428,12 @@ namespace App.Data
 			RowSet first = null;
 			try
 			{
-				first = new RowSet(this, firstColumn, firstValue, ModeKind.Ascending, PhaseKind.Equal);
+				first = new RowSet(this, firstColumn, firstValue, ModeKind.Normal, PhaseKind.Equal);
 				if (first.Count == 0)
 				{
 					return first;
 				}
-				RowSet second = new RowSet(this, secondColumn, from, to, ModeKind.Ascending);
+				RowSet second = new RowSet(this, secondColumn, from, to, ModeKind.Normal);
 				if (second.Count == 0)
 				{
 					first.Dispose();

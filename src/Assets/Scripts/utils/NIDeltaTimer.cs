@@ -5,7 +5,7 @@ namespace EditorFactories
 	using ni.events;
 	using UnityEngine;
 
-	public class GameTime
+	public partial class GameTime
 	{
 		public GameTime()
 		{

@@ -49,7 +49,7 @@ namespace EditorFactories
 
 				textureNames[i] = textureName;
 
-				textures[i] = Globals.Scene.GetResource<Texture2D>(ni.utils.str.Str.create(folder + "/" + textureName)).Get();
+				textures[i] = Globals.Scene.TryGetAsset<Texture2D>(ni.utils.str.Str.create(folder + "/" + textureName)).Asset();
 			}
 
 			JsonSerializer serializer = new JsonSerializer();

@@ -2,10 +2,9 @@ using App.Collections;
 using App.Math;
 using AppGlobals;
 using ni;
-using ni.animation.matrix;
+using ni.utils.material;
 using ni.game.based.text;
 using ni.game.based.ui;
-using ni.localization;
 using ni.serialization;
 using UnityEngine;
 
@@ -103,7 +102,7 @@ namespace ni.game.based.ui {
 
                 var newX = begin + (end - begin) * myPercent;
                 btnControl.transform.localPosition = new Vector3(newX, localPosition.y, localPosition.z);
-                btnControl.TransformDataComponent.positionX = newX;
+                btnControl.TransformDataComponent.PositionX = newX;
                 if (myChangeScrollDelegate != null) {
                     myChangeScrollDelegate.Invoke();
                 }
@@ -115,7 +114,7 @@ namespace ni.game.based.ui {
 
                 var newY = end + (begin - end) * myPercent;
                 btnControl.transform.localPosition = new Vector3(localPosition.x, newY, localPosition.z);
-                btnControl.TransformDataComponent.positionY = newY;
+                btnControl.TransformDataComponent.PositionY = newY;
                 if (myChangeScrollDelegate != null) {
                     myChangeScrollDelegate.Invoke();
                 }
@@ -154,7 +153,7 @@ namespace ni.game.based.ui {
                 if (newX != localPosition.x) {
                     myPercent = (newX - begin) / (end - begin);
                     ctrl.transform.position = new Vector3(newX, localPosition.y, localPosition.z);
-                    ctrl.TransformDataComponent.positionX = newX;
+                    ctrl.TransformDataComponent.PositionX = newX;
                     if (myChangeScrollDelegate != null) {
                         myChangeScrollDelegate.Invoke();
                     }
@@ -176,7 +175,7 @@ namespace ni.game.based.ui {
                 if (newY != localPosition.y) {
                     myPercent = (newY - end) / (begin - end);
                     ctrl.transform.position = new Vector3(localPosition.x, newY, localPosition.z);
-                    ctrl.TransformDataComponent.positionY = newY;
+                    ctrl.TransformDataComponent.PositionY = newY;
                     if (myChangeScrollDelegate != null) {
                         myChangeScrollDelegate.Invoke();
                     }

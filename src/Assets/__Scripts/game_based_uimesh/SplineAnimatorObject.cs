@@ -39,10 +39,10 @@ namespace ni.game.based.uimesh {
             mySplineAnimator.recalculateBounds();
 
             var entity = mySplineAnimator.getEntity();
-            var meshAnimation = entity.AddAndGetComponent<MeshAnimation>(Globals.Text.createComponent<MeshAnimation>());
+            var meshAnimation = entity.AddAndGetComponent<MeshAnimation>(Globals.Text.CreateComponent<MeshAnimation>());
             meshAnimation.Animator = mySplineAnimator;
 
-            var rendererHolder = entity.AddAndGetComponent<RendererReference>(RendererReference.TypeId);
+            var rendererHolder = entity.GetComponentById<RendererReference>(RendererReference.TypeId);
             rendererHolder.Renderer = mySplineAnimator.RendererHolder;
         }
 

@@ -127,7 +127,7 @@ namespace hermes.ui
             myDescriptorHolder.applyAlignment();
             layout();
             UnityEngine.Vector3 lastEntityPosition = getLastEntityPosition();
-            MeshAnimation meshAnimation = myLastEntity.get<MeshAnimation>(MeshAnimation.TypeId);
+            MeshAnimation meshAnimation = myLastEntity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
             if (meshAnimation != null)
             {
                 float vComp_extents = meshAnimation.Animator.recalculateBounds().extents.y;
@@ -144,7 +144,7 @@ namespace hermes.ui
 
                 transform.position = new Vector3(clampX(lastEntityPosition.x - getAlignmentHolder().getWidthCalcVar().asFloat() / 2.0f), clampY(entityAndLevelInfoPopupSpace), transform.position.z);
 
-                TransformDataComponent.setLocalPosition(transform.localPosition);
+                TransformDataComponent.SetPosition(transform.localPosition);
             }
         }
 
@@ -153,7 +153,7 @@ namespace hermes.ui
         private void updateInformation()
         {
             int usingLineIndex = 0;
-            FeatureCallbackRegistry featureRegistry = myLastEntity.get<FeatureCallbackRegistry>(FeatureCallbackRegistry.TypeId);
+            FeatureCallbackRegistry featureRegistry = myLastEntity.GetComponentById<FeatureCallbackRegistry>(FeatureCallbackRegistry.TypeId);
 
             if (featureRegistry != null)
             {
@@ -247,10 +247,10 @@ namespace hermes.ui
                         }
                     }
 
-                    WorkBlackboard blackboard = myLastEntity.get<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
-                    if (blackboard != null && blackboard.values.getValue(SystemStrings.str_descriptionText) != null)
+                    WorkBlackboard blackboard = myLastEntity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
+                    if (blackboard != null && blackboard.values.GetValue(SystemStrings.str_descriptionText) != null)
                     {
-                        myDescription = ((Str) blackboard.values.getValue(SystemStrings.str_descriptionText)).String;
+                        myDescription = ((Str) blackboard.values.GetValue(SystemStrings.str_descriptionText)).String;
                     }
                     else
                     {
@@ -427,7 +427,7 @@ namespace hermes.ui
             FormattedLine line2 = getLine(lineIndex);
             line2.addIcon(calcVarBase);
 
-            string timeWordLocalized = Globals.Platform.tryGetLocaleText(str_timeWordLocale);
+            string timeWordLocalized = Globals.Platform.LocalizeKey(str_timeWordLocale);
 
             string containerText;
             if (autoProductionTime > 0 && itemProductionTime > 0)
@@ -684,7 +684,7 @@ namespace hermes.ui
             {
                 if (myListenEvents && evt.entity != null)
                 {
-                    NameBinding component = evt.entity.get<NameBinding>(NameBinding.TypeId);
+                    NameBinding component = evt.entity.GetComponentById<NameBinding>(NameBinding.TypeId);
                     bool showLevelInfoPopup = component != null && component.DefaultName != strSpot;
                     showLevelInfoPopup &= !UnitWorkQueue.isEntityMarked( evt.entity );
                     showLevelInfoPopup &= !EntityUtils.isUnderConstruction( evt.entity );
@@ -699,7 +699,7 @@ namespace hermes.ui
 
             listenEvents<CheckMarkEvent>(delegate(CheckMarkEvent evt)
             {
-                if (myListenEvents && myLastEntity == evt.targetEntity.getEntity())
+                if (myListenEvents && myLastEntity == evt.targetEntity.GetTail())
                 {
                     hidePopup(true);
                 }
@@ -707,7 +707,7 @@ namespace hermes.ui
 
             listenEvents<EntityHoverLeaveEvent>(delegate(EntityHoverLeaveEvent evt)
             {
-                if (myListenEvents && evt.entity != null && myLastEntity == evt.entity.getEntity())
+                if (myListenEvents && evt.entity != null && myLastEntity == evt.entity.GetTail())
                 {
                     hidePopup(false);
                 }
@@ -715,7 +715,7 @@ namespace hermes.ui
 
             listenEvents<EntityUnbindActionEvent>(delegate(EntityUnbindActionEvent evt)
             {
-                if (myListenEvents && myLastEntity == evt.myEntity.getEntity())
+                if (myListenEvents && myLastEntity == evt.myEntity.GetTail())
                 {
                     hidePopup(true);
                 }
@@ -723,7 +723,7 @@ namespace hermes.ui
 
             listenEvents<EntityLinkedEvent>(delegate(EntityLinkedEvent evt)
             {
-                if (myListenEvents && myLastEntity == evt.entity.getEntity())
+                if (myListenEvents && myLastEntity == evt.myEntity.GetTail())
                 {
                     hidePopup(true);
                 }
@@ -731,13 +731,13 @@ namespace hermes.ui
 
             listenEvents<EntityShowHideEvent>(delegate(EntityShowHideEvent evt)
             {
-                if (myListenEvents && myLastEntity == evt.myEntity.getEntity())
+                if (myListenEvents && myLastEntity == evt.myEntity.GetTail())
                 {
                     hidePopup(true);
                 }
             }, false);
 
-            listenEvents<PauseChangedEvent>(delegate(PauseChangedEvent evt)
+            listenEvents<Events.PauseChangedEvent>(delegate(Events.PauseChangedEvent evt)
             {
                 enablePopup(!evt.Paused);
                 if (evt.Paused)
@@ -750,7 +750,7 @@ namespace hermes.ui
             {
                 if (!UnitWorkQueue.isEntityMarked(evt.myEntity))
                 {
-                    if (myListenEvents && myLastEntity == evt.myEntity.getEntity())
+                    if (myListenEvents && myLastEntity == evt.myEntity.GetTail())
                     {
                         setPopupType();
                     }
@@ -787,11 +787,11 @@ namespace hermes.ui
             
             if (myFunctionJobTryUpdate != null)
             {
-                Globals.PrimaryTicker.killJob(myFunctionJobTryUpdate);
+                Globals.PrimaryTicker.AddJob(myFunctionJobTryUpdate);
                 myFunctionJobTryUpdate = null;
             }
 
-            myFunctionJobTryUpdate = Globals.PrimaryTicker.addJob(100, delegate()
+            myFunctionJobTryUpdate = Globals.PrimaryTicker.CreateJob(100, delegate()
             {
 
 
@@ -808,7 +808,7 @@ namespace hermes.ui
                 
 
 
-                Globals.PrimaryTicker.killJob(myFunctionJobTryUpdate);
+                Globals.PrimaryTicker.AddJob(myFunctionJobTryUpdate);
                 myFunctionJobTryUpdate = null;
 
             }, "123", true, 0);
@@ -901,7 +901,7 @@ namespace hermes.ui
             bool enoughtResources = false;
             bool enoughtWorkers = false;
 
-            FeatureCallbackRegistry featureRegistry = myLastEntity.get<FeatureCallbackRegistry>(FeatureCallbackRegistry.TypeId);
+            FeatureCallbackRegistry featureRegistry = myLastEntity.GetComponentById<FeatureCallbackRegistry>(FeatureCallbackRegistry.TypeId);
             if (featureRegistry != null)
             {
                 FeatureBase queueForWorkFeature = featureRegistry.descriptor.getFeature(SystemStrings.str_queueForWork);
@@ -989,7 +989,7 @@ namespace hermes.ui
 
             myPopupTiming.queueShowPopup(delegate ()
                                            {
-                                               myUpdateInfoPopupJob = Globals.SecondaryTicker.addJob(levelInfoPopupUpdateTime,
+                                               myUpdateInfoPopupJob = Globals.SecondaryTicker.CreateJob(levelInfoPopupUpdateTime,
                                                                                                infoPopupUpdater,
                                                                                                "UpdateInfoPopupJob",
                                                                                                true,
@@ -1010,7 +1010,7 @@ namespace hermes.ui
         {
             if (myUpdateInfoPopupJob != null)
             {
-                Globals.SecondaryTicker.killJob(myUpdateInfoPopupJob);
+                Globals.SecondaryTicker.AddJob(myUpdateInfoPopupJob);
                 myUpdateInfoPopupJob = null;
             }
         }
@@ -1038,7 +1038,7 @@ namespace hermes.ui
                 return myLastEntityPosition;
             }
 
-            MeshAnimation meshAnimation = myLastEntity.get<MeshAnimation>(MeshAnimation.TypeId);
+            MeshAnimation meshAnimation = myLastEntity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
             if (meshAnimation != null)
             {
                 return meshAnimation.Animator.transform.position;

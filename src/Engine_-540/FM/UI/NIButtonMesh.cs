@@ -44,7 +44,7 @@ namespace ni.game.based.ui
                 {
                     var prevPos = child.transform.localPosition;
                     child.transform.localPosition = prevPos.Z(prevPos.y - 0.01f);
-                    child.TransformDataComponent.z = prevPos.y - 0.01f;
+                    child.TransformDataComponent.PositionZ = prevPos.y - 0.01f;
                     return true;
                 }, true);
             }
@@ -56,7 +56,7 @@ namespace ni.game.based.ui
                 {
                     var prevPos = child.transform.localPosition;
                     child.transform.localPosition = prevPos.Z(prevPos.y + 0.01f);
-                    child.TransformDataComponent.z = prevPos.y + 0.01f;
+                    child.TransformDataComponent.PositionZ = prevPos.y + 0.01f;
                     return true;
                 }, true);
             }
@@ -80,11 +80,11 @@ namespace ni.game.based.ui
 
             if (!string.IsNullOrEmpty(myClickSound))
             {
-                Globals.Objects.playSound(myClickSound, false, 0, false);
+                Globals.Objects.TryPlaySound(myClickSound, false, 0, false);
             }
             else
             {
-                Globals.Objects.playSound(GameSettings.DefaultButtonClickSound(), false, 0, false);
+                Globals.Objects.TryPlaySound(GameSettings.DefaultButtonClickSound(), false, 0, false);
             }
         }
 
@@ -109,11 +109,11 @@ namespace ni.game.based.ui
 
             if (!string.IsNullOrEmpty(myHoverSound))
             {
-                Globals.Objects.playSound(myHoverSound, false, 0, false);
+                Globals.Objects.TryPlaySound(myHoverSound, false, 0, false);
             }
             else
             {
-                Globals.Objects.playSound(GameSettings.DefaultButtonHoverSound(), false, 0, false);
+                Globals.Objects.TryPlaySound(GameSettings.DefaultButtonHoverSound(), false, 0, false);
             }
         }
     }

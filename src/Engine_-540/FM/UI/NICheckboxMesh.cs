@@ -55,11 +55,11 @@ namespace ni.game.based.ui
 
             if (!string.IsNullOrEmpty(myClickSound))
             {
-                Globals.Objects.playSound(myClickSound, false, 0, false);
+                Globals.Objects.TryPlaySound(myClickSound, false, 0, false);
             }
             else
             {
-                Globals.Objects.playSound(GameSettings.DefaultCheckboxClickSound(), false, 0, false);
+                Globals.Objects.TryPlaySound(GameSettings.DefaultCheckboxClickSound(), false, 0, false);
             }
         }
 
@@ -100,11 +100,11 @@ namespace ni.game.based.ui
 
             if (!string.IsNullOrEmpty(myHoverSound))
             {
-                Globals.Objects.playSound(myHoverSound, false, 0, false);
+                Globals.Objects.TryPlaySound(myHoverSound, false, 0, false);
             }
             else
             {
-                Globals.Objects.playSound(GameSettings.DefaultCheckboxHoverSound(), false, 0, false);
+                Globals.Objects.TryPlaySound(GameSettings.DefaultCheckboxHoverSound(), false, 0, false);
             }
         }
     }

@@ -23,6 +23,8 @@ using App.Data;
 using App.Math;
 using Events;
 using EditorFactories;
+using Entity = Events.Entity;
+using TweenManager = EditorFactories.TweenManager;
 
 namespace hermes.ui
 {
@@ -130,7 +132,7 @@ namespace hermes.ui
             initBack();
 			initBorder();
 			//////////////////////////////////////////////////////////////////////////
-			string text                         = Globals.Platform.GetText(PASSED_LEVELS);
+			string text                         = Globals.Platform.LocalizeKey(PASSED_LEVELS);
 			text = string.Format(text, StringUtils.formatAsInt(LogicHelper.getPassedLevelsCount()), (LogicHelper.isExtraMode() ? GameSettings.ExtraLevelsNumber() : GameSettings.LevelsNumber()).ToString());
 			myInfoText.setTextAsIs(text);
 			//////////////////////////////////////////////////////////////////////////
@@ -238,7 +240,7 @@ namespace hermes.ui
 			//////////////////////////////////////////////////////////////////////////
 			if (Globals.Tracker.GetString("LAST_MAP_ENTER_ACTION") != "GOTO_MAP_FROM_LOBBY")
 			{
-				Globals.Objects.PlaySound("map_play", false, 8, false);
+				Globals.Objects.TryPlaySound("map_play", false, 8, false);
 			}
 			//////////////////////////////////////////////////////////////////////////
 		}
@@ -268,7 +270,7 @@ namespace hermes.ui
 						cloneButton.setState(currentState);
                     });
 
-					Globals.PrimaryTicker.CallLater(0, delegate
+					Globals.PrimaryTicker.CreateJob(0, delegate
                     {
 						const float HIGHLIGHT_OFFSET_X      = -0.02f;
 						const float HIGHLIGHT_OFFSET_Y      = -0.45f;

@@ -12,6 +12,8 @@ using App.Caching;
 using App.Math;
 using EditorFactories;
 using Events;
+using Entity = Events.Entity;
+using TweenManager = EditorFactories.TweenManager;
 
 namespace hermes.ui
 {
@@ -61,7 +63,7 @@ namespace hermes.ui
             myFaithInGodsPanel.loadFromFile(HermesStrings.str_LevelFaithInGodsPanelPath);
             addChild(myFaithInGodsPanel, new Vector3(0, 0, -1.5f));
 
-            int currentFaithInGods = Globals.Tracker.getValueInt(Globals.GetCurrentMode() + "_GLOBAL_FAITH_IN_GODS");
+            int currentFaithInGods = Globals.Tracker.GetInt(Globals.GetCurrentMode() + "_GLOBAL_FAITH_IN_GODS");
             myFaithInGodsPanel.setFaithInGodsValue(StringUtils.formatInt(currentFaithInGods));
             myFaithInGodsPanel.setPosition();
 
@@ -100,7 +102,7 @@ namespace hermes.ui
                         TweenManager.AddTween(buttonTween);
                         EntityUtils.addTweenToTweenComponent(button.getEntity(), Str.create("remove"), buttonTween, false);
 
-                        buttonTween.addCompleteListener(delegate ()
+                        buttonTween.SetCompletedCallback(delegate ()
                         {
                             if (button != null && button.isAlive())
                             {
@@ -167,16 +169,16 @@ namespace hermes.ui
         
         private static bool isItemBought(Str itemName)
         {
-            return Globals.Tracker.getValueBool(Globals.GetCurrentMode() + itemName.String + "_BOUGHT", false);
+            return Globals.Tracker.GetBool(Globals.GetCurrentMode() + itemName.String + "_BOUGHT", false);
         }
 
         void buyItem(Str itemName)
         {
-            int currentFaithInGods = Globals.Tracker.getValueInt(Globals.GetCurrentMode() + "_GLOBAL_FAITH_IN_GODS");
+            int currentFaithInGods = Globals.Tracker.GetInt(Globals.GetCurrentMode() + "_GLOBAL_FAITH_IN_GODS");
             int newFaithInGods = currentFaithInGods - getItemCost(itemName);
-            Globals.Tracker.setValue(Globals.GetCurrentMode() + itemName.String + "_BOUGHT", true);
-            Globals.Tracker.setValue(Globals.GetCurrentMode() + "_GLOBAL_FAITH_IN_GODS", newFaithInGods);
-            Globals.Tracker.saveUserProfile(false);
+            Globals.Tracker.SetBool(Globals.GetCurrentMode() + itemName.String + "_BOUGHT", true);
+            Globals.Tracker.SetInt(Globals.GetCurrentMode() + "_GLOBAL_FAITH_IN_GODS", newFaithInGods);
+            Globals.Tracker.Save(false);
 
             myFaithInGodsPanel.setFaithInGodsValue(StringUtils.formatInt(newFaithInGods));
 
@@ -192,38 +194,38 @@ namespace hermes.ui
 
         public void playFireworksSound(int delay)
         {
-            Job fireworksSoundJob1 = Globals.PrimaryTicker.addCallback(delay, delegate ()
+            Job fireworksSoundJob1 = Globals.PrimaryTicker.CreateJob(delay, delegate ()
             {
-                Globals.Objects.play("Fireworks 1");
+                Globals.Objects.PlaySound("Fireworks 1");
             }, "FireLaunch");
 
-            Job fireworksSoundJob2 = Globals.PrimaryTicker.addCallback(delay + 1500, delegate ()
+            Job fireworksSoundJob2 = Globals.PrimaryTicker.CreateJob(delay + 1500, delegate ()
             {
-                Globals.Objects.play("Fireworks 2");
+                Globals.Objects.PlaySound("Fireworks 2");
             }, "FireBoom1");
 
-            Job fireworksSoundJob3 = Globals.PrimaryTicker.addCallback(delay + 2250, delegate ()
+            Job fireworksSoundJob3 = Globals.PrimaryTicker.CreateJob(delay + 2250, delegate ()
             {
-                Globals.Objects.play("Fireworks 2");
+                Globals.Objects.PlaySound("Fireworks 2");
             }, "FireBoom2");
 
-            Job fireworksSoundJob4 = Globals.PrimaryTicker.addCallback(delay + 2500, delegate ()
+            Job fireworksSoundJob4 = Globals.PrimaryTicker.CreateJob(delay + 2500, delegate ()
             {
-                Globals.Objects.play("Fireworks 3");
+                Globals.Objects.PlaySound("Fireworks 3");
             }, "FireAfter");
 
             addDestroyHandler(new HookHandler(() =>
             {
-                Globals.PrimaryTicker.remove(fireworksSoundJob1);
-                Globals.PrimaryTicker.remove(fireworksSoundJob2);
-                Globals.PrimaryTicker.remove(fireworksSoundJob3);
-                Globals.PrimaryTicker.remove(fireworksSoundJob4);
+                Globals.PrimaryTicker.AddJob(fireworksSoundJob1);
+                Globals.PrimaryTicker.AddJob(fireworksSoundJob2);
+                Globals.PrimaryTicker.AddJob(fireworksSoundJob3);
+                Globals.PrimaryTicker.AddJob(fireworksSoundJob4);
             }));
         }
 
         void updateButtonsStates()
         {
-            int currentFaithInGods = Globals.Tracker.getValueInt(Globals.GetCurrentMode() + "_GLOBAL_FAITH_IN_GODS");
+            int currentFaithInGods = Globals.Tracker.GetInt(Globals.GetCurrentMode() + "_GLOBAL_FAITH_IN_GODS");
             for (int i = 0; i < 13; i++)
             {
                 Str itemName = myItemNames[i];
@@ -237,7 +239,7 @@ namespace hermes.ui
 
         public static bool canBuy()
         {
-            int currentFaithInGods = Globals.Tracker.getValueInt(Globals.GetCurrentMode() + "_GLOBAL_FAITH_IN_GODS");
+            int currentFaithInGods = Globals.Tracker.GetInt(Globals.GetCurrentMode() + "_GLOBAL_FAITH_IN_GODS");
             foreach (KeyValuePair<Str, int> item in olympusObjects)
             {
                 if (!isItemBought(item.Key))
@@ -253,7 +255,7 @@ namespace hermes.ui
 
         void updateOpenItemsCounter()
         {
-            myOpenItemsCountText.setText(string.Format(Globals.Platform.getText("%open_items%"), myBoughtItemsCount.ToString()), string.Empty);
+            myOpenItemsCountText.setText(string.Format(Globals.Platform.Localize("%open_items%"), myBoughtItemsCount.ToString()), string.Empty);
         }
 
         void updateInfoText()
@@ -281,7 +283,7 @@ namespace hermes.ui
                     if (myOpenItemsProgressbarTween == null)
                     {
                         myOpenItemsProgressbarTween = new FloatTween(0.75f, 0, 0.46416667f,
-                        EaseCurves2.BackIn,
+                        BackEasing.EaseInBack,
                         value =>
                         {
                             float currValue = (float)value;
@@ -290,7 +292,7 @@ namespace hermes.ui
                         }, false);
                         EntityUtils.addTweenToTweenComponent(getEntity(), Str.create("OlympusProgressbarTween"), myOpenItemsProgressbarTween, false);
                     }
-                    myOpenItemsProgressbarTween.reset();
+                    myOpenItemsProgressbarTween.Play(true);
                     TweenManager.AddTween(myOpenItemsProgressbarTween);
                 }
                 else
@@ -336,9 +338,9 @@ namespace hermes.ui
         {
             myTitleHolder.Text.setText("%" + itemName + "%", string.Empty);
             myCostInfoLine.clear();
-            myCostInfoLine.addText(Globals.Platform.getText("%RESOURCES_REQUIRED%"), str_TextStyle1);
+            myCostInfoLine.addText(Globals.Platform.Localize("%RESOURCES_REQUIRED%"), str_TextStyle1);
             myCostInfoLine.addIcon(Str.create("faithingodsicon"));
-            int currentFaithInGods = Globals.Tracker.getValueInt(Globals.GetCurrentMode() + "_GLOBAL_FAITH_IN_GODS");
+            int currentFaithInGods = Globals.Tracker.GetInt(Globals.GetCurrentMode() + "_GLOBAL_FAITH_IN_GODS");
             myCostInfoLine.addText(StringUtils.formatInt(itemCost), (currentFaithInGods >= itemCost) ? str_TextStyle2 : str_TextStyle3);
         }
 

@@ -84,7 +84,7 @@ namespace hermes.ui
         {
             base.onShow();
 
-            Globals.PrimaryTicker.addCallback(100, delegate ()
+            Globals.PrimaryTicker.CreateJob(100, delegate ()
             {
                 EELevelObject eeLevelObject = LevelObject.getLevelObject() as EELevelObject;
                 if (eeLevelObject != null)
@@ -116,7 +116,7 @@ namespace hermes.ui
 
             ManuscriptEngine.enableScriptsForType("tutorial", OptionsWindow.lastTutorialScriptsState);
 
-            Globals.PrimaryTicker.addCallback(0, delegate ()
+            Globals.PrimaryTicker.CreateJob(0, delegate ()
             {
                 Globals.Events.fireEvent(new PauseWindowEvent(false));
             }, "FirePauseWindowEventJob");
@@ -184,7 +184,7 @@ namespace hermes.ui
         {
             myGlobalAllIncomeText = getChildByName<TextObjectTMP>("global.all.income");
             myIncomeProgressbar = getChildByName<ni.game.based.ui.NIProgressbar>("incomeProgressbar");
-            myIncomeProgressbarJob = Globals.PrimaryTicker.addCallback(AppConfig.TimeoutBuildingIncome() / 100, delegate()
+            myIncomeProgressbarJob = Globals.PrimaryTicker.CreateJob(AppConfig.TimeoutBuildingIncome() / 100, delegate()
             {
                 if (myIncomeProgressbar != null)
                 {
@@ -203,7 +203,7 @@ namespace hermes.ui
         {
             if (myIncomeProgressbarJob != null)
             {
-                Globals.PrimaryTicker.remove(myIncomeProgressbarJob);
+                Globals.PrimaryTicker.AddJob(myIncomeProgressbarJob);
                 myIncomeProgressbarJob = null;
             }
 

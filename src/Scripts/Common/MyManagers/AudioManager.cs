@@ -12,6 +12,7 @@ using ni.utils.math;
 using ni.utils.str;
 using UnityEngine;
 using UnityEngine.Audio;
+using TweenManager = EditorFactories.TweenManager;
 
 namespace AppGlobals
 {
@@ -285,13 +286,13 @@ namespace AppGlobals
                         }
                     }, 
                     false);
-                    tween.SetOnComplete(new ClearAction(delegate()
+                    tween.SetCompletedCallback(new ClearAction(delegate()
                     {
                         this.StopSource(source);
                     }));
                     this.tweensBySource.Put(source, tween);
                 }
-                tween.Restart();
+                tween.Play(true);
                 TweenManager.AddTween(tween);
             }
         }
@@ -369,7 +370,7 @@ namespace AppGlobals
                         },
                         false);
 
-                    tween.SetOnComplete(new ClearAction(
+                    tween.SetCompletedCallback(new ClearAction(
                         delegate()
                         {
                             this.StopSource(source);
@@ -486,7 +487,7 @@ namespace AppGlobals
                 List<AudioSource> list = new List<AudioSource>();
                 this.sourcesByClip.Put(clipStr, list);
             }
-            CachedAsset<AudioClip> asset = Globals.Scene.GetAsset<AudioClip>(clipStr);
+            CachedAsset<AudioClip> asset = Globals.Scene.TryGetAsset<AudioClip>(clipStr);
             if (asset == null || asset.Asset() == null)
             {
                 return false;

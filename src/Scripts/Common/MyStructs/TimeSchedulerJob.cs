@@ -20,7 +20,7 @@ namespace AppGlobals
 		internal long interval;
 		internal bool isCancelled;
 		internal bool isDone;
-		internal QueueNode<Job> queueNode;
+		internal HeapNode queueNode;
 
 		public Job(VoidAction action, string title, long delay = 0L, int priority = 0)
 		{

@@ -33,6 +33,7 @@ using EditorFactories;
 using EditorPanels;
 using Events;
 using HsvColorPicker.Components;
+using TweenManager = EditorFactories.TweenManager;
 
 namespace ni.core
 {
@@ -191,7 +192,7 @@ namespace ni.core
 
             if (!NILoggerAppWindow.mySyncWriting)
             {
-                Globals.PrimaryHandler.addJobLater(1000L, () =>
+                Globals.PrimaryHandler.AddJob(1000L, () =>
                     {
                         myLoggerUIWindow.asyncWriteLogsToFile();
                     }, "logging", true);
@@ -199,8 +200,8 @@ namespace ni.core
 
             LocaleChangedEvent.Subscribe(new EventCallback<LocaleChangedEvent>((LocaleChangedEvent evt) =>
                 {
-                    Globals.CompanyName = Globals.Platform.getText(Str.create(GameSettings.CompanyName()));
-                    Globals.ProductName = Globals.Platform.getText(Str.create(GameSettings.ProductName()));
+                    Globals.CompanyName = Globals.Platform.LocalizeKey(Str.create(GameSettings.CompanyName()));
+                    Globals.ProductName = Globals.Platform.LocalizeKey(Str.create(GameSettings.ProductName()));
 
                     Globals.PersistentDataPath(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData).Replace('\\','/'));
 
@@ -245,9 +246,9 @@ namespace ni.core
 
         public static void tryToChangePlayer(int playerIndex, VoidCallback complete = null)
         {
-            if (Globals.Tracker.getTotalPlayers() == 0)
+            if (Globals.Tracker.GetPlayerCount() == 0)
             {
-                Globals.PrimaryTicker.addJob(100, () => 
+                Globals.PrimaryTicker.CreateJob(100, () => 
                 {
                     Globals.Windows.openWindow<CreatePlayerWindow>(Str.create(GameSettings.CreatePlayerWindowFirstPath()), WindowType.System);
                 }, "OpenCreatePlayerWindowJob");
@@ -265,11 +266,11 @@ namespace ni.core
                 }
                 catch (ModuleStateException)
                 {
-                    Globals.PrimaryTicker.addJob(0, () =>
+                    Globals.PrimaryTicker.CreateJob(0, () =>
                     {
                         InfoWindow infoWindow = Globals.Windows.openWindow<InfoWindow>(Str.create(GameSettings.InfoWindowPath()), WindowType.System);
-                        infoWindow.setInfoText(string.Format(Globals.Platform.getText(PROFILE_ERROR), Globals.Tracker.getPlayerProfile(playerIndex)));
-                        Globals.Tracker.deletePlayerProfile(playerIndex);
+                        infoWindow.setInfoText(string.Format(Globals.Platform.LocalizeKey(PROFILE_ERROR), Globals.Tracker.GetPlayerName(playerIndex)));
+                        Globals.Tracker.DeletePlayer(playerIndex);
                         infoWindow.setClosedDelegate(() => { tryToChangePlayer(0); });
                     }, "OpenCreatePlayerWindowJob");
                 }
@@ -343,15 +344,15 @@ namespace ni.core
 
             Globals.SetBootManager(this);
 
-            Globals.FrameUpdater.setIsDefaultFullscreen(Screen.fullScreen);
+            Globals.FrameUpdater.ApplyResolution(Screen.fullScreen);
 
             CameraUtils.setMainCameraSaturation(GameSettings.MainCameraSaturation());
 
-            Globals.Platform.getProject(Str.create(GameSettings.Locale()));
+            Globals.Platform.SwitchLocale(Str.create(GameSettings.Locale()));
 
             string name = Application.productName;
 
-            string str = Globals.Platform.getText(Str.create(GameSettings.ProductName()));
+            string str = Globals.Platform.LocalizeKey(Str.create(GameSettings.ProductName()));
 
             string _Type;
 
@@ -378,8 +379,8 @@ namespace ni.core
 
             Globals.SetRootObject(myLandingPlace);
 
-            Globals.PrimaryHandler.addMonitoringJobs();
-            Globals.SecondaryHandler.addMonitoringJobs();
+            Globals.PrimaryHandler.Start();
+            Globals.SecondaryHandler.Start();
 
             Globals.Events.registerListener<GameModeChangedEvent>(new ni.events.EventCallback<GameModeChangedEvent>(onSetGameplayModeHandler), false);
             Globals.Events.registerListener<IntPayloadEvent>(new ni.events.EventCallback<IntPayloadEvent>(onChangePlayerHandler), false);
@@ -394,14 +395,14 @@ namespace ni.core
             Globals.Events.registerListener<LevelLoadedEvent>(new EventCallback<LevelLoadedEvent>(onLevelLoadedHandler), false);
             Globals.Events.registerListener<LevelUnLoadedEvent>(new EventCallback<LevelUnLoadedEvent>(onLevelUnLoadedHandler), false);
 
-            Globals.Objects.init();
+            Globals.Objects.LoadRegistries();
         }
 
         protected virtual void onLevelLoadedHandler(LevelLoadedEvent anEvent)
         {
             Globals.ResetLevelTime();
 
-            ManuscriptEngine.addCompletedDelegateForScriptsByType("tutorial", () => { ManuscriptEngine.enableScriptsForType("tutorial", Globals.Tracker.getValue("CURRENT_HINT_CHECKBOX_STATE", GameSettings.ShowHints())); });
+            ManuscriptEngine.addCompletedDelegateForScriptsByType("tutorial", () => { ManuscriptEngine.enableScriptsForType("tutorial", Globals.Tracker.GetBool("CURRENT_HINT_CHECKBOX_STATE", GameSettings.ShowHints())); });
         }
 
         protected virtual void onLevelUnLoadedHandler(LevelUnLoadedEvent anEvent)
@@ -418,9 +419,9 @@ namespace ni.core
 
         protected virtual void onChangePlayerHandler(IntPayloadEvent evt)
         {
-            ManuscriptEngine.enableScriptsForType("tutorial", Globals.Tracker.getValue("CURRENT_HINT_CHECKBOX_STATE", GameSettings.ShowHints()));
+            ManuscriptEngine.enableScriptsForType("tutorial", Globals.Tracker.GetBool("CURRENT_HINT_CHECKBOX_STATE", GameSettings.ShowHints()));
 
-            if (Globals.Tracker.getValue("CUSTOM_CURSOR_CHECKBOX_STATE", true))
+            if (Globals.Tracker.GetBool("CUSTOM_CURSOR_CHECKBOX_STATE", true))
             {
                 Globals.Cursor.setCursor(0);
             }
@@ -523,7 +524,7 @@ namespace ni.core
             {
                 myBriefingCompletedDelegate = completed;
 
-                Globals.PrimaryTicker.addJob(0, () =>
+                Globals.PrimaryTicker.CreateJob(0, () =>
                 {
                     Globals.Levels.loadLevelAsync(Str.create(briefingFilepath), 0);
                 }, "Load briefing : " + briefingFilepath);
@@ -737,7 +738,7 @@ namespace ni.core
                 myRightTopPoint = currentRightTopPoint;
                 myLeftBottomPoint = currentLeftBottomPoint;
 
-                Globals.FrameUpdater.setIsDefaultFullscreen(Screen.fullScreen);
+                Globals.FrameUpdater.ApplyResolution(Screen.fullScreen);
             }
         }
 
@@ -783,7 +784,7 @@ namespace ni.core
         {
             OnApplicationPause(!hasFocus);
 
-            Globals.Objects.setBlackOut(!hasFocus);
+            Globals.Objects.SetAllMuted(!hasFocus);
         }
 
         public DataModel getGameDataModel()

@@ -163,21 +163,21 @@ namespace ni.game.based
         {
             SpriteObject spriteObject = createObject<SpriteObject>();
             myBackground.addChild(spriteObject);
-            spriteObject.TransformDataComponent.setPosition(Vector3.zero);
+            spriteObject.TransformDataComponent.SetPosition(Vector3.zero);
         }
 
         public void addGridgroundElement()
         {
             SpriteObject spriteObject = createObject<SpriteObject>();
             myGridground.addChild(spriteObject);
-            spriteObject.TransformDataComponent.setPosition(Vector3.zero);
+            spriteObject.TransformDataComponent.SetPosition(Vector3.zero);
         }
 
         public void addForegroundElement()
         {
             SpriteObject spriteObject = createObject<SpriteObject>();
             myForeground.addChild(spriteObject);
-            spriteObject.TransformDataComponent.setPosition(Vector3.zero);
+            spriteObject.TransformDataComponent.SetPosition(Vector3.zero);
         }
 
         public override bool dispatchEvent(WindowEvent _event)

@@ -13,6 +13,7 @@ namespace ni.ui {
     using ni.utils.mesh;
     using ni.utils.str;
     using UnityEngine;
+    using TweenManager = EditorFactories.TweenManager;
     public class WindowManager {
         public delegate IDisposableHandle TweenFabricDelegate(BaseObject baseObject);
         private static readonly float[] LayerZBase = new float[] {
@@ -157,7 +158,7 @@ namespace ni.ui {
             return window;
         }
         public void setFullscreen(bool isFullscreen) {
-            Globals.FrameUpdater.A(isFullscreen);
+            Globals.FrameUpdater.ApplyResolution(isFullscreen);
         }
         private void stopUpdatingWindows() {
             for (int i = 5; i >= 0; --i) {
@@ -185,7 +186,7 @@ namespace ni.ui {
             int width = Screen.width;
             int height = Screen.height;
             UnityEngine.Camera camera = Globals.MainCamera();
-            RapidBlurEffect blurEffect = TransformUtils.GetOrAddComponent<RapidBlurEffect>(camera.gameObject);
+            EditorPanels.RapidBlurEffect blurEffect = TransformUtils.GetOrAddComponent<EditorPanels.RapidBlurEffect>(camera.gameObject);
             blurEffect.DownSampleNum = 3;
             blurEffect.BlurSpreadSize = 0.0f;
             blurEffect.BlurIterations = 4;
@@ -216,11 +217,11 @@ namespace ni.ui {
             meshRenderer.sharedMaterial.mainTexture = texture;
             blurEffect.enabled = false;
             meshRenderer.material.SetVector("_HSLAAdjust", new Vector4(0.0f, 0.0f, 0.0f, 0.0f));
-            FloatTween tween = new FloatTween(0.5f, 0.0f, 1, SmoothCurves.a, (value) => {
+            FloatTween tween = new FloatTween(0.5f, 0.0f, 1, SmoothCurves.InOutSine, (value) => {
                 float newV = (float)value;
                 meshRenderer.material.SetVector("_HSLAAdjust", new Vector4(0.0f, 0.0f, 0.0f, newV));
             }, false);
-            tween.A(() => {
+            tween.SetCompletedCallback(() => {
                 this.stopUpdatingWindows();
                 window.setActive(true);
                 fogOctreeObject.destroy();
@@ -238,28 +239,28 @@ namespace ni.ui {
                 fogScreenOld.destroy();
             }
             fogScreen.transform.position = new Vector3(0.0f, 0.0f, popupWindow.transform.localPosition.z + 1f);
-            fogScreen.TransformDataComponent.A(0.0f, 0.0f, popupWindow.transform.localPosition.z + 1);
+            fogScreen.TransformDataComponent.SetPositionXYZ(0.0f, 0.0f, popupWindow.transform.localPosition.z + 1);
             popupWindow.setActive(true);
             TransformUtils.SetLocalY(popupWindow.transform, -0.3f);
-            popupWindow.TransformDataComponent.aro = -0.3f;
+            popupWindow.TransformDataComponent.PositionY = -0.3f;
             IDisposableHandle[] tweenos1 = new IDisposableHandle[] {
-                new FloatTween(0.5f, 0.6f, 1.06f, SmoothCurves.a, (value) => {
+                new FloatTween(0.5f, 0.6f, 1.06f, SmoothCurves.InOutSine, (value) => {
                     float newV = (float)value;
                     popupWindow.transform.localScale = new Vector3(newV, newV, 1);
-                    popupWindow.TransformDataComponent.a(newV, newV);
+                    popupWindow.TransformDataComponent.SetScale(newV, newV);
                 }, false),
-                new FloatTween(0.1f, 1.06f, 1, EasingFunctions.A, (value) => {
+                new FloatTween(0.1f, 1.06f, 1, EasingFunctions.Sine, (value) => {
                     float newV = (float)value;
                     popupWindow.transform.localScale = new Vector3(newV, newV, 1);
-                    popupWindow.TransformDataComponent.a(newV, newV);
+                    popupWindow.TransformDataComponent.SetScale(newV, newV);
                 }, false)
             };
             IDisposableHandle tween1 = TweenManager.AddTween(new TweenSequence(tweenos1, false));
             IDisposableHandle tween2 = TweenManager.AddTween(new FloatTween(0.5f, -0.3f, 0, null, (value => {
                 popupWindow.transform.localPosition = new Vector3(0, (float)value, popupWindow.transform.localPosition.z);
-                popupWindow.TransformDataComponent.A(0, (float)value);
+                popupWindow.TransformDataComponent.SetPositionXY(0, (float)value);
             }), false));
-            tween1.A(() => {
+            tween1.SetCompletedCallback(() => {
                 popupWindow.addChild(fogScreen);
                 if (completed != null) {
                     completed();
@@ -436,11 +437,11 @@ namespace ni.ui {
                 this.myTopRaycastHit = default(RaycastHit);
             }
             if (this.myLBClicked) {
-                Globals.PrimaryTicker.A(0, (VoidAction) (() => {
+                Globals.PrimaryTicker.CreateJob(0, (VoidAction) (() => {
                     staticEventRouter.fireEvent<MouseClickEvent>(new MouseClickEvent(true));
                 }), "FireMouseClickEvent", false, 0);
             } else if (this.myRBClicked) {
-                Globals.PrimaryTicker.A(0, (VoidAction) (() => {
+                Globals.PrimaryTicker.CreateJob(0, (VoidAction) (() => {
                     staticEventRouter.fireEvent<MouseClickEvent>(new MouseClickEvent(false));
                 }), "FireMouseClickEvent", false, 0);
             }

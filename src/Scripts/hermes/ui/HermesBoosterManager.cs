@@ -135,12 +135,12 @@ namespace hermes.ui
 		{
 			if (myShowBonusInfoTooltipJob != null)
 			{
-				Globals.SecondaryTicker.CancelJob(myShowBonusInfoTooltipJob);
+				Globals.SecondaryTicker.AddJob(myShowBonusInfoTooltipJob);
 				myShowBonusInfoTooltipJob = null;
 			}
 			if (myHideBonusInfoTooltipJob != null)
 			{
-				Globals.SecondaryTicker.CancelJob(myHideBonusInfoTooltipJob);
+				Globals.SecondaryTicker.AddJob(myHideBonusInfoTooltipJob);
 				myHideBonusInfoTooltipJob = null;
 			}
 		}
@@ -185,7 +185,7 @@ namespace hermes.ui
 				}
 				if (myBonusProgressJobs[i] != null)
 				{
-					Globals.SecondaryTicker.CancelJob(myBonusProgressJobs[i]);
+					Globals.SecondaryTicker.AddJob(myBonusProgressJobs[i]);
 					myBonusProgressJobs[i] = null;
 				}
 
@@ -261,7 +261,7 @@ namespace hermes.ui
 				if (!myBonusActives[index].isActive() && isActive)
 				{
 					myBonusActives[index].setActive(true);
-					Events.TweenManager tweenManager = myBonusActives[index].getEntity().GetComponent<Events.TweenManager>(Events.TweenManager.TypeId);
+					Events.TweenManager tweenManager = myBonusActives[index].getEntity().GetComponentById<Events.TweenManager>(Events.TweenManager.TypeId);
 					IDisposableHandle myShowTween = tweenManager.GetTween(SystemStrings.str_show);
 					if (myShowTween == null)
 					{
@@ -276,12 +276,12 @@ namespace hermes.ui
 				else if (myBonusActives[index].isActive() && !isActive)
 				{
 					myBonusActives[index].myMeshAnimator.stop(null);
-					Events.TweenManager tweenManager = myBonusActives[index].getEntity().GetComponent<Events.TweenManager>(Events.TweenManager.TypeId);
+					Events.TweenManager tweenManager = myBonusActives[index].getEntity().GetComponentById<Events.TweenManager>(Events.TweenManager.TypeId);
 					IDisposableHandle myHideTween = tweenManager.GetTween(SystemStrings.str_hide);
 					if (myHideTween == null)
 					{
 						myHideTween = TweenFactory.CreateEntityScaleFadeTween((Entity)myBonusActives[index].getEntity(), 1.2f, 0f, true, true);
-						myHideTween.AddOnCompleteListener(new ClearAction(delegate
+						myHideTween.SetCompletedCallback(new ClearAction(delegate
 												{
 													myBonusActives[index].setActive(false);
 													myBonusActives[index].myMeshAnimator.transform.localScale = new Vector3(1.2f, 1.2f, 0f);
@@ -342,7 +342,7 @@ namespace hermes.ui
 					setBoosterActive(boosterButtonIndex, false);
 					if (myBonusTimerJobs[boosterButtonIndex] != null)
 					{
-						Globals.SecondaryTicker.CancelJob(myBonusTimerJobs[boosterButtonIndex]);
+						Globals.SecondaryTicker.AddJob(myBonusTimerJobs[boosterButtonIndex]);
 					}
 
 
@@ -386,7 +386,7 @@ namespace hermes.ui
 						if (desiredIndex != -1)
 						{
 							int delay = desiredIndex;
-							myShowBonusInfoTooltipJob = Globals.SecondaryTicker.Run(delay, new VoidAction(delegate()
+							myShowBonusInfoTooltipJob = Globals.SecondaryTicker.CreateJob(delay, new VoidAction(delegate()
 							{
 								if (!myLevelTasksPanel.isAlive())
 								{
@@ -398,7 +398,7 @@ namespace hermes.ui
 								myBonusInfoTooltip.initialize("%" + boosterName + "_desc%", bonus);
 								myBonusInfoTooltip.setActive(true);
 
-								myHideBonusInfoTooltipJob = Globals.SecondaryTicker.Run(AppConfig.BoosterInfoPopupLifetime(), new VoidAction(delegate()
+								myHideBonusInfoTooltipJob = Globals.SecondaryTicker.CreateJob(AppConfig.BoosterInfoPopupLifetime(), new VoidAction(delegate()
 								{
 									hideBonusInfoTooltip();
 								}), "HideBonusInfoTooltipJob", false, 0);
@@ -471,7 +471,7 @@ namespace hermes.ui
 		{
 			if (myBonusTimerJobs[index] != null)
 			{
-				Globals.SecondaryTicker.CancelJob(myBonusTimerJobs[index]);
+				Globals.SecondaryTicker.AddJob(myBonusTimerJobs[index]);
 			}
 			if (myBonusTimerBacks[index] != null)
 			{
@@ -484,7 +484,7 @@ namespace hermes.ui
 
 				myBonusTimers[index].setText(time.ToString(), string.Empty);
 
-				myBonusTimerJobs[index] = Globals.SecondaryTicker.Run(1000, new VoidAction(delegate()
+				myBonusTimerJobs[index] = Globals.SecondaryTicker.CreateJob(1000, new VoidAction(delegate()
 						{
 							time--;
 							if (time >= 0)
@@ -513,7 +513,7 @@ namespace hermes.ui
 					myBonusMultilineProgressbars[index].setActive(false);
 					if (myBonusMultilineProgressJobs[index] != null)
 					{
-						Globals.SecondaryTicker.CancelJob(myBonusMultilineProgressJobs[index]);
+						Globals.SecondaryTicker.AddJob(myBonusMultilineProgressJobs[index]);
 						myBonusMultilineProgressJobs[index] = null;
 					}
 				}
@@ -527,7 +527,7 @@ namespace hermes.ui
 
 					if (myBonusMultilineProgressJobs[index] != null)
 					{
-						Globals.SecondaryTicker.CancelJob(myBonusMultilineProgressJobs[index]);
+						Globals.SecondaryTicker.AddJob(myBonusMultilineProgressJobs[index]);
 					}
 
 					float maxWidth = getBonusMultilineProgressbarMaxWidth(index);
@@ -537,7 +537,7 @@ namespace hermes.ui
 
 					float currentTime = startTime;
 
-					myBonusMultilineProgressJobs[index] = Globals.SecondaryTicker.Run(100, new VoidAction(delegate()
+					myBonusMultilineProgressJobs[index] = Globals.SecondaryTicker.CreateJob(100, new VoidAction(delegate()
 					{
 						float prevTime = currentTime;
 						currentTime = GameTime.GetTime(true);
@@ -569,7 +569,7 @@ namespace hermes.ui
 
 							if (currentTime >= finishTime)
 							{
-								Globals.SecondaryTicker.CancelJob(myBonusMultilineProgressJobs[cachedIndex]);
+								Globals.SecondaryTicker.AddJob(myBonusMultilineProgressJobs[cachedIndex]);
 								myBonusMultilineProgressJobs[cachedIndex] = null;
 								setBonusButtonAvailable(cachedIndex, true);
 

@@ -1056,17 +1056,17 @@ namespace Events {
         public override void Reset() {
             for (int i = 0; i < this.unkeyedTweens.Count; i++) {
                 global::EditorFactories.IDisposableHandle tween = this.unkeyedTweens[i];
-                tween.a(true);
+                tween.Stop(true);
                 tween.destroy(true);
             }
 
-            global::App.Collections.Cell node = this.tweensByKey.MinNode();
+            global::App.Collections.HeapNode node = this.tweensByKey.MinEntry();
             while (node != null) {
-                global::EditorFactories.IDisposableHandle keyedTween = (global::EditorFactories.IDisposableHandle)node.Value();
-                keyedTween.a(true);
+                global::EditorFactories.IDisposableHandle keyedTween = (global::EditorFactories.IDisposableHandle)node.Value;
+                keyedTween.Stop(true);
                 keyedTween.destroy(true);
                 this.tweensByKey.RemoveNode(node);
-                node = this.tweensByKey.MinNode();
+                node = this.tweensByKey.MinEntry();
             }
 
             this.tweensByKey.Clear();
@@ -1074,9 +1074,9 @@ namespace Events {
         }
 
         public override void Update() {
-            global::App.Collections.Cell node = this.tweensByKey.MinNode();
+            global::App.Collections.HeapNode node = this.tweensByKey.MinEntry();
             while (node != null) {
-                node = this.tweensByKey.NextNode(node);
+                node = this.tweensByKey.Successor(node);
             }
         }
 
@@ -1087,23 +1087,23 @@ namespace Events {
             }
 
             tween.SetKey(key);
-            global::App.Collections.Cell node = this.tweensByKey.FindNode(tween);
+            global::App.Collections.HeapNode node = this.tweensByKey.Find(tween);
             if (node != null) {
-                global::EditorFactories.IDisposableHandle existing = (global::EditorFactories.IDisposableHandle)node.Value();
-                existing.a(false);
+                global::EditorFactories.IDisposableHandle existing = (global::EditorFactories.IDisposableHandle)node.Value;
+                existing.Stop(false);
                 existing.destroy(false);
-                node.Value(tween);
+                node.Value = tween;
                 return;
             }
 
-            this.tweensByKey.Insert(tween);
+            this.tweensByKey.Add(tween);
         }
 
         public global::EditorFactories.IDisposableHandle GetTween(ni.utils.str.Str key) {
             searchKey.SetKey(key);
-            global::App.Collections.Cell node = this.tweensByKey.FindNode(searchKey);
+            global::App.Collections.HeapNode node = this.tweensByKey.Find(searchKey);
             if (node != null) {
-                return (global::EditorFactories.IDisposableHandle)node.Value();
+                return (global::EditorFactories.IDisposableHandle)node.Value;
             }
 
             return null;
@@ -1111,10 +1111,10 @@ namespace Events {
 
         public void destroyTween(ni.utils.str.Str key) {
             searchKey.SetKey(key);
-            global::App.Collections.Cell node = this.tweensByKey.FindNode(searchKey);
+            global::App.Collections.HeapNode node = this.tweensByKey.Find(searchKey);
             if (node != null) {
-                global::EditorFactories.IDisposableHandle tween = (global::EditorFactories.IDisposableHandle)node.Value();
-                tween.a(false);
+                global::EditorFactories.IDisposableHandle tween = (global::EditorFactories.IDisposableHandle)node.Value;
+                tween.Stop(false);
                 tween.destroy(false);
                 this.tweensByKey.RemoveNode(node);
             }
@@ -1149,42 +1149,42 @@ namespace Events {
         private class NullTween : global::EditorFactories.IDisposableHandle {
             private ni.utils.str.Str key;
 
-            public global::EditorFactories.IDisposableHandle B(bool value) {
+            public global::EditorFactories.IDisposableHandle SetLoop(bool value) {
                 return null;
             }
 
-            public bool C() {
+            public bool IsRunning() {
                 return false;
             }
 
-            public void A(float value) {
+            public void SetDelay(float value) {
             }
 
-            public void A(global::EditorFactories.ClearAction action) {
+            public void SetCompletedCallback(global::EditorFactories.ClearAction action) {
             }
 
-            public global::EditorFactories.IDisposableHandle A(float value, object target, global::EditorFactories.FloatCombiner combiner, global::EditorFactories.ObjectAction action) {
+            public global::EditorFactories.IDisposableHandle Animate(float value, object target, global::EditorFactories.FloatCombiner combiner, global::EditorFactories.ObjectAction action) {
                 return null;
             }
 
             public void destroy(bool suppressCompletedDelegate = false) {
             }
 
-            public void a(bool value = false) {
+            public void Stop(bool value = false) {
             }
 
-            public void A(bool value = false) {
+            public void Play(bool value = false) {
             }
 
-            public float b() {
+            public float GetProgress() {
                 return 0f;
             }
 
-            public bool B() {
+            public bool IsCompleted() {
                 return false;
             }
 
-            public void a() {
+            public void Start() {
             }
 
             public void SetKey(ni.utils.str.Str value) {

@@ -13,6 +13,7 @@ using ni.game.based.ui;
 using ni.ui;
 using ni.utils.str;
 using UnityEngine;
+using Entity = Events.Entity;
 
 namespace EditorPanels
 {

@@ -6,7 +6,6 @@ using App.Math;
 using AppGlobals;
 using EditorFactories;
 using hermes.logic.economics;
-using ni.animation.Tween;
 using ni.data;
 using ni.events;
 using ni.game;
@@ -136,7 +135,7 @@ namespace hermes.ui {
                 currentlyDisplayed++;
 
                 IDisposableHandle tween = TweenFactory.CreateTransformScaleSingleTween(specialResourceComponent.transform, true);
-                tween.reset();
+                tween.Play(true);
                 TweenManager.AddTween(tween);
 
                 specialResourceComponent.addDestroyHandler(delegate {

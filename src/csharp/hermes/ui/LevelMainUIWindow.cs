@@ -5,7 +5,6 @@ using AppGlobals;
 using EditorFactories;
 using Events;
 using hermes.logic.economics;
-using ni.animation.Tween;
 using ni.data;
 using ni.data.bundle;
 using ni.events;
@@ -27,6 +26,7 @@ using ni.dataobject.resource;
 using hermes.model.qlevels;
 using ni.ui.effects;
 using System.Collections;
+using TweenManager = EditorFactories.TweenManager;
 
 namespace hermes.ui {
     public class LevelMainUIWindow : UIWindowBase {
@@ -83,7 +83,7 @@ namespace hermes.ui {
 
             List<WorkerBaseFeature> worker = UnitWorkQueue.getWorkerBases(SystemStrings.str_worker);
             if(worker != null && worker.Count > 0) {
-                Transform transfrom = worker[0].myWorkerBaseEntity.get<TransformController>(TransformController.TypeId).BaseObject.transform;
+                Transform transfrom = worker[0].myWorkerBaseEntity.GetComponentById<TransformController>(TransformController.TypeId).BaseObject.transform;
 
                 LevelObject lObj = LevelObject.getLevelObject();
                 if(transfrom.localScale.x > 0) {
@@ -126,16 +126,16 @@ namespace hermes.ui {
                     lObj.getGridLayer().transform.position.z - 90 - tooltip.zIndex);
                 tooltip.setActive(false);
 
-                Globals.SecondaryTicker.addJob(300 * i, delegate {
+                Globals.SecondaryTicker.CreateJob(300 * i, delegate {
                     tooltip.setActive(true);
                     tooltip.setAlpha(1);
                     IDisposableHandle seq = new TweenSequence(new IDisposableHandle[] {
                         TweenFactory.CreateMoveTween(tooltip.transform, TransformUtils.WithY(tooltip.transform.position, targetPosition.y + 1), true, 0.8f),
-                        new FloatTween(0.25f, 1, 0, EaseCurves2.defaultCurve, delegate(object value) {
+                        new FloatTween(0.25f, 1, 0, EasingFunctions.Linear, delegate(object value) {
                             tooltip.setAlpha((float)value);
                         }, false)
                     }, true);
-                    seq.setOnEndEvent(delegate {
+                    seq.SetCompletedCallback(delegate {
                         freeFlyingResourceWindow(resource.getName(), tooltip);
                     });
                     myGameplayTweens.Add(seq);
@@ -296,11 +296,11 @@ namespace hermes.ui {
                 processLeaveHover(evt.entity);
             });
             this.listenEvents<EntityLinkedEvent>(evt => {
-                processLeaveHover(evt.myEntity.getLink());
+                processLeaveHover((Entity)evt.myEntity.GetTail());
             });
             this.listenEvents<EntityShowHideEvent>(evt => {
                 if (!evt.myIsShow) {
-                    processLeaveHover(evt.myEntity.getLink());
+                    processLeaveHover((Entity)evt.myEntity.GetTail());
                 }
             });
             this.listenEvents<CheckMarkEvent>(evt => {

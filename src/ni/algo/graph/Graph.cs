@@ -6,6 +6,25 @@ namespace ni.algo.graph
 	{
 		private readonly Dictionary<T, Node<T>> myNodes = new Dictionary<T, Node<T>>();
 
+		public Node<T> addNode(T value)
+		{
+			Node<T> node;
+			if (!myNodes.TryGetValue(value, out node))
+			{
+				node = new Node<T>(value);
+				myNodes.Add(value, node);
+			}
+			return node;
+		}
+
+		public void connect(T first, T second)
+		{
+			Node<T> firstNode = addNode(first);
+			Node<T> secondNode = addNode(second);
+			firstNode.addLink(secondNode);
+			secondNode.addLink(firstNode);
+		}
+
 		public Node<T> getNode(T value)
 		{
 			Node<T> node;

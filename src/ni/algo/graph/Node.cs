@@ -26,6 +26,14 @@ namespace ni.algo.graph
 			return myLinks;
 		}
 
+		public void addLink(Node<T> node)
+		{
+			if (!myLinks.Contains(node))
+			{
+				myLinks.Add(node);
+			}
+		}
+
 		internal void clearState()
 		{
 			myWaveWeight = int.MaxValue;

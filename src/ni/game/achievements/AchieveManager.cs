@@ -80,7 +80,7 @@ namespace ni.game.achievements {
       List<CalcVarBase> tVariables = Globals.MainLogic.getVariables ();
       for (int i = 0; i < tVariables.Count; ++i) {
         var tLocalName = Str.create ("userprofile." + tVariables [i].getName ().String);
-        myLogicManager.addVariableFloat (tLocalName, Str.Empty, Globals.Tracker.getFloat (currGameplayMode + "_" + tLocalName), string.Empty);
+        myLogicManager.addVariableFloat (tLocalName, Str.Empty, Globals.Tracker.GetFloat (currGameplayMode + "_" + tLocalName), string.Empty);
         myHolders.Add (new ListenerHolder (tVariables [i], myLogicManager.tryGetVariable (tLocalName)));
       }
 
@@ -147,7 +147,7 @@ namespace ni.game.achievements {
         tHolder._reset (currGameplayMode);
       }
       for (int i = 0; i < myAchievements.Count; ++i) {
-        myAchievements [i].setCompleted (Globals.Tracker.getBool (currGameplayMode + "_ACHIEVE_COMPLETED_" + myAchievements [i].getId ()));
+        myAchievements [i].setCompleted (Globals.Tracker.GetBool (currGameplayMode + "_ACHIEVE_COMPLETED_" + myAchievements [i].getId ()));
       }
     }
 
@@ -216,7 +216,7 @@ namespace ni.game.achievements {
     /// </summary>
     /// <param name="currGameplayMode">Current gameplay mode.</param>
     public static void save (string currGameplayMode) {
-      Globals.PrimaryHandler.invokeLater (0L, new VoidAction (() => {
+      Globals.PrimaryHandler.AddJob (0L, new VoidAction (() => {
         _save (currGameplayMode);
       }), "AchieveManager._save", false, 0);
     }
@@ -230,12 +230,12 @@ namespace ni.game.achievements {
       for (int i = 0; i < tVars.Count; ++i) {
         var tValue = TypeConvert.asFloat (tVars [i].getValue ());
         if (tValue != 0) {
-          Globals.Tracker.set (currGameplayMode + "_" + tVars [i].getName (), tValue);
+          Globals.Tracker.SetFloat (currGameplayMode + "_" + tVars [i].getName (), tValue);
         }
       }
       for (int i = 0; i < myAchievements.Count; ++i) {
         if (myAchievements [i].getCompleted ()) {
-          Globals.Tracker.set (currGameplayMode + "_ACHIEVE_COMPLETED_" + myAchievements [i].getId (), true);
+          Globals.Tracker.SetBool (currGameplayMode + "_ACHIEVE_COMPLETED_" + myAchievements [i].getId (), true);
         }
       }
     }
@@ -283,7 +283,7 @@ namespace ni.game.achievements {
       /// </summary>
       /// <param name="currGameplayMode">Current gameplay mode.</param>
       public void _reset(string currGameplayMode) {
-        var tValue = Globals.Tracker.getFloat(currGameplayMode + "_" + myDestVar.getName());
+        var tValue = Globals.Tracker.GetFloat(currGameplayMode + "_" + myDestVar.getName());
         myDestVar.setValue(tValue);
       }
     }

@@ -8,6 +8,17 @@ namespace ni.utils.log
 	public static class NILogger
 	{
 		private static readonly HashSet<string> mySuppressedChannels = new HashSet<string>();
+		private static readonly List<ILogger> myLoggers = new List<ILogger>();
+
+		public static void addLogger(ILogger logger)
+		{
+			myLoggers.Add(logger);
+		}
+
+		public static void removeLogger(ILogger logger)
+		{
+			myLoggers.Remove(logger);
+		}
 
 		public static void setConfig(LoggerConfig config)
 		{
@@ -36,6 +47,10 @@ namespace ni.utils.log
 				default:
 					UnityEngine.Debug.Log(logMessage.ToString());
 					break;
+			}
+			for (int i = 0; i < myLoggers.Count; i++)
+			{
+				myLoggers[i].log(logMessage);
 			}
 		}
 

@@ -57,7 +57,7 @@ namespace ni.game.based.ui
             myPath = Str.create(pathTo2StateImage + "_0");
             for (int i = 0; i < mySprites.Length; ++i)
             {
-                CachedAsset<Sprite> retVal = Globals.Scene.loadAsset<Sprite>(Str.create(pathTo2StateImage + "_" + i));
+                CachedAsset<Sprite> retVal = Globals.Scene.TryGetAsset<Sprite>(Str.create(pathTo2StateImage + "_" + i));
                 mySprites[i] = retVal.Asset();
             }
             TransformUtils.GetOrAddComponent<SpriteRenderer>(this);

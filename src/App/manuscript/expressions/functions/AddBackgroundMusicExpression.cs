@@ -33,7 +33,7 @@ namespace ni.manuscript.expressions.functions {
         }
 
         public override bool execute(Manuscript script, float deltaTime) {
-            Globals.Objects.addBackgroundMusic(myName, myLoop);
+            Globals.Objects.CrossfadeMusic(myName, myLoop);
             return true;
         }
     }

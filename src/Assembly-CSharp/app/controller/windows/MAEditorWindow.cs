@@ -16,6 +16,7 @@ using ni.ui.std;
 using ni.ui.std.timeline;
 using ni.utils.str;
 using UnityEngine;
+using Entity = App.Caching.Entity;
 
 namespace EditorPanels {
     public class MeshAnimatorEditorWindow : UIWindowBase {
@@ -121,7 +122,7 @@ namespace EditorPanels {
                         new Vector3(0.5F * (canvasTransform.rect.width - timelineTransform.rect.width), timelineTransform.rect.height, 0);
                 if (this.tickCallback == null) {
                     this.tickCallback = this.OnTick;
-                    Globals.PrimaryTicker.Add(this.tickCallback);
+                    Globals.PrimaryTicker.AddListener(this.tickCallback);
                 }
             } else {
                 this.timelinePanel.reset();

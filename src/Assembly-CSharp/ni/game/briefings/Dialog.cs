@@ -120,7 +120,7 @@ namespace ni.game.briefings
                     framePopup.setTextBoxActive(false);
                 }
 
-                myDialogJob = Globals.PrimaryTicker.ScheduleJob(frame.myTime, new VoidAction(() =>
+                myDialogJob = Globals.PrimaryTicker.CreateJob(frame.myTime, new VoidAction(() =>
                 {
                     startNextFrame();
                 }), "DialogJob", false, 0);
@@ -150,7 +150,7 @@ namespace ni.game.briefings
         public void pause()
         {
             myIsPaused = true;
-            Globals.PrimaryTicker.RemoveJob(myDialogJob);
+            Globals.PrimaryTicker.AddJob(myDialogJob);
         }
 
         public void resume()
@@ -179,7 +179,7 @@ namespace ni.game.briefings
         {
             if (myDialogJob != null)
             {
-                Globals.PrimaryTicker.RemoveJob(myDialogJob);
+                Globals.PrimaryTicker.AddJob(myDialogJob);
                 myDialogJob = null;
                 return;
             }

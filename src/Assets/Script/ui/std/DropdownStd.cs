@@ -30,7 +30,7 @@ public class DropdownStd : Dropdown, IControlStd {
 		arrow.setPivot(new Vector2(.5f, .5f));
 		arrow.setAlignment(AlignmentStd.MiddleRight);
 		arrow.setRectTransform(new Vector2(-15, 0), new Vector2(20, 20));
-		arrow.sprite = Globals.Scene.getResource<Sprite>(str_arrow).get();
+		arrow.sprite = Globals.Scene.TryGetAsset<Sprite>(str_arrow).Asset();
 		image = arrow;
 
 		ScrollRectStd template = UIHelper.createScrollRect("Template");
@@ -78,7 +78,7 @@ public class DropdownStd : Dropdown, IControlStd {
 		checkmark.setPivot(new Vector2(.5f, .5f));
 		checkmark.setAlignment(AlignmentStd.MiddleLeft);
 		checkmark.setRectTransform(new Vector2(10, 0), new Vector2(20, 20));
-		checkmark.sprite = Globals.Scene.findResource<Sprite>(str_check).get();
+		checkmark.sprite = Globals.Scene.TryGetAsset<Sprite>(str_check).Asset();
 		item.graphic = checkmark;
 		
 		TextStd item_label = UIHelper.createText("Item Label");

@@ -13,7 +13,7 @@ public class ScrollViewStd : ScrollRect, IControlStd {
 	public void _init() {
 		setPivot(new Vector2(0,1));
 		ImageStd backgroundImage = gameObject.AddComponent<ImageStd>();
-		backgroundImage.sprite = Globals.Scene.getResource<Sprite>(str_background).get();
+		backgroundImage.sprite = Globals.Scene.TryGetAsset<Sprite>(str_background).Asset();
 		backgroundImage.color = new Color(1, 1, 1, 0.1f);
 		
 		EmptyStd viewPort = UIHelper.createEmpty("Viewport");

@@ -73,11 +73,11 @@ namespace ni.game.based
         {
             base.onCreated();
             var entity = getEntity();
-            entity.add(Globals.Text.create<MeshAnimation>());
-            entity.add(Globals.Text.create<WorkBlackboard>());
-            entity.add(Globals.Text.create<GroupMembership>());
+            entity.AddComponent(Globals.Text.CreateComponent<MeshAnimation>());
+            entity.AddComponent(Globals.Text.CreateComponent<WorkBlackboard>());
+            entity.AddComponent(Globals.Text.CreateComponent<GroupMembership>());
 
-            var nameBinding = entity.get<NameBinding>(Globals.Text.create<NameBinding>());
+            var nameBinding = entity.AddAndGetComponent<NameBinding>(Globals.Text.CreateComponent<NameBinding>());
             nameBinding.SetEntityName(entity, Str.create(name));
 
             if (!Str.isNullOrEmpty(myResName))
@@ -148,7 +148,7 @@ namespace ni.game.based
 
         public void applyMesh()
         {
-            myResName = Str.create(getAnimationObjectNameDropDownList().myCurrentName);
+            myResName = Str.create(getAnimationObjectNameDropDownList().Value);
             if (!Str.isNullOrEmpty(myResName))
             {
                 setMesh(myResName);
@@ -177,9 +177,9 @@ namespace ni.game.based
             myMeshAnimator.transform.localScale = Vector3.one;
             myMeshAnimator.transform.localRotation = Quaternion.identity;
 
-            myMeshAnimator.TransformDataComponent.scale(1, 1);
-            myMeshAnimator.TransformDataComponent.angle(0);
-            myMeshAnimator.TransformDataComponent.rotate(0);
+            myMeshAnimator.TransformDataComponent.SetScale(1, 1);
+            myMeshAnimator.TransformDataComponent.SetZRotation(0);
+            myMeshAnimator.TransformDataComponent.SetYRotation(0);
 
             myMeshAnimator.recalculateBounds();
             
@@ -217,8 +217,8 @@ namespace ni.game.based
             addChild(myMeshAnimator, default, false);
 
             // Setting up components
-            entity.get<MeshAnimation>(MeshAnimation.TypeId).Animator = myMeshAnimator;
-            entity.get<RendererReference>(RendererReference.TypeId).Renderer = myMeshAnimator.RendererHolder;
+            entity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId).Animator = myMeshAnimator;
+            entity.GetComponentById<RendererReference>(RendererReference.TypeId).Renderer = myMeshAnimator.RendererHolder;
 
             resetMyMeshAnimator();
             return;
@@ -266,7 +266,7 @@ namespace ni.game.based
 
             if (useTiling)
             {
-                myMeshAnimator.TransformDataComponent.scale(transform.localScale.x, transform.localScale.y);
+                myMeshAnimator.TransformDataComponent.SetScale(transform.localScale.x, transform.localScale.y);
                 myMeshAnimator.tiling(tilingScaleX, tilingScaleY);
             }
         }
@@ -290,7 +290,7 @@ namespace ni.game.based
             return null;
         }
 
-        protected override void setMaterialSettings(MaterialSettings settings)
+        protected override void setMaterialSettings(ni.utils.material.MaterialSettings settings)
         {
         }
 
@@ -395,7 +395,7 @@ namespace ni.game.based
 
             myResName = serializer.getStr("resName");
 
-            getAnimationObjectNameDropDownList().myCurrentName = myResName.String;
+            getAnimationObjectNameDropDownList().Value = myResName.String;
 
             if (string.IsNullOrEmpty(name))
             {

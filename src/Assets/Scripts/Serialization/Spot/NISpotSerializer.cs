@@ -23,17 +23,17 @@ namespace ni.serialization
 		{
 			base.unSerialize(serializer);
 
-			SpotReference spotComponent = myEntity.get<SpotReference>(SpotReference.TypeId);
+			SpotReference spotComponent = myEntity.GetComponentById<SpotReference>(SpotReference.TypeId);
 
 			spotComponent.Spot.myType = serializer.getInt("t", 0);
 			
-			TransformController rotationAndTranslationComponent = myEntity.get<TransformController>(TransformController.TypeId);
+			TransformController rotationAndTranslationComponent = myEntity.GetComponentById<TransformController>(TransformController.TypeId);
 
-			NameBinding nameComponent = myEntity.get<NameBinding>(NameBinding.TypeId);
+			NameBinding nameComponent = myEntity.GetComponentById<NameBinding>(NameBinding.TypeId);
 
 			nameComponent.SetEntityName(myEntity, serializer.getStr("nameComponentData"));
 
-			GroupMembership labelComponent = myEntity.get<GroupMembership>(GroupMembership.TypeId);
+			GroupMembership labelComponent = myEntity.GetComponentById<GroupMembership>(GroupMembership.TypeId);
 
 			Str[] labels = serializer.getStr("labelComponentData").split(';');
 			
@@ -52,22 +52,22 @@ namespace ni.serialization
 		{
 			base.serialize(serializer);
 
-			SpotReference spotComponent = myEntity.get<SpotReference>(SpotReference.TypeId);
+			SpotReference spotComponent = myEntity.GetComponentById<SpotReference>(SpotReference.TypeId);
 
-			TransformController translationScaleAndRotationComponent = myEntity.get<TransformController>(TransformController.TypeId);
+			TransformController translationScaleAndRotationComponent = myEntity.GetComponentById<TransformController>(TransformController.TypeId);
 
 			serializer.add("type", "spot");
 
 			serializer.add("t", spotComponent.Spot.myType);
 
-			NameBinding nameComponent = myEntity.get<NameBinding>(NameBinding.TypeId);
+			NameBinding nameComponent = myEntity.GetComponentById<NameBinding>(NameBinding.TypeId);
 
 			if (!Str.isNullOrEmpty(nameComponent.BoundName))
 			{
 				serializer.add("nameComponentData", nameComponent.BoundName.String);
 			}
 
-			GroupMembership labelComponent = myEntity.get<GroupMembership>(GroupMembership.TypeId);
+			GroupMembership labelComponent = myEntity.GetComponentById<GroupMembership>(GroupMembership.TypeId);
 			
 			string labels = string.Empty;
 
@@ -107,7 +107,7 @@ namespace ni.serialization
 
 			Entity entity = base.createEntity(spotObject.getEntity());
 
-			SpotReference spotComponent = entity.get<SpotReference>(Globals.Text.GetTypeId<SpotReference>());
+			SpotReference spotComponent = entity.GetComponentById<SpotReference>(Globals.Text.GetTypeId<SpotReference>());
 
 			spotComponent.Spot = spotObject;
 
@@ -115,13 +115,13 @@ namespace ni.serialization
 
 			spotComponent.Spot.setType(myType);
 
-			DotRegistry dotRegistry = myEntity.get<DotRegistry>(Globals.Text.GetTypeId<DotRegistry>());
+			DotRegistry dotRegistry = myEntity.GetComponentById<DotRegistry>(Globals.Text.GetTypeId<DotRegistry>());
 				
 			dotRegistry.Reset();
 			
 			addGlobalDots();
 
-			NameBinding nameComponent = myEntity.get<NameBinding>(NameBinding.TypeId);
+			NameBinding nameComponent = myEntity.GetComponentById<NameBinding>(NameBinding.TypeId);
 
 			nameComponent.DefaultName = Str.create("spot");
 
@@ -145,7 +145,7 @@ namespace ni.serialization
 				}
 			}
 
-			TransformController rotationAndTranslationComponent = myEntity.get<TransformController>(TransformController.TypeId);
+			TransformController rotationAndTranslationComponent = myEntity.GetComponentById<TransformController>(TransformController.TypeId);
 
 			rotationAndTranslationComponent.BaseObject = spotComponent.Spot;
 
@@ -169,20 +169,20 @@ namespace ni.serialization
 
 		override public void setClickDelegate(VoidCallback clickDelegate)
 		{
-			SpotReference spotComponent = myEntity.get<SpotReference>(SpotReference.TypeId);
+			SpotReference spotComponent = myEntity.GetComponentById<SpotReference>(SpotReference.TypeId);
 
 			spotComponent.Spot.myClickDelegate = clickDelegate;
 		}
 
 		override public string getInfo()
 		{
-			ResetCounter layerComponent = myEntity.get<ResetCounter>(ResetCounter.TypeId);
+			ResetCounter layerComponent = myEntity.GetComponentById<ResetCounter>(ResetCounter.TypeId);
 
 			string res = getObjectType().String + "\r\n";
 			res += "layer: " + layerComponent.Value + "\r\n";
 			res += "type: " + myType + "\r\n";
 			
-			NameBinding nameComponent = myEntity.get<NameBinding>(NameBinding.TypeId);
+			NameBinding nameComponent = myEntity.GetComponentById<NameBinding>(NameBinding.TypeId);
 
 			if (!Str.isNullOrEmpty(nameComponent.BoundName))
 			{

@@ -265,7 +265,7 @@ namespace hermes
                 if (myWaitForFirstClick && GameTime.IsWaitingForTouch())
                 {
                     myWaitForFirstClick = false;
-                    Globals.PrimaryTicker.RegisterJob(100, delegate
+                    Globals.PrimaryTicker.CreateJob(100, delegate
                     {
                         GameTime.SetPaused(false);
                     }, "unpause", false, 0);
@@ -308,8 +308,8 @@ namespace hermes
                 repairableBuildingsList.Contains(god.getName()))
             {
                 WorkBlackboard wcDataComponent = entity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
-                Job job = wcDataComponent.values.Get(str_buildingIndicatorUpdateJob) as Job;
-                Globals.SecondaryTicker.RemoveJob(job);
+                Job job = wcDataComponent.values.GetValue(str_buildingIndicatorUpdateJob) as Job;
+                Globals.SecondaryTicker.AddJob(job);
                 wcDataComponent.values.Remove(str_buildingIndicatorUpdateJob);
 
                 MeshAnimator indicator = baseMesh.getReferencePart(str_buildingIndicator);
@@ -394,11 +394,11 @@ namespace hermes
             baseMesh.addReferencePart(str_buildingIndicator, buildingIndicator);
 
             Job job = null;
-            job = Globals.SecondaryTicker.RegisterJob(100, () =>
+            job = Globals.SecondaryTicker.CreateJob(100, () =>
             {
                 if (!buildingIndicator.isAlive())
                 {
-                    Globals.SecondaryTicker.RemoveJob(job);
+                    Globals.SecondaryTicker.AddJob(job);
                     return;
                 }
 
@@ -444,11 +444,11 @@ namespace hermes
             }, "updateIndicator", true, 0);
 
             WorkBlackboard wcDataComponent = entity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
-            wcDataComponent.values.Set(str_buildingIndicatorUpdateJob, job);
+            wcDataComponent.values.SetValue(str_buildingIndicatorUpdateJob, job);
 
             buildingIndicator.addDestroyHandler(delegate ()
             {
-                Globals.SecondaryTicker.RemoveJob(job);
+                Globals.SecondaryTicker.AddJob(job);
 
                 wcDataComponent.values.Remove(str_buildingIndicatorUpdateJob);
             });
@@ -486,11 +486,11 @@ namespace hermes
                 Vector2 v1 = new Vector2(startPos.x, startPos.y);
                 Vector2 v2 = new Vector2(startPos.x, startPos.y + 0.16f);
 
-                IDisposableHandle tween1 = TweenFactory.CreateVector2MoveTween(indicator.transform, v1, v2, true, 1.05f, EaseCurves.EaseInOut);
-                IDisposableHandle tween2 = TweenFactory.CreateVector2MoveTween(indicator.transform, v2, v1, true, 1.05f, EaseCurves.EaseInOut);
+                IDisposableHandle tween1 = TweenFactory.CreateVector2MoveTween(indicator.transform, v1, v2, true, 1.05f, EaseCurves2.EaseInOut);
+                IDisposableHandle tween2 = TweenFactory.CreateVector2MoveTween(indicator.transform, v2, v1, true, 1.05f, EaseCurves2.EaseInOut);
 
                 TweenSequence pingPong = new TweenSequence(new IDisposableHandle[] { tween1, tween2 }, true);
-                pingPong.SetCompleteListenerEnabled(true);
+                pingPong.SetLoop(true);
 
                 if (GameSettings.DebugMode() && DebugConfig.getBool("EnableMovingIndicators", true) == true)
                 {
@@ -621,7 +621,7 @@ namespace hermes
                             confWind.setCancelButtonText("%NO_BTN%");
                             confWind.setActionDelegate(delegate ()
                             {
-                                Globals.Objects.StopSound();
+                                Globals.Objects.StopAllSounds();
                                 if (Globals.Tracker.GetString("LAST_MAP_ENTER_ACTION") == "GOTO_DEBUG_MAP")
                                 {
                                     Globals.Levels.loadLevelOrWindow(strDataWindows_debugMap);
@@ -707,7 +707,7 @@ namespace hermes
 
             createOuterBorders();
 
-            Globals.Events.registerListener<PauseChangedEvent>((evt) =>
+            Globals.Events.registerListener<App.Data.PauseChangedEvent>((evt) =>
             {
                 setOuterBordersVisible(!Globals.IsPaused());
             }, false);
@@ -760,7 +760,7 @@ namespace hermes
 
                         Globals.Events.fireEvent<ActionEvent>(new ActionEvent("levelCompleted", null));
 
-                        Globals.PrimaryTicker.RegisterJob(0, delegate ()
+                        Globals.PrimaryTicker.CreateJob(0, delegate ()
                         {
                             if (levelNum >= 0)
                             {
@@ -833,7 +833,7 @@ namespace hermes
                             waitTime = 0;
                         }
 
-                        var jobLevelCompleted = Globals.SecondaryTicker.RegisterJob(waitTime, delegate () {
+                        var jobLevelCompleted = Globals.SecondaryTicker.CreateJob(waitTime, delegate () {
                             GameTime.SetPaused(true);
                             if (fogScreen != null)
                             {
@@ -847,13 +847,13 @@ namespace hermes
                                 myLevelWinPopup.initialize();
                                 myLevelWinPopup.show();
                                 Globals.Objects.StopMusic(false);
-                                Globals.Objects.StopSound();
-                                Globals.Objects.PlaySound("win_window", false, 8, false);
+                                Globals.Objects.StopAllSounds();
+                                Globals.Objects.TryPlaySound("win_window", false, 8, false);
                             });
                         }, "LevelCompletedJob", false, 0);
 
                         levelObject.addDestroyHandler(delegate () {
-                            Globals.SecondaryTicker.RemoveJob(jobLevelCompleted);
+                            Globals.SecondaryTicker.AddJob(jobLevelCompleted);
                         });
                         break;
                 }
@@ -924,17 +924,17 @@ namespace hermes
 		}
 
 		public void playFireworksSound(int delay) {
-			Globals.PrimaryTicker.RegisterJob (delay, delegate () {
-				Globals.Objects.PlaySound("Fireworks 1", false, 8, false);
+			Globals.PrimaryTicker.CreateJob (delay, delegate () {
+				Globals.Objects.TryPlaySound("Fireworks 1", false, 8, false);
 			}, "FireLaunch", false, 0);
-			Globals.PrimaryTicker.RegisterJob (delay + 1500, delegate () {
-				Globals.Objects.PlaySound("Fireworks 2", false, 8, false);
+			Globals.PrimaryTicker.CreateJob (delay + 1500, delegate () {
+				Globals.Objects.TryPlaySound("Fireworks 2", false, 8, false);
 			}, "FireBoom1", false, 0);
-			Globals.PrimaryTicker.RegisterJob (delay + 2250, delegate () {
-				Globals.Objects.PlaySound("Fireworks 2", false, 8, false);
+			Globals.PrimaryTicker.CreateJob (delay + 2250, delegate () {
+				Globals.Objects.TryPlaySound("Fireworks 2", false, 8, false);
 			}, "FireBoom2", false, 0);
-            Globals.PrimaryTicker.RegisterJob (delay + 2500, delegate () {
-                Globals.Objects.PlaySound("Fireworks 3", false, 8, false);
+            Globals.PrimaryTicker.CreateJob (delay + 2500, delegate () {
+                Globals.Objects.TryPlaySound("Fireworks 3", false, 8, false);
             }, "FireAfter", false, 0);
         }
 
@@ -1052,20 +1052,20 @@ namespace hermes
                     InfoWindow window = Globals.Windows.openWindow<InfoWindow>(strDataWindows_infoWindow, ni.ui.WindowType.System, default(Vector3), null);
                     window.setInfoText("%USER_PROFILES_INFO_FILE_ERROR%");
                     window.setClosedDelegate(delegate () {
-                        Globals.PrimaryTicker.RegisterJob(0, delegate () {
-                            tryToChangePlayer(Globals.Tracker.GetPlayerCallsign(), null);
-                            ((MainMenuWindow)windowObject).setUserName(Globals.Tracker.GetPlayerName());
+                        Globals.PrimaryTicker.CreateJob(0, delegate () {
+                            tryToChangePlayer(Globals.Tracker.getLoggedPlayerIndex(), null);
+                            ((MainMenuWindow)windowObject).setUserName(Globals.Tracker.GetCurrentPlayerName());
                         }, "SetOrCreatePlayerJob", false, 0);
                     });
                     return;
                 }
             }
 
-            tryToChangePlayer(Globals.Tracker.GetPlayerCallsign(), null);
-            ((MainMenuWindow)windowObject).setUserName(Globals.Tracker.GetPlayerName());
+            tryToChangePlayer(Globals.Tracker.getLoggedPlayerIndex(), null);
+            ((MainMenuWindow)windowObject).setUserName(Globals.Tracker.GetCurrentPlayerName());
 
             float saturation = Globals.Tracker.GetFloat(
-                Globals.Tracker.GetPlayerCallsign(), "HSBA.saturation", 0);
+                Globals.Tracker.getLoggedPlayerIndex(), "HSBA.saturation", 0);
             if (NIMathUtils.notZero(saturation))
             {
                 Camera camera = Globals.MainCamera();
@@ -1096,7 +1096,7 @@ namespace hermes
                     recipes[i].setIsOpenByUser(false);
                 }
 
-                Globals.PrimaryTicker.RegisterJob(0, delegate () {
+                Globals.PrimaryTicker.CreateJob(0, delegate () {
                     myLevelMainUIWindow.initialize();
                     showUI(true);
                 }, "ShowLevelUIJob", false, 0);
@@ -1114,7 +1114,7 @@ namespace hermes
                     {
                         GameTime.SetWaitingForTouch(true);
                         GameTime.SetPaused(true);
-                        Globals.PrimaryTicker.RegisterJob(100, delegate () {
+                        Globals.PrimaryTicker.CreateJob(100, delegate () {
                             AchieveManager.startListen();
 
                             myWaitForFirstClick = true;
@@ -1130,7 +1130,7 @@ namespace hermes
                     if (!anEvent.levelObject.isCompleted())
                     {
                         AchieveManager.save("achieve");
-                        Globals.Tracker.SaveAll(false);
+                        Globals.Tracker.Save(false);
                     }
                 });
             }

@@ -18,6 +18,7 @@ using AppGlobals;
 using EditorFactories;
 using EditorPanels;
 using Events;
+using TweenManager = EditorFactories.TweenManager;
 
 namespace ni.game.based
 {
@@ -44,7 +45,7 @@ namespace ni.game.based
 
         private void onLevelLoadedHandler(LevelLoadedEvent anEvent)
         {
-            Globals.PrimaryTicker.A(500, delegate()
+            Globals.PrimaryTicker.CreateJob(500, delegate()
             {
                 myInLevel = true;
             }, "test");
@@ -121,8 +122,8 @@ namespace ni.game.based
         public void unloadAllScenes()
         {
             Globals.Windows.removeAllWindows();
-            Globals.Objects.C();
-            Globals.Objects.c();
+            Globals.Objects.StopAllSounds();
+            Globals.Objects.StopMusic(true);
 
             GameObject levelObjects = GameObject.Find("LevelObjects");
             if (levelObjects != null)
@@ -136,7 +137,7 @@ namespace ni.game.based
             }
             myScenes.Clear();
 
-            Globals.Scene.A();
+            Globals.Scene.UnloadUnusedAssets();
         }
 
         public string sceneName()
@@ -162,7 +163,7 @@ namespace ni.game.based
 
         public void loadSceneAsync(string sceneName, int timeoutInMilliSeconds)
         {
-            Globals.PrimaryTicker.A(timeoutInMilliSeconds, delegate()
+            Globals.PrimaryTicker.CreateJob(timeoutInMilliSeconds, delegate()
             {
                 Globals.Levels.unloadAllScenes();
                 loadScene(sceneName);
@@ -204,7 +205,7 @@ namespace ni.game.based
                     myTint.updateShader();
                 }
 
-                myShadingTween = new FloatTween(0.5f, 0, 1, EasingFunctions.A, delegate (object value)
+                myShadingTween = new FloatTween(0.5f, 0, 1, EasingFunctions.Sine, delegate (object value)
                 {
                     if (!myShadingOut)
                     {
@@ -212,7 +213,7 @@ namespace ni.game.based
                         myTint.updateShader();
                     }
                 });
-                myShadingTween.A(delegate ()
+                myShadingTween.SetCompletedCallback(delegate ()
                 {
                     if (tweenCompleted != null)
                         tweenCompleted();
@@ -249,12 +250,12 @@ namespace ni.game.based
                 getShadeWindow().transform.localPosition = Vector3.zero;
                 destroyTween();
 
-                myShadingTween = new FloatTween(shadingTime, 1, 0, SmoothCurves.A, delegate (object value)
+                myShadingTween = new FloatTween(shadingTime, 1, 0, SmoothCurves.InSine, delegate (object value)
                 {
                     myTint.Intensity = (float)value;
                     myTint.updateShader();
                 });
-                myShadingTween.A(delegate ()
+                myShadingTween.SetCompletedCallback(delegate ()
                 {
                     destroyTween();
                     getShadeWindow().setActive(false);
@@ -273,7 +274,7 @@ namespace ni.game.based
         private void _loadLevelAsync(Str levelPath, int timeoutInMilliSeconds, bool directFile)
         {
             Globals.Events.fireEvent<LevelUnLoadedEvent>(new LevelUnLoadedEvent());
-            Globals.PrimaryTicker.A(timeoutInMilliSeconds, delegate () {
+            Globals.PrimaryTicker.CreateJob(timeoutInMilliSeconds, delegate () {
                 getShadeWindow().setActive(false);
 
                 Globals.Levels.unloadAllScenes();
@@ -285,7 +286,7 @@ namespace ni.game.based
         public void loadLevelAsync(Str levelPath, int timeoutInMilliSeconds, bool withShading = true, bool directFile = false)
         {
             TweenManager.destroyGameplayTweens();
-            Globals.SecondaryTicker.A();
+            Globals.SecondaryTicker.Clear();
             if (withShading)
             {
                 createShadingTween(delegate () {
@@ -301,12 +302,12 @@ namespace ni.game.based
         public void loadWindowAsync<T>(Str windowPath, int timeoutInMilliSeconds, bool loadFromFile = true) where T : UIWindowBaseObject
         {
             TweenManager.destroyGameplayTweens();
-            Globals.SecondaryTicker.A();
+            Globals.SecondaryTicker.Clear();
             createShadingTween(delegate ()
             {
                 Globals.Events.fireEvent<LevelUnLoadedEvent>(new LevelUnLoadedEvent());
 
-                Globals.PrimaryTicker.A(timeoutInMilliSeconds, delegate ()
+                Globals.PrimaryTicker.CreateJob(timeoutInMilliSeconds, delegate ()
                 {
                     getShadeWindow().setActive(false);
 
@@ -331,7 +332,7 @@ namespace ni.game.based
             }
 
             TransformUtils.SetPositionZ(window.transform, 900.0f);
-            window.TransformDataComponent.arp = 900.0f;
+            window.TransformDataComponent.PositionZ = 900.0f;
             Globals.Windows.addWindow(window, WindowType.Main);
 
             Globals.Events.fireEvent<UIWindowLoadedEvent>(new UIWindowLoadedEvent(windowPath, window));
@@ -384,7 +385,7 @@ namespace ni.game.based
             }
 
             TransformUtils.SetPositionZ(levelObject.transform, 900.0f);
-            levelObject.TransformDataComponent.arp = 900.0f;
+            levelObject.TransformDataComponent.PositionZ = 900.0f;
 
             levelObject.setScaleForZ(150.0f);
 

@@ -41,9 +41,9 @@ namespace ni.game.based
         {
             myScaleForZ = scaleForZ;
 
-            myBackground.TransformDataComponent.A(new Vector3(0, 0, 0 * myScaleForZ));
-            myGridground.TransformDataComponent.A(new Vector3(0, 0, (-1) * myScaleForZ));
-            myForeground.TransformDataComponent.A(new Vector3(0, 0, (-2) * myScaleForZ));
+            myBackground.TransformDataComponent.SetPosition(new Vector3(0, 0, 0 * myScaleForZ));
+            myGridground.TransformDataComponent.SetPosition(new Vector3(0, 0, (-1) * myScaleForZ));
+            myForeground.TransformDataComponent.SetPosition(new Vector3(0, 0, (-2) * myScaleForZ));
         }
 
         private static LevelObject levelObject;
@@ -219,9 +219,9 @@ namespace ni.game.based
             myLevel3StarsTime = TypeConvert.asFloat(getPropertyValue(LogicHelper.str_3stars_level_time) != null ? getPropertyValue(LogicHelper.str_3stars_level_time) : Globals.MainLogic.getVariableDefaultValue(LogicHelper.str_3stars_level_time));
             myLevel3StarsTime *= GameSettings.ThreeStarsTimeMultiplier();
 
-            myBackground.TransformDataComponent.A(new Vector3(0, 0, 0 * myScaleForZ));
-            myGridground.TransformDataComponent.A(new Vector3(0, 0, (-1) * myScaleForZ));
-            myForeground.TransformDataComponent.A(new Vector3(0, 0, (-2) * myScaleForZ));
+            myBackground.TransformDataComponent.SetPosition(new Vector3(0, 0, 0 * myScaleForZ));
+            myGridground.TransformDataComponent.SetPosition(new Vector3(0, 0, (-1) * myScaleForZ));
+            myForeground.TransformDataComponent.SetPosition(new Vector3(0, 0, (-2) * myScaleForZ));
 
             if (callOnCreate)
             {
@@ -234,17 +234,17 @@ namespace ni.game.based
             myBackground = BaseObject.createObject<DisplayObject>();
             myBackground.name = "background";
             addChild(myBackground);
-            myBackground.TransformDataComponent.A(new Vector3(0, 0, 0 * myScaleForZ));
+            myBackground.TransformDataComponent.SetPosition(new Vector3(0, 0, 0 * myScaleForZ));
 
             myGridground = BaseObject.createObject<DisplayObject>();
             myGridground.name = "gridground";
             addChild(myGridground);
-            myGridground.TransformDataComponent.A(new Vector3(0, 0, (-1) * myScaleForZ));
+            myGridground.TransformDataComponent.SetPosition(new Vector3(0, 0, (-1) * myScaleForZ));
 
             myForeground = BaseObject.createObject<DisplayObject>();
             myForeground.name = "foreground";
             addChild(myForeground);
-            myForeground.TransformDataComponent.A(new Vector3(0, 0, (-2) * myScaleForZ));
+            myForeground.TransformDataComponent.SetPosition(new Vector3(0, 0, (-2) * myScaleForZ));
         }
 
         public virtual void onLoaded()

@@ -33,7 +33,7 @@ namespace ni.game.based
         {
             JsonSerializer data = AnimatorRegistry.getJson(maName);
             ni.utils.str.Str atlas = data.getStr("atlas");
-            CachedAsset<Texture> texRes = Globals.Scene.b<Texture>(atlas);
+            CachedAsset<Texture> texRes = Globals.Scene.TryGetAsset<Texture>(atlas);
             myMaterial.mainTexture = texRes.Asset();
 
             JsonSerializer mySequenceSerializer = AnimatorRegistry.getSequenceSerializer(data, sequence);

@@ -98,7 +98,7 @@ namespace ni.game.based
 
             myResPath = resPath;
             
-            CachedAsset<GameObject> prefabRes = Globals.Scene.b<GameObject>(resPath);
+            CachedAsset<GameObject> prefabRes = Globals.Scene.TryGetAsset<GameObject>(resPath);
             if (prefabRes == null)
             {
                 throw new ModuleStateException("Cannot find resource: " + resPath);

@@ -34,7 +34,7 @@ namespace ni.game.logic.actions
       {
         if (myObjName != null && checkAllConditions(entity))
         {
-          NameBinding nameContainer = entity.get<NameBinding>(NameBinding.TypeId);
+          NameBinding nameContainer = entity.GetComponentById<NameBinding>(NameBinding.TypeId);
           nameContainer.SetEntityName(entity, myObjName);
           Globals.Descriptors.bindEntity(entity);
         }

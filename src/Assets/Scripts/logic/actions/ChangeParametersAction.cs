@@ -96,9 +96,9 @@ namespace ni.game.logic.actions
             }
             else if (checkAllConditions(entity))
             {
-                TransformController transformContainer = entity.get<TransformController>(TransformController.TypeId);
+                TransformController transformContainer = entity.GetComponentById<TransformController>(TransformController.TypeId);
                 MeshAnimation meshAnimatorContainer =
-                    entity.get<MeshAnimation>(MeshAnimation.TypeId);
+                    entity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
                 MeshAnimator meshAnimator = meshAnimatorContainer.Animator;
                 Vector4 oldHSBA = meshAnimatorContainer.Animator.RendererHolder.getHSBA();
                 Vector4 newRGBT = new Vector4(myRedTint, myGreenTint, myBlueTint, myAlphaTint);
@@ -120,7 +120,7 @@ namespace ni.game.logic.actions
                     float oldZ = transformContainer.PositionZ;
                     Vector4 deltaRGBT = newRGBT -
                                         meshAnimatorContainer.Animator.RendererHolder.getRGBT();
-                    IDisposableHandle tween = new FloatTween(myDuration / 1000f, 1, 0, SmoothCurves.EASE_NONE,
+                    IDisposableHandle tween = new FloatTween(myDuration / 1000f, 1, 0, EasingFunctions.Linear,
                         value =>
                         {
                             float v = (float)value;
@@ -188,16 +188,16 @@ namespace ni.game.logic.actions
                             }
                         }, true);
 
-                    tween.setOnComplete(() => { complete(); });
+                    tween.SetCompletedCallback(() => { complete(); });
                     meshAnimatorContainer.Animator.addDestroyHandler(new HookHandler(() =>
                     {
-                        if (!tween.isCompleted())
+                        if (!tween.IsCompleted())
                         {
-                            tween.cancel(false);
+                            tween.Stop(false);
                             tween.destroy(false);
                         }
                     }), null);
-                    tween.start();
+                    tween.Start();
                     EditorFactories.TweenManager.AddTween(tween);
                 }
                 else

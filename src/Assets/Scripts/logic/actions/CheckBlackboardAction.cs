@@ -53,16 +53,16 @@ namespace ni.game.logic.actions
             {
                 Entity resultEntity = null;
                 WorkBlackboard resultEntityBB = null;
-                WorkBlackboard entityBB = entity.get<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
+                WorkBlackboard entityBB = entity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
                 if (myActionTarget == SystemStrings.str_byVar)
                 {
 
                     if (entityBB != null)
                     {
-                        resultEntity = entityBB.values.get(myVar) as Entity;
+                        resultEntity = entityBB.values.GetValue(myVar) as Entity;
                         if (resultEntity != null)
                         {
-                            resultEntityBB = resultEntity.get<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
+                            resultEntityBB = resultEntity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
                         }
                     }
                 }
@@ -76,7 +76,7 @@ namespace ni.game.logic.actions
                 {
                     if (myIsClear && resultEntityBB != null)
                     {
-                        resultEntityBB.values.remove(myVar);
+                        resultEntityBB.values.Remove(myVar);
                     }
 
                     processAllActions(feature, myActions, resultEntity, complete);

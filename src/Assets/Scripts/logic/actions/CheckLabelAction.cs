@@ -56,10 +56,10 @@ namespace ni.game.logic.actions
                 Entity resultEntity = null;
                 if (myActionTarget == SystemStrings.str_byVar)
                 {
-                    WorkBlackboard bbContainer = entity.get<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
+                    WorkBlackboard bbContainer = entity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
                     if (bbContainer != null)
                     {
-                        resultEntity = bbContainer.values.get(myVar) as Entity;
+                        resultEntity = bbContainer.values.GetValue(myVar) as Entity;
                     }
                 }
                 else

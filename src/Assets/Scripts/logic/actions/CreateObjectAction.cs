@@ -136,8 +136,8 @@ namespace ni.game.logic.actions
                 addBlackboardValue(entity, newEntity, myNewBlackboard, true);
                 addBlackboardValue(entity, newEntity, myBlackboard, false);
 
-                ResetCounter newPosCont = newEntity.get<ResetCounter>(ResetCounter.TypeId);
-                ResetCounter posCont = entity.get<ResetCounter>(ResetCounter.TypeId);
+                ResetCounter newPosCont = newEntity.GetComponentById<ResetCounter>(ResetCounter.TypeId);
+                ResetCounter posCont = entity.GetComponentById<ResetCounter>(ResetCounter.TypeId);
                 newPosCont.Value = posCont.Value;
 
                 if (myDotsForCopy != null)
@@ -146,8 +146,8 @@ namespace ni.game.logic.actions
                         DotRegistry.CopyDotsByData((App.Caching.Entity)entity, (App.Caching.Entity)newEntity, myDotsForCopy[i]);
                 }
 
-                TransformController newTransCont = newEntity.get<TransformController>(TransformController.TypeId);
-                TransformController transCont = entity.get<TransformController>(TransformController.TypeId);
+                TransformController newTransCont = newEntity.GetComponentById<TransformController>(TransformController.TypeId);
+                TransformController transCont = entity.GetComponentById<TransformController>(TransformController.TypeId);
 
                 if (myCopyFlip)
                 {
@@ -162,7 +162,7 @@ namespace ni.game.logic.actions
                     }
                 }
                 
-                NameBinding nameCont = newEntity.get<NameBinding>(NameBinding.TypeId);
+                NameBinding nameCont = newEntity.GetComponentById<NameBinding>(NameBinding.TypeId);
                 nameCont.SetEntityName(newEntity, myObjName);
 
                 if (myAnimation == "produce")
@@ -184,11 +184,11 @@ namespace ni.game.logic.actions
 
                     if (tween != null)
                     {
-                        tween.setOnComplete(() => { FinishProduce(); });
-                        tween.start();
+                        tween.SetCompletedCallback(() => { FinishProduce(); });
+                        tween.Start();
                         EditorFactories.TweenManager.AddTween(tween);
 
-                        entity.get<global::Events.TweenManager>(global::Events.TweenManager.TypeId)
+                        entity.GetComponentById<global::Events.TweenManager>(global::Events.TweenManager.TypeId)
                             .AddTween(str_produceTween, tween);
                     }
                     else
@@ -197,7 +197,7 @@ namespace ni.game.logic.actions
                     }
                     
                     //create trail effect
-                    ParticleRegistry particlesContainer = entity.get<ParticleRegistry>(ParticleRegistry.TypeId);
+                    ParticleRegistry particlesContainer = entity.GetComponentById<ParticleRegistry>(ParticleRegistry.TypeId);
                     if (particlesContainer != null)
                     {
                         newTransCont.BaseObject.transform.localPosition = startPos;
@@ -263,7 +263,7 @@ namespace ni.game.logic.actions
 
                 //Установка ненулевой позиции для сущности перед ее биндингом, что бы у нее корректно расчиталась позиция (напр. для эффектов на эту сущность)
                 MeshAnimation jsaMeshAnimatorContainer =
-                    newEntity.get<MeshAnimation>(MeshAnimation.TypeId);
+                    newEntity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
                 if (jsaMeshAnimatorContainer != null)
                 {
                     jsaMeshAnimatorContainer.Animator.updateUpPartsPosition(
@@ -280,12 +280,12 @@ namespace ni.game.logic.actions
         public Entity createNewEntity(bool bind)
         {
             Entity newEntity = Globals.Descriptors.createAndBindEntity(myRole, bind);
-            TransformController newTransCont = newEntity.get<TransformController>(TransformController.TypeId);
+            TransformController newTransCont = newEntity.GetComponentById<TransformController>(TransformController.TypeId);
             newTransCont.SetZRotation(myAngle);
             newTransCont.SetYRotation(myXZAngle);
             newTransCont.SetScale(myScaleX, myScaleY);
             MeshAnimation meshAnimatorContainer =
-                newEntity.get<MeshAnimation>(MeshAnimation.TypeId);
+                newEntity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
             MeshAnimator meshAnimator = meshAnimatorContainer.Animator;
             if (!myVisible)
             {

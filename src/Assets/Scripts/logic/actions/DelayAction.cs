@@ -37,12 +37,12 @@ namespace ni.game.logic.actions
 			{
 				if (myDeltaTime != 0)
 				{
-					Globals.SecondaryTicker.addTimer(myTime - myDeltaTime, myTime + myDeltaTime, () => { complete(); },
+					Globals.SecondaryTicker.CreateRandomDelayJob(myTime - myDeltaTime, myTime + myDeltaTime, () => { complete(); },
 						"delayAction");
 				}
 				else
 				{
-					Globals.SecondaryTicker.addTimer(myTime, () => { complete(); }, "delayAction", false, 0);
+					Globals.SecondaryTicker.CreateJob(myTime, () => { complete(); }, "delayAction", false, 0);
 				}
 			}
 			else

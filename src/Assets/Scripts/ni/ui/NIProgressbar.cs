@@ -111,7 +111,7 @@ public class NIProgressbar : SpriteObject {
 		mySpritesPath = pathToImage;
 
 		// Load Texture
-		CachedAsset<Sprite> sprite = Globals.Scene.LoadAsset<Sprite>(Str.create(pathToImage+"_0"));
+		CachedAsset<Sprite> sprite = Globals.Scene.TryGetAsset<Sprite>(Str.create(pathToImage+"_0"));
 
 		SpriteRenderer spriteRenderer = TransformUtils.GetOrAddComponent<SpriteRenderer>(this);
 
@@ -133,7 +133,7 @@ public class NIProgressbar : SpriteObject {
 			myUpperLayer.myPath = Str.create(pathToImage+"_1");
 
 			// Load Texture
-			sprite = Globals.Scene.LoadAsset<Sprite>(Str.create(pathToImage+"_1"));
+			sprite = Globals.Scene.TryGetAsset<Sprite>(Str.create(pathToImage+"_1"));
 			
 			myUpperLayer.setSprite(sprite.Asset());
 		}

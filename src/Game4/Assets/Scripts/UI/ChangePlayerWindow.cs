@@ -81,7 +81,7 @@ namespace ni.ui
 				deletePlayerButton.addListener((btn) => {
 					if(mySelectedPlayerIndex >= 0)
 					{
-						if(Globals.Tracker.getPlayersCount() > 1)
+						if(Globals.Tracker.GetPlayerCount() > 1)
 						{
 							DeletePlayerWindow deleteWindow = Globals.Windows.openWindow<DeletePlayerWindow>(myDeletePlayerWindowPath, WindowType.System, default(Vector3), null);
 							deleteWindow.setClosedDelegate(() => {
@@ -103,7 +103,7 @@ namespace ni.ui
 			if(createPlayerButton != null)
 			{
 				createPlayerButton.addListener((btn) => {
-					if(Globals.Tracker.getPlayersCount() >= GameSettings.MaxPlayerProfilesNumber())
+					if(Globals.Tracker.GetPlayerCount() >= GameSettings.MaxPlayerProfilesNumber())
 					{
 						InfoWindow infoWindow = Globals.Windows.openWindow<InfoWindow>(myInfoWindowPath, WindowType.System, default(Vector3), null);
 						infoWindow.setInfoText("%REACHED_MAXIMUM_PLAYERS_NUMBER%");
@@ -144,12 +144,12 @@ namespace ni.ui
 			grid.setGridItemTemplate(myPlayerNameItemTemplatePath);
 			grid.setParameters(1, 0, 0.1F, myPlayerNameItemGap);
 
-			grid.setup((uint)Globals.Tracker.getPlayersCount(), delegate(int id, IWindowControl control)
+			grid.setup((uint)Globals.Tracker.GetPlayerCount(), delegate(int id, IWindowControl control)
 			{
 				BaseObject playerLayoutItem = control as BaseObject;
 				int playerIndex = getPlayerIndexByLayoutItemId(id);
 
-				playerLayoutItem.setTextAsIs("PlayerName", Globals.Tracker.getPlayerName(playerIndex));
+				playerLayoutItem.setTextAsIs("PlayerName", Globals.Tracker.GetPlayerName(playerIndex));
 
 				NIButtonMesh selectPlayerButton = playerLayoutItem.getChildByName<NIButtonMesh>("PlayerButton");
 				TextObjectTMP playerTextName = playerLayoutItem.getChildByName<TextObjectTMP>("PlayerName");

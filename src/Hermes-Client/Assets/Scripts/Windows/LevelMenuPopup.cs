@@ -16,6 +16,7 @@ using ni.ui;
 using ni.utils.math;
 using ni.utils.str;
 using UnityEngine;
+using TweenManager = EditorFactories.TweenManager;
 
 namespace hermes.ui
 {
@@ -70,7 +71,7 @@ namespace hermes.ui
                 showNow();
 
                 IDisposableHandle tween = TweenFactory.CreateTransformScaleSingleTween(transform, false);
-                tween.Restart();
+                tween.Play(true);
                 TweenManager.AddTween(tween);
             });
 
@@ -83,7 +84,7 @@ namespace hermes.ui
                 
                 if (myCloseJob == null && isActiveDeeply())
                 {
-                    myCloseJob = Globals.PrimaryTicker.scheduleJob(400, () =>
+                    myCloseJob = Globals.PrimaryTicker.CreateJob(400, () =>
                     {
                         _hide();
 
@@ -130,7 +131,7 @@ namespace hermes.ui
         {
             if (myCloseJob != null)
             {
-                Globals.PrimaryTicker.killJob(myCloseJob);
+                Globals.PrimaryTicker.AddJob(myCloseJob);
                 myCloseJob = null;
             }
         }
@@ -243,15 +244,15 @@ namespace hermes.ui
                     myResCounts[i] = getChildByName<TextObjectTMP>("ResCount" + i);
                 }
 
-                getEntity().AddComponent(Globals.Text.createComponent<NameBinding>());
+                getEntity().AddComponent(Globals.Text.CreateComponent<NameBinding>());
 
-                MeshAnimation meshAnimation = getEntity().AddAndGetComponent<MeshAnimation>(Globals.Text.createComponent<MeshAnimation>());
+                MeshAnimation meshAnimation = getEntity().AddAndGetComponent<MeshAnimation>(Globals.Text.CreateComponent<MeshAnimation>());
                 meshAnimation.Animator = myButtonIcon.myMeshAnimator;
 
                 RendererReference rendererReference = getEntity().GetComponentById<RendererReference>(RendererReference.TypeId);
                 rendererReference.Renderer = meshAnimation.Animator.RendererHolder;
 
-                FeatureCallbackRegistry callbackRegistry = getEntity().AddAndGetComponent<FeatureCallbackRegistry>(Globals.Text.createComponent<FeatureCallbackRegistry>());
+                FeatureCallbackRegistry callbackRegistry = getEntity().AddAndGetComponent<FeatureCallbackRegistry>(Globals.Text.CreateComponent<FeatureCallbackRegistry>());
                 callbackRegistry.descriptor = new GameObjectDescriptor();
 
                 TransformController transformController = getEntity().GetComponentById<TransformController>(TransformController.TypeId);
@@ -325,7 +326,7 @@ namespace hermes.ui
 
             public void free()
             {
-                Globals.SecondaryTicker.killJob(myButtonResUpdater);
+                Globals.SecondaryTicker.AddJob(myButtonResUpdater);
                 
                 myMenuButtonComponentsHolder.addChild(this, Vector3.zero, stayOnPlace: false);
                 setActive(false);
@@ -356,7 +357,7 @@ namespace hermes.ui
                 if (myIsNeedButtonResUpdate)
                 {
                     updateButtonRes();
-                    myButtonResUpdater = Globals.SecondaryTicker.scheduleJob(1000, () =>
+                    myButtonResUpdater = Globals.SecondaryTicker.CreateJob(1000, () =>
                     {
                         updateButtonRes();
                     }, "ButtonResUpdaterJob", true);

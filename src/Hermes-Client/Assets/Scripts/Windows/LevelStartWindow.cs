@@ -45,7 +45,7 @@ namespace hermes.ui
                 return;
 
             myStartButton.setEnabled(true);
-            setTextAsIs("Title", string.Format(Globals.Platform.getLocalizationForStr(Str.create("%level_number%")), level.getLevelNum().ToString()));
+            setTextAsIs("Title", string.Format(Globals.Platform.LocalizeKey(Str.create("%level_number%")), level.getLevelNum().ToString()));
 
             string windowTitle = level.getLevelWindowTitle();
             if (!string.IsNullOrEmpty(windowTitle))
@@ -83,7 +83,7 @@ namespace hermes.ui
                 if (i < taskCount)
                 {
                     Task task = level.getTask(i);
-                    string str = Globals.Platform.getLocalization(task.getLocalizedName());
+                    string str = Globals.Platform.Localize(task.getLocalizedName());
                     if (str.Contains("{0}"))
                     {
                         taskText.setText(string.Format(str, StringUtils.formatAsInt(task.getSubCondition(0).getValue())));

@@ -15,6 +15,7 @@ using ni.utils.calc;
 using ni.utils.math;
 using ni.utils.str;
 using UnityEngine;
+using TweenManager = EditorFactories.TweenManager;
 
 namespace hermes.ui
 {
@@ -71,7 +72,7 @@ namespace hermes.ui
                         myPanel.myResourceTweens.TryGetValue(varName, out tween);
                     }
                     
-                    tween.Restart();
+                    tween.Play(true);
                     TweenManager.AddTween(tween);
                 }
             }
@@ -157,7 +158,7 @@ namespace hermes.ui
         {
             if (myTimeProgressbarUpdateJob != null)
             {
-                Globals.SecondaryTicker.killJob(myTimeProgressbarUpdateJob);
+                Globals.SecondaryTicker.AddJob(myTimeProgressbarUpdateJob);
             }
         }
 
@@ -190,7 +191,7 @@ namespace hermes.ui
             cancelTimeProgressbarUpdateJob();
             if (Globals.IsCurrentModeFlagged())
             {
-                myTimeProgressbarUpdateJob = Globals.SecondaryTicker.scheduleJob(1000, delegate
+                myTimeProgressbarUpdateJob = Globals.SecondaryTicker.CreateJob(1000, delegate
                 {
                     const float levelCurrTimeCoeff = 0.95f;
 
@@ -212,7 +213,7 @@ namespace hermes.ui
                                         .SetPingPong(true);
                             }
                             
-                            myTimeProgressBarBlinkingTween.Restart();
+                            myTimeProgressBarBlinkingTween.Play(true);
                             TweenManager.AddTween(myTimeProgressBarBlinkingTween);
                         }
 
@@ -226,11 +227,11 @@ namespace hermes.ui
         {
             if (isDarken || TutorialManager.isDarkenMode)
             {
-                setTextAsIs("LevelNumberText", string.Format(Globals.Platform.getLocalizationForStr(LEVEL_NUMBER), levelNumber));
+                setTextAsIs("LevelNumberText", string.Format(Globals.Platform.LocalizeKey(LEVEL_NUMBER), levelNumber));
             }
             else 
             {
-                setTextAsIs("LevelNumberText", string.Format(Globals.Platform.getLocalizationForStr(LEVEL_NUMBER), "<color=#C1E056>" + levelNumber));
+                setTextAsIs("LevelNumberText", string.Format(Globals.Platform.LocalizeKey(LEVEL_NUMBER), "<color=#C1E056>" + levelNumber));
             }
         }
     }

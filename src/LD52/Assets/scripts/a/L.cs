@@ -207,7 +207,7 @@ public static class Globals
         Globals.Windows._tick();
         Globals.PrimaryTicker.Update();
         Globals.SecondaryTicker.Update();
-        Globals.Text.Update(GameTime.GetDelta());
+        Globals.Text.Update(GameTime.GetDelta(true));
         Globals.FrameUpdater.CheckScreenChanged();
     }
 
@@ -340,7 +340,7 @@ public static class Globals
 
         if (paused != wasPaused)
         {
-            Globals.Events.fireEvent(new PauseChangedEvent());
+            Globals.Events.fireEvent(new App.Data.PauseChangedEvent());
         }
     }
 

@@ -41,7 +41,7 @@ public class RemoveSoundExpression : BaseExpression
     }
 
     public override bool execute( Manuscript script, float deltaTime ) {
-        Globals.Objects.DisposeLooping(myName);
+        Globals.Objects.StopSound(myName);
         return true;
     }
 
@@ -779,9 +779,9 @@ public class WriteUserProfileBool : BinaryFunctionExpression
     public override bool execute( Manuscript script, float deltaTime ) {
         VarExpression key = script.getVar(myVar1);
         VarExpression value = script.getVar(myVar2);
-        Globals.Tracker.writeBool(key.getValue(), value.getValueAsBool());
+        Globals.Tracker.SetBool(key.getValue(), value.getValueAsBool());
         
-        Globals.Tracker.writeBool(false);
+        Globals.Tracker.Save(false);
         return true;
     }
 }

@@ -6,6 +6,7 @@ using App.Math;
 using EditorFactories;
 using EditorPanels;
 using Events;
+using TweenManager = EditorFactories.TweenManager;
 
 namespace ni.ui
 {
@@ -40,12 +41,12 @@ namespace ni.ui
 
             var tweenBrightness = TweenManager.AddTween(new TweenSequence(new IDisposableHandle[]
             {
-                new FloatTween(0.5f, 1f, 1.05f, SmoothCurves.linear, delegate(System.Object value)
+                new FloatTween(0.5f, 1f, 1.05f, EasingFunctions.Linear, delegate(System.Object value)
                 {
                     blurComponent.Brightness = (float) value;
                     blurComponent.updateShader();
                 }, false),
-                new FloatTween(0.1f, 1.05f, 0.8f, SmoothCurves.linear, delegate(System.Object value)
+                new FloatTween(0.1f, 1.05f, 0.8f, EasingFunctions.Linear, delegate(System.Object value)
                 {
                     blurComponent.Brightness = (float) value;
                     blurComponent.updateShader();

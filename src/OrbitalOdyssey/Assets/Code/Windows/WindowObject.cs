@@ -67,7 +67,7 @@ public class UIWindowBaseObject : SceneBaseObject
 
     public virtual void show()
     {
-        Globals.PrimaryTicker.executeBefore(0, delegate() { showNow(); }, "show window");
+        Globals.PrimaryTicker.CreateJob(0, delegate() { showNow(); }, "show window");
     }
 
     public virtual void showNow()
@@ -89,7 +89,7 @@ public class UIWindowBaseObject : SceneBaseObject
 
     public virtual void hide()
     {
-        Globals.PrimaryTicker.executeBefore(0, delegate() { hideNow(); }, "hide window");
+        Globals.PrimaryTicker.CreateJob(0, delegate() { hideNow(); }, "hide window");
     }
 
     protected override void _unSerializeImpl(serialization.JsonSerializer serializer, bool callOnCreate)

@@ -50,7 +50,7 @@ namespace ni.game.logic.features
         }
         private void queue(Events.Entity entity, MeshAnimation mac, Animation animation, WorkBlackboard bbc)
         {
-            Job job = Globals.SecondaryTicker.addDelayed(
+            Job job = Globals.SecondaryTicker.CreateRandomDelayJob(
                 animation.rMin, animation.rMax, 
                 new VoidAction(() =>
                 {
@@ -65,20 +65,20 @@ namespace ni.game.logic.features
                     queue(entity, mac, animation, bbc);
                 }), animation.animId.String);
 
-            Job oldJob = bbc.values.get(animation.animId) as Job;
+            Job oldJob = bbc.values.GetValue(animation.animId) as Job;
             if (oldJob != null)
             {
-                Globals.SecondaryTicker.removeTask(oldJob);
+                Globals.SecondaryTicker.AddJob(oldJob);
             }
 
-            bbc.values.set(animation.animId, job);
+            bbc.values.SetValue(animation.animId, job);
         }
         public override void bind(Events.Entity entity)
         {
             base.bind(entity);
 
-            MeshAnimation mac = entity.getComponent<MeshAnimation>(MeshAnimation.TypeId);
-            WorkBlackboard bbc = entity.getComponent<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
+            MeshAnimation mac = entity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
+            WorkBlackboard bbc = entity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
 
             int cnt = myAnimations.Count();
             for(int i=0;i<cnt;++i)
@@ -89,16 +89,16 @@ namespace ni.game.logic.features
         }
         public override void unbind(Events.Entity entity)
         {
-            WorkBlackboard bbc = entity.getComponent<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
+            WorkBlackboard bbc = entity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
             int cnt = myAnimations.Count();
             for (int i = 0; i < cnt; ++i)
             {
                 Animation animation = myAnimations.Add(i);
-                Job oldJob = bbc.values.get(animation.animId) as Job;
+                Job oldJob = bbc.values.GetValue(animation.animId) as Job;
                 if (oldJob != null)
                 {
-                    Globals.SecondaryTicker.removeTask(oldJob);
-                    bbc.values.remove(animation.animId);
+                    Globals.SecondaryTicker.AddJob(oldJob);
+                    bbc.values.Remove(animation.animId);
                 }
             }
             

@@ -27,15 +27,15 @@ namespace ni.game.logic.features
         {
             base.bind(entity);
 
-            WorkBlackboard blackboardComponent = entity.getComponent<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
+            WorkBlackboard blackboardComponent = entity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
 
-            IListenerHolder lh = blackboardComponent.values.get(str_OnTriggerEventFeatureData) as IListenerHolder;
+            IListenerHolder lh = blackboardComponent.values.GetValue(str_OnTriggerEventFeatureData) as IListenerHolder;
             if (lh != null)
             {
                 lh.unlisten();
             }
 
-            blackboardComponent.values.set(str_OnTriggerEventFeatureData, Globals.Events.registerListener<TriggerCompletedEvent>((TriggerCompletedEvent action) =>
+            blackboardComponent.values.SetValue(str_OnTriggerEventFeatureData, Globals.Events.registerListener<TriggerCompletedEvent>((TriggerCompletedEvent action) =>
             {
                 if (action.TRIGGER_ACTION.Equals(myTriggerEvent.String))
                 {
@@ -48,13 +48,13 @@ namespace ni.game.logic.features
         {
             base.unbind(entity);
 
-            WorkBlackboard blackboardComponent = entity.getComponent<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
+            WorkBlackboard blackboardComponent = entity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
 
-            IListenerHolder lh = blackboardComponent.values.get(str_OnTriggerEventFeatureData) as IListenerHolder;
+            IListenerHolder lh = blackboardComponent.values.GetValue(str_OnTriggerEventFeatureData) as IListenerHolder;
             if (lh != null)
             {
                 lh.unlisten();
-                blackboardComponent.values.remove(str_OnTriggerEventFeatureData);
+                blackboardComponent.values.Remove(str_OnTriggerEventFeatureData);
             }
         }
     }

@@ -130,7 +130,7 @@ namespace ni.game.logic.features
         {
             base.bind(entity);
 
-            MeshAnimator entityMeshAnimator = entity.getComponent<MeshAnimation>(MeshAnimation.TypeId).Animator;
+            MeshAnimator entityMeshAnimator = entity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId).Animator;
             Str animName = entityMeshAnimator.getName();
 
             QueueForWorkAction action = getActionByType(SystemStrings.str_queueForWork) as QueueForWorkAction;
@@ -138,7 +138,7 @@ namespace ni.game.logic.features
             {
                 if (animName == SystemStrings.str_selectorMAName || animName == SystemStrings.str_selectorSmallMAName)
                 {
-                    FeatureCallbackRegistry featureListComponent = entity.getComponent<FeatureCallbackRegistry>(FeatureCallbackRegistry.TypeId);
+                    FeatureCallbackRegistry featureListComponent = entity.GetComponentById<FeatureCallbackRegistry>(FeatureCallbackRegistry.TypeId);
 
                     Job job = null;
                     IListenerHolder selectorUpdateListener = null;
@@ -152,7 +152,7 @@ namespace ni.game.logic.features
                             {
                                 if (checkPath(entity, action))
                                 {
-                                    job = Globals.SecondaryTicker.addDelayed(250, new VoidAction(() =>
+                                    job = Globals.SecondaryTicker.CreateJob(250, new VoidAction(() =>
                                     {
                                         updateHighlight(entity, entityMeshAnimator, SystemStrings.str_idle0, SystemStrings.str_idle2);
                                     }), "updateSelectorSequence", true, 0);
@@ -166,7 +166,7 @@ namespace ni.game.logic.features
                     }
                     else
                     {
-                        job = Globals.SecondaryTicker.addDelayed(250, new VoidAction(() =>
+                        job = Globals.SecondaryTicker.CreateJob(250, new VoidAction(() =>
                         {
                             updateHighlight(entity, entityMeshAnimator, SystemStrings.str_idle0, SystemStrings.str_idle2);
                         }), "updateSelectorSequence", true, 0);
@@ -177,7 +177,7 @@ namespace ni.game.logic.features
                         {
                             selectorUpdateListener.unlisten();
                         }
-                        Globals.SecondaryTicker.removeTask(job);
+                        Globals.SecondaryTicker.AddJob(job);
                     });
                 }
             }

@@ -2,6 +2,7 @@ using App.Collections;
 using EditorFactories;
 using Events;
 using System.Collections.Generic;
+using TweenManager = EditorFactories.TweenManager;
 
 namespace ni.game.logic.features
 {
@@ -54,7 +55,7 @@ namespace ni.game.logic.features
                     myTweenExternalDelegate((float)value);
                 }
             }, true);
-            myTween.OnComplete(() =>
+            myTween.SetCompletedCallback(() =>
             {
                 onTweenCompleted();
             });
@@ -127,7 +128,7 @@ namespace ni.game.logic.features
 
         public void setCoeffForRemainingTime(float coeff)
         {
-            float remainingTimeInSeconds = myTween.Elapsed();
+            float remainingTimeInSeconds = myTime * (1f - myTween.GetProgress());
 
             TweenManager.RemoveTween(myTween);
             myTime = remainingTimeInSeconds / coeff;

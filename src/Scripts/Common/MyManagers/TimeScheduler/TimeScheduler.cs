@@ -119,7 +119,7 @@ namespace AppGlobals
 
 		public int GetJobCount()
 		{
-			return this.jobQueue.Count();
+			return this.jobQueue.Count;
 		}
 
 		public void AddListener(FloatCallback listener)
@@ -152,11 +152,11 @@ namespace AppGlobals
 		public List<Job> GetJobs()
 		{
 			List<Job> list = new List<Job>();
-			Cell node = this.jobQueue.MinNode();
+			HeapNode node = this.jobQueue.MinEntry();
 			while (node != null)
 			{
-				list.Add((Job)node.Value());
-				node = this.jobQueue.NextNode(node);
+				list.Add((Job)node.Value);
+				node = this.jobQueue.Successor(node);
 			}
 			return list;
 		}
@@ -193,9 +193,9 @@ namespace AppGlobals
 		float noJobTime = float.PositiveInfinity;
 
 		float nextUpdateTime;
-		QueueNode<Job> currentNode;
+		HeapNode currentNode;
 
-		QueueNode<Job> nextNode;
+		HeapNode nextNode;
 		readonly RedBlackTree jobQueue = new RedBlackTree();
 		readonly List<FloatCallback> listeners = new List<FloatCallback>();
 		readonly List<ListenerChange> listenerChanges = new List<ListenerChange>();

@@ -82,7 +82,7 @@ namespace hermes.ui {
 			
 			public void initialize (Task task) {
 				this.setActive(true);
-				var localizedTaskText = Globals.Platform.localizeString(task.getLocalizedName());
+				var localizedTaskText = Globals.Platform.Localize(task.getLocalizedName());
 				if (localizedTaskText.Contains("{0}")) {
 					var defaultTaskTextWithValue = string.Format(localizedTaskText, StringUtils.formatAsInt(task.getSubCondition(0).getValue()));
 					myTaskText.setTextAsIs(defaultTaskTextWithValue);
@@ -117,13 +117,13 @@ namespace hermes.ui {
 				this.myTaskLine.setActive(completed);
 				
 				if (completed) {
-					Events.TweenManager tweenManager = this.myTaskLine.getEntity().getComponent<Events.TweenManager>(Events.TweenManager.TypeId);
+					Events.TweenManager tweenManager = this.myTaskLine.getEntity().GetComponentById<Events.TweenManager>(Events.TweenManager.TypeId);
 					IDisposableHandle tween = tweenManager.GetTween(SystemStrings.str_show);
 					if (tween == null) {
 						tween = TweenFactory.CreateTransformScaleSingleTween(this.myTaskLine.transform, true);
 						tweenManager.AddTween(SystemStrings.str_show, tween);
 					}
-					tween.play();
+					tween.Play();
 					EditorFactories.TweenManager.AddTween(tween);
 				}
 			}
@@ -304,7 +304,7 @@ namespace hermes.ui {
 			
 			var roundingXPosition = -myTasksBack.getWindowWidth() / 2;
 			myTasksBack.transform.position = TransformUtils.WithX(myTasksBack.transform.position, roundingXPosition);
-			myTasksBack.TransformDataComponent.posX = roundingXPosition;
+			myTasksBack.TransformDataComponent.PositionX = roundingXPosition;
 
 			if (myHermesLevel != null) {
 				var boostersCount = myHermesLevel.getBoosterNamesAndTimes().Count;

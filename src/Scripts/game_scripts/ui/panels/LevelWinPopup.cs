@@ -47,7 +47,7 @@ namespace hermes.ui {
 		
 		public void initialize () {
 			cancelJobsAndTweens();
-			this.setTextAsIs("FaithInGodsLabel", string.Format(Globals.Platform.localizeString("%faith_in_gods_with_value%"), "<color=#FFFFFF>" + TypeConvert.asInt(Globals.MainLogic.getVariable(HermesStrings.str_deltaFaithInGods).getValue())));
+			this.setTextAsIs("FaithInGodsLabel", string.Format(Globals.Platform.Localize("%faith_in_gods_with_value%"), "<color=#FFFFFF>" + TypeConvert.asInt(Globals.MainLogic.getVariable(HermesStrings.str_deltaFaithInGods).getValue())));
 			
 			var starsIndex = 3;
 			if (Globals.IsCurrentModeFlagged()) {
@@ -77,12 +77,12 @@ namespace hermes.ui {
 						new FloatTween(1f, pos0.x, posX1, SmoothCurves.QuadraticOut, (x) => {
 							var value = (float) x;
 							star.transform.localPosition = new Vector3(value, star.transform.localPosition.y, pos0.z + 0.1f);
-							star.TransformDataComponent.setPosition(new Vector3(value, star.TransformDataComponent.posY, pos0.z + 0.1f));
+							star.TransformDataComponent.SetPosition(new Vector3(value, star.TransformDataComponent.PositionY, pos0.z + 0.1f));
 						}, false),
 						new FloatTween(1f, posX1, pos0.x, SmoothCurves.QuadraticIn, (x) => {
 							var value = (float) x;
 							star.transform.localPosition = new Vector3(value, star.transform.localPosition.y, pos0.z);
-							star.TransformDataComponent.setPosition(new Vector3(value, star.TransformDataComponent.posY, pos0.z));
+							star.TransformDataComponent.SetPosition(new Vector3(value, star.TransformDataComponent.PositionY, pos0.z));
 						}, false)
 					}, false);
 					myTweens.Add(starTweenX);
@@ -91,16 +91,16 @@ namespace hermes.ui {
 						new FloatTween(1f, pos0.y + 2f, pos0.y + 3.0f, SmoothCurves.QuadraticOut, (x) => {
 							var value = (float) x;
 							star.transform.localPosition = new Vector3(star.transform.localPosition.x, value, star.transform.localPosition.z);
-							star.TransformDataComponent.setPosition(new Vector3(star.TransformDataComponent.posX, value, star.TransformDataComponent.posZ));
+							star.TransformDataComponent.SetPosition(new Vector3(star.TransformDataComponent.PositionX, value, star.TransformDataComponent.PositionZ));
 						}, false),
 						new FloatTween(1f, pos0.y + 3.0f, pos0.y, SmoothCurves.QuadraticIn, (x) => {
 							var value = (float) x;
 							star.transform.localPosition = new Vector3(star.transform.localPosition.x, value, star.transform.localPosition.z);
-							star.TransformDataComponent.setPosition(new Vector3(star.TransformDataComponent.posX, value, star.TransformDataComponent.posZ));
+							star.TransformDataComponent.SetPosition(new Vector3(star.TransformDataComponent.PositionX, value, star.TransformDataComponent.PositionZ));
 						}, false)
 					}, false);
-					starTweenY.addAction(() => {
-						Globals.Objects.playSound("win_star_" + innerI, false, 8, false);
+					starTweenY.SetCompletedCallback(() => {
+						Globals.Objects.TryPlaySound("win_star_" + innerI, false, 8, false);
 					});
 					myTweens.Add(starTweenY);
 					
@@ -108,17 +108,17 @@ namespace hermes.ui {
 						new FloatTween(2f, 1.12f, 0.94f, SmoothCurves.QuadraticOut, (value) => {
 							var scaleXY = (float) value;
 							star.transform.localScale = new Vector3(scaleXY, scaleXY, 1f);
-							star.TransformDataComponent.setScaleXY(scaleXY, scaleXY);
+							star.TransformDataComponent.SetScale(scaleXY, scaleXY);
 						}, false),
 						new FloatTween(0.15f, 0.94f, 1.64f, SmoothCurves.QuadraticOut, (value) => {
 							var scaleXY = (float) value;
 							star.transform.localScale = new Vector3(scaleXY, scaleXY, 1f);
-							star.TransformDataComponent.setScaleXY(scaleXY, scaleXY);
+							star.TransformDataComponent.SetScale(scaleXY, scaleXY);
 						}, false),
 						new FloatTween(0.15f, 1.64f, 1f, SmoothCurves.QuadraticIn, (value) => {
 							var scaleXY = (float) value;
 							star.transform.localScale = new Vector3(scaleXY, scaleXY, 1f);
-							star.TransformDataComponent.setScaleXY(scaleXY, scaleXY);
+							star.TransformDataComponent.SetScale(scaleXY, scaleXY);
 						}, false)
 					}, false);
 					myTweens.Add(scaleTween);
@@ -126,7 +126,7 @@ namespace hermes.ui {
 					FloatTween rotateTween = TweenFactory.CreateRotationTween(star.transform, 1f, 2.3f);
 					myTweens.Add(rotateTween);
 					
-					myJobs.Add(Globals.PrimaryTicker.startJob((int)(starSpeed * i * 200f), () => {
+					myJobs.Add(Globals.PrimaryTicker.CreateJob((int)(starSpeed * i * 200f), () => {
 						EditorFactories.TweenManager.AddTween(rotateTween);
 						EditorFactories.TweenManager.AddTween(starTweenX);
 						EditorFactories.TweenManager.AddTween(starTweenY);
@@ -167,13 +167,13 @@ namespace hermes.ui {
 		
 		private void cancelJobsAndTweens () {
 			for (var i = 0; i < myJobs.Count; i++) {
-				Globals.PrimaryTicker.destroyJob(myJobs[i]);
+				Globals.PrimaryTicker.AddJob(myJobs[i]);
 			}
 			myJobs.Clear();
 			
 			for (var i = 0; i < myTweens.Count; i++) {
 				if (myTweens[i] != null) {
-					myTweens[i].kill(false);
+					myTweens[i].Stop(false);
 					myTweens[i].destroy(false);
 				}
 			}

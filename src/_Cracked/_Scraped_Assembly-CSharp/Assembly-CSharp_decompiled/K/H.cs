@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using App.Caching;
 using Events;
+using Entity = Events.Entity;
 
 namespace EditorFactories
 {

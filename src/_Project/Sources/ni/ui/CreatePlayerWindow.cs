@@ -65,7 +65,7 @@ namespace ni.ui
 						String inputText = myUserNameInputField.getText();
                         if (Globals.Tracker.CreatePlayer(inputText))
                         {
-                            Globals.Tracker.SetCurrentPlayer(Globals.Tracker.GetPlayerCount() - 1);
+                            Globals.Tracker.setCurrentPlayerIndex(Globals.Tracker.GetPlayerCount() - 1);
 
                             if (myClosedDelegate != null)
                             {
@@ -86,7 +86,7 @@ namespace ni.ui
                 });
             }
 
-            myDisplayInputCorrectnessJob = Globals.PrimaryTicker.Schedule(200, () =>
+            myDisplayInputCorrectnessJob = Globals.PrimaryTicker.CreateJob(200, () =>
                 {
                     displayInputCorrectness();
                 }, "DisplayInputCorrectnessJob", true);
@@ -95,7 +95,7 @@ namespace ni.ui
             {
                 if (myDisplayInputCorrectnessJob != null)
                 {
-                    Globals.PrimaryTicker.Cancel(myDisplayInputCorrectnessJob);
+                    Globals.PrimaryTicker.AddJob(myDisplayInputCorrectnessJob);
                 }
             }));
 
@@ -180,13 +180,13 @@ namespace ni.ui
         {
             if (myCancelShowErrorTextJob != null)
             {
-                Globals.PrimaryTicker.Cancel(myCancelShowErrorTextJob);
+                Globals.PrimaryTicker.AddJob(myCancelShowErrorTextJob);
             }
 
             if (myErrorText != null)
             {
                 myErrorText.setText(text, string.Empty);
-                myCancelShowErrorTextJob = Globals.PrimaryTicker.Schedule(2000, () =>
+                myCancelShowErrorTextJob = Globals.PrimaryTicker.CreateJob(2000, () =>
                 {
                     myErrorText.setText(string.Empty, string.Empty);
                 }, "CancelShowErrorTextJob", false);

@@ -52,7 +52,7 @@ namespace ni.ui
                     {
                         if (currentDialog.getCurrentFrame() == 0)
                         {
-                            myStartListenClickJob = Globals.PrimaryTicker.Schedule(GameSettings.DialogClickDelay(), () =>
+                            myStartListenClickJob = Globals.PrimaryTicker.CreateJob(GameSettings.DialogClickDelay(), () =>
                                 {
                                     startListenClick();
                                 }, "StartListenClickJob", false);
@@ -69,7 +69,7 @@ namespace ni.ui
                 destroyTextBoxTween();
                 if (myStartListenClickJob != null)
                 {
-                    Globals.PrimaryTicker.Cancel(myStartListenClickJob);
+                    Globals.PrimaryTicker.AddJob(myStartListenClickJob);
                 }
                 if (myMouseClickEventListenerHolder != null)
                 {

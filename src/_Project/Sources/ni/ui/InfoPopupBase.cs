@@ -190,8 +190,8 @@ namespace ni.ui
                     float x = CameraUtils.getClampedX(position.x, myMultilineBack.getWindowWidth());
                     float y = CameraUtils.getClampedY(position.y + myMultilineBack.getWindowHeight() / 2, myMultilineBack.getWindowHeight());
                     transform.position = new Vector3(x - myMultilineBack.getWindowWidth() / 2, y + myMultilineBack.getWindowHeight() / 2, position.z);
-					TransformDataComponent.isLocal = false;
-					TransformDataComponent.SetPosition(transform.position.x, transform.position.y, transform.position.z);
+					TransformDataComponent.UseLocalSpace = false;
+					TransformDataComponent.SetPositionXYZ(transform.position.x, transform.position.y, transform.position.z);
                     showNow();
                 }, _hidePopup, showTimeOut);
         }

@@ -104,7 +104,7 @@ namespace ni.ui
 
         private void setStars(NIButtonBaseMesh button, int levelNum)
         {
-            int stars = Globals.Tracker.GetIntValue(Globals.GetCurrentMode() + "_STARS_LEVEL_" + levelNum);
+            int stars = Globals.Tracker.GetInt(Globals.GetCurrentMode() + "_STARS_LEVEL_" + levelNum);
             var starsMC = button.getChildByName<MeshAnimatorObject>("starsIcon");
             starsMC.setFrame(stars);
         }

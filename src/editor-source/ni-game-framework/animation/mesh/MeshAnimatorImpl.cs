@@ -77,7 +77,7 @@ namespace ni.animation.mesh
             animator.myMesh = MeshUtils.createCircleMesh(4, 0.15f);
             animator.myName = Str.create(objectName.String);
 
-            CachedAsset<Texture> texture = Globals.Scene.load<Texture>(str_Textures_temp_spots);
+            CachedAsset<Texture> texture = Globals.Scene.TryGetAsset<Texture>(str_Textures_temp_spots);
 
             MeshRenderer meshRenderer = animator.addComponent<MeshRenderer>();
             meshRenderer.material = MaterialUtils.allocMaterialComplexTint("Error - "+objectName.String);
@@ -1122,6 +1122,14 @@ namespace ni.animation.mesh
             return myParts;
         }
 
+        private void foreachPart(PartDelegate partDelegate)
+        {
+            for (int i = 0, n = myParts.Count; i < n; i++)
+            {
+                partDelegate(myParts[i].mySequencePart.RendererHolder);
+            }
+        }
+
         // ------------------------------ UNSERIALIZATION ------------------------------
         public override void unSerialize(JsonSerializer serializer)
         {
@@ -1372,7 +1380,7 @@ namespace ni.animation.mesh
 
 			Str atlasName = serializer.getStr("atlas");
 
-			CachedAsset<Texture> texture = Globals.Scene.load<Texture>(atlasName);
+			CachedAsset<Texture> texture = Globals.Scene.TryGetAsset<Texture>(atlasName);
 			if (texture != null)
 			{
 				texture.Asset().name = atlasName.String;

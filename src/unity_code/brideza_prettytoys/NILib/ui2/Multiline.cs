@@ -103,7 +103,7 @@ namespace ni.ui {
 
 		public void setTexture(Str texturePath) {
 			myTexturePath = texturePath;
-			CachedAsset<Texture> texture = Globals.Scene.getResource<Texture>(texturePath);
+			CachedAsset<Texture> texture = Globals.Scene.TryGetAsset<Texture>(texturePath);
 			if (texture == null)
 			{
 				throw new ModuleStateException("Cannot find texture: " + texturePath);
@@ -126,13 +126,13 @@ namespace ni.ui {
 		}
 
 		public override void setWindowX(float x) {
-			transform.setX(x);
-			TransformDataComponent.windowCoord = x;
+			transform.localPosition = TransformUtils.WithX(transform.localPosition, x);
+			TransformDataComponent.PositionX = x;
 		}
 
 		public override void setWindowY(float y) {
-			transform.setY(y);
-			TransformDataComponent.windowCoord = y;
+			transform.localPosition = TransformUtils.WithY(transform.localPosition, y);
+			TransformDataComponent.PositionY = y;
 		}
 
 		public override float getWindowX() {
@@ -316,7 +316,7 @@ namespace ni.ui {
 
 				var dobj = transform.GetComponent<BaseObject>();
 				if (dobj != null) {
-					dobj.TransformDataComponent.setPosition(origX, -origY, transform.localPosition.z);
+					dobj.TransformDataComponent.SetPositionXYZ(origX, -origY, transform.localPosition.z);
 				}
 			}
 		}

@@ -23,32 +23,32 @@ namespace ni.ui
 
 			var soundScroll = getChildByName<NIScrollMesh>("SoundScroll");
 			mySoundBar = soundScroll.getChildByName<NIProgressbarMesh>("scrollProgress");
-			soundScroll.setPercentage(Globals.Objects.getGlobalVolume());
-			mySoundBar.setValue(Globals.Objects.getGlobalVolume(), false);
+			soundScroll.setPercentage(Globals.Objects.GetSoundVolume());
+			mySoundBar.setValue(Globals.Objects.GetSoundVolume(), false);
 			soundScroll.setChangeScrollDelegate(delegate
 			{
 				var val = soundScroll.getPercentage();
-				Globals.Objects.setGlobalVolume(val);
+				Globals.Objects.SetSoundVolume(val);
 				mySoundBar.setValue(val, false);
 			});
 			soundScroll.setChangeCompletedScrollDelegate(delegate
 			{
-				Globals.Objects.playSound("Menu click", false, 8, false);
+				Globals.Objects.TryPlaySound("Menu click", false, 8, false);
 			});
 
 			var musicScroll = getChildByName<NIScrollMesh>("MusicScroll");
 			myMusicBar = musicScroll.getChildByName<NIProgressbarMesh>("scrollProgress");
-			musicScroll.setPercentage(Globals.Objects.getMusicVolume());
-			myMusicBar.setValue(Globals.Objects.getMusicVolume(), false);
+			musicScroll.setPercentage(Globals.Objects.GetMusicVolume());
+			myMusicBar.setValue(Globals.Objects.GetMusicVolume(), false);
 			musicScroll.setChangeScrollDelegate(delegate
 			{
 				var val = musicScroll.getPercentage();
-				Globals.Objects.setMusicVolume(val);
+				Globals.Objects.SetMusicVolume(val);
 				myMusicBar.setValue(val, false);
 			});
 			musicScroll.setChangeCompletedScrollDelegate(delegate
 			{
-				Globals.Objects.playSound("Menu click", false, 8, false);
+				Globals.Objects.TryPlaySound("Menu click", false, 8, false);
 			});
 
 			var fullscreenCheckbox = getChildByName<NICheckboxMesh>("fullscreenCheckbox");
@@ -58,7 +58,7 @@ namespace ni.ui
 			});
 
 			var hintsCheckbox = getChildByName<NICheckboxMesh>("hintsCheckbox");
-			hintsCheckbox.setChecked(Globals.Tracker.getBool("CURRENT_HINT_CHECKBOX_STATE", GameSettings.ShowHints()));
+			hintsCheckbox.setChecked(Globals.Tracker.GetBool("CURRENT_HINT_CHECKBOX_STATE", GameSettings.ShowHints()));
 
 			addDestroyHandler(delegate
 			{
@@ -68,21 +68,21 @@ namespace ni.ui
 				}
 				lastTutorialScriptsState = hintsCheckbox.isChecked();
 
-				Globals.Tracker.set("CURRENT_HINT_CHECKBOX_STATE", hintsCheckbox.isChecked());
-				Globals.Tracker.save(false);
+				Globals.Tracker.SetBool("CURRENT_HINT_CHECKBOX_STATE", hintsCheckbox.isChecked());
+				Globals.Tracker.Save(false);
 			});
 
 			var cursorCheckbox = getChildByName<NICheckboxMesh>("cursorCheckbox");
 			if (cursorCheckbox != null) {
-				cursorCheckbox.setChecked(Globals.Tracker.getBool("CUSTOM_CURSOR_CHECKBOX_STATE", true));
+				cursorCheckbox.setChecked(Globals.Tracker.GetBool("CUSTOM_CURSOR_CHECKBOX_STATE", true));
 				cursorCheckbox.addListener(checkbox => {
 					if (cursorCheckbox.isChecked()) {
 						Globals.Cursor.setCursor(0);
 					} else {
 						Globals.Cursor.resetCursor();
 					}
-					Globals.Tracker.set("CUSTOM_CURSOR_CHECKBOX_STATE", cursorCheckbox.isChecked());
-					Globals.Tracker.save(false);
+					Globals.Tracker.SetBool("CUSTOM_CURSOR_CHECKBOX_STATE", cursorCheckbox.isChecked());
+					Globals.Tracker.Save(false);
 				});
 			}
 		}

@@ -234,7 +234,7 @@ namespace ni.game.logic.actions
                             var nextIndex = index + 1;
                             if (nextIndex < actions.Count())
                             {
-                                Globals.SecondaryTicker.ScheduleJob(0, () =>
+                                Globals.SecondaryTicker.CreateJob(0, () =>
                                 {
                                     iterateActions(feature, actions, nextIndex, entity, complete);
                                 }, "iterateActions", false, 0);
@@ -260,7 +260,7 @@ namespace ni.game.logic.actions
             }
             else
             {
-                Globals.SecondaryTicker.ScheduleJob(0, () =>
+                Globals.SecondaryTicker.CreateJob(0, () =>
                 {
                     iterateActions(feature, actions, 0, entity, complete);
                 }, "iterateActions", false, 0);

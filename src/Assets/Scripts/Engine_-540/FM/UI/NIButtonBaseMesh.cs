@@ -157,7 +157,7 @@ namespace ni.game.based.ui
             {
                 if (myButtonPressedJob != null)
                 {
-                    Globals.PrimaryTicker.cancel(myButtonPressedJob);
+                    Globals.PrimaryTicker.AddJob(myButtonPressedJob);
                 }
             }));
         }
@@ -264,10 +264,10 @@ namespace ni.game.based.ui
 
             if(myButtonPressedJob != null)
             {
-                Globals.PrimaryTicker.cancel(myButtonPressedJob);
+                Globals.PrimaryTicker.AddJob(myButtonPressedJob);
             }
 
-            myButtonPressedJob = Globals.PrimaryTicker.add(myTimeBetweenClicksInMilliseconds, () =>
+            myButtonPressedJob = Globals.PrimaryTicker.CreateJob(myTimeBetweenClicksInMilliseconds, () =>
                     {
                         WindowEvent.btnClick(this, () =>
                         {

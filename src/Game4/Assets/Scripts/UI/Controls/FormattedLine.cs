@@ -100,7 +100,7 @@ namespace ni.ui.controls
 		{
 			NIIconContainer iconContainer = getNIIconContainer();
 			iconContainer.transform.localScale = Vector3.one;
-			iconContainer.TransformDataComponent.setXZAngles(1, 1);
+			iconContainer.TransformDataComponent.SetScale(1, 1);
 			iconContainer.setCalcVars(this);
 			MeshAnimatorImpl anim = iconContainer.allocIcon(iconName);
 			iconContainer.setActive(true);
@@ -113,9 +113,9 @@ namespace ni.ui.controls
 			float scale = Mathf.Min(0.36F / (aabb.max.x - aabb.min.x), 0.36F / (aabb.max.y - aabb.min.y));
 			anim.transform.localScale = new Vector3(scale, scale, 1);
 			anim.transform.localRotation = Quaternion.identity;
-			anim.TransformDataComponent.setXZAngles(1, 1);
-			anim.TransformDataComponent.setCos_YAng(0);
-			anim.TransformDataComponent.setYAng(0);
+			anim.TransformDataComponent.SetScale(1, 1);
+			anim.TransformDataComponent.SetZRotation(0);
+			anim.TransformDataComponent.SetYRotation(0);
 			anim.recalculateBounds();
 			anim.stop();
 

@@ -23,6 +23,7 @@ using AnimationEditor;
 using AppGlobals;
 using EditorFactories;
 using Events;
+using TweenManager = EditorFactories.TweenManager;
 
 namespace ni.game.logic.workqueue
 {
@@ -149,7 +150,7 @@ namespace ni.game.logic.workqueue
                 
                 if ((entity != null))
                 {
-                    MeshAnimation montageComponent = entity.a<MeshAnimation>(MeshAnimation.TypeId);
+                    MeshAnimation montageComponent = entity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
                     montageComponent.Animator.setActive(false);
                     List<WorkerBaseFeature> workerBases = UnitWorkQueue.getWorkerBases(role);
                     
@@ -157,14 +158,14 @@ namespace ni.game.logic.workqueue
                     {
                         WorkerBaseFeature workerBaseFeature = workerBases[0];
                         UnitsManager.placeEntityAtDot(entity, Str.create(workerBaseFeature.myDot), workerBaseFeature.myWorkerBaseEntity, false, 0.0f, 0.0f, 0.0f);
-                        TransformController transformComponent = entity.a<TransformController>(TransformController.TypeId);
+                        TransformController transformComponent = entity.GetComponentById<TransformController>(TransformController.TypeId);
                         transformComponent.PositionX += transformComponent.Offset.x;
                         transformComponent.PositionY += transformComponent.Offset.y;
                         transformComponent.ApplyTransform();
                     }
                     
                     UnitWorkQueue.parkWorkerAtBase(entity);
-                    NodeBlackboardHolder bTreeComponent = entity.a<NodeBlackboardHolder>(NodeBlackboardHolder.BlackboardTypeIdValue);
+                    NodeBlackboardHolder bTreeComponent = entity.GetComponentById<NodeBlackboardHolder>(NodeBlackboardHolder.BlackboardTypeIdValue);
                     bTreeComponent.blackboard.setRootTask(AIEngine.getBTree(SystemStrings.str_idle));
                 }
                 else
@@ -176,27 +177,27 @@ namespace ni.game.logic.workqueue
 
         public static void storeInitialCameraAndPosition(WorkBlackboard blackboardComponent, int cameraIndex, Vector3 position, int sequenceIndex)
         {
-            blackboardComponent.values.A(SystemStrings.str_workerParkedCamera, (object) cameraIndex);
-            blackboardComponent.values.A(SystemStrings.str_workerParkedPosition, (object) position);
-            blackboardComponent.values.A(SystemStrings.str_workerParkedSequence, (object) sequenceIndex);
+            blackboardComponent.values.SetValue(SystemStrings.str_workerParkedCamera, (object) cameraIndex);
+            blackboardComponent.values.SetValue(SystemStrings.str_workerParkedPosition, (object) position);
+            blackboardComponent.values.SetValue(SystemStrings.str_workerParkedSequence, (object) sequenceIndex);
         }
 
         public static void parkWorkerAtBase(Entity worker)
         {
-            WorkQueueFeature applyActionComponent = worker.a<WorkQueueFeature>(WorkQueueFeature.TypeId);
-            WorkBlackboard serializableComponent = worker.a<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
-            serializableComponent.values.A(SystemStrings.str_worker_parked, (object) true);
-            DirectionSector cameraAnimationComponent = worker.a<DirectionSector>(DirectionSector.TypeId);
-            TransformController transformComponent = worker.a<TransformController>(TransformController.TypeId);
-            MeshAnimation montageComponent = worker.a<MeshAnimation>(MeshAnimation.TypeId);
+            WorkQueueFeature applyActionComponent = worker.GetComponentById<WorkQueueFeature>(WorkQueueFeature.TypeId);
+            WorkBlackboard serializableComponent = worker.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
+            serializableComponent.values.SetValue(SystemStrings.str_worker_parked, (object) true);
+            DirectionSector cameraAnimationComponent = worker.GetComponentById<DirectionSector>(DirectionSector.TypeId);
+            TransformController transformComponent = worker.GetComponentById<TransformController>(TransformController.TypeId);
+            MeshAnimation montageComponent = worker.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
             
-            if (serializableComponent.values.a(SystemStrings.str_workerParkedCamera))
+            if (serializableComponent.values.ContainsKey(SystemStrings.str_workerParkedCamera))
             {
-                cameraAnimationComponent.SetSector((int) serializableComponent.values.B(SystemStrings.str_workerParkedCamera));
-                Vector3 vector3 = (Vector3) serializableComponent.values.B(SystemStrings.str_workerParkedPosition);
+                cameraAnimationComponent.SetSector((int) serializableComponent.values.GetValue(SystemStrings.str_workerParkedCamera));
+                Vector3 vector3 = (Vector3) serializableComponent.values.GetValue(SystemStrings.str_workerParkedPosition);
                 transformComponent.PositionX = vector3.x;
                 transformComponent.PositionY = vector3.y;
-                montageComponent.Animator.setSequence((int) serializableComponent.values.B(SystemStrings.str_workerParkedSequence), false);
+                montageComponent.Animator.setSequence((int) serializableComponent.values.GetValue(SystemStrings.str_workerParkedSequence), false);
             }
             else
             {
@@ -205,7 +206,7 @@ namespace ni.game.logic.workqueue
             
             if ((applyActionComponent.AddEntityEvent != null) && (!applyActionComponent.IsQueued && applyActionComponent.AddEntityEvent.myQueueForWorkAction.myResult == "bag"))
             {
-                FeatureBase featureBase = serializableComponent.values.B(SystemStrings.str_returnedToBase) as FeatureBase;
+                FeatureBase featureBase = serializableComponent.values.GetValue(SystemStrings.str_returnedToBase) as FeatureBase;
                 
                 if ((featureBase != null))
                 {
@@ -218,16 +219,16 @@ namespace ni.game.logic.workqueue
                         
                         if (variables.Count > 0)
                         {
-                            Globals.Events.fireEvent<ResourcesAddedEvent>(new ResourcesAddedEvent(variables, applyActionComponent.Worker.myWorkerBaseEntity.a<TransformController>(TransformController.TypeId).BaseObject.transform.position));
+                            Globals.Events.fireEvent<ResourcesAddedEvent>(new ResourcesAddedEvent(variables, applyActionComponent.Worker.myWorkerBaseEntity.GetComponentById<TransformController>(TransformController.TypeId).BaseObject.transform.position));
                         }
                     }
                     
-                    serializableComponent.values.b(SystemStrings.str_returnedToBase);
+                    serializableComponent.values.Remove(SystemStrings.str_returnedToBase);
                 }
             }
             
             applyActionComponent.Initialize();
-            FeatureCallbackRegistry unitWorkComponent = worker.a<FeatureCallbackRegistry>(FeatureCallbackRegistry.TypeId);
+            FeatureCallbackRegistry unitWorkComponent = worker.GetComponentById<FeatureCallbackRegistry>(FeatureCallbackRegistry.TypeId);
             Str role = unitWorkComponent.descriptor.getRole();
             int workersToRemove = UnitWorkQueue.getWorkersToRemove(role);
             
@@ -298,15 +299,15 @@ namespace ni.game.logic.workqueue
 
         public static void decWorker(Str workerRole, Entity worker)
         {
-            WorkBlackboard serializableComponent = worker.a<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
+            WorkBlackboard serializableComponent = worker.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
             
-            if ((serializableComponent.values.a(SystemStrings.str_worker_parked)))
+            if ((serializableComponent.values.ContainsKey(SystemStrings.str_worker_parked)))
             {
                 HashSet<Entity> baseSet1 = UnitWorkQueue.getWorkersAtBaseSet(workerRole);
                 baseSet1.Remove(worker);
                 HashSet<Entity> baseSet2 = UnitWorkQueue.getWorkersOutOfBaseSet(workerRole);
                 baseSet2.Add(worker);
-                serializableComponent.values.b(SystemStrings.str_worker_parked);
+                serializableComponent.values.Remove(SystemStrings.str_worker_parked);
             }
             
             Globals.Events.fireEvent<WorkersAmountAtBaseChangedEvent>(new WorkersAmountAtBaseChangedEvent(workerRole, UnitWorkQueue.getWorkersAtBaseCount(workerRole)));
@@ -363,14 +364,14 @@ namespace ni.game.logic.workqueue
 
         public static bool isThereWork(Str role)
         {
-            return UnitWorkQueue.getQueue(role).Count() > 0;
+            return UnitWorkQueue.getQueue(role).Count > 0;
         }
 
         public static bool acceptWork(Str role, Entity worker)
         {
             RedBlackTree list = UnitWorkQueue.getQueue(role);
             
-            if ((list == null) || (0 == list.Count()))
+            if ((list == null) || (0 == list.Count))
             {
                 return false;
             }
@@ -379,8 +380,8 @@ namespace ni.game.logic.workqueue
             
             if ((workerBaseList != null) && (workerBaseList.Count > 0))
             {
-                Cell sortedListEnumerator = list.MinNode();
-                AddEntityToQueueEvent addEntityToQueueEvent = (AddEntityToQueueEvent) sortedListEnumerator.Value();
+                HeapNode sortedListEnumerator = list.MinEntry();
+                AddEntityToQueueEvent addEntityToQueueEvent = (AddEntityToQueueEvent) sortedListEnumerator.Value;
                 QueueForWorkFeature queueForWorkFeature = addEntityToQueueEvent.myQueueForWorkFeature;
                 int num = queueForWorkFeature.getWorkersAmount() - addEntityToQueueEvent.getWorkersCount();
                 if (num > UnitWorkQueue.freeWorkersCount(role))
@@ -416,7 +417,7 @@ namespace ni.game.logic.workqueue
         public static void rejectWork(Str role, AddEntityToQueueEvent work)
         {
             RedBlackTree list = UnitWorkQueue.getQueue(role);
-            list.Insert(work);
+            list.Add(work);
         }
 
         public static List<WorkerBaseFeature> getWorkerBases(Str role)
@@ -449,14 +450,14 @@ namespace ni.game.logic.workqueue
 
         private static void _destroyCheckMark(Entity checkMark)
         {
-            ConditionalModifier add = checkMark.a<ConditionalModifier>(ConditionalModifier.app);
+            ConditionalModifier add = checkMark.GetComponentById<ConditionalModifier>(ConditionalModifier.TypeId);
             
             if ((add != null))
             {
                 add.apply(checkMark);
             }
             
-            Globals.Text.a((App.Caching.Entity) checkMark);
+            Globals.Text.DestroyEntity((App.Caching.Entity) checkMark);
         }
 
         public static bool removeCheckMark(Entity entity, bool workCancel = false)
@@ -511,7 +512,7 @@ namespace ni.game.logic.workqueue
             {
                 myDotsResult.Clear();
                 DotRegistry.LoadDotsInto((App.Caching.Entity) entity, SystemStrings.str_interaction, myDotsResult);
-                DotRegistry interactionComponent = entity.a<DotRegistry>(DotRegistry.TypeId);
+                DotRegistry interactionComponent = entity.GetComponentById<DotRegistry>(DotRegistry.TypeId);
                 
                 for (int index = 0; index < myDotsResult.Count(); ++index)
                 {
@@ -520,7 +521,7 @@ namespace ni.game.logic.workqueue
                 
                 eventInfoTmp.cancelWork();
                 RedBlackTree queue = UnitWorkQueue.getQueue(role);
-                queue.RemoveValue(eventInfoTmp);
+                queue.Remove(eventInfoTmp);
                 mapJobs.Remove(entity);
                 FeatureBase queueForWorkFeature = eventInfoTmp.myQueueForWorkFeature;
                 if (queueForWorkFeature != null)
@@ -528,13 +529,13 @@ namespace ni.game.logic.workqueue
                     queueForWorkFeature.refundCost();
                     if (queueForWorkFeature.getCost().Count > 0)
                     {
-                        Globals.Events.fireEvent<ResourcesAddedEvent>(new ResourcesAddedEvent(queueForWorkFeature.getCost(), entity.a<TransformController>(TransformController.TypeId).BaseObject.transform.position));
+                        Globals.Events.fireEvent<ResourcesAddedEvent>(new ResourcesAddedEvent(queueForWorkFeature.getCost(), entity.GetComponentById<TransformController>(TransformController.TypeId).BaseObject.transform.position));
                         Globals.Events.fireEvent<RefundCostEvent>(new RefundCostEvent(queueForWorkFeature.getCost()));
                     }
                 }
                 
-                WorkBlackboard serializableComponent = entity.a<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
-                serializableComponent.values.A(SystemStrings.str_acceptedForWork, (object) null);
+                WorkBlackboard serializableComponent = entity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
+                serializableComponent.values.SetValue(SystemStrings.str_acceptedForWork, (object) null);
                 return true;
             }
             
@@ -568,7 +569,7 @@ namespace ni.game.logic.workqueue
                 return false;
             }
             
-            FeatureCallbackRegistry unitWorkComponent = evt.myEntity.a<FeatureCallbackRegistry>(FeatureCallbackRegistry.TypeId);
+            FeatureCallbackRegistry unitWorkComponent = evt.myEntity.GetComponentById<FeatureCallbackRegistry>(FeatureCallbackRegistry.TypeId);
             
             if (unitWorkComponent != null && (object) unitWorkComponent.descriptor.getFeature(evt.myQueueForWorkFeature.getName()) != (object) evt.myQueueForWorkFeature && unitWorkComponent.descriptor.getFeature(SystemStrings.str_featuresMenu) == null)
             {
@@ -605,7 +606,7 @@ namespace ni.game.logic.workqueue
             }
             
             RedBlackTree objList = UnitWorkQueue.getQueue(myActor);
-            objList.Insert(evt);
+            objList.Add(evt);
             UnitWorkQueue.addCheckMark(queueForWorkFeature, evt);
             markChanged = true;
             return true;
@@ -613,7 +614,7 @@ namespace ni.game.logic.workqueue
 
         private static void addCheckMark(FeatureBase queueForWork, AddEntityToQueueEvent evt)
         {
-            TransformController transformComponent1 = evt.myEntity.a<TransformController>(TransformController.TypeId);
+            TransformController transformComponent1 = evt.myEntity.GetComponentById<TransformController>(TransformController.TypeId);
             queueForWork.canDoActionsAndSpend();
             List<CalcVarBase> cost = queueForWork.getCost();
             
@@ -624,7 +625,7 @@ namespace ni.game.logic.workqueue
             
             MeshAnimatorSerializer animatorSerializer = new MeshAnimatorSerializer(UnitWorkQueue.str_arrowapply, SystemStrings.str_idle0);
             Entity entity1 = animatorSerializer.createEntity(null);
-            MeshAnimation montageComponent1 = entity1.a<MeshAnimation>(MeshAnimation.TypeId);
+            MeshAnimation montageComponent1 = entity1.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
             MeshAnimator meshAnimator = montageComponent1.Animator;
             LevelObject levelObject = LevelObject.getLevelObject();
             DisplayObject gridLayer = levelObject.getGridLayer();
@@ -635,23 +636,23 @@ namespace ni.game.logic.workqueue
             Dot dot = DotRegistry.FindSelectorDot((App.Caching.Entity) evt.myEntity);
             Vector3 vector3_1 = DotRegistry.ComputeDotPosition((App.Caching.Entity) evt.myEntity, dot, transformComponent1, false);
             Bounds bounds = meshAnimator.recalculateBounds();
-            TransformController transformComponent2 = entity1.a<TransformController>(TransformController.TypeId);
+            TransformController transformComponent2 = entity1.GetComponentById<TransformController>(TransformController.TypeId);
             position = new Vector3(NIMathUtils.roundXdigits(vector3_1.x + (bounds.max.x - bounds.min.x) / 6f, 2), NIMathUtils.roundXdigits(vector3_1.y - transformComponent1.Offset.y, 2), gridLayer.transform.localPosition.z - 90f - vector3_1.z);
             transformComponent2.SetPosition(position);
             transformComponent2.SetScale(GameSettings.CheckMarkScale(), GameSettings.CheckMarkScale());
             transformComponent2.ApplyTransform();
             mapCheckMarks.SetValue(evt.myEntity, entity1);
             mapJobs.SetValue(evt.myEntity, evt);
-            WorkBlackboard serializableComponent = evt.myEntity.a<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
-            serializableComponent.values.A(SystemStrings.str_acceptedForWork, (object) SystemStrings.str_acceptedForWork);
+            WorkBlackboard serializableComponent = evt.myEntity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
+            serializableComponent.values.SetValue(SystemStrings.str_acceptedForWork, (object) SystemStrings.str_acceptedForWork);
             Str role = evt.myQueueForWorkAction.myActor;
             Globals.Events.fireEvent<MessageEvent>(new MessageEvent(role));
             Globals.Events.fireEvent<WorkersAmountAtBaseChangedEvent>(new WorkersAmountAtBaseChangedEvent(role, UnitWorkQueue.getWorkersAtBaseCount(role)));
-            IDisposableHandle tween = TweenFactory.CreateRendererAlphaTween(meshAnimator.RendererHolder, true, 0.0f, 1f, 0.25f, (FloatCombiner) EaseCurves2.B);
+            IDisposableHandle tween = TweenFactory.CreateRendererAlphaTween(meshAnimator.RendererHolder, true, 0.0f, 1f, 0.25f, (FloatCombiner) EasingFunctions.Linear);
             TweenManager.AddTween(tween);
             meshAnimator.addDestroyHandler(new HookHandler(() =>
             {
-                tween.a(false);
+                tween.Stop(false);
                 tween.destroy(false);
             }), null);
             Globals.Events.fireEvent<CheckMarkEvent>(new CheckMarkEvent(evt.myEntity, true, false));

@@ -43,7 +43,7 @@ namespace hermes.ui {
 			Globals.Events.fireEvent(new ActionEvent("mainMenuWindowCreated"));
 			
 			this.listenEvents<IntPayloadEvent>((IntPayloadEvent evt) => {
-				setUserName(Globals.Tracker.getPlayerName());
+				setUserName(Globals.Tracker.GetCurrentPlayerName());
 				myUserName.setActive(true);
 				setAllButtonsEnabled(true);
 			});
@@ -121,7 +121,7 @@ namespace hermes.ui {
 		}
 
 		public void setUserName (string name) {
-			this.myUserName.setTextAsIs(string.Format(Globals.Platform.localize(hello_player), "<color=#FFFFFF>" + name));
+			this.myUserName.setTextAsIs(string.Format(Globals.Platform.LocalizeKey(hello_player), "<color=#FFFFFF>" + name));
 		}
 
 		protected override void setLogoPosition () {}

@@ -47,7 +47,7 @@ namespace ni.ui.cursor
         {
             for (int i = 0; i < cursorNames.Count; i++)
             {
-                Texture2D texture = Globals.Scene.LoadResource<Texture2D>(Str.create("Textures/ui/cursors/" + cursorNames[i])).GetAsset();
+                Texture2D texture = Globals.Scene.TryGetAsset<Texture2D>(Str.create("Textures/ui/cursors/" + cursorNames[i])).Asset();
                 myCursorTextures.Add(cursorNames[i], texture);
                 myTextures.Add(texture);
             }

@@ -344,7 +344,7 @@ public class MeshAnimator : BaseObjectHolder {
         if( myUpParts != null ) {
             for( int i = 0; i < myUpParts.Count; i ++ ) {
 				MeshAnimator upPart = myUpParts[ i ].mySequencePart;
-				Globals.PrimaryTicker.Schedule( 0, new VoidAction( ()=> {
+				Globals.PrimaryTicker.CreateJob( 0, new VoidAction( ()=> {
 							Vector3 pos = upPart.transform.position;
                         upPart.transform.position = new Vector3( pos.x, pos.y, gridZPosition - 79.0f );
                     } ), "up correction "+i, false,0

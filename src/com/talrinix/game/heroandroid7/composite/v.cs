@@ -22,6 +22,7 @@ using ni.ui;
 using ni.ui.dragdrop;
 using ni.utils.math;
 using ni.utils.str;
+using TweenManager = Events.TweenManager;
 
 namespace AnimationEditor
 {

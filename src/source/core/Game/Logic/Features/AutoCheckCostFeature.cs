@@ -87,12 +87,12 @@ namespace ni.game.logic.features
             base.bind(entity);
             WorkBlackboard f_TCC = entity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
 
-            Listener f_Listener = f_TCC.values.Get(str_AutoCheckCostFeatureData) as Listener;
+            Listener f_Listener = f_TCC.values.GetValue(str_AutoCheckCostFeatureData) as Listener;
             if (f_Listener != null)
             {
                 f_Listener.unbind();
             }
-            f_TCC.values.Set(str_AutoCheckCostFeatureData, new Listener(this, entity));
+            f_TCC.values.SetValue(str_AutoCheckCostFeatureData, new Listener(this, entity));
 
         }
 
@@ -101,7 +101,7 @@ namespace ni.game.logic.features
             base.unbind(entity);
             WorkBlackboard f_TCC = entity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
 
-            Listener f_Listener = f_TCC.values.Get(str_AutoCheckCostFeatureData) as Listener;
+            Listener f_Listener = f_TCC.values.GetValue(str_AutoCheckCostFeatureData) as Listener;
             if(f_Listener != null)
 			{
                 f_Listener.unbind();

@@ -120,14 +120,14 @@ namespace ni.game.logic.features
             base.bind(entity);
             WorkBlackboard f_TCC = entity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
 
-            FloatCallback f_Label = f_TCC.values.Get(myLabel) as FloatCallback;
+            FloatCallback f_Label = f_TCC.values.GetValue(myLabel) as FloatCallback;
             if (f_Label != null)
             {
-                Globals.SecondaryTicker.Remove(f_Label);
+                Globals.SecondaryTicker.RemoveListener(f_Label);
             }
             f_Label = createLambda(entity);
-            f_TCC.values.Set(myLabel, f_Label);
-            Globals.SecondaryTicker.Add(f_Label);
+            f_TCC.values.SetValue(myLabel, f_Label);
+            Globals.SecondaryTicker.AddListener(f_Label);
 
         }
 
@@ -135,7 +135,7 @@ namespace ni.game.logic.features
         {
             base.unbind(entity);
             WorkBlackboard f_TCC = entity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
-            Globals.SecondaryTicker.Remove(f_TCC.values.Get(myLabel) as FloatCallback);
+            Globals.SecondaryTicker.RemoveListener(f_TCC.values.GetValue(myLabel) as FloatCallback);
             f_TCC.values.Remove(myLabel);
         }
     }

@@ -21,6 +21,7 @@ using ni.utils.calc;
 using ni.utils.math;
 using ni.utils.str;
 using UnityEngine;
+using TweenManager = EditorFactories.TweenManager;
 
 namespace ni.game.logic.features
 {
@@ -249,7 +250,7 @@ namespace ni.game.logic.features
         
         private bool isHighlightActive(Entity entity)
         {
-            var blackboardComponent = entity.getComponent<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
+            var blackboardComponent = entity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
             if (canDoActions() || blackboardComponent.values.GetValue(SystemStrings.str_acceptedForWork) != null)
             {
                 return true;
@@ -319,12 +320,12 @@ namespace ni.game.logic.features
 
         public virtual void bind(Entity entity)
         {
-            FeatureCallbackRegistry perceptionComponent = entity.getComponent<FeatureCallbackRegistry>(FeatureCallbackRegistry.TypeId);
+            FeatureCallbackRegistry perceptionComponent = entity.GetComponentById<FeatureCallbackRegistry>(FeatureCallbackRegistry.TypeId);
             if (!Str.isNullOrEmpty(myIndicator))
             {
                 MeshAnimator indicator = AnimatorRegistry.createFromResource(myIndicator, true, false);
                 indicator.setSequence(SystemStrings.str_idle0, false);
-                MeshAnimation meshAnimation = entity.getComponent<MeshAnimation>(MeshAnimation.TypeId);
+                MeshAnimation meshAnimation = entity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
                 MeshAnimator da = meshAnimation.Animator;
                 da.addReferencePart(SystemStrings.str_indicator, indicator);
                 Job job = null;
@@ -338,7 +339,7 @@ namespace ni.game.logic.features
                         {
                             if (checkPath(entity))
                             {
-                                job = Globals.SecondaryTicker.YIELD(250, () =>
+                                job = Globals.SecondaryTicker.CreateJob(250, () =>
                                 {
                                     updateHighlight(entity, indicator, SystemStrings.str_idle1, SystemStrings.str_idle0);
                                 }, "updateBuildingIndicator", true);
@@ -353,7 +354,7 @@ namespace ni.game.logic.features
                 }
                 else
                 {
-                    job = Globals.SecondaryTicker.YIELD(250, () =>
+                    job = Globals.SecondaryTicker.CreateJob(250, () =>
                     {
                         updateHighlight(entity, indicator, SystemStrings.str_idle1, SystemStrings.str_idle0);
                     }, "updateBuildingIndicator", true);
@@ -365,9 +366,9 @@ namespace ni.game.logic.features
                     {
                         indicatorListener.unlisten();
                     }
-                    Globals.SecondaryTicker.FINISH(job);
+                    Globals.SecondaryTicker.AddJob(job);
                     da.removeReferencePart(SystemStrings.str_indicator);
-                    Globals.SecondaryTicker.YIELD(0, () =>{
+                    Globals.SecondaryTicker.CreateJob(0, () =>{
                         if (indicator.isAlive())
                         {
                             indicator.destroy();
@@ -376,7 +377,7 @@ namespace ni.game.logic.features
                 });
             }
             
-            WorkBlackboard blackboardComponent = entity.getComponent<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
+            WorkBlackboard blackboardComponent = entity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
             JsonSerializer.Array conditionsArray = myFeatureJson.getArray("conditions");
             if (conditionsArray != null)
             {
@@ -448,7 +449,7 @@ namespace ni.game.logic.features
                     }
                     else if (type == SystemStrings.str_click)
                     {
-                        MeshAnimation cc = entity.getComponent<MeshAnimation>(MeshAnimation.TypeId);
+                        MeshAnimation cc = entity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
                         MeshAnimator da = cc.Animator;
 
                         da.addCollider(null);
@@ -479,7 +480,7 @@ namespace ni.game.logic.features
                     }
                     else if (type == SystemStrings.str_hoverEnter)
                     {
-                        MeshAnimation cc = entity.getComponent<MeshAnimation>(MeshAnimation.TypeId);
+                        MeshAnimation cc = entity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
                         MeshAnimator meshAnimator = cc.Animator;
 
                         meshAnimator.addCollider(null);
@@ -487,7 +488,7 @@ namespace ni.game.logic.features
                         cond.type = type;
                         VoidCallback hoverDelegate = delegate
                         {
-                            Globals.PrimaryTicker.YIELD(0, () =>
+                            Globals.PrimaryTicker.CreateJob(0, () =>
                             {
                                 if (cond.checkAllConditions())
                                 {
@@ -505,7 +506,7 @@ namespace ni.game.logic.features
                     }
                     else if (type == SystemStrings.str_hoverLeave)
                     {
-                        MeshAnimation cc = entity.getComponent<MeshAnimation>(MeshAnimation.TypeId);
+                        MeshAnimation cc = entity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
                         MeshAnimator meshAnimator = cc.Animator;
 
                         meshAnimator.addCollider(null);
@@ -513,7 +514,7 @@ namespace ni.game.logic.features
                         cond.type = type;
                         VoidCallback hoverDelegate = delegate
                         {
-                            Globals.PrimaryTicker.YIELD(0, () =>
+                            Globals.PrimaryTicker.CreateJob(0, () =>
                             {
                                 if (cond.checkAllConditions())
                                 {
@@ -582,9 +583,9 @@ namespace ni.game.logic.features
         
         private void setupTimerProgressBar(Entity entity, Str timerCondition)
         {
-            MeshAnimation cc = entity.getComponent<MeshAnimation>(MeshAnimation.TypeId);
-            FeatureCallbackRegistry perceptionComponent = entity.getComponent<FeatureCallbackRegistry>(FeatureCallbackRegistry.TypeId);
-            WorkBlackboard blackboardComponent = entity.getComponent<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
+            MeshAnimation cc = entity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
+            FeatureCallbackRegistry perceptionComponent = entity.GetComponentById<FeatureCallbackRegistry>(FeatureCallbackRegistry.TypeId);
+            WorkBlackboard blackboardComponent = entity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
 
             if (timerCondition.Equals(str_timerProgressBarAlways))
             {
@@ -600,7 +601,7 @@ namespace ni.game.logic.features
                 meshAnimator.addCollider(null);
                 VoidCallback hoverEnterDelegate = delegate
                 {
-                    Globals.PrimaryTicker.YIELD(0, () =>
+                    Globals.PrimaryTicker.CreateJob(0, () =>
                     {
                         EntityUtils.destroyTweenFromTweenComponent(progressBar.getEntity(), SystemStrings.str_tweenHideProgressBar);
                         var showT = setupShowProgressBarTween(progressBar);
@@ -611,7 +612,7 @@ namespace ni.game.logic.features
                 meshAnimator.addOnHoverEnterDelegate(hoverEnterDelegate);
                 VoidCallback hoverLeaveDelegate = delegate
                 {
-                    Globals.PrimaryTicker.YIELD(0, () =>
+                    Globals.PrimaryTicker.CreateJob(0, () =>
                     {
                         EntityUtils.destroyTweenFromTweenComponent(progressBar.getEntity(), SystemStrings.str_tweenShowProgressBar);
                         var hideT = setupHideProgressBarTween(progressBar);
@@ -644,7 +645,7 @@ namespace ni.game.logic.features
             }
 
             TweenManager.RemoveTween(showT);
-            showT.start();
+            showT.Start();
 
             return showT;
         }
@@ -660,7 +661,7 @@ namespace ni.game.logic.features
             }
 
             TweenManager.RemoveTween(hideT);
-            hideT.start();
+            hideT.Start();
 
             return hideT;
         }
@@ -692,7 +693,7 @@ namespace ni.game.logic.features
             ProgressBarControl progressBar = ProgressBarControl.getFromPool("UnitWorkProgressBarControl");
             progressBar.setActive(true);
             blackboardComponent.values.SetValue(strWorkProgressBar, progressBar);
-            TransformController cc = entity.getComponent<TransformController>(TransformController.TypeId);
+            TransformController cc = entity.GetComponentById<TransformController>(TransformController.TypeId);
             progressBar.transform.position = new Vector3(NIMathUtils.roundXdigits(cc.PositionX, 2), NIMathUtils.roundXdigits(cc.PositionY, 2) + 0.08f, 650);
             return progressBar;
         }
@@ -704,13 +705,13 @@ namespace ni.game.logic.features
 
         public bool hasTimerTween(Entity entity)
         {
-            WorkBlackboard blackboardComponent = entity.getComponent<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
+            WorkBlackboard blackboardComponent = entity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
             return getTimerTweenForFeature(blackboardComponent, myId) != null;
         }
 
         private void createTimerTween(Entity entity, float time, SortedDictionary<float, VoidCallback> timerCheckpoints)
         {
-            WorkBlackboard blackboardComponent = entity.getComponent<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
+            WorkBlackboard blackboardComponent = entity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
             var job = new TimerTween(time, value => { updateProgressBar(blackboardComponent, value, myStrWorkProgressBar); }, () =>
             {
                 doActions(entity);
@@ -728,7 +729,7 @@ namespace ni.game.logic.features
 
         public void cancelTimerTween(Entity entity)
         {
-            WorkBlackboard blackboardComponent = entity.getComponent<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
+            WorkBlackboard blackboardComponent = entity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
             TimerTween job = getTimerTweenForFeature(blackboardComponent, myId);
             if (job != null)
             {
@@ -739,7 +740,7 @@ namespace ni.game.logic.features
 
         public virtual void unbind(Entity entity)
         {
-            FeatureCallbackRegistry perceptionComponent = entity.getComponent<FeatureCallbackRegistry>(FeatureCallbackRegistry.TypeId);
+            FeatureCallbackRegistry perceptionComponent = entity.GetComponentById<FeatureCallbackRegistry>(FeatureCallbackRegistry.TypeId);
             perceptionComponent.InvokeCallbacks(this);
         }
 

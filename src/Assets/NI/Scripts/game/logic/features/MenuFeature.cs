@@ -48,7 +48,7 @@ namespace ni.game.logic.features
 
         public override void doActions(Entity entity, VoidCallback completed = null)
         {
-            WorkBlackboard blackboardComponent = entity.getComponent<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
+            WorkBlackboard blackboardComponent = entity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
             if (blackboardComponent.values.GetValue(SystemStrings.str_acceptedForWork) == null &&
                 !blackboardComponent.values.ContainsKey(SystemStrings.str_clickActionsDisabled))
             {

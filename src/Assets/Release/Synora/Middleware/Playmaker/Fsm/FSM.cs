@@ -239,7 +239,7 @@ namespace hermes
 					if (evt.isOpen)
 					{
 						if (myStartDialogJob != null && !myStartDialogJob.isDone)
-							Globals.PrimaryTicker.stop(myStartDialogJob);
+							Globals.PrimaryTicker.AddJob(myStartDialogJob);
 					
 						wasTutorialFogScreen = TutorialManager.isFogScreenOpened();
 						if (wasTutorialFogScreen)
@@ -248,7 +248,7 @@ namespace hermes
 					else
 					{
 						if (myStartDialogJob != null && myStartDialogJob.isDone)
-							Globals.PrimaryTicker.resume(myStartDialogJob);
+							Globals.PrimaryTicker.Remove(myStartDialogJob);
 					
 						if (wasTutorialFogScreen && !TutorialManager.isFogScreenOpened())
 							TutorialManager.openFogScreen();
@@ -256,8 +256,8 @@ namespace hermes
 				});
 
 				myStartDialog = getDialog("startDialog");
-				myStartDialogJob = Globals.PrimaryTicker.addJob(1200, delegate {				
-					Globals.PrimaryTicker.stop(myStartDialogJob);
+				myStartDialogJob = Globals.PrimaryTicker.CreateJob(1200, delegate {				
+					Globals.PrimaryTicker.AddJob(myStartDialogJob);
 					myStartDialogJob = null;
 					if (myStartDialog != null)
 						Globals.GetBootManager().processDialog(myStartDialog, delegate { onStartDialogCompleted(); } );
@@ -268,7 +268,7 @@ namespace hermes
 							myPauseWindowListener.unlisten();
 						}
 					
-						Globals.PrimaryTicker.stop(myStartDialogJob);
+						Globals.PrimaryTicker.AddJob(myStartDialogJob);
 						myStartDialogJob = null;
 						
 						TutorialManager.closeFogScreen();
@@ -323,7 +323,7 @@ namespace hermes
 					myLevelStartWindow.hideNow();
 				}
 
-				Globals.PrimaryTicker.stop(myStartDialogJob);
+				Globals.PrimaryTicker.AddJob(myStartDialogJob);
 				myStartDialogJob = null;
 
 				for (int i = 0; i < myFeaturesUnderBoostItemProductionSpeed.Count; ++i)
@@ -386,7 +386,7 @@ namespace hermes
 
 			listenEvents<TriggerCompletedEvent>(delegate(TriggerCompletedEvent evt) {
 				if (evt.TRIGGER_ACTION == "altarposeidon") {
-					IIndexedCollection<App.Caching.Entity> fastList = Globals.Text.get(Globals.Text.with(typeof (NameBinding), typeof (MeshAnimation), typeof (LabelData), typeof (global::Events.TweenManager)).build());
+					IIndexedCollection<App.Caching.Entity> fastList = Globals.Text.GetGroup(Globals.Text.AllOf(typeof (NameBinding), typeof (MeshAnimation), typeof (LabelData), typeof (global::Events.TweenManager)).GetMatcher());
 					for (int i = 0; i < fastList.Count(); ++i) {
 						Entity entity = (Entity) (object) fastList.Add (i).GetTail ();
 						{
@@ -417,7 +417,7 @@ namespace hermes
 						if (selComp != null) {
 							if (selComp.DefaultName == str_wolf) {
 								WorkBlackboard clickableComponent = evt.entity.GetComponentById<WorkBlackboard> (WorkBlackboard.BlackboardTypeId);
-								clickableComponent.values.addCondition(SystemStrings.str_disableMoving, true);
+								clickableComponent.values.SetValue(SystemStrings.str_disableMoving, true);
 							}
 						}
 					}
@@ -431,7 +431,7 @@ namespace hermes
 						if (selComp != null) {
 							if (selComp.DefaultName == str_wolf) {
 								WorkBlackboard clickableComponent = evt.entity.GetComponentById<WorkBlackboard> (WorkBlackboard.BlackboardTypeId);
-								clickableComponent.values.removeCondition(SystemStrings.str_disableMoving);
+								clickableComponent.values.Remove(SystemStrings.str_disableMoving);
 							}
 						}
 					}
@@ -466,7 +466,7 @@ namespace hermes
 			
 			if (myWorkerBase != null)
 			{
-				Globals.SecondaryTicker.addJob(500, delegate {
+				Globals.SecondaryTicker.CreateJob(500, delegate {
 					App.Caching.Entity baseLight = new MeshAnimatorSerializer(str_baselights, SystemStrings.str_idle0).createEntity();
 					MeshAnimation baseAnimator = baseLight.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
 					MeshAnimator mA = baseAnimator.Animator;
@@ -479,17 +479,17 @@ namespace hermes
 					lightMovement.PositionZ = workerMovement.PositionZ + 0.1f;
 					lightMovement.SetScale(1.3f, 0.65f);
 					IDisposableHandle[] blinkSteps = new IDisposableHandle[3];
-					blinkSteps[0] = TweenFactory.CreateRendererAlphaTween(mA.RendererHolder, true, 0f, 1f, 1f, EaseCurves.EaseIn);
-					blinkSteps[1] = new DelayTween(2f, 0f, null, null, true);
-					blinkSteps[2] = TweenFactory.CreateRendererAlphaTween(mA.RendererHolder, true, 1f, 0f, 1f, EaseCurves.EaseOut);
+					blinkSteps[0] = TweenFactory.CreateRendererAlphaTween(mA.RendererHolder, true, 0f, 1f, 1f, EaseCurves2.EaseIn);
+					blinkSteps[1] = new FloatTween(2f, 0f, 0f, null, null, true);
+					blinkSteps[2] = TweenFactory.CreateRendererAlphaTween(mA.RendererHolder, true, 1f, 0f, 1f, EaseCurves2.EaseOut);
 					TweenSequence workerLightTween = new TweenSequence(blinkSteps, true);
 					
-					workerLightTween.addOnFinish(() =>
+					workerLightTween.SetCompletedCallback(() =>
 					{
 						ConditionalModifier spawn = baseLight.GetComponentById<ConditionalModifier>(ConditionalModifier.TypeId);
 						if (spawn != null)
 							spawn.apply((Entity)baseLight);
-						Globals.Text.remove(baseLight);
+						Globals.Text.RemoveEntity(baseLight);
 					});
 					TweenManager.AddTween(workerLightTween);
 					
@@ -502,18 +502,18 @@ namespace hermes
 			listenEvents<WorkerRunningToEntity>(delegate(WorkerRunningToEntity evt) {
 				if (evt.myAddEntityToQueueEvent.myQueueForWorkAction.myActor == str_ares) {
 					if (questBosses.Contains (evt.myAddEntityToQueueEvent.myEntity.GetComponentById<MeshAnimation> (MeshAnimation.TypeId).Animator.getName ())) {
-						Globals.Objects.stopAllMusics ();
-						Globals.Objects.resetMusicAmbientZonesFromMusics ();
-						aresMusicSource = Globals.Objects.playS ("ares_music", false, 8);
+						Globals.Objects.PauseMusic ();
+						Globals.Objects.PauseSounds ();
+						aresMusicSource = Globals.Objects.PlaySound ("ares_music", false, 8);
 					} else {
 						stopFightMusic (aresMusicSource);
 					}
 				}
 				if (evt.myAddEntityToQueueEvent.myQueueForWorkAction.myActor == str_hermes && questBosses.Contains (evt.myAddEntityToQueueEvent.myEntity.GetComponentById<MeshAnimation> (MeshAnimation.TypeId).Animator.getName ())) {
 					if (evt.myAddEntityToQueueEvent.myEntity.GetComponentById<MeshAnimation> (MeshAnimation.TypeId).Animator.getCurrentSequenceName () == str_work1) {
-						Globals.Objects.stopAllMusics ();
-						Globals.Objects.resetMusicAmbientZonesFromMusics ();
-						hermesMusicSource = Globals.Objects.playS ("germes_fight", false, 8);
+						Globals.Objects.PauseMusic ();
+						Globals.Objects.PauseSounds ();
+						hermesMusicSource = Globals.Objects.PlaySound ("germes_fight", false, 8);
 					} else {
 						stopFightMusic (hermesMusicSource);
 					}
@@ -535,7 +535,7 @@ namespace hermes
 			});
 
 			listenEvents<CantDoActionsEvent>(delegate(CantDoActionsEvent evt) {
-				Globals.Objects.playS("path_blocked", false, 8, false);
+				Globals.Objects.TryPlaySound("path_blocked", false, 8, false);
 			});
 
 			listenEvents<TriggerEvent>(delegate(TriggerEvent evt) {
@@ -547,7 +547,7 @@ namespace hermes
 					}
 				}
 				if (currentCountCompletedTasks > previousCountCompletedTasks) {
-					Globals.Objects.playS ("task_completed", false, 8, false);
+					Globals.Objects.TryPlaySound ("task_completed", false, 8, false);
 				}
 				previousCountCompletedTasks = currentCountCompletedTasks;
 			});
@@ -558,28 +558,28 @@ namespace hermes
 					int boosterIndex = getBoosterButtonIndex(evt.boosterName);
 					if (boosterIndex > 0)
 					{
-						Globals.Objects.playS ("craft_activated", false, 8, false);
+						Globals.Objects.TryPlaySound ("craft_activated", false, 8, false);
 					}
 				}
 			});
 			
 			listenEvents<BoosterAvailableEvent>(delegate(BoosterAvailableEvent evt) {
-				Globals.Objects.playS ("craft_activated", false, 8, false);
+				Globals.Objects.TryPlaySound ("craft_activated", false, 8, false);
 			});
 
 			listenEvents<CheckMarkEvent>(delegate(CheckMarkEvent evt) {
 				if (evt.isAdded)
 				{
-					Globals.Objects.playS ("queue_add", false, 8, false);
+					Globals.Objects.TryPlaySound ("queue_add", false, 8, false);
 				}
 				if (evt.isCanceled)
 				{
-					Globals.Objects.playS ("queue_remove", false, 8, false);
+					Globals.Objects.TryPlaySound ("queue_remove", false, 8, false);
 				}
 			});
 			
 			listenEvents<HouseBuildReadyEvent>(delegate(HouseBuildReadyEvent evt) {
-				Globals.Objects.playS ("building_ready", false, 8, false);
+				Globals.Objects.TryPlaySound ("building_ready", false, 8, false);
 			});
 
 			listenEvents<MessageEvent>(delegate(MessageEvent evt) {
@@ -587,25 +587,25 @@ namespace hermes
 				case "ares": {
 					randomIndex = NIMathUtils.randomNormal(0, 5);
 					if (randomIndex > 0) {
-						Globals.Objects.playS ("ares_speak_" + randomIndex, false, 8);
+						Globals.Objects.PlaySound ("ares_speak_" + randomIndex, false, 8);
 					}
 				} break;
 				case "artemida": {
 					randomIndex = NIMathUtils.randomNormal(0, 5);
 					if (randomIndex > 0) {
-						Globals.Objects.playS ("artemida_speak_" + randomIndex, false, 8);
+						Globals.Objects.PlaySound ("artemida_speak_" + randomIndex, false, 8);
 					}
 				} break;
 				case "apolon": {
 					randomIndex = NIMathUtils.randomNormal(0, 4);
 					if (randomIndex > 0) {
-						Globals.Objects.playS ("apolon_speak_" + randomIndex, false, 8);
+						Globals.Objects.PlaySound ("apolon_speak_" + randomIndex, false, 8);
 					}
 				} break;
 				case "hermes": {
 					randomIndex = NIMathUtils.randomNormal(0, 5);
 					if (randomIndex > 0) {
-						Globals.Objects.playS ("hermes_speak_" + randomIndex, false, 8);
+						Globals.Objects.PlaySound ("hermes_speak_" + randomIndex, false, 8);
 					}
 				} break;
 				}
@@ -618,7 +618,7 @@ namespace hermes
 				myPauseWindowListener.unlisten ();
 			}
 
-			Globals.PrimaryTicker.stop(myStartDialogJob);
+			Globals.PrimaryTicker.AddJob(myStartDialogJob);
 			myStartDialogJob = null;
 			TutorialManager.closeFogScreen();
 			if ((myStartDialog != null) && myStartDialog.myIsFinished)
@@ -664,10 +664,10 @@ namespace hermes
 				myStartGameplay = false;
 			}
 			
-			GameTime.SetGameplayPaused(true);
+			GameTime.SetPaused(true);
 			if (myGameplayPauseEventListenerHolder == null)
 			{
-				myGameplayPauseEventListenerHolder = Globals.Events.registerListener<PauseChangedEvent>(delegate(PauseChangedEvent evt) {
+				myGameplayPauseEventListenerHolder = Globals.Events.registerListener<global::Events.PauseChangedEvent>(delegate(global::Events.PauseChangedEvent evt) {
 					if (!evt.Paused && !myStartGameplay)
 					{
 						myStartLevelText.setActive(false);
@@ -701,10 +701,10 @@ namespace hermes
 			addFog();
 			myLevelStartWindow.showNow();
 
-			Globals.Objects.playS ("task_completed", false, 8, false);
+			Globals.Objects.TryPlaySound ("task_completed", false, 8, false);
 
 			EntityUtils.removeDarkenFromWindow(myLevelStartWindow);
-			myLevelStartWindowTween.play();
+			myLevelStartWindowTween.Play();
 			TweenManager.AddTween(myLevelStartWindowTween);
 		}
 
@@ -713,14 +713,14 @@ namespace hermes
 			if (music != null)
 				if (music.isPlaying) {
 					music.Stop ();
-					Globals.Objects.restoreMusicAmbientZones ();
-					Globals.Objects.startMusics ();
+					Globals.Objects.ResumeSounds ();
+					Globals.Objects.ResumeMusic ();
 				}
 		}
 		
 		private void afterTutorialCommandExecuteHolder(Manuscript manuscript, IManuscriptExpression manuscriptExpression)
 		{
-			if (!Globals.Tracker.get("CURRENT_HINT_CHECKBOX_STATE", true))
+			if (!Globals.Tracker.GetBool("CURRENT_HINT_CHECKBOX_STATE", true))
 			{
 				manuscript.setType("_tutorial");
 				ManuscriptEngine.enableScriptsForType("tutorial", false);
@@ -746,7 +746,7 @@ namespace hermes
 					gatherItems();
 					myAddLabelActionEventListenerHolder = Globals.Events.registerListener<AddLabelActionEvent>(delegate(AddLabelActionEvent evn) {
 						if (evn.label == HermesStrings.str_gatherItem) {
-							Globals.PrimaryTicker.addJob(0, delegate {
+							Globals.PrimaryTicker.CreateJob(0, delegate {
 								gatherItem(evn.entity);
 							}, "GatherItemJob", false, 0);
 						}
@@ -782,10 +782,10 @@ namespace hermes
 											completedFeature.doActions(evt.myEntity, null);
 									});
 								}
-								Globals.PrimaryTicker.addJob (0, delegate {
+								Globals.PrimaryTicker.CreateJob (0, delegate {
 									unhighlightEntity (evt.myEntity);
 									GroupMembership.GetOrCreateGroup (HermesStrings.str_removeBlockersBoosterItem).Remove (evt.myEntity);
-									Globals.Objects.playS ("bonus_remove_blockers", false, 8, false);
+									Globals.Objects.TryPlaySound ("bonus_remove_blockers", false, 8, false);
 
 									ActionEvent actionevent = new ActionEvent("boosterused:" + boosterName.String);
 									Globals.Events.fireEvent(actionevent);
@@ -796,7 +796,7 @@ namespace hermes
 						});
 				}
 				else {
-					Globals.PrimaryTicker.addJob(0, delegate {
+					Globals.PrimaryTicker.CreateJob(0, delegate {
 						ActionEvent actionevent = new ActionEvent("boostercancel:" + boosterName.String);
 						Globals.Events.fireEvent(actionevent);
 						
@@ -822,9 +822,9 @@ namespace hermes
 						if (myBoosterUpgradeEntitiesList != null) {
 							if (myBoosterUpgradeEntitiesList.Contains (evt.myEntity)) {
 								removeClickListener (boosterName);
-								Globals.PrimaryTicker.addJob (0, delegate {
+								Globals.PrimaryTicker.CreateJob (0, delegate {
 									Globals.Events.fireEvent (new BoosterEvent (boosterName, false, true));
-									Globals.Objects.playS ("bonus_building_upgrade", false, 8, false);
+									Globals.Objects.TryPlaySound ("bonus_building_upgrade", false, 8, false);
 									ActionEvent actionevent = new ActionEvent ("boosterused:" + boosterName.String);
 									Globals.Events.fireEvent (actionevent);
 									
@@ -834,7 +834,7 @@ namespace hermes
 						}
 					});
 				} else {
-					Globals.PrimaryTicker.addJob(0, delegate {
+					Globals.PrimaryTicker.CreateJob(0, delegate {
 						ActionEvent actionevent = new ActionEvent("boostercancel:" + boosterName.String);
 						Globals.Events.fireEvent(actionevent);
 						
@@ -884,18 +884,18 @@ namespace hermes
 				Job boosterEndJob = myBoosterEndJobs[boosterIndex];
 				if (boosterEndJob != null)
 				{
-					Globals.SecondaryTicker.stop(boosterEndJob);
+					Globals.SecondaryTicker.AddJob(boosterEndJob);
 					myBoosterEndJobs[boosterIndex] = null;
 				}
 				
 				int remainingTimeInMillis = getBoosterTimeInMilliseconds(boosterName);
 				if (remainingTimeInMillis > 0)
 				{
-					myBoosterEndJobs[boosterIndex] = Globals.SecondaryTicker.addJob(remainingTimeInMillis, delegate {
+					myBoosterEndJobs[boosterIndex] = Globals.SecondaryTicker.CreateJob(remainingTimeInMillis, delegate {
 						Job boosterEndJob2 = myBoosterEndJobs[boosterIndex];
 						if (boosterEndJob2 != null)
 						{
-							Globals.SecondaryTicker.stop(boosterEndJob2);
+							Globals.SecondaryTicker.AddJob(boosterEndJob2);
 							myBoosterEndJobs[boosterIndex] = null;
 						}
 						
@@ -983,7 +983,7 @@ namespace hermes
 			myBoosterClickListeners.Add(boosterName, Globals.Events.registerListener<MouseClickEvent>(delegate (MouseClickEvent evt) {
 				if (!myBoosterClickJobs.ContainsKey(boosterName))
 				{
-					myBoosterClickJobs.Add(boosterName, Globals.PrimaryTicker.addJob(200, delegate {					
+					myBoosterClickJobs.Add(boosterName, Globals.PrimaryTicker.CreateJob(200, delegate {					
 						Globals.Events.fireEvent(new BoosterEvent(boosterName, false, false));
 					}, "FireBoosterEventJob", false, 0));
 				}
@@ -999,7 +999,7 @@ namespace hermes
 			}
 			if (myBoosterClickJobs.ContainsKey(boosterName))
 			{
-				Globals.PrimaryTicker.stop(myBoosterClickJobs[boosterName]);
+				Globals.PrimaryTicker.AddJob(myBoosterClickJobs[boosterName]);
 				myBoosterClickJobs.Remove(boosterName);
 			}
 		}
@@ -1037,7 +1037,7 @@ namespace hermes
 				IDisposableHandle tween = dynamicMaterialComponent.GetTween(str_boosterHighlighting);
 				if (tween != null)
 				{
-					tween.setReverseWhenComplete(false);
+					tween.SetLoop(false);
 					TweenManager.RemoveTween(tween);
 				}
 			}
@@ -1064,12 +1064,12 @@ namespace hermes
 										QueueForWorkAction action = feature.getActionByType(SystemStrings.str_queueForWork) as QueueForWorkAction;
 										if (action != null)
 										{
-											Globals.PrimaryTicker.addJob(action.myWorkTime, delegate {
+											Globals.PrimaryTicker.CreateJob(action.myWorkTime, delegate {
 												if (entity.isAlive()) {
 													FeatureBase completedFeature = feature.getWorkCompletedFeature();
 													if (completedFeature != null)
 														completedFeature.doActions(entity, null);
-													entity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId).values.removeCondition(SystemStrings.str_clickActionsDisabled);
+													entity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId).values.Remove(SystemStrings.str_clickActionsDisabled);
 												}
 											}, "RemoveEntityLockingJob", false, 0);
 										}
@@ -1086,7 +1086,7 @@ namespace hermes
 		
 		private List<Entity> getUpgradableObjects() {
 			List<Entity> ret = new List<Entity>();
-			IIndexedCollection<App.Caching.Entity> fastList = Globals.Text.get(Globals.Text.with(typeof (FeatureCallbackRegistry), typeof (WorkBlackboard)).build());
+			IIndexedCollection<App.Caching.Entity> fastList = Globals.Text.GetGroup(Globals.Text.AllOf(typeof (FeatureCallbackRegistry), typeof (WorkBlackboard)).GetMatcher());
 			for (int i = 0; i < fastList.Count(); ++i) {
 				Entity entity = (Entity) (object) fastList.Add (i).GetTail ();
 				if (isUpgradableObject (entity) && !EntityUtils.isUnderConstruction (entity)) {

@@ -182,7 +182,7 @@ namespace ni.game.logic
 
 			FeatureCallbackRegistry entityGod = entity.GetComponentById<FeatureCallbackRegistry>(FeatureCallbackRegistry.TypeId);
 			if (entityGod == null)
-				entityGod = entity.AddAndGetComponent<FeatureCallbackRegistry>(Globals.Text.Create<FeatureCallbackRegistry>());
+				entityGod = entity.AddAndGetComponent<FeatureCallbackRegistry>(Globals.Text.CreateComponent<FeatureCallbackRegistry>());
 			else
 			{
 				// HACK - UNBIND CURRENT

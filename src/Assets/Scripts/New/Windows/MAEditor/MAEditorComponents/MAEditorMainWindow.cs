@@ -133,7 +133,7 @@ namespace EditorPanels {
 			TimelineButton = getChildByName<NIButton>("TimelineButton");
 
 			showPropertiesCheckbox = getChildByName<NICheckbox>("ShowPropertiesCheckbox");
-			global::AppGlobals.Globals.PrimaryTicker.AddJob(0, InitShowPropertiesCheckbox, "InitShowPropertiesCheckboxJob");
+			global::AppGlobals.Globals.PrimaryTicker.CreateJob(0, InitShowPropertiesCheckbox, "InitShowPropertiesCheckboxJob");
 			showPropertiesCheckbox.addListener(onShowPropertyWindowButtonClicked);
 
 			ExitButton = getChildByName<NIButton>("ExitButton");
@@ -169,7 +169,7 @@ namespace EditorPanels {
 
 			techPartActiveCheckbox = getChildByName<NICheckbox>("TechPartActiveCheckbox");
 			if (techPartActiveCheckbox != null) {
-				global::AppGlobals.Globals.PrimaryTicker.AddJob(0, InitTechPartActiveCheckbox, "InitTechPartActiveCheckbox");
+				global::AppGlobals.Globals.PrimaryTicker.CreateJob(0, InitTechPartActiveCheckbox, "InitTechPartActiveCheckbox");
 				techPartActiveCheckbox.addListener(techPartActiveCheckboxPressed);
 			}
 

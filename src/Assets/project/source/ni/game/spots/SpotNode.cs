@@ -26,9 +26,9 @@ namespace ni.game.spots {
 			myPathTerminator = isPathTerminator;
 			myEntity = entity;
             if (myEntity != null) {
-                myTransformData = myEntity.get<TransformController>(TransformController.TypeId);
+                myTransformData = myEntity.GetComponentById<TransformController>(TransformController.TypeId);
 				myPosition = myTransformData.GetPosition();
-				myType = myEntity.get<SpotReference>( SpotReference.TypeId ).Spot.myType;
+				myType = myEntity.GetComponentById<SpotReference>( SpotReference.TypeId ).Spot.myType;
             }
 		}
 

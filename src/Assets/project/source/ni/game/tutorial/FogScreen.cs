@@ -9,7 +9,6 @@ namespace ni.game.tutorial {
 	using ni.algo.graph;
 	using ni.ai.b3;
 	using ni.animation.mesh;
-	using ni.animation.easings;
 	using ni.game.based;
 	using ni.game.gameresources;
 	using ni.game.gameresources.events;

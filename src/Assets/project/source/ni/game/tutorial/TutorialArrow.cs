@@ -9,7 +9,6 @@ namespace ni.game.tutorial {
 	using ni.algo.graph;
 	using ni.ai.b3;
 	using ni.animation.mesh;
-	using ni.animation.easings;
 	using ni.game.based;
 	using ni.game.gameresources;
 	using ni.game.gameresources.events;
@@ -50,7 +49,7 @@ namespace ni.game.tutorial {
 					} ), false
 				)
 			};
-			var tween1 = EditorFactories.TweenManager.AddTween( new TweenSequence( tweens, false ).setInfinity( true ) );
+			var tween1 = EditorFactories.TweenManager.AddTween( new TweenSequence( tweens, false ).SetLoop( true ) );
 			this.addDestroyHandler( new HookHandler( () => { tween1.destroy( false ); } ) );
 		}
 	}

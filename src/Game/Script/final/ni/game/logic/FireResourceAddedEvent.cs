@@ -54,7 +54,7 @@ namespace ni.game.logic
         {
             if (myVariables.Count > 0 && entity.isAlive())
             {
-                Globals.Events.fireEvent(new ResourcesAddedEvent(myVariables, entity.getComponent<TransformController>(TransformController.TypeId).BaseObject.transform.position));
+                Globals.Events.fireEvent(new ResourcesAddedEvent(myVariables, entity.GetComponentById<TransformController>(TransformController.TypeId).BaseObject.transform.position));
             }
 
             complete();

@@ -449,20 +449,20 @@ namespace ni.animation.mesh
             Vector3 tplPos = tplTransform.position;
 
             Entity newEntity = new MeshAnimatorSerializer(tplPart.getName()).createEntity(null);
-            TransformController transformController = newEntity.a<TransformController>(TransformController.TypeId);
+            TransformController transformController = newEntity.GetComponentById<TransformController>(TransformController.TypeId);
             transformController.SetScale(tplTransform.localScale.x, tplTransform.localScale.y);
             transformController.SetZRotation(tplTransform.localEulerAngles.z);
             transformController.SetYRotation(tplTransform.localEulerAngles.y);
             transformController.SetPosition(new Vector3(NIMathUtils.roundXdigits(tplPos.x, 2), NIMathUtils.roundXdigits(tplPos.y, 2), tplPos.z));
             transformController.ApplyTransform();
-            MeshAnimation mac = newEntity.a<MeshAnimation>(MeshAnimation.TypeId);
+            MeshAnimation mac = newEntity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
             mac.Animator.RendererHolder.setHSBA(tplPart.RendererHolder.getHSBA());
             mac.Animator.play();
             mac.Animator.setEndAnimationHook(delegate
             {
                 mac.Animator.Pause = true;
                 mac.Animator.Visible = false;
-                Globals.SecondaryTicker.A(0, delegate
+                Globals.SecondaryTicker.CreateJob(0, delegate
                 {
                     EntityUtils.destroyEntity(newEntity);
                 }, "destroyEntity", false, 0);
@@ -510,7 +510,7 @@ namespace ni.animation.mesh
 
         protected override void doCommand(MeshAnimator composite, MeshAnimator part)
         {
-            ParticleRegistry pm = composite.getEntity().a<ParticleRegistry>(ParticleRegistry.TypeId);
+            ParticleRegistry pm = composite.getEntity().GetComponentById<ParticleRegistry>(ParticleRegistry.TypeId);
             if (pm != null)
             {
                 ParticlesObject po = pm.GetParticles(myTextureName);

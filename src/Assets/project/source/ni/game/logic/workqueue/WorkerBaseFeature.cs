@@ -3,7 +3,6 @@ namespace ni.game.logic.workqueue {
 	using System.Collections.Generic;
 	using UnityEngine;
 	using ni.algo.graph;
-	using ni.animation.easings;
 	using ni.ai.b3;
 	using ni.animation.mesh;
 	using ni.events;
@@ -75,10 +74,10 @@ namespace ni.game.logic.workqueue {
 			if ( mySelfBased ) {
 				UnitWorkQueue.incWorker( myRole, entity );
 				UnitsManager.insertBrain( entity, AIEngine.getBTree( SystemStrings.str_idle ) );
-				FeatureCallbackRegistry idc = entity.get<FeatureCallbackRegistry>( FeatureCallbackRegistry.TypeId );
+				FeatureCallbackRegistry idc = entity.GetComponentById<FeatureCallbackRegistry>( FeatureCallbackRegistry.TypeId );
 				Globals.Descriptors.getRoleTypeHandler( idc.descriptor.getRoleType() ).Invoke( entity, idc.descriptor.getRoleType() );
 
-				TransformController tdcWorker = entity.get<TransformController>( TransformController.TypeId );
+				TransformController tdcWorker = entity.GetComponentById<TransformController>( TransformController.TypeId );
 				{
 					Dot pivot = DotRegistry.FindFirstDot( entity, SystemStrings.str_pivot );
 					if ( pivot != null ) {
@@ -87,25 +86,25 @@ namespace ni.game.logic.workqueue {
 					}
 				}
 
-				WorkBlackboard gsc = entity.get<WorkBlackboard>( WorkBlackboard.BlackboardTypeId );
-				gsc.values.setVariable( str_worker_parked, true );
+				WorkBlackboard gsc = entity.GetComponentById<WorkBlackboard>( WorkBlackboard.BlackboardTypeId );
+				gsc.values.SetValue( str_worker_parked, true );
 
 				tdcWorker.ApplyTransform();
 
-				DirectionSector wc = entity.get<DirectionSector>( DirectionSector.TypeId );
-				MeshAnimation macWorker = entity.get<MeshAnimation>( MeshAnimation.TypeId );
+				DirectionSector wc = entity.GetComponentById<DirectionSector>( DirectionSector.TypeId );
+				MeshAnimation macWorker = entity.GetComponentById<MeshAnimation>( MeshAnimation.TypeId );
 				wc.SetSector( macWorker.Animator.getCameraIndex() );
 
 				UnitWorkQueue.storeInitialCameraAndPosition( gsc, macWorker.Animator.getCameraIndex(), tdcWorker.GetPosition(), macWorker.Animator.getCurrentSequenceIndex() );
 
-				myWorkerBaseEntity = Globals.Text.createEntity();
-				myWorkerBaseEntity.AddComponent( Globals.Text.getComponentIndex<SerializerReference>() );
-				myWorkerBaseEntity.AddComponent( Globals.Text.getComponentIndex<DotRegistry>() );
-				ConditionalModifier dc = myWorkerBaseEntity.AddAndGetComponent<ConditionalModifier>( Globals.Text.getComponentIndex<ConditionalModifier>() );
-				dc.onDestroy.add( CommonSerializer._DestroyEntityPolicy );
+				myWorkerBaseEntity = Globals.Text.CreateEntity();
+				myWorkerBaseEntity.AddComponent( Globals.Text.CreateComponent<SerializerReference>() );
+				myWorkerBaseEntity.AddComponent( Globals.Text.CreateComponent<DotRegistry>() );
+				ConditionalModifier dc = myWorkerBaseEntity.AddAndGetComponent<ConditionalModifier>( Globals.Text.CreateComponent<ConditionalModifier>() );
+				dc.Modifiers.Add( CommonSerializer._DestroyEntityPolicy );
 
 				BaseObject meshAnimatorObject = BaseObject.createObject<BaseObject>();
-				TransformController tdc = myWorkerBaseEntity.AddAndGetComponent<TransformController>( Globals.Text.getComponentIndex<TransformController>() );
+				TransformController tdc = myWorkerBaseEntity.AddAndGetComponent<TransformController>( Globals.Text.CreateComponent<TransformController>() );
 				tdc.BaseObject = meshAnimatorObject;
 				meshAnimatorObject.name = "WORKERBASE: " + myRole;
 				EELevelObject levelObject = LevelObject.getLevelObject() as EELevelObject;
@@ -113,8 +112,8 @@ namespace ni.game.logic.workqueue {
 				tdc.PositionX = tdcWorker.PositionX;
 				tdc.PositionY = tdcWorker.PositionY;
 
-				Globals.Text.enqueue( myWorkerBaseEntity );
-				Globals.SecondaryTicker.pushAction( 0, ( ) => {
+				Globals.Text.AddEntity( myWorkerBaseEntity );
+				Globals.SecondaryTicker.CreateJob( 0, ( ) => {
 					tdc.PositionZ = tdcWorker.BaseObject._sys_transform.localPosition.z;
 					Globals.Events.fireEvent<ActionEvent>( new ActionEvent( "registerWorkerRole" ) );
 				}, "create worker base" );
@@ -134,13 +133,13 @@ namespace ni.game.logic.workqueue {
 		//---------------------------------------------------------------------
 		static void destroyImpossiblePath() {
 			if ( myShowImpassablePath != null ) {
-				Globals.PrimaryTicker.removeAction( myShowImpassablePath );
+				Globals.PrimaryTicker.AddJob( myShowImpassablePath );
 				myShowImpassablePath = null;
 			}
 			if ( myCreateImpassablePath.Count > 0 ) {
 				for ( var i = 0; i < myCreateImpassablePath.Count; i++ ) {
 					Job job = myCreateImpassablePath[i];
-					Globals.PrimaryTicker.removeAction( job );
+					Globals.PrimaryTicker.AddJob( job );
 				}
 				myCreateImpassablePath.Clear();
 			}
@@ -154,7 +153,7 @@ namespace ni.game.logic.workqueue {
 		public static List<Node<SpotNode>> findPathTo( App.Caching.Entity itemToWorkOn, out WorkerBaseFeature workerBaseFeature, Str workerRole = null ) {
 			workerBaseFeature = null;
 			if ( workerRole == null ) {
-				FeatureBase fbQueue = itemToWorkOn.getQueueForWorkFeature();
+				FeatureBase fbQueue = EntityUtils.getQueueForWorkFeature( itemToWorkOn );
 				if ( fbQueue == null ) {
 					// no QFW - no place where to go
 					return null;
@@ -194,7 +193,7 @@ namespace ni.game.logic.workqueue {
 
 				for ( int i = 0; i < myBlockersTweens.Count; i++ ) {
 					IDisposableHandle tween = myBlockersTweens[i];
-					tween.stop( false );
+					tween.Stop( false );
 					tween.destroy( false );
 				}
 				myBlockersTweens.Clear();
@@ -202,13 +201,13 @@ namespace ni.game.logic.workqueue {
 				if ( blockers != null ) {
 					for ( var i = 0; i < blockers.Count; i++ ) {
 						Entity entity = blockers[i];
-						IDisposableHandle tween = entity.getTweenFromTweenComponent( TweenFactory.PulseScaleForBlockerKey );
+						IDisposableHandle tween = EntityUtils.getTweenFromTweenComponent( entity, TweenFactory.PulseScaleForBlockerKey );
 						if ( tween == null ) {
 							tween = TweenFactory.CreateEntityScaleOnlyTween( entity, true );
-							entity.addTweenToTweenComponent( TweenFactory.PulseScaleForBlockerKey, tween, false );
+							EntityUtils.addTweenToTweenComponent( entity, TweenFactory.PulseScaleForBlockerKey, tween, false );
 						}
 
-						tween.rewind();
+						tween.Play(true);
 						EditorFactories.TweenManager.AddTween( tween );
 
 						myBlockersTweens.Add( tween );
@@ -221,7 +220,7 @@ namespace ni.game.logic.workqueue {
 					createWayPoint( path, i );
 				}
 
-				myShowImpassablePath = Globals.PrimaryTicker.pushAction( 2000, ( ) => {
+				myShowImpassablePath = Globals.PrimaryTicker.CreateJob( 2000, ( ) => {
 					myShowImpassablePath = null;
 					destroyImpossiblePath();
 				}, "destroy path" );
@@ -275,7 +274,7 @@ namespace ni.game.logic.workqueue {
 			if ( isBase ) {
 				fromPosition = DotRegistry.GetDotPosition( from, SystemStrings.str_pivot );
 			} else {	
-				fromPosition = from.get<TransformController>( TransformController.TypeId ).GetPosition();
+				fromPosition = from.GetComponentById<TransformController>( TransformController.TypeId ).GetPosition();
 			}
 			
 			Spot nearestSpotFrom = levelObject.findNearestSpot( fromPosition );
@@ -283,7 +282,7 @@ namespace ni.game.logic.workqueue {
 			if ( offsetDot == null ) {
 				offsetDot = DotRegistry.FindFirstDot( to, SystemStrings.str_pivot );
 			}
-			TransformController tdc = to.get<TransformController>( TransformController.TypeId );
+			TransformController tdc = to.GetComponentById<TransformController>( TransformController.TypeId );
 			if ( tdc == null ) {
 				return null;
 			}
@@ -308,7 +307,7 @@ namespace ni.game.logic.workqueue {
 				bool useInteractionDots = false;
 				if ( useInteractDots ) {
 					myDotsResult.Clear();
-					DotRegistry uid = to.get<DotRegistry>( DotRegistry.TypeId );
+					DotRegistry uid = to.GetComponentById<DotRegistry>( DotRegistry.TypeId );
 					DotRegistry.LoadDotsIntoList( to, SystemStrings.str_interaction, myDotsResult );
 					myDotsResult.Sort( myInteractionDotsYComparer );
 
@@ -351,7 +350,7 @@ namespace ni.game.logic.workqueue {
 		}
 
 		private static void createWayPoint( List<Node<SpotNode>> path, int index ) {
-			Job job = Globals.PrimaryTicker.pushAction( 5*index, ( ) => {
+			Job job = Globals.PrimaryTicker.CreateJob( 5*index, ( ) => {
 				_createWayPoint( path, index );
 			}, "show waypoints" );
 			myCreateImpassablePath.Add( job );
@@ -359,7 +358,7 @@ namespace ni.game.logic.workqueue {
 
 		private static void _createWayPoint( List<Node<SpotNode>> path, int index ) {
 			Entity wayPoint = new MeshAnimatorSerializer( str_wrongpoint, SystemStrings.str_idle0 ).createEntity( null );
-			MeshAnimation macWayPoint = wayPoint.get<MeshAnimation>( MeshAnimation.TypeId );
+			MeshAnimation macWayPoint = wayPoint.GetComponentById<MeshAnimation>( MeshAnimation.TypeId );
 			MeshAnimator maWayPoint = macWayPoint.Animator;
 			Vector3 position = path[index].getValue().myPosition;
 			if ( bRedFlagForShowImpassablePath || path[index].getValue().isBlocked() ) {
@@ -382,7 +381,7 @@ namespace ni.game.logic.workqueue {
 					point8T = ( ( 1f - 0.4f ) / count ) * ( index - baseZeroIndex ) + 0.4f;
 				}
 			}
-			Events.TweenManager wayPointAnimTagComp = wayPoint.get<Events.TweenManager>( Events.TweenManager.TypeId );
+			Events.TweenManager wayPointAnimTagComp = wayPoint.GetComponentById<Events.TweenManager>( Events.TweenManager.TypeId );
 			if ( wayPointAnimTagComp != null ) {
 				var tween = TweenFactory.CreateEntityScaleFadeTween( wayPoint, 0.2f, point8T, true, true );
 				if ( tween != null ) {
@@ -431,10 +430,10 @@ namespace ni.game.logic.workqueue {
 		}
 
 		public bool processWorkRequest( AddEntityToQueueEvent evt, List<Node<SpotNode>> path, App.Caching.Entity worker ) {
-			NodeBlackboardHolder rtwc = worker.get<NodeBlackboardHolder>( NodeBlackboardHolder.BlackboardTypeIdValue );
+			NodeBlackboardHolder rtwc = worker.GetComponentById<NodeBlackboardHolder>( NodeBlackboardHolder.BlackboardTypeIdValue );
 			rtwc.blackboard.setRootTask( AIEngine.getBTree( SystemStrings.str_runToWork ) );
 
-			MeshAnimation mac = worker.get<MeshAnimation>( MeshAnimation.TypeId );
+			MeshAnimation mac = worker.GetComponentById<MeshAnimation>( MeshAnimation.TypeId );
 			MeshAnimator ma = mac.Animator;
 
 			if ( Str.isNullOrEmpty( evt.myQueueForWorkAction.myActorRunSequence ) ) {
@@ -443,11 +442,11 @@ namespace ni.game.logic.workqueue {
 				ma.setSequence( evt.myQueueForWorkAction.myActorRunSequence, false );
 			}
 
-			PathFollower gtfc = worker.get<PathFollower>( PathFollower.TypeId );
+			PathFollower gtfc = worker.GetComponentById<PathFollower>( PathFollower.TypeId );
 			gtfc.Reset();
 			gtfc.IsFollowing = true;
 
-			MeshAnimation macWorker = worker.get<MeshAnimation>( MeshAnimation.TypeId );
+			MeshAnimation macWorker = worker.GetComponentById<MeshAnimation>( MeshAnimation.TypeId );
 			macWorker.Animator.setActive( true );
 
 			gtfc.Target = ( ) => {
@@ -463,11 +462,11 @@ namespace ni.game.logic.workqueue {
 				}
 			}
 
-			WorkQueueFeature uar = worker.get<WorkQueueFeature>( WorkQueueFeature.TypeId );
+			WorkQueueFeature uar = worker.GetComponentById<WorkQueueFeature>( WorkQueueFeature.TypeId );
 			uar.AddEntityEvent = evt;
 			uar.Worker = this;
 			uar.IsQueued = false;
-			uar.Queue = evt.myEntity.get<FeatureCallbackRegistry>( FeatureCallbackRegistry.TypeId );
+			uar.Queue = evt.myEntity.GetComponentById<FeatureCallbackRegistry>( FeatureCallbackRegistry.TypeId );
 
 			rtwc.blackboard.setBoolVar( SystemStrings.str_IsRunningToWork, true );
 
@@ -478,7 +477,7 @@ namespace ni.game.logic.workqueue {
 
 		static bool USE_GIZMO = false;
 		private bool getTargetForUnitWithoutBase( App.Caching.Entity target, out Vector2 targetPosition, out Bounds boundsTarget ) { 
-			var idc = target.get<FeatureCallbackRegistry>( FeatureCallbackRegistry.TypeId );
+			var idc = target.GetComponentById<FeatureCallbackRegistry>( FeatureCallbackRegistry.TypeId );
 			var workerBase = (idc.descriptor.getFeature( SystemStrings.str_workerBase ) as WorkerBaseFeature);
 			if (workerBase == null) {
 				targetPosition = DotRegistry.GetDotPosition( target, SystemStrings.str_pivot );
@@ -509,13 +508,13 @@ namespace ni.game.logic.workqueue {
 			if ( DotRegistry.FindFirstDot( target, SystemStrings.str_interaction ) != null ) {
 				return false;
 			}
-			TransformController tdcWorker = worker.get<TransformController>( TransformController.TypeId );
+			TransformController tdcWorker = worker.GetComponentById<TransformController>( TransformController.TypeId );
 			if ( tdcWorker == null ) {
 				throw new ModuleStateException( "tdcWorker cannot be null" );
 			}
 			Vector2 workerPosition2 = DotRegistry.GetDotPosition( worker, SystemStrings.str_pivot ) - tdcWorker.Offset;
 
-			MeshAnimation macTarget = target.get<MeshAnimation>( MeshAnimation.TypeId );
+			MeshAnimation macTarget = target.GetComponentById<MeshAnimation>( MeshAnimation.TypeId );
 			if ( macTarget == null ) {
 				throw new ModuleStateException( "macTarget cannot be null" );
 			}

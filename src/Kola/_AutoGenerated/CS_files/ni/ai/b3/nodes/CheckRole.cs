@@ -20,7 +20,7 @@ namespace ni.ai.b3.nodes {
 		public override
 		NodeResult doJob ( Events.Entity entity, Blackboard blackboard, NodeResult childResult = NodeResult.Running ) {
 
-			FeatureCallbackRegistry registry = entity.GetComponent < FeatureCallbackRegistry > ( FeatureCallbackRegistry.TypeId );
+			FeatureCallbackRegistry registry = entity.GetComponentById < FeatureCallbackRegistry > ( FeatureCallbackRegistry.TypeId );
 			Str role = registry.descriptor.getRole ();
 
 			if ( role == myRole ) {

@@ -21,10 +21,10 @@ namespace ni.ai.b3.nodes {
 		public override
 		NodeResult doJob ( Events.Entity entity, Blackboard blackboard, NodeResult childResult = NodeResult.Running ) {
 
-			WorkBlackboard levelActions = entity.GetComponent < WorkBlackboard > ( WorkBlackboard.BlackboardTypeId );
+			WorkBlackboard levelActions = entity.GetComponentById < WorkBlackboard > ( WorkBlackboard.BlackboardTypeId );
 
 			if ( levelActions != null ) {
-				VoidCallback runActions = ((VoidCallback)levelActions.values.Get ( myTag ));
+				VoidCallback runActions = ((VoidCallback)levelActions.values.GetValue ( myTag ));
 				if ( runActions != null ) {
 					runActions ( );
 					}

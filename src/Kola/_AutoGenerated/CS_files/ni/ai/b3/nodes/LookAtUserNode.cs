@@ -27,7 +27,7 @@ namespace ni.ai.b3.nodes {
 				return NodeResult.Running;
 				}
 
-			MeshAnimation mover = entity.GetComponent < MeshAnimation > ( MeshAnimation.TypeId );
+			MeshAnimation mover = entity.GetComponentById < MeshAnimation > ( MeshAnimation.TypeId );
 			int currentCamIndex = mover.Animator.getCameraIndex ();
 			if ( currentCamIndex == 6 ) {
 				return NodeResult.Success;
@@ -49,7 +49,7 @@ namespace ni.ai.b3.nodes {
 					break;
 				}
 
-			DirectionSector cameraAnimator = entity.GetComponent < DirectionSector > ( DirectionSector.TypeId );
+			DirectionSector cameraAnimator = entity.GetComponentById < DirectionSector > ( DirectionSector.TypeId );
 			cameraAnimator.SetSector ( currentCamIndex );
 
 			stackEntry.myFloat = GameTime.GetTime ( true ) + myDelay;

@@ -15,7 +15,7 @@ namespace ni.ai.b3.nodes {
 
 		public override
 		NodeResult doJob ( Events.Entity entity, Blackboard blackboard, NodeResult childResult = NodeResult.Running ) {
-			MeshAnimation mover = entity.GetComponent < MeshAnimation > ( MeshAnimation.TypeId );
+			MeshAnimation mover = entity.GetComponentById < MeshAnimation > ( MeshAnimation.TypeId );
 			if ( myAnimation != null ) {
 				if ( myKeyForBlackboard ) {
 					string animation = blackboard.getStringVar ( myAnimation );

@@ -34,7 +34,7 @@ namespace ni.game.logic.actions {
         public override void process(FeatureBase feature, Entity entity, VoidCallback complete) {
             if (checkAllConditions(entity)) {
                 // Not immediately to prevent use of this action in sequence
-                Globals.PrimaryTicker.schedule(0, new VoidAction(delegate {
+                Globals.PrimaryTicker.CreateJob(0, new VoidAction(delegate {
                     Globals.Events.fireEvent(new TriggerCompletedEvent(myEvent, myMessage));
                 }), "FireTriggerEventAction", false, 0);
             }

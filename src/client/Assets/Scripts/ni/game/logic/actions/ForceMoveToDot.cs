@@ -42,18 +42,18 @@ namespace ni.game.logic.actions {
             }
 
             if (checkAllConditions(entity)) {
-                WorkQueueFeature sm = entity.getComponent<WorkQueueFeature>(WorkQueueFeature.TypeId);
+                WorkQueueFeature sm = entity.GetComponentById<WorkQueueFeature>(WorkQueueFeature.TypeId);
                 if (sm != null) {
                     AddEntityToQueueEvent data = sm.AddEntityEvent;
                     if (data != null) {
                         Entity workEntity = data.myEntity;
-                        Vector3 entityPosition = entity.getComponent<TransformController>(TransformController.TypeId).GetPosition();
+                        Vector3 entityPosition = entity.GetComponentById<TransformController>(TransformController.TypeId).GetPosition();
                         Vector3 workPosition = DotRegistry.GetDotPosition(workEntity, myTargetDot);
                         IDisposableHandle tween = TweenFactory.CreateEntityMoveTween(entity, entityPosition, workPosition, true, myTravelTime); // time in sec
                         if (tween != null) {
-                            tween.activate();
+                            tween.Start();
                             EditorFactories.TweenManager.AddTween(tween);
-                            entity.getComponent<Events.TweenManager>(Events.TweenManager.TypeId).AddTween(str_forceMoveTween, tween);
+                            entity.GetComponentById<Events.TweenManager>(Events.TweenManager.TypeId).AddTween(str_forceMoveTween, tween);
                         }
                     }
                 }

@@ -32,7 +32,7 @@ namespace ni.game.logic.actions {
             }
 
             if (checkAllConditions(entity)) {
-                MeshAnimation meshAnimator = entity.getComponent<MeshAnimation>(MeshAnimation.TypeId);
+                MeshAnimation meshAnimator = entity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
                 if (meshAnimator != null) {
                     if (meshAnimator.Animator != null) {
                         if (Str.isNullOrEmpty(myOldSequence)) {

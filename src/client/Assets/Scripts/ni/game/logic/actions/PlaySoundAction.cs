@@ -37,37 +37,37 @@ namespace ni.game.logic.actions {
         }
 
         public static void stopAudioSource(App.Caching.Entity entity, Str soundLabel) {
-            WorkBlackboard o = entity.getComponent<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
+            WorkBlackboard o = entity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
 
-            AudioSource audioSource = o.values.get(soundLabel) as AudioSource;
+            AudioSource audioSource = o.values.GetValue(soundLabel) as AudioSource;
             if (audioSource != null) {
-                Globals.Objects.stopSound(audioSource);
+                Globals.Objects.RemoveSource(audioSource);
             }
         }
 
         public static void processAudioSource(App.Caching.Entity entity, string soundPath, int count, int delayBetweenSounds,
             Str soundLabel) {
             if (count <= 0) {
-                WorkBlackboard myComponentsLabeledVariables = entity.getComponent<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
+                WorkBlackboard myComponentsLabeledVariables = entity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
 
-                AudioSource audioSource = myComponentsLabeledVariables.values.get(soundLabel) as AudioSource;
+                AudioSource audioSource = myComponentsLabeledVariables.values.GetValue(soundLabel) as AudioSource;
                 if (audioSource != null) {
-                    Globals.Objects.stopSound(audioSource);
+                    Globals.Objects.RemoveSource(audioSource);
                 }
 
-                audioSource = Globals.Objects.playSound(soundPath, true, -1);
+                audioSource = Globals.Objects.PlaySound(soundPath, true, -1);
 
                 if (audioSource == null) {
-                    myComponentsLabeledVariables.values.remove(soundLabel);
+                    myComponentsLabeledVariables.values.Remove(soundLabel);
                     return;
                 }
 
-                myComponentsLabeledVariables.values.put(soundLabel, audioSource);
+                myComponentsLabeledVariables.values.Put(soundLabel, audioSource);
                 return;
             }
 
             // we use pooling only for one-shot sounds
-            AudioSource audioSourceCur = Globals.Objects.playSound(soundPath, false, 8);
+            AudioSource audioSourceCur = Globals.Objects.PlaySound(soundPath, false, 8);
             if (audioSourceCur == null) {
                 return;
             }
@@ -78,14 +78,14 @@ namespace ni.game.logic.actions {
 
             float clipLength = audioSourceCur.clip.length;
             if (count > 1) {
-                Job idJob = Globals.PrimaryTicker.schedule((int)(clipLength * 1000f + delayBetweenSounds),
+                Job idJob = Globals.PrimaryTicker.CreateJob((int)(clipLength * 1000f + delayBetweenSounds),
                     delegate {
-                        Globals.Objects.playSound(soundPath, false, 8, false);
+                        Globals.Objects.TryPlaySound(soundPath, false, 8, false);
                     }, "soundRepeater", true, count - 1);
 
                 LevelObject levelObject = LevelObject.getLevelObject();
                 levelObject.addDestroyHandler(
-                    new HookHandler(() => { Globals.PrimaryTicker.cancel(idJob); })); // if we reload level all job should be killed
+                    new HookHandler(() => { Globals.PrimaryTicker.AddJob(idJob); })); // if we reload level all job should be killed
             }
         }
     }

@@ -36,21 +36,21 @@ namespace ni.game.logic.actions {
             }
 
             if (checkAllConditions(entity)) {
-                MeshAnimation meshAnimator = entity.getComponent<MeshAnimation>(MeshAnimation.TypeId);
-                Events.TweenManager ccl = entity.getComponent<Events.TweenManager>(Events.TweenManager.TypeId);
+                MeshAnimation meshAnimator = entity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
+                Events.TweenManager ccl = entity.GetComponentById<Events.TweenManager>(Events.TweenManager.TypeId);
                 if (meshAnimator != null) {
                     IDisposableHandle tween = TweenFactory.CreateMeshAnimatorTween(meshAnimator.Animator, false);
                     ccl.AddTween(str_pulseBrightness, tween);
                     EditorFactories.TweenManager.AddTween(tween);
-                    Job idJob = Globals.SecondaryTicker.schedule(myDuration,
+                    Job idJob = Globals.SecondaryTicker.CreateJob(myDuration,
                         delegate {
-                            tween.activate(false);
+                            tween.Stop(false);
                             tween.destroy(false);
                         }, "stopPulse", false, 0);
 
                     meshAnimator.Animator.addDestroyHandler(new HookHandler(delegate {
-                        Globals.SecondaryTicker.cancel(idJob);
-                        tween.activate(false);
+                        Globals.SecondaryTicker.AddJob(idJob);
+                        tween.Stop(false);
                         tween.destroy(false);
                     })); // if we reload level all job should be killed
                 }

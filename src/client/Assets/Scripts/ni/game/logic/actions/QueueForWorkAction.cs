@@ -67,19 +67,19 @@ namespace ni.game.logic.actions {
             if (checkAllConditions(entityToWorkOn)) {
                 Globals.Events.fireEvent(new AddEntityToQueueEvent(feature as QueueForWorkFeature, this,
                     entityToWorkOn));
-                MeshAnimation meshAnimator = entityToWorkOn.getComponent<MeshAnimation>(MeshAnimation.TypeId);
+                MeshAnimation meshAnimator = entityToWorkOn.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
                 MeshAnimator ma = meshAnimator.Animator;
                 ma.addCollider(null);
                 ma.setRBClickListener(delegate {
                     Globals.Events.fireEvent(new CancelWorkOnItemEvent(this, entityToWorkOn));
 
-                    SerializerReference desComp = entityToWorkOn.getComponent<SerializerReference>(SerializerReference.TypeId);
+                    SerializerReference desComp = entityToWorkOn.GetComponentById<SerializerReference>(SerializerReference.TypeId);
                     if (desComp != null) {
                         if (!Str.isNullOrEmpty(desComp.Serializer.getObjectType())) {
                             Globals.Events.fireEvent(new ActionEvent("RbuttonClick:EntityWithType_" + desComp.Serializer.getObjectType()));
                         }
                     }
-                    NameBinding namableLabel = entityToWorkOn.getComponent<NameBinding>(NameBinding.TypeId);
+                    NameBinding namableLabel = entityToWorkOn.GetComponentById<NameBinding>(NameBinding.TypeId);
                     if (namableLabel != null) {
                         if (!Str.isNullOrEmpty(namableLabel.BoundName)) {
                             Globals.Events.fireEvent(new ActionEvent("RbuttonClick:EntityWithName_" + namableLabel.BoundName));

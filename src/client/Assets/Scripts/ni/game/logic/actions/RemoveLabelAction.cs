@@ -37,9 +37,9 @@ namespace ni.game.logic.actions {
             if (checkAllConditions(entity)) {
                 Entity targetEntity = null;
                 if (myActionTarget == SystemStrings.str_byVar) {
-                    WorkBlackboard Blackboard = entity.getComponent<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
+                    WorkBlackboard Blackboard = entity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
                     if (Blackboard != null) {
-                        targetEntity = Blackboard.values.get(myVar) as Entity;
+                        targetEntity = Blackboard.values.GetValue(myVar) as Entity;
                     }
                 }
                 else {
@@ -47,7 +47,7 @@ namespace ni.game.logic.actions {
                 }
 
                 if (targetEntity != null) {
-                    GroupMembership labelsOnEntity = targetEntity.getComponent<GroupMembership>(GroupMembership.TypeId);
+                    GroupMembership labelsOnEntity = targetEntity.GetComponentById<GroupMembership>(GroupMembership.TypeId);
                     if (labelsOnEntity != null) {
                         labelsOnEntity.RemoveFromGroup(targetEntity, myLabel);
                     }

@@ -32,9 +32,9 @@ namespace ni.game.logic.actions {
             }
 
             if (checkAllConditions(entity)) {
-                WorkBlackboard Blackboard = entity.getComponent<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
+                WorkBlackboard Blackboard = entity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
                 if (Blackboard != null) {
-                    Entity targetEntity = Blackboard.values.get(myVar) as Entity;
+                    Entity targetEntity = Blackboard.values.GetValue(myVar) as Entity;
 
                     if (targetEntity != null && !Str.isNullOrEmpty(myDot)) {
                         EntityUtils.rotateEntityToPoint(targetEntity, DotRegistry.GetDotPosition(entity, myDot));

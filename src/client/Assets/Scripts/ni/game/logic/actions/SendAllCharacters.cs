@@ -59,7 +59,7 @@ namespace ni.game.logic.actions {
                 for (int i = 0; i < entities.Count; i++) {
                     Entity character = entities[i];
 
-                    NameBinding charName = character.getComponent<NameBinding>(NameBinding.TypeId);
+                    NameBinding charName = character.GetComponentById<NameBinding>(NameBinding.TypeId);
                     if (!Str.isNullOrEmpty(myObjName)) {
                         if (charName.BoundName != myObjName) {
                             continue;
@@ -68,11 +68,11 @@ namespace ni.game.logic.actions {
 
                     UnitsManager.sendCharacterToFollowTarget(character, firstTarget);
 
-                    NodeBlackboardHolder blackboard = character.getComponent<NodeBlackboardHolder>(NodeBlackboardHolder.BlackboardTypeIdValue);
-                    blackboard.blackboard = new Blackboard(character);
+                    NodeBlackboardHolder blackboard = character.GetComponentById<NodeBlackboardHolder>(NodeBlackboardHolder.BlackboardTypeIdValue);
+                    blackboard.blackboard = new Blackboard(character, null);
                     blackboard.blackboard.setRootTask(AIEngine.getBTree(SystemStrings.str_idle));
 
-                    MeshAnimation meshAnimator = character.getComponent<MeshAnimation>(MeshAnimation.TypeId);
+                    MeshAnimation meshAnimator = character.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
                     if (Str.isNullOrEmpty(myCharacterSequence)) {
                         meshAnimator.Animator.setSequence(SystemStrings.str_run0, false);
                     } else {
@@ -80,13 +80,13 @@ namespace ni.game.logic.actions {
                     }
 
                     if (isSpeedChanged) {
-                        ValueProvider speedOverwrite = entity.getComponent<ValueProvider>(ValueProvider.TypeId);
+                        ValueProvider speedOverwrite = entity.GetComponentById<ValueProvider>(ValueProvider.TypeId);
                         speedOverwrite.Getter = delegate {
-                            WorkBlackboard blackboardOfTarget = entity.getComponent<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
+                            WorkBlackboard blackboardOfTarget = entity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
                             if (blackboardOfTarget != null) {
-                                if (blackboardOfTarget.values.get(
+                                if (blackboardOfTarget.values.GetValue(
                                         SystemStrings.str_disableMoving) != null
-                                    || blackboardOfTarget.values.get(
+                                    || blackboardOfTarget.values.GetValue(
                                         SystemStrings.str_acceptedForWork) != null) {
                                     return 0f;
                                 }

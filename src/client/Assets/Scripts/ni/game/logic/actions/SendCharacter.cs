@@ -85,19 +85,19 @@ namespace ni.game.logic.actions {
 
                 UnitsManager.sendCharacterToFollowTarget(entity, clostestEntityCandidate, myTargetDot);
 
-                NodeBlackboardHolder blackboard = entity.getComponent<NodeBlackboardHolder>(NodeBlackboardHolder.BlackboardTypeIdValue);
-                blackboard.blackboard = new Blackboard(entity);
+                NodeBlackboardHolder blackboard = entity.GetComponentById<NodeBlackboardHolder>(NodeBlackboardHolder.BlackboardTypeIdValue);
+                blackboard.blackboard = new Blackboard(entity, null);
                 blackboard.blackboard.setRootTask(AIEngine.getBTree(SystemStrings.str_pathFollowing));
 
-                WorkBlackboard myComponentsLabeledVariables = entity.getComponent<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
+                WorkBlackboard myComponentsLabeledVariables = entity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
                 ActionsAtPlace actionsAt = new ActionsAtPlace(feature, myActions);
                 VoidCallback action = delegate {
                     ActionBase.processAllActions(
                         actionsAt.Feature, actionsAt.Actions, entity, delegate { });
                 };
-                myComponentsLabeledVariables.values.add(Str.create("actionsAtPlace"), action);
+                myComponentsLabeledVariables.values.Put(Str.create("actionsAtPlace"), action);
 
-                MeshAnimation meshAnimator = entity.getComponent<MeshAnimation>(MeshAnimation.TypeId);
+                MeshAnimation meshAnimator = entity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
                 if (Str.isNullOrEmpty(myCharacterSequence)) {
                     meshAnimator.Animator.setSequence(SystemStrings.str_run0, false);
                 } else {
@@ -105,7 +105,7 @@ namespace ni.game.logic.actions {
                 }
 
                 if (isSpeedChanged) {
-                    ValueProvider speedOverwrite = entity.getComponent<ValueProvider>(ValueProvider.TypeId);
+                    ValueProvider speedOverwrite = entity.GetComponentById<ValueProvider>(ValueProvider.TypeId);
                     speedOverwrite.Getter = delegate {
                         return mySpeed;
                     };

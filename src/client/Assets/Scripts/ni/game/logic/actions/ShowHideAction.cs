@@ -28,7 +28,7 @@ namespace ni.game.logic.actions {
             }
 
             if (checkAllConditions(entity)) {
-                TransformController positionComponent = entity.getComponent<TransformController>(TransformController.TypeId);
+                TransformController positionComponent = entity.GetComponentById<TransformController>(TransformController.TypeId);
                 if (positionComponent != null) {
                     positionComponent.BaseObject.setActive(myShow);
                 }

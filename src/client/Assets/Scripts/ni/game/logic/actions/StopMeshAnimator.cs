@@ -39,7 +39,7 @@ namespace ni.game.logic.actions {
             }
 
             if (checkAllConditions(entity)) {
-                MeshAnimation meshAnimator = entity.getComponent<MeshAnimation>(MeshAnimation.TypeId);
+                MeshAnimation meshAnimator = entity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
                 if (myIsPlay) {
                     meshAnimator.Animator.play();
                     complete();

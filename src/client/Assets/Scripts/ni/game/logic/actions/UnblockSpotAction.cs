@@ -26,13 +26,13 @@ namespace ni.game.logic.actions {
             }
 
             if (checkAllConditions(entity)) {
-                FeatureCallbackRegistry mySpotRole = entity.getComponent<FeatureCallbackRegistry>(FeatureCallbackRegistry.TypeId);
+                FeatureCallbackRegistry mySpotRole = entity.GetComponentById<FeatureCallbackRegistry>(FeatureCallbackRegistry.TypeId);
                 if (mySpotRole.descriptor.isSpotBlocker()) {
-                    WorkBlackboard ccc = entity.getComponent<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
-                    if (ccc.values.get(str_BlockedSpot) != null) {
-                        Spot blockedSpot = (Spot)ccc.values.get(str_BlockedSpot);
+                    WorkBlackboard ccc = entity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
+                    if (ccc.values.GetValue(str_BlockedSpot) != null) {
+                        Spot blockedSpot = (Spot)ccc.values.GetValue(str_BlockedSpot);
                         blockedSpot.mySpotData.removeBlocker(entity);
-                        ccc.values.remove(str_BlockedSpot);
+                        ccc.values.Remove(str_BlockedSpot);
                     }
                 }
             }

@@ -53,11 +53,11 @@ namespace ni.game.logic.actions {
             }
 
             if (checkAllConditions(entity)) {
-                WorkBlackboard myComponentsLabeledVariables = entity.getComponent<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
+                WorkBlackboard myComponentsLabeledVariables = entity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
                 if (myComponentsLabeledVariables != null) {
                     Entity targetEntity = null;
                     if (myActionTarget == SystemStrings.str_byVar) {
-                        targetEntity = myComponentsLabeledVariables.values.get(myVar) as Entity;
+                        targetEntity = myComponentsLabeledVariables.values.GetValue(myVar) as Entity;
                     }
                     else {
                         targetEntity = entity;
@@ -67,7 +67,7 @@ namespace ni.game.logic.actions {
 
                         WorkBlackboard myComponentsLabeledVariablesTarget;
                         if (myActionTarget == SystemStrings.str_byVar) {
-                            myComponentsLabeledVariablesTarget = targetEntity.getComponent<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
+                            myComponentsLabeledVariablesTarget = targetEntity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
                         }
                         else {
                             myComponentsLabeledVariablesTarget = myComponentsLabeledVariables;
@@ -75,10 +75,10 @@ namespace ni.game.logic.actions {
 
                         if (myComponentsLabeledVariablesTarget != null) {
                             if (myIsClear) {
-                                myComponentsLabeledVariablesTarget.values.remove(myVar);
+                                myComponentsLabeledVariablesTarget.values.Remove(myVar);
                             }
 
-                            myComponentsLabeledVariablesTarget.values.put(myVarName, myVarValue);
+                            myComponentsLabeledVariablesTarget.values.Put(myVarName, myVarValue);
                         }
                         ActionBase.processAllActions(feature, myActions, targetEntity, complete);
                         return;

@@ -90,7 +90,7 @@ namespace ni.game.logic
 
 		public static int getLevelToPlay()
 		{
-			int currLevel = Globals.Tracker.getVariableDefaultValue(Globals.GetCurrentMode()+"_LAST_PLAYED_LEVEL");
+			int currLevel = Globals.Tracker.GetInt(Globals.GetCurrentMode()+"_LAST_PLAYED_LEVEL");
 			bool wasCompeted = Globals.Tracker.hasVariable(Globals.GetCurrentMode()+"_WAS_LAST_PLAYED_LEVEL_COMPLETED");
 			if(currLevel>0)
 			{

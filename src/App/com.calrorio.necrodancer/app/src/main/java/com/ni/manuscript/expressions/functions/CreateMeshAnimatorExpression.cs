@@ -6,7 +6,7 @@ using A = ni.animation.mesh;
 using B = App.Caching;
 using C = App.Data;
 using D = Events;
-using S = ni.manuscript;
+using S = ni.manuscript.expressions;
 using U = ni.serialization;
 
 namespace ni.manuscript.expressions.functions {

@@ -5,7 +5,7 @@ using AppGlobals;
 using B = App.Caching;
 using C = App.Data;
 using D = Events;
-using S = ni.manuscript;
+using S = ni.manuscript.expressions;
 using U = ni.serialization;
 
 namespace ni.manuscript.expressions.functions {
@@ -17,7 +17,7 @@ namespace ni.manuscript.expressions.functions {
         }
 
         public override bool execute(Manuscript script, float deltaTime) {
-            var views = Globals.Text.queryAll(Globals.Text.createCriteria(new System.Type[]{typeof(C.RendererReference)}).build());
+            var views = Globals.Text.GetGroup(Globals.Text.AllOf(new System.Type[]{typeof(C.RendererReference)}).GetMatcher());
             for(int i = 0; i < views.Count(); i++) {
                 var entity = (D.Entity)views.Add(i).GetTail();
 

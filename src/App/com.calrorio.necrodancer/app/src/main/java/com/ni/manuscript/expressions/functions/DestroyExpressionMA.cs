@@ -1,7 +1,7 @@
 using UnityEngine;
 
 using D = Events;
-using S = ni.manuscript;
+using S = ni.manuscript.expressions;
 using U = ni.serialization;
 
 namespace ni.manuscript.expressions.functions {

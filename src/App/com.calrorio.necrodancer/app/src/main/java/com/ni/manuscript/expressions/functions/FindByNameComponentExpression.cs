@@ -4,7 +4,7 @@ using ni.utils.math;
 using UnityEngine;
 
 using C = App.Data;
-using S = ni.manuscript;
+using S = ni.manuscript.expressions;
 using U = ni.serialization;
 
 namespace ni.manuscript.expressions.functions {

@@ -5,7 +5,7 @@ using AppGlobals;
 using A = ni.animation.mesh;
 using C = App.Data;
 using D = Events;
-using S = ni.manuscript;
+using S = ni.manuscript.expressions;
 using U = ni.serialization;
 
 namespace ni.manuscript.expressions.functions {

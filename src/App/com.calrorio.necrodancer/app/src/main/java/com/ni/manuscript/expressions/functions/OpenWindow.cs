@@ -2,7 +2,7 @@ using UnityEngine;
 
 using AppGlobals;
 
-using S = ni.manuscript;
+using S = ni.manuscript.expressions;
 using U = ni.serialization;
 
 namespace ni.manuscript.expressions.functions {

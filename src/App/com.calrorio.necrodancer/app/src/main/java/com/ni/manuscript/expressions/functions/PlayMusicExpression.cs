@@ -2,7 +2,7 @@ using UnityEngine;
 
 using AppGlobals;
 
-using S = ni.manuscript;
+using S = ni.manuscript.expressions;
 using U = ni.serialization;
 
 namespace ni.manuscript.expressions.functions {
@@ -37,7 +37,7 @@ namespace ni.manuscript.expressions.functions {
         }
 
         public override bool execute(Manuscript script, float deltaTime) {
-            Globals.Objects.playMusic(myName, myLoop);
+            Globals.Objects.PlayMusic(myName, myLoop);
             return true;
         }
     }

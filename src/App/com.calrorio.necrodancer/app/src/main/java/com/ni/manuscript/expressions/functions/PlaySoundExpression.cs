@@ -2,7 +2,7 @@ using UnityEngine;
 
 using AppGlobals;
 
-using S = ni.manuscript;
+using S = ni.manuscript.expressions;
 using U = ni.serialization;
 
 namespace ni.manuscript.expressions.functions {
@@ -42,9 +42,9 @@ namespace ni.manuscript.expressions.functions {
 
         public override bool execute(Manuscript script, float deltaTime) {
             if(myIsPausable) {
-                Globals.Objects.playSound(myName, myLoop, ni.game.sound.SoundType.Manuscript);
+                Globals.Objects.PlaySound(myName, myLoop);
             } else {
-                Globals.Objects.playSound(myName, myLoop, ni.game.sound.SoundType.Manuscript, false);    
+                Globals.Objects.TryPlaySound(myName, myLoop, 8, false);    
             }
             return true;
         }

@@ -2,7 +2,7 @@ using UnityEngine;
 
 using AppGlobals;
 
-using S = ni.manuscript;
+using S = ni.manuscript.expressions;
 using U = ni.serialization;
 
 namespace ni.manuscript.expressions.functions {
@@ -39,12 +39,12 @@ namespace ni.manuscript.expressions.functions {
             }
 
             if(myValueForCurrentGameplayMode) {
-                int r = Globals.Tracker.readInt(Globals.GetCurrentMode()
+                int r = Globals.Tracker.GetInt(Globals.GetCurrentMode()
                         + value.getValue()
                         );
                 result.setValue((float)r);
             } else {
-                bool r = Globals.Tracker.readBoolean(value.getValue());
+                bool r = Globals.Tracker.GetBool(value.getValue());
                 result.setValue(r);
             }
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using S = ni.manuscript;
+using S = ni.manuscript.expressions;
 using U = ni.serialization;
 
 namespace ni.manuscript.expressions.functions {

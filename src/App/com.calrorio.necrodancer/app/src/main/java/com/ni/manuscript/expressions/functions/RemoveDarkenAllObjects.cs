@@ -4,7 +4,7 @@ using AppGlobals;
 
 using C = App.Data;
 using D = Events;
-using S = ni.manuscript;
+using S = ni.manuscript.expressions;
 using U = ni.serialization;
 
 namespace ni.manuscript.expressions.functions {
@@ -22,11 +22,11 @@ namespace ni.manuscript.expressions.functions {
         }
 
         public override bool execute(Manuscript script, float deltaTime) {
-            var views = Globals.Text.queryAll(Globals.Text.createCriteria(new System.Type[]{typeof(C.RendererReference)}).build());
+            var views = Globals.Text.GetGroup(Globals.Text.AllOf(new System.Type[]{typeof(C.RendererReference)}).GetMatcher());
             for(int i = 0; i < views.Count(); i++) {
-                Globals.PrimaryTicker.addJob(0, createJob((D.Entity)views.Add(i).GetTail()), "123", false, 0);
+                Globals.PrimaryTicker.CreateJob(0, createJob((D.Entity)views.Add(i).GetTail()), "123", false, 0);
             }
-            Globals.PrimaryTicker.addJob(0, new VoidAction(() => {
+            Globals.PrimaryTicker.CreateJob(0, new VoidAction(() => {
                 ni.game.tutorial.TutorialManager.isDarkenMode = false;
                 Globals.Events.fireEvent<DarkenEvent>(new DarkenEvent(false));
             }), "123", false, 0);

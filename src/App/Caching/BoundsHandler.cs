@@ -1,0 +1,6 @@
+using UnityEngine;
+
+namespace App.Caching
+{
+	public delegate void BoundsHandler(object sender, Bounds bounds);
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace App.Data
+{
+	public class ColumnExistsException : Exception
+	{
+		public ColumnExistsException(string message, string columnName) : base(message + ": " + columnName)
+		{
+		}
+	}
+}

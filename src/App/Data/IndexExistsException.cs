@@ -1,0 +1,11 @@
+using System;
+
+namespace App.Data
+{
+	public class IndexExistsException : Exception
+	{
+		public IndexExistsException(string indexName) : base("Index already exists: " + indexName)
+		{
+		}
+	}
+}

@@ -1,0 +1,4 @@
+namespace App.Data
+{
+	internal delegate void NodeVisitor(DataNode node);
+}

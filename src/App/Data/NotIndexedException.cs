@@ -1,0 +1,11 @@
+using System;
+
+namespace App.Data
+{
+	public class NotIndexedException : Exception
+	{
+		public NotIndexedException(string message) : base(message)
+		{
+		}
+	}
+}

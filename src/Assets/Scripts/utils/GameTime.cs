@@ -1,0 +1,29 @@
+namespace EditorFactories
+{
+	public partial class GameTime
+	{
+		public static void SetPausedTemporarily(bool temporarily)
+		{
+			pausedTemporarily = temporarily;
+		}
+
+		public static bool IsPausedTemporarily()
+		{
+			return pausedTemporarily;
+		}
+
+		public static void SetWaitingForTouch(bool waiting)
+		{
+			waitingForTouch = waiting;
+		}
+
+		public static bool IsWaitingForTouch()
+		{
+			return waitingForTouch;
+		}
+
+		static bool pausedTemporarily = false;
+
+		static bool waitingForTouch = false;
+	}
+}

@@ -1,0 +1,6 @@
+namespace EditorFactories
+{
+    public abstract class DestroyPolicy : EntityModifier
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace EditorFactories
+{
+    public abstract class EntityModifier
+    {
+        public abstract void apply(Events.Entity entity);
+    }
+}

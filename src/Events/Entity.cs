@@ -1,0 +1,6 @@
+namespace Events
+{
+    public class Entity : App.Caching.Entity
+    {
+    }
+}

@@ -1,0 +1,14 @@
+namespace Events
+{
+    using ni.events;
+
+    public class EntityCreatedEvent : AbstractEvent
+    {
+        public Entity entity;
+
+        public EntityCreatedEvent(Entity entity)
+        {
+            this.entity = entity;
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace Events
+{
+    using ni.events;
+
+    public class EntityHoverEnterEvent : AbstractEvent
+    {
+        public Entity entity;
+
+        public EntityHoverEnterEvent(Entity entity)
+        {
+            this.entity = entity;
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace ni.ai.b3
+{
+    public interface IEnvironment
+    {
+    }
+}

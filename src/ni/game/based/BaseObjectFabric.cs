@@ -1,0 +1,37 @@
+using System;
+
+namespace ni.game.based
+{
+	public class BaseObjectFabric<T> : IBaseObjectFabric
+	where T : BaseObject
+	{
+		private readonly bool myNeedLoadFromFile;
+		private readonly bool myCallOnCreate;
+
+		public BaseObjectFabric(bool needLoadFromFile, bool callOnCreate)
+		{
+			myNeedLoadFromFile = needLoadFromFile;
+			myCallOnCreate = callOnCreate;
+		}
+
+		public bool needLoadFromFile()
+		{
+			return myNeedLoadFromFile;
+		}
+
+		public BaseObject createInstance()
+		{
+			return BaseObject.createObject<T>(typeof(T), myCallOnCreate);
+		}
+
+		public Type getType()
+		{
+			return typeof(T);
+		}
+
+		public void destroyInstance(BaseObject bo)
+		{
+			bo.destroy();
+		}
+	}
+}

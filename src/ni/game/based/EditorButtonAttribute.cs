@@ -1,0 +1,9 @@
+using System;
+
+namespace ni.game.based
+{
+	[AttributeUsage(AttributeTargets.Method)]
+	public class EditorButtonAttribute : Attribute
+	{
+	}
+}

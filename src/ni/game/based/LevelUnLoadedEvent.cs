@@ -1,0 +1,8 @@
+namespace ni.game.based
+{
+    using ni.events;
+
+    public class LevelUnLoadedEvent : AbstractEvent
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using ni.game.based;
+
+namespace ni.ui
+{
+	public class SplashWindowFabric : BaseObjectFabric<UIWindowBaseObject>
+	{
+		public SplashWindowFabric()
+			: base(true, false)
+		{
+		}
+	}
+}
