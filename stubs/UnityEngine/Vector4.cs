@@ -23,6 +23,11 @@ namespace UnityEngine
 			return new Vector4(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w);
 		}
 
+		public static Vector4 operator *(Vector4 a, float d)
+		{
+			return new Vector4(a.x * d, a.y * d, a.z * d, a.w * d);
+		}
+
 		public static bool operator ==(Vector4 a, Vector4 b)
 		{
 			Vector4 d = a - b;

@@ -219,7 +219,7 @@ namespace App.Collections
             {
                 comparer = Comparer.Default;
             }
-            IntArrayList result = new IntArrayList(Math.Min(first.myCount, second.myCount));
+            IntArrayList result = new IntArrayList(System.Math.Min(first.myCount, second.myCount));
             int i = 0;
             int j = 0;
             while (i < first.myCount && j < second.myCount)

@@ -2,7 +2,6 @@ namespace ni.utils
 {
 	using System.Collections.Generic;
 	using AnimationEditor;
-	using App.Collections;
 	using App.Data;
 	using AppGlobals;
 	using EditorFactories;

@@ -12,7 +12,7 @@ namespace ni.animation
         {
             mySerializer.add("type", "MA");
             mySerializer.add("partName", partName);
-            if (partType != PartTypeEnum.none)
+            if (partType != PartTypeEnum.normal)
             {
                 mySerializer.add("partType", Convert.ToString(partType));
             }

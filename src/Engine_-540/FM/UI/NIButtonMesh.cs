@@ -43,7 +43,7 @@ namespace ni.game.based.ui
                 forEachChildren<TextObjectTMP>(child =>
                 {
                     var prevPos = child.transform.localPosition;
-                    child.transform.localPosition = prevPos.Z(prevPos.y - 0.01f);
+                    child.transform.localPosition = TransformUtils.WithZ(prevPos, prevPos.y - 0.01f);
                     child.TransformDataComponent.PositionZ = prevPos.y - 0.01f;
                     return true;
                 }, true);
@@ -55,7 +55,7 @@ namespace ni.game.based.ui
                 forEachChildren<TextObjectTMP>(child =>
                 {
                     var prevPos = child.transform.localPosition;
-                    child.transform.localPosition = prevPos.Z(prevPos.y + 0.01f);
+                    child.transform.localPosition = TransformUtils.WithZ(prevPos, prevPos.y + 0.01f);
                     child.TransformDataComponent.PositionZ = prevPos.y + 0.01f;
                     return true;
                 }, true);

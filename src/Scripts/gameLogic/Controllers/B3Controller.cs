@@ -15,7 +15,7 @@ namespace App.Caching
 
         public void QueueForward(Entity toAdd)
         {
-            if (b3Controller.isUpdating())
+            if (!b3Controller.IsReady())
             {
                 QueuedCommand entry = (QueuedCommand)pool.Acquire();
                 entry.SetForward(toAdd);
@@ -27,7 +27,7 @@ namespace App.Caching
 
         public void QueueReverse(Entity toRemove)
         {
-            if (b3Controller.isUpdating())
+            if (!b3Controller.IsReady())
             {
                 QueuedCommand entry = (QueuedCommand)pool.Acquire();
                 entry.SetReverse(toRemove);

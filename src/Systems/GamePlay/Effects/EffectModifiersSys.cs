@@ -663,6 +663,10 @@ namespace App.Data {
 
             this.GetMap().SetValue(key, value);
         }
+
+        public override void Reset() {
+            particles = null;
+        }
     }
 
     public class PathFollower : global::App.Caching.Component2 {

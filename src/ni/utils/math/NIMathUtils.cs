@@ -7,7 +7,7 @@ namespace ni.utils.math
 	{
 		public const float Epsilon = 0.0001f;
 
-		public static bool equal(float a, float b)
+		public static bool equal(this float a, float b)
 		{
 			return Math.Abs(a - b) < Epsilon;
 		}
@@ -27,7 +27,7 @@ namespace ni.utils.math
 			return !zero(value);
 		}
 
-		public static float roundXdigits(float value, int digits)
+		public static float roundXdigits(this float value, int digits)
 		{
 			return (float)Math.Round(value, digits, MidpointRounding.AwayFromZero);
 		}

@@ -110,6 +110,7 @@ namespace App.Caching
         Hidden = 4,
         NoSerialize = 8,
         ReadOnly = 16,
+        CascadeDelete = 32,
     }
 
     //=========================================

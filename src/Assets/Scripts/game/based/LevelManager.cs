@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using ni.camera;
 using ni.events;
-using ni.events.custom;
 using ni.ui;
 using ni.game.logic;
 using ni.game.tutorial;

@@ -319,8 +319,8 @@ public static class Globals
         catch (System.Exception)
         {}
 
-        Globals.levelTime = Globals.MainLogic.addVariableFloat(Str.create("levelTime"), Str.create("time"));
-        Globals.MainLogic.addVariableInt(SystemStrings.str_IsTutorialActive, Str.create("tutorial"));
+        Globals.levelTime = Globals.MainLogic.addVariableFloat(Str.create("levelTime"), Str.create("time"), 0f);
+        Globals.MainLogic.addVariableInt(SystemStrings.str_IsTutorialActive, Str.create("tutorial"), 0);
     }
 
     private static IWorldQuery CreateLocaleProvider()

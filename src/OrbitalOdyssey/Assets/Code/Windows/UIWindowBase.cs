@@ -1,6 +1,5 @@
 using ni.camera;
 using ni.game.based;
-using ni.game.based.text_field;
 using ni.game.based.ui;
 using ni.serialization;
 using ni.utils;

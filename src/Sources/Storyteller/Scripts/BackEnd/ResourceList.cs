@@ -28,7 +28,7 @@ namespace App.Data
         protected SortSpec sortSpec;
         private bool initialized;
         /// <summary>The IDs of the resources in this list</summary>
-        protected IdArrayList resources = new IdArrayList();
+        protected IntArrayList resources = new IntArrayList();
 
         #region Constructor & Destructor
         /// <summary>
@@ -331,7 +331,7 @@ namespace App.Data
         /// <summary>
         ///     Get the list of resource IDs in this ResourceList for internal use.
         /// </summary>
-        protected internal IdArrayList GetResourceStore() => resources;
+        protected internal IntArrayList GetResourceStore() => resources;
 
         /// <summary>
         ///     Returns whether this list is connected to the global events.
@@ -449,7 +449,7 @@ namespace App.Data
         public virtual string FormatValue( int numset, int pid)
         {
             IRecord res = this[ numset];
-            if( ResourceManager.Instance().GetDataType( pid ) == ItemKind.LINK )
+            if( ResourceManager.Instance().GetDataType( pid ) == ItemKind.Link )
             {
                 return res.GetTextProperty( pid );
             }
@@ -850,15 +850,15 @@ namespace App.Data
                 {
                     case 2:
                         {
-                            return ItemKind.TEXT;
+                            return ItemKind.Text;
                         }
                     case 1:
                         {
-                            return ItemKind.TEXT;
+                            return ItemKind.Text;
                         }
                     case 0:
                         {
-                            return ItemKind.NUMBER;
+                            return ItemKind.Integer;
                         }
                     default:
                         {
@@ -951,7 +951,7 @@ namespace App.Data
                     {
                         comparison = x.ResourceId - y.ResourceId;
                     }
-                    else if( types[ i] == ItemKind.LINK)
+                    else if( types[ i] == ItemKind.Link)
                     {
                         comparison = x.GetTextProperty( pid).CompareTo( y.GetTextProperty( pid) );
                     }
@@ -1313,7 +1313,7 @@ namespace AnimationEditor
             }
             withIndex();
             isNot = notFlag;
-            if( connect && minPropertyValue == null && propertyType == ItemKind.LINK)
+            if( connect && minPropertyValue == null && propertyType == ItemKind.Link)
             {
                 // Recheck when links are added or deleted since resources might match now
                 cacheManager.LinkAdded += new ItemEventHandler( resourceLinkAdded);
@@ -1329,7 +1329,7 @@ namespace AnimationEditor
         /// </summary>
         public override void Dispose()
         {
-            if( IsInitialized() && minPropertyValue == null && propertyType == ItemKind.LINK)
+            if( IsInitialized() && minPropertyValue == null && propertyType == ItemKind.Link)
             {
                 cacheManager.LinkAdded -= new ItemEventHandler( resourceLinkAdded);
                 if( !isNot)
@@ -1345,13 +1345,13 @@ namespace AnimationEditor
             bool valid = false;
             switch( propertyType )
             {
-                case ItemKind.NUMBER:
+                case ItemKind.Integer:
                     valid = minPropertyValue is int && ( maxPropertyValue == null || maxPropertyValue is int );
                     break;
-                case ItemKind.TEXT:
+                case ItemKind.Text:
                     valid = minPropertyValue is string && ( maxPropertyValue == null || maxPropertyValue is string );
                     break;
-                case ItemKind.DATETIME:
+                case ItemKind.Date:
                     valid = minPropertyValue is DateTime && ( maxPropertyValue == null || maxPropertyValue is DateTime );
                     break;
             }
@@ -1371,7 +1371,7 @@ namespace AnimationEditor
             {
                 if( minPropertyValue == null )
                 {
-                    if( propertyType == ItemKind.LINK)
+                    if( propertyType == ItemKind.Link)
                     {
                         results = cacheManager.QueryProperties( pidProperty );
                         addIdResults( results, "Id" );
@@ -1391,12 +1391,12 @@ namespace AnimationEditor
                     // Simple exact or range value match
                     switch( propertyType )
                     {
-                        case ItemKind.TEXT:
+                        case ItemKind.Text:
                         {
                             results = cacheManager.QueryStringSearch( pidProperty, (string)minPropertyValue );
                             break;
                         }
-                        case ItemKind.NUMBER:
+                        case ItemKind.Integer:
                         {
                             if( maxPropertyValue == null)
                             {
@@ -1408,7 +1408,7 @@ namespace AnimationEditor
                             }
                             break;
                         }
-                        case ItemKind.DATETIME:
+                        case ItemKind.Date:
                         {
                             if( maxPropertyValue == null)
                             {
@@ -1441,7 +1441,7 @@ namespace AnimationEditor
         {
             for( int i = 0 ; i < ((ICollection)results).Count ; i ++ )
             {
-                int id = (int)results[ i][ column];
+                int id = (int)results[ i].GetValue( column);
                 // See if we contain any resource of the specified Type
                 if( pidType == -1 || cacheManager.GetResourceTypeId( id ) == pidType)
                 {
@@ -1624,7 +1624,7 @@ namespace AnimationEditor
             {
                 for( int i = 0 ; i < ((ICollection)results).Count ; i ++ )
                 {
-                    AddResourceById( (int)results[ i][ "Id"] );
+                    AddResourceById( (int)results[ i].GetValue( "Id") );
                 }
             }
             finally
@@ -1706,7 +1706,7 @@ namespace AnimationEditor
             {
                 if( global::App.Data.ResourceList.HaveSameSort( listA, listB))
                 {
-                    resources = IdArrayList.Merge( listA.GetResourceStore(), listB.GetResourceStore(), listA.GetComparer() );
+                    resources = IntArrayList.Merge( listA.GetResourceStore(), listB.GetResourceStore(), listA.GetComparer() );
                     sortSpec = (SortSpec)listA.GetComparer();
                 }
                 else
@@ -1754,7 +1754,7 @@ namespace AnimationEditor
                 // If both lists are sorted the same way, merge them directly
                 if( global::App.Data.ResourceList.HaveSameSort( this, additionalList) )
                 {
-                    resources = IdArrayList.Merge( resources, additionalList.GetResourceStore(), GetComparer() );
+                    resources = IntArrayList.Merge( resources, additionalList.GetResourceStore(), GetComparer() );
                 }
                 else
                 {

@@ -6,6 +6,7 @@ namespace ni.ui
     using EditorFactories;
     using game.based;
     using game.based.text;
+    using game.briefings;
     using utils.str;
     using UnityEngine;
 

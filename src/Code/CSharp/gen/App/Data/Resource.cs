@@ -251,12 +251,12 @@ namespace App.Data
             ItemKind ptyType = ResourceStore.GetInstance().GetPropertyType (ptyId);
             switch (ptyType) 
             {
-            case ItemKind.Int:
+            case ItemKind.Integer:
                 if (! (propValue is System.Int32))
                     throw new ResourceException ("Integer properties must have Int32 values");
                 break;
-            case ItemKind.String:
-            case ItemKind.UnivText:
+            case ItemKind.Text:
+            case ItemKind.LongText:
                 if (! (propValue is System.String))
                     throw new ResourceException ("String properties must have string values");
                 break;
@@ -264,7 +264,7 @@ namespace App.Data
                 if (! (propValue is DateTime))
                     throw new ResourceException ("Date properties must have DateTime values");
                 break;
-            case ItemKind.Double:
+            case ItemKind.Real:
                 if (! (propValue is System.Double))
                     throw new ResourceException ("Double properties must have Double values");
                 break;
@@ -293,7 +293,7 @@ namespace App.Data
                     LoadLinks();
 
                 if (ResourceStore.GetInstance().IsDirectedLink (ptyId)) { // directed link property
-                    IdList lc = GetLinkList (-ptyId);
+                    IntArrayList lc = GetLinkList (-ptyId);
                     if (lc != null) {
                         foreach (int resId in lc)
                             if (propValue != null && resId == propValue.ResourceId) {
@@ -303,7 +303,7 @@ namespace App.Data
                     }
                 }
 
-                IdList fwd = GetLinkList (ptyId);
+                IntArrayList fwd = GetLinkList (ptyId);
 
                 if (fwd != null) {
                     for (int n = fwd.Count - 1; n >= 0; --n) {
@@ -382,7 +382,7 @@ namespace App.Data
 
         public string GetStringProperty(int ptyId)
         {
-            return (string) GetTypedProperty(ptyId, ItemKind.String);
+            return (string) GetTypedProperty(ptyId, ItemKind.Text);
         }
 
         /// <summary>
@@ -397,7 +397,7 @@ namespace App.Data
 
         public int GetIntProperty(int ptyId)
         {
-            object o = GetTypedProperty (ptyId, ItemKind.Int);
+            object o = GetTypedProperty (ptyId, ItemKind.Integer);
             if (o == null) 
                 return 0;
             else
@@ -435,7 +435,7 @@ namespace App.Data
 
         public double GetDoubleProperty(int ptyId)
         {
-            object o = GetTypedProperty (ptyId, ItemKind.Double);
+            object o = GetTypedProperty (ptyId, ItemKind.Real);
             if (o == null)
                 return 0.0;
             else
@@ -501,7 +501,7 @@ namespace App.Data
                 if (! IsPropTypeLoaded (ItemKind.Link))
                     LoadLinks();
 
-                IdList res = GetLinkList (ptyId);
+                IntArrayList res = GetLinkList (ptyId);
                 if (res != null && res.Count > 0)
                     return ResourceStore.GetInstance().GetResource (res.GetAt(0));
                 else
@@ -509,16 +509,16 @@ namespace App.Data
             }
         }
 
-        private IdList GetLinkList(int ptyId)
+        private IntArrayList GetLinkList(int ptyId)
         {
-            return (IdList) _propHT.GetItem(ptyId);
+            return (IntArrayList) _propHT.GetItem(ptyId);
         }
 
         private object GetTypedProperty(int ptyId, ItemKind expectedType)
         {
             ItemKind ptyType = ResourceStore.GetInstance().GetPropertyType (ptyId);
             if (ptyType != expectedType) {
-                if (ptyType != ItemKind.UnivText || expectedType != ItemKind.String)
+                if (ptyType != ItemKind.LongText || expectedType != ItemKind.Text)
                     throw new ResourceException (ResourceStore.GetInstance().GetPropertyName (ptyId) + " is not a " + expectedType + " property");
             }
 
@@ -566,7 +566,7 @@ namespace App.Data
                 if (! IsPropTypeLoaded (ItemKind.Link))
                     LoadLinks();
 
-                IdList res = GetLinkList (ptyId);
+                IntArrayList res = GetLinkList (ptyId);
                 if (res == null)
                     return String.Empty;
                 else {
@@ -645,7 +645,7 @@ namespace App.Data
 
         private void LoadAllProperties()
         {
-            for (ItemKind ptyType = ItemKind.Int; (int) ptyType < 7; ++ptyType)
+            for (ItemKind ptyType = ItemKind.Integer; (int) ptyType < 7; ++ptyType)
                 if (ptyType != ItemKind.Link)
                     EnsurePropTypeLoaded (ptyType);
         }
@@ -700,10 +700,10 @@ namespace App.Data
                 if (! origin.IsPropTypeLoaded (ItemKind.Link))
                     origin.LoadLinks ();
 
-                IdList nodes = origin.GetLinkList (ptyId);
+                IntArrayList nodes = origin.GetLinkList (ptyId);
                 if (nodes == null) 
                 {
-                    nodes = new IdList();
+                    nodes = new IntArrayList();
                     origin._propHT.SetItem(ptyId, nodes);
                 }
 
@@ -739,7 +739,7 @@ namespace App.Data
                 if (!IsPropTypeLoaded (ItemKind.Link))
                     LoadLinks();
 
-                IdList lc = GetLinkList (ptyId);
+                IntArrayList lc = GetLinkList (ptyId);
                 if (lc == null)
                     return false;
 
@@ -789,7 +789,7 @@ namespace App.Data
                 if (! origin.IsPropTypeLoaded (ItemKind.Link))
                     origin.LoadLinks();
 
-                IdList nodes = origin.GetLinkList (ptyId);
+                IntArrayList nodes = origin.GetLinkList (ptyId);
                 if (nodes != null) 
                 {
                     bool destExists = false;
@@ -915,7 +915,7 @@ namespace App.Data
             else
                 resTypeId = ResourceStore.GetInstance().GetTypeId (resTypeName);
 
-            IdList lc;
+            IntArrayList lc;
 
             lock (this) 
             {
@@ -924,11 +924,11 @@ namespace App.Data
 
                 lc = GetLinkList (ptyId);
                 if (! directed && ResourceStore.GetInstance().IsDirectedLink (ptyId)) {
-                    IdList lc2 = GetLinkList (-ptyId);
+                    IntArrayList lc2 = GetLinkList (-ptyId);
                     if (lc == null)
                         lc = lc2;
                     else if (lc2 != null)
-                        lc = IdList.Merge (lc, lc2);
+                        lc = IntArrayList.Merge (lc, lc2);
                 }
             }
 
@@ -952,7 +952,7 @@ namespace App.Data
                     LoadLinks();
 
                 ArrayList ret = new ArrayList();
-                foreach (IntEntry entry in _propHT) 
+                foreach (IntHashTable.IntEntry entry in _propHT) 
                 {
                     int ptyId = entry.Key;
                     if (ResourceStore.GetInstance().GetPropertyType (ptyId) == ItemKind.Link) {
@@ -1015,7 +1015,7 @@ namespace App.Data
             {
                 int ptyId = (int) lc2 [i];
                 bool cache = (ResourceStore.GetInstance().GetLinkFlags (ptyId) & ToggleFlags.CascadeDelete) != 0;
-                IdList nodes = (IdList) GetLinkList (ptyId).Clone();
+                IntArrayList nodes = (IntArrayList) GetLinkList (ptyId).Clone();
 
                 foreach (int targetId in nodes) 
                 {
@@ -1089,8 +1089,8 @@ namespace App.Data
         {
             for (int i = 0; i < ((ICollection) rows).Count; ++i) 
             {
-                IStateStore row = rows.GetItem (i);
-                int ptyId = row.GetIntValue ("PropType");
+                IStateStore row = rows[i];
+                int ptyId = row.GetInt ("PropType");
                 object value = row.GetValue ("PropValue");
                 ValidatePropertyValue (ptyId, value);
                 _propHT.Put (ptyId, value);
@@ -1113,34 +1113,34 @@ namespace App.Data
 
                 if (((ICollection) outgoing).Count > 0 && ((ICollection) incoming).Count > 0) 
                 {
-                    IStateStore outRow = outgoing.GetItem (outIndex);
-                    IStateStore inRow = incoming.GetItem (inIndex);
+                    IStateStore outRow = outgoing[outIndex];
+                    IStateStore inRow = incoming[inIndex];
 
                     while (outIndex < ((ICollection) outgoing).Count && inIndex < ((ICollection) incoming).Count) 
                     {
-                        int outId = outRow.GetIntValue ("Id2");
-                        int inId = inRow.GetIntValue ("Id");
+                        int outId = outRow.GetInt ("Id2");
+                        int inId = inRow.GetInt ("Id");
 
                         if (outId < inId) {
                             lastId = AddLoadedLink (outRow, "Id2", 1, lastId);
                             outIndex++;
                             if (outIndex < ((ICollection) outgoing).Count)
-                                outRow = outgoing.GetItem (outIndex);
+                                outRow = outgoing[outIndex];
                         }
                         else {
                             lastId = AddLoadedLink (inRow, "Id", -1, lastId);
                             inIndex++;
                             if (inIndex < ((ICollection) incoming).Count)
-                                inRow = incoming.GetItem (inIndex);
+                                inRow = incoming[inIndex];
                         }
                     }
                 }
 
                 for (int i = outIndex; i < ((ICollection) outgoing).Count; ++i)
-                    lastId = AddLoadedLink (outgoing.GetItem (i), "Id2", 1, lastId);
+                    lastId = AddLoadedLink (outgoing[i], "Id2", 1, lastId);
 
                 for (int i = inIndex; i < ((ICollection) incoming).Count; ++i)
-                    lastId = AddLoadedLink (incoming.GetItem (i), "Id", -1, lastId);
+                    lastId = AddLoadedLink (incoming[i], "Id", -1, lastId);
             }
             finally 
             {
@@ -1153,18 +1153,18 @@ namespace App.Data
 
         private int AddLoadedLink(IStateStore row, string idColumn, int direction, int lastId)
         {
-            int linkedId = row.GetIntValue (idColumn);
+            int linkedId = row.GetInt (idColumn);
             if (linkedId < lastId)
                 throw new ResourceException ("Link sorting order violation for resource " + _id);
 
-            int ptyId = row.GetIntValue ("PropType");
+            int ptyId = row.GetInt ("PropType");
             if (ResourceStore.GetInstance().IsDirectedLink (ptyId))
                 ptyId *= direction;
 
-            IdList nodes = GetLinkList (ptyId);
+            IntArrayList nodes = GetLinkList (ptyId);
             if (nodes == null) 
             {
-                nodes = new IdList();
+                nodes = new IntArrayList();
                 _propHT.SetItem(ptyId, nodes);
             }
 
@@ -1178,9 +1178,9 @@ namespace App.Data
 
             lock (this) 
             {
-                foreach (IntEntry entry in _propHT) 
+                foreach (IntHashTable.IntEntry entry in _propHT) 
                 {
-                    IdList nodes = entry.Value as IdList;
+                    IntArrayList nodes = entry.Value as IntArrayList;
                     if (nodes != null) 
                     {
                         for (int n = 0; n < nodes.Count; ++n) 
@@ -1218,7 +1218,7 @@ namespace App.Data
                 {
                     int count = 0;
 
-                    foreach (IntEntry entry in res._propHT) 
+                    foreach (IntHashTable.IntEntry entry in res._propHT) 
                         if (entry.Key > 0)	// skip linked-by props
                             ++count;
                     return count;
@@ -1251,7 +1251,7 @@ namespace App.Data
             {
                 get 
                 {
-                    int ptyId = ((IntEntry) iterator.Current).Key;
+                    int ptyId = ((IntHashTable.IntEntry) iterator.Current).Key;
                     return new PropertyItem (res, ptyId);
                 }
             }
@@ -1263,7 +1263,7 @@ namespace App.Data
                     if (!iterator.MoveNext())
                         return false;
 
-                    int ptyId = ((IntEntry) iterator.Current).Key;				
+                    int ptyId = ((IntHashTable.IntEntry) iterator.Current).Key;				
                     if (ptyId > 0)
                         break;
                 } 

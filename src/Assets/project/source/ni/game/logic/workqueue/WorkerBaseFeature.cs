@@ -10,12 +10,9 @@ namespace ni.game.logic.workqueue {
 	using ni.game.gameresources;
 	using ni.game.gameresources.events;
 	using ni.game.logic.actions;
-	using ni.game.logic.components;
 	using ni.game.logic.features;
 	using ni.game.spots;
 	using ni.game.tutorial;
-	using ni.game.units.components;
-	using ni.game.units.constructions;
 	using ni.serialization;
 	using ni.game.units;
 	using ni.utils;

@@ -66,7 +66,7 @@ namespace ni.game.logic.actions {
                         }
                     }
 
-                    UnitsManager.sendCharacterToFollowTarget(character, firstTarget);
+                    UnitsManager.sendCharacterToFollowTarget(character, firstTarget, null);
 
                     NodeBlackboardHolder blackboard = character.GetComponentById<NodeBlackboardHolder>(NodeBlackboardHolder.BlackboardTypeIdValue);
                     blackboard.blackboard = new Blackboard(character, null);
