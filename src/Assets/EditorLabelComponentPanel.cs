@@ -43,7 +43,7 @@ namespace EditorPanels
 
         private static void onSpinChange_ScaleX(float value)
         {
-            var level_node = CheatController.instance().getActiveLevel();
+            var level_node = CheatController.GetKeyCheats().GetSingleSelected();
             var scriptC = level_node.GetComponentById<GroupMembership>(GroupMembership.TypeId);
             if (scriptC != null)
             {
@@ -53,7 +53,7 @@ namespace EditorPanels
 
         private static void onSpinChange_ScaleY(float value)
         {
-            var level_node = CheatController.instance().getActiveLevel();
+            var level_node = CheatController.GetKeyCheats().GetSingleSelected();
             var scriptC = level_node.GetComponentById<GroupMembership>(GroupMembership.TypeId);
             if (scriptC != null)
             {

@@ -46,16 +46,16 @@ namespace EditorPanels
 	    {
             int layer_int = (int)value;
 
-	        var level_node = CheatController.instance().getActiveLevel();
+	        var level_node = CheatController.GetKeyCheats().GetSingleSelected();
 
-            CheatController.instance().setActiveLayerForCreation( layer_int, isForceSetLayer:true );
+            CheatController.GetKeyCheats().SetCurrentLayer( layer_int, updateUI:true );
 
             var le = ni.game.based.LevelObject.getLevelObject() as ni.game.based.EELevelObject;
             le.changeEntityLayer( layer_int, level_node );
             
-            CheatController.instance().setBoardColorRenderInLevel(level_node, CheatController.instance().getLayersToolBoardColor(layer_int));
+            CheatController.GetKeyCheats().SetEntityFrozen(level_node, CheatController.GetKeyCheats().IsLayerFrozen(layer_int));
 
-            CheatController.instance().setLayerForLevelNode( level_node, CheatController.instance().getLayerAlpha(layer_int) );
+            CheatController.GetKeyCheats().SetEntityHidden( level_node, CheatController.GetKeyCheats().IsLayerHidden(layer_int) );
 
             le.updateZOrder();
 	    }

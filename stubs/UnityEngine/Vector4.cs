@@ -23,6 +23,11 @@ namespace UnityEngine
 			return new Vector4(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w);
 		}
 
+		public static implicit operator Vector3(Vector4 v)
+		{
+			return new Vector3(v.x, v.y, v.z);
+		}
+
 		public static Vector4 operator *(Vector4 a, float d)
 		{
 			return new Vector4(a.x * d, a.y * d, a.z * d, a.w * d);

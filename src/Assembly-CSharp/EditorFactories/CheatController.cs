@@ -121,7 +121,7 @@ namespace EditorFactories {
             CreateKeyCheats();
             global::AppGlobals.Globals.LoadGameData(false);
             global::AppGlobals.Globals.IsPaused(true);
-            global::AppGlobals.Globals.Levels.loadLevelAsync(Str.create("Data/Levels/level" + levelNumber.ToString("D3")));
+            global::AppGlobals.Globals.Levels.loadLevelAsync(Str.create("Data/Levels/level" + levelNumber.ToString("D3")), 0);
 
             IListenerHolder levelLoadListener = null;
             levelLoadListener = global::AppGlobals.Globals.Events.registerListener<LevelLoadedEvent>((LevelLoadedEvent loadedEvent)=>{
@@ -135,7 +135,7 @@ namespace EditorFactories {
         public static ParticlesObject CreateStarParticles() {
             ParticlesObject particles = BaseObject.createObject<ParticlesObject>();
             particles.transform.localRotation = Quaternion.Euler(-90, 90, 0);
-            particles.setTextureFromMA(Str.create("star0"), Str.create("idle0"));
+            particles.setTextureFromMA(Str.create("star0"), Str.create("idle0"), 0);
             particles.stop();
             ParticleSystem.MainModule main = particles.ParticleSystem.main;
             main.duration = 5f;

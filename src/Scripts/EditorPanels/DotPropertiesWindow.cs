@@ -67,7 +67,7 @@ namespace EditorPanels
         /// <param name="value">New Z value</param>
         private static void OnPositionZChanged(float value)
         {
-            Dot localDot = CheatController.GetKeyCheats().boh;
+            Dot localDot = CheatController.GetKeyCheats().selectedDot;
             if (localDot != null) localDot.myPosition = TransformUtils.WithZ(localDot.myPosition, value);
         }
 
@@ -81,12 +81,12 @@ namespace EditorPanels
 
         private void OnDotTextChanged() //Text field changed
         {
-            Dot dot = CheatController.GetKeyCheats().boh;
+            Dot dot = CheatController.GetKeyCheats().selectedDot;
             if (dot != null)
             {
                 dot.myData = Str.create(dotInputField.getText());
-                SpotHelper.RebuildSpots(CheatController.GetKeyCheats().D(), CheatController.GetKeyCheats());
-                CheatController.GetKeyCheats().C(dot);
+                SpotHelper.RebuildSpots(CheatController.GetKeyCheats().GetSingleSelected(), CheatController.GetKeyCheats());
+                CheatController.GetKeyCheats().SelectDotSpot(dot);
             }
         }
 
@@ -100,14 +100,14 @@ namespace EditorPanels
                 window.setActionButtonText("%YES_BTN%");
                 window.setCancelButtonText("%NO_BTN%");
                 window.setActionDelegate(delegate () {
-                    Dot dot = CheatController.GetKeyCheats().boh;
+                    Dot dot = CheatController.GetKeyCheats().selectedDot;
 
                     if (dot != null)
                     {
                         dot.myData = dotsDataList.getSelectedItem();
                         dotInputField.setText(dotsDataList.getSelectedItem().String);
-                        SpotHelper.RebuildSpots(CheatController.GetKeyCheats().D(), CheatController.GetKeyCheats());
-                        CheatController.GetKeyCheats().C(dot);
+                        SpotHelper.RebuildSpots(CheatController.GetKeyCheats().GetSingleSelected(), CheatController.GetKeyCheats());
+                        CheatController.GetKeyCheats().SelectDotSpot(dot);
                     }
 
                     window.destroy();
@@ -115,14 +115,14 @@ namespace EditorPanels
             }
             else
             {
-                Dot dot = CheatController.GetKeyCheats().boh;
+                Dot dot = CheatController.GetKeyCheats().selectedDot;
 
                 if (dot != null)
                 {
                     dot.myData = dotsDataList.getSelectedItem();
                     dotInputField.setText(dotsDataList.getSelectedItem().String);
-                    SpotHelper.RebuildSpots(CheatController.GetKeyCheats().D(), CheatController.GetKeyCheats());
-                    CheatController.GetKeyCheats().C(dot);
+                    SpotHelper.RebuildSpots(CheatController.GetKeyCheats().GetSingleSelected(), CheatController.GetKeyCheats());
+                    CheatController.GetKeyCheats().SelectDotSpot(dot);
                 }
             }
         }

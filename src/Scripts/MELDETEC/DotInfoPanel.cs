@@ -115,7 +115,7 @@ namespace App.Editor.Panels
             ClearPanels();
             nextY = 4.3f;
 
-            var playerData = CheatController.GetKeyCheats().D();
+            var playerData = CheatController.GetKeyCheats().GetSingleSelected();
             if (playerData != null)
             {
                 ShowDecorOption();
@@ -127,7 +127,7 @@ namespace App.Editor.Panels
                 if (meshAnimatorPanel.ApplyEntity(playerData)) AddPanel(meshAnimatorPanel);
                 if (tagsPanel.ShowTags(playerData)) AddPanel(tagsPanel);
             }
-            else if (CheatController.GetKeyCheats().E() > 1) ShowMultiSelection();
+            else if (CheatController.GetKeyCheats().GetSelectedCount() > 1) ShowMultiSelection();
         }
 
         public void ResetPreviewSpot()
@@ -145,7 +145,7 @@ namespace App.Editor.Panels
 
         private void ShowDotsList()
         {
-            Entity playerData = CheatController.GetKeyCheats().D();
+            Entity playerData = CheatController.GetKeyCheats().GetSingleSelected();
 
             if (playerData != null && playerData.HasComponentById(DotRegistry.TypeId))
             {
@@ -165,9 +165,9 @@ namespace App.Editor.Panels
         private void ShowSelectedDot()
         {
             ShowDotsList();
-            Dot localDot = CheatController.GetKeyCheats().boh;
+            Dot localDot = CheatController.GetKeyCheats().selectedDot;
 
-            if (localDot != null && CheatController.GetKeyCheats().D().HasComponentById(DotRegistry.TypeId))
+            if (localDot != null && CheatController.GetKeyCheats().GetSingleSelected().HasComponentById(DotRegistry.TypeId))
             {
                 globalDotPanel.SetDot(localDot);
                 globalDotPanel.transform.localPosition = new Vector3(0f, nextY, -0.1f + panels.Count * 0.01f);
@@ -192,7 +192,7 @@ namespace App.Editor.Panels
 
         private void ShowDecorOption()
         {
-            SerializerReference pOptionsData = CheatController.GetKeyCheats().D().GetComponentById<SerializerReference>(SerializerReference.TypeId);
+            SerializerReference pOptionsData = CheatController.GetKeyCheats().GetSingleSelected().GetComponentById<SerializerReference>(SerializerReference.TypeId);
 
             if (pOptionsData != null)
             {
@@ -215,7 +215,7 @@ namespace App.Editor.Panels
 
         public void ShowMultiSelection()
         {
-            if (CheatController.GetKeyCheats().E() > 1)
+            if (CheatController.GetKeyCheats().GetSelectedCount() > 1)
             {
                 flipButtonsPanel.transform.localPosition = new Vector3(0f, nextY, -0.1f + panels.Count * 0.01f);
                 panels.Add(flipButtonsPanel);

@@ -1,4 +1,3 @@
-using ni.game.based.text_field;
 using ni.game.based;
 using ni.game.based.ui;
 using App.Collections;

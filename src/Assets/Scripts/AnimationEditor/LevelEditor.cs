@@ -19,7 +19,6 @@ using ni.serialization;
 using ni.ui;
 using ni.ui.dragdrop;
 using ni.ui.shortcuts;
-using ni.utils.debug.gizmos;
 using ni.utils.str;
 using System;
 using System.Collections.Generic;
@@ -402,7 +401,7 @@ namespace AnimationEditor
 		public void SetCurrentLayer(int layer, bool updateUI = true)
 		{
 			this.currentLayer = layer;
-			if (updateUI && this.editorWindow.GetAdditionalWindowType() == ActionKind.B)
+			if (updateUI && this.editorWindow.GetAdditionalWindowType() == ActionKind.Layers)
 			{
 				this.editorWindow.RevealAdditionalWindow();
 			}
@@ -517,7 +516,7 @@ namespace AnimationEditor
 				}
 				break;
 			case KeyCode.O:
-				if (Globals.Windows.isAnyAltPressed() && this.editorWindow.GetAdditionalWindowType() == ActionKind.B)
+				if (Globals.Windows.isAnyAltPressed() && this.editorWindow.GetAdditionalWindowType() == ActionKind.Layers)
 				{
 					EELevelObject eelevelObject = (EELevelObject)LevelObject.getLevelObject();
 					int layer = this.GetCurrentLayer();
@@ -529,7 +528,7 @@ namespace AnimationEditor
 						this.SaveTempLevelSnapshot(true);
 					}
 				}
-				else if (Globals.Windows.isAnyControlPressed() && this.editorWindow.GetAdditionalWindowType() == ActionKind.B)
+				else if (Globals.Windows.isAnyControlPressed() && this.editorWindow.GetAdditionalWindowType() == ActionKind.Layers)
 				{
 					EELevelObject eelevelObject = (EELevelObject)LevelObject.getLevelObject();
 					for (int j = 0; j < GameSettings.LayersNumber(); j++)
@@ -949,6 +948,7 @@ namespace AnimationEditor
 
 		public void ReloadTempLevel()
 		{
+			this.SaveSelection();
 			this.DeselectAll(false);
 			Globals.LoadGameData(false);
 			LevelObject levelObject = LevelObject.getLevelObject();
@@ -960,6 +960,41 @@ namespace AnimationEditor
 				Globals.Levels.loadLevelAsync(Str.create("Data/Levels/tempLevel"), 0, true, false);
 				handler.tempLoadListener = Globals.Events.registerListener<LevelLoadedEvent>(new EventCallback<LevelLoadedEvent>(handler.OnTempLevelLoaded), false);
 			}
+		}
+
+		private void SaveSelection()
+		{
+			this.savedSelection.Clear();
+			EELevelObject eelevelObject = LevelObject.getLevelObject() as EELevelObject;
+			if (eelevelObject == null)
+			{
+				return;
+			}
+			for (int i = 0; i < this.selectedEntities.Count; i++)
+			{
+				int layer = this.selectedEntities[i].GetComponentById<ResetCounter>(ResetCounter.TypeId).Value;
+				this.savedSelection.Add(new KeyValuePair<int, int>(layer, eelevelObject.getEntities(layer).IndexOf(this.selectedEntities[i])));
+			}
+		}
+
+		public void RestoreSelection()
+		{
+			EELevelObject eelevelObject = LevelObject.getLevelObject() as EELevelObject;
+			if (eelevelObject == null)
+			{
+				return;
+			}
+			for (int i = 0; i < this.savedSelection.Count; i++)
+			{
+				List<Entity> entities = eelevelObject.getEntities(this.savedSelection[i].Key);
+				int index = this.savedSelection[i].Value;
+				if (index >= 0 && index < entities.Count)
+				{
+					this.Select(entities[index], false, false);
+				}
+			}
+			this.savedSelection.Clear();
+			this.RefreshAfterSelect();
 		}
 
 		public void SaveLevel(VoidCallback action = null)
@@ -1317,6 +1352,8 @@ namespace AnimationEditor
 
 		private readonly List<Entity> selectedEntities;
 
+		private readonly List<KeyValuePair<int, int>> savedSelection = new List<KeyValuePair<int, int>>();
+
 		private MeshAnimator cursorAnimator;
 
 		public Dot selectedDot;
@@ -1594,7 +1631,7 @@ namespace AnimationEditor
 
 			public void SwapLayerDown()
 			{
-				if (this.owner.editorWindow.GetAdditionalWindowType() == ActionKind.B)
+				if (this.owner.editorWindow.GetAdditionalWindowType() == ActionKind.Layers)
 				{
 					EELevelObject eelevelObject = (EELevelObject)LevelObject.getLevelObject();
 					int num = this.owner.GetCurrentLayer();
@@ -1611,7 +1648,7 @@ namespace AnimationEditor
 
 			public void SwapLayerUp()
 			{
-				if (this.owner.editorWindow.GetAdditionalWindowType() == ActionKind.B)
+				if (this.owner.editorWindow.GetAdditionalWindowType() == ActionKind.Layers)
 				{
 					EELevelObject eelevelObject = (EELevelObject)LevelObject.getLevelObject();
 					int num = this.owner.GetCurrentLayer();
@@ -1746,7 +1783,7 @@ namespace AnimationEditor
 					return;
 				}
 				this.owner.selectedDot = selectedEvent.dot;
-				this.owner.editorWindow.SetAdditionalWindowType(ActionKind.a);
+				this.owner.editorWindow.SetAdditionalWindowType(ActionKind.Properties);
 				this.owner.editorWindow.RevealAdditionalWindow();
 			}
 

@@ -53,6 +53,9 @@ namespace EditorFactories
         Move = 1,
         Select = 2,
         Remove = 3,
+        Properties = 4,
+        Layers = 5,
+        Globals = 6,
     }
 
     //=========================================

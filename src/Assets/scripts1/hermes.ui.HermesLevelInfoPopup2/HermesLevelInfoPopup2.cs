@@ -617,7 +617,7 @@ namespace hermes.ui
                                } );
             addTailLayoutDelegate( delegate()
                                {
-                                   Anchor.sameSizeAs( myMultilineBack.getAlignmentHolder(), getAlignmentHolder() );
+                                   Anchor.sameSizeAs( myMultilineBack.getAlignmentHolder(), getAlignmentHolder(), false );
                                } );
             
             

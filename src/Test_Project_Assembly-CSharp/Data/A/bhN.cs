@@ -256,7 +256,7 @@ namespace EditorPanels
 			}
 			if (additionalWindow != null)
 			{
-				additionalWindow.B();
+				additionalWindow.Reset();
 			}
 		}
 
@@ -268,7 +268,7 @@ namespace EditorPanels
 			}
 			if (additionalWindow != null)
 			{
-				additionalWindow.b();
+				additionalWindow.ClearPanels();
 			}
 		}
 

@@ -57,7 +57,7 @@ namespace EditorPanels
 			int k = EditorConfig.GetInt("LastAdditionalWindowType", -1);
 			if (k < 0)
 			{
-				SetAdditionalWindowType(ActionKind.a);
+				SetAdditionalWindowType(ActionKind.Properties);
 			}
 			else
 			{
@@ -159,21 +159,21 @@ namespace EditorPanels
 		{
 			switch (j)
 			{
-			case ActionKind.a:
+			case ActionKind.Properties:
 				mainPanel.SetAdditionalWindow(propertiesWindow);
-				additionalWindowType = ActionKind.a;
+				additionalWindowType = ActionKind.Properties;
 				break;
-			case ActionKind.B:
+			case ActionKind.Layers:
 				mainPanel.SetAdditionalWindow(layersWindow);
-				additionalWindowType = ActionKind.B;
+				additionalWindowType = ActionKind.Layers;
 				break;
-			case ActionKind.b:
+			case ActionKind.Globals:
 				mainPanel.SetAdditionalWindow(globalsWindow);
-				additionalWindowType = ActionKind.b;
+				additionalWindowType = ActionKind.Globals;
 				break;
 			default:
 				mainPanel.SetAdditionalWindow(null);
-				additionalWindowType = ActionKind.A;
+				additionalWindowType = ActionKind.None;
 				break;
 			}
 			EditorConfig.SetInt("LastAdditionalWindowType", (int)j, true);
@@ -186,7 +186,7 @@ namespace EditorPanels
 
 		public void ShowPropertiesWindowIfOpen()
 		{
-			if (mainPanel.AdditionalWindowOpen && additionalWindowType == ActionKind.a)
+			if (mainPanel.AdditionalWindowOpen && additionalWindowType == ActionKind.Properties)
 			{
 				propertiesWindow.DisposePreview();
 			}
@@ -194,7 +194,7 @@ namespace EditorPanels
 
 		public void HidePropertiesWindowIfOpen()
 		{
-			if (mainPanel.AdditionalWindowOpen && additionalWindowType == ActionKind.a)
+			if (mainPanel.AdditionalWindowOpen && additionalWindowType == ActionKind.Properties)
 			{
 				propertiesWindow.ResetPreviewSpot();
 			}

@@ -5,8 +5,6 @@ using App.Collections;
 using App.Math;
 using AppGlobals;
 using EditorFactories;
-using hermes.logic.economics;
-using ni.data;
 using ni.events;
 using ni.game;
 using ni.game.based;

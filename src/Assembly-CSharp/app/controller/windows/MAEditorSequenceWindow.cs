@@ -55,10 +55,10 @@ namespace EditorPanels {
                 var sequencesItem = Globals.Windows.createAsControl<DropdownItem>("SequenceListItem");
                 sequencesItem.loadFromFile(SequenceItemPath);
                 sequencesItem.SetItemText(sequences.Add(i));
-                sequencesItem.SetSelectChecked(true);
+                sequencesItem.SelectChecked = true;
 
                 void onSelectChanged(NIButtonBase button) {
-                    bool isChecked = sequencesItem.ComputeTotalWeight();
+                    bool isChecked = sequencesItem.SelectChecked;
                     var collection = ((WeightedPanel) sequencesItem).GetChildren();
                     for (int j = 0; j < collection.Count; j++) {
                         ((DropdownItem) collection[j]).GetSelectCheckbox().setChecked(isChecked);
@@ -72,7 +72,7 @@ namespace EditorPanels {
                     this.CurrentSequenceSelected = true;
                     this.editor.SetPausedFrame(0);
                     this.DeselectAllItems();
-                    sequencesItem.SetItemChecked(true);
+                    sequencesItem.ItemChecked = true;
                     Globals.Events.fireEvent(new SequenceChangedEvent());
                 }
 
@@ -90,21 +90,21 @@ namespace EditorPanels {
                         var cameraItem = Globals.Windows.createAsControl<DropdownItem>("CameraListItem");
                         cameraItem.loadFromFile(CameraItemPath);
                         cameraItem.SetItemText(Str.create(j.ToString()));
-                        cameraItem.SetSelectChecked(true);
+                        cameraItem.SelectChecked = true;
                         cameraItem.setActive(false);
                         int cameraIndex = j;
 
                         void onCameraSelectChanged(NIButtonBase button) {
-                            bool task = cameraItem.ComputeTotalWeight();
+                            bool task = cameraItem.SelectChecked;
                             if (task) {
-                                sequencesItem.SetSelectChecked(true);
+                                sequencesItem.SelectChecked = true;
                             } else {
                                 var itemsChildrens = ((WeightedPanel) sequencesItem).GetChildren();
                                 for (int k = 0; k < itemsChildrens.Count; k++) {
-                                    task = ((DropdownItem) itemsChildrens[k]).ComputeTotalWeight();
+                                    task |= ((DropdownItem) itemsChildrens[k]).SelectChecked;
                                 }
 
-                                sequencesItem.SetSelectChecked(task);
+                                sequencesItem.SelectChecked = task;
                             }
                         }
 
@@ -116,7 +116,7 @@ namespace EditorPanels {
                             this.CurrentSequenceSelected = false;
                             this.editor.SetPausedFrame(0);
                             this.DeselectAllItems();
-                            cameraItem.SetItemChecked(true);
+                            cameraItem.ItemChecked = true;
                             Globals.Events.fireEvent(new SequenceChangedEvent());
                         }
 
@@ -126,7 +126,7 @@ namespace EditorPanels {
                 }
 
                 void onExpandToggled(NIButtonBase button) {
-                    bool expanded = sequencesItem.GetWeight();
+                    bool expanded = sequencesItem.DropdownChecked;
                     if (expanded) {
                         int index = this.sequenceContainer.IndexOfItem(sequencesItem) + 1;
                         var children = ((WeightedPanel) sequencesItem).GetChildren();
@@ -149,10 +149,10 @@ namespace EditorPanels {
             void onSelectAllChanged(NIButtonBase button) {
                 bool task = this.selectAllCheckbox.isChecked();
                 for (int i = 0; i < this.sequenceItems.Count; i++) {
-                    this.sequenceItems[i].SetSelectChecked(task);
+                    this.sequenceItems[i].SelectChecked = task;
                     var collection = ((WeightedPanel) this.sequenceItems[i]).GetChildren();
                     for (int j = 0; j < collection.Count; j++) {
-                        ((DropdownItem) collection[j]).SetSelectChecked(task);
+                        ((DropdownItem) collection[j]).SelectChecked = task;
                     }
                 }
             }
@@ -162,10 +162,10 @@ namespace EditorPanels {
 
         public void DeselectAllItems() {
             for (int i = 0; i < this.sequenceItems.Count; i++) {
-                this.sequenceItems[i].SetItemChecked(false);
+                this.sequenceItems[i].ItemChecked = false;
                 var collection = ((WeightedPanel) this.sequenceItems[i]).GetChildren();
                 for (int j = 0; j < collection.Count; j++) {
-                    ((DropdownItem) collection[j]).SetItemChecked(false);
+                    ((DropdownItem) collection[j]).ItemChecked = false;
                 }
             }
         }

@@ -348,7 +348,7 @@ namespace EditorPanels {
         }
 
         private void OnKeyFrameRemoved(int frame) {
-            this.editor.RemoveKeyFrame(frame);
+            this.editor.removeAnimationForCurrentFrame(frame);
         }
 
         private void OnLastFrameChanged(int lastFrame) {

@@ -9,7 +9,7 @@ namespace ni.ai.b3
         {
         }
 
-        public Selector(string name, Node[] nodes) : base(name, nodes)
+        public Selector(string name, params Node[] nodes) : base(name, nodes)
         {
         }
 

@@ -9,7 +9,7 @@ namespace ni.ai.b3
         {
         }
 
-        public Sequence(string name, Node[] nodes) : base(name, nodes)
+        public Sequence(string name, params Node[] nodes) : base(name, nodes)
         {
         }
 

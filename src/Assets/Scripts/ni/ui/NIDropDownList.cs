@@ -6,7 +6,6 @@ namespace ni.game.based.ui
 	using System.Collections.Generic;
 	using UnityEngine;
 	
-	using ni.game.based.controller;
 	using ni.utils.str;
 	using ni.serialization;
 	using ni.ui;

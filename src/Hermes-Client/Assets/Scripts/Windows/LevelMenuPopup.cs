@@ -318,7 +318,7 @@ namespace hermes.ui
                         Globals.RegisterObject(myMenuButtonComponentsHolder);
                     }
                     
-                    myMenuButtonComponentsHolder.addChild(childComponent, Vector3.zero, stayOnPlace: false);
+                    myMenuButtonComponentsHolder.addChild(childComponent, Vector3.zero, ignoreResize: false);
                 }
 
                 return childComponent;
@@ -328,7 +328,7 @@ namespace hermes.ui
             {
                 Globals.SecondaryTicker.AddJob(myButtonResUpdater);
                 
-                myMenuButtonComponentsHolder.addChild(this, Vector3.zero, stayOnPlace: false);
+                myMenuButtonComponentsHolder.addChild(this, Vector3.zero, ignoreResize: false);
                 setActive(false);
             }
 

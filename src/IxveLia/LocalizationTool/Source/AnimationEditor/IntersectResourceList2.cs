@@ -93,19 +93,19 @@ namespace AnimationEditor
         {
           continue;
         }
-        if (!list.ContainsResource(args.Resource()))
+        if (!list.ContainsResource(args.Resource))
         {
           return;
         }
       }
-      this.AddResource(args.Resource());
+      this.AddResource(args.Resource);
     }
 
     private void OnSourceResourceRemoved(object sender, ResourceIdEventArgs args)
     {
-      if (this.ContainsResource(args.Resource()))
+      if (this.ContainsResource(args.Resource))
       {
-        this.UpdateResourceIndex(args.Resource());
+        this.UpdateResourceIndex(args.Resource);
       }
     }
 

@@ -6,7 +6,7 @@ namespace AnimationEditor
 {
   internal class LinkedResourceList2 : ResourceList
   {
-    private ResourceManager manager;
+    private ResourceStore manager;
     private int resourceId;
     private int targetTypeId;
     private int propertyId;
@@ -14,12 +14,12 @@ namespace AnimationEditor
 
     internal LinkedResourceList2(Resource resource, int targetTypeId, int propertyId, bool live, bool directed, IntArrayList ids) : base(live)
     {
-      resourceId = resource.ResourceId();
-      manager = ResourceManager.Instance();
+      resourceId = resource.ResourceId;
+      manager = ResourceStore.GetInstance();
       if (live)
       {
-        manager.AddLinkAdded(new ItemEventHandler(this.OnLinkAdded));
-        manager.AddLinkDeleted(new ItemEventHandler(this.OnLinkDeleted));
+        manager.LinkAdded += new ItemEventHandler(this.OnLinkAdded);
+        manager.LinkDeleted += new ItemEventHandler(this.OnLinkDeleted);
       }
       this.propertyId = propertyId;
       reversePropertyId = propertyId;
@@ -53,34 +53,34 @@ namespace AnimationEditor
 
     public override void Dispose()
     {
-      manager.RemoveLinkAdded(new ItemEventHandler(this.OnLinkAdded));
-      manager.RemoveLinkDeleted(new ItemEventHandler(this.OnLinkDeleted));
+      manager.LinkAdded -= new ItemEventHandler(this.OnLinkAdded);
+      manager.LinkDeleted -= new ItemEventHandler(this.OnLinkDeleted);
     }
 
     private void OnLinkAdded(object sender, LinkPairEventArgs args)
     {
-      if (IsMatchingLink(args) && !ContainsResource(args.Target()))
+      if (IsMatchingLink(args) && !ContainsResource(args.Target))
       {
-        AddResource(args.Target());
+        AddResource(args.Target);
       }
     }
 
     private void OnLinkDeleted(object sender, LinkPairEventArgs args)
     {
-      if (IsMatchingLink(args) && ContainsResource(args.Target()))
+      if (IsMatchingLink(args) && ContainsResource(args.Target))
       {
-        UpdateResourceIndex(args.Target());
+        UpdateResourceIndex(args.Target);
       }
     }
 
     private bool IsMatchingLink(LinkPairEventArgs args)
     {
       bool result = false;
-      if (args.Source().ResourceId() == resourceId)
+      if (args.Source.ResourceId == resourceId)
       {
-        if (args.PropertyId() == propertyId || args.PropertyId() == reversePropertyId)
+        if (args.PropertyId == propertyId || args.PropertyId == reversePropertyId)
         {
-          result = targetTypeId == -1 || targetTypeId == args.Target().TypeId();
+          result = targetTypeId == -1 || targetTypeId == args.Target.TypeId;
         }
       }
       return result;

@@ -45,27 +45,27 @@ namespace AnimationEditor
 
     private void OnSourceAdded(object sender, ResourceIdEventArgs args)
     {
-      if (excluded.FindIndex(args.Resource()) == -1)
+      if (excluded.FindIndex(args.Resource) == -1)
       {
-        AddResource(args.Resource());
+        AddResource(args.Resource);
       }
     }
 
     private void OnSourceRemoved(object sender, ResourceIdEventArgs args)
     {
-      UpdateResourceIndex(args.Resource());
+      UpdateResourceIndex(args.Resource);
     }
 
     private void OnExcludedAdded(object sender, ResourceIdEventArgs args)
     {
-      UpdateResourceIndex(args.Resource());
+      UpdateResourceIndex(args.Resource);
     }
 
     private void OnExcludedRemoved(object sender, ResourceIdEventArgs args)
     {
-      if (source.FindIndex(args.Resource()) >= 0)
+      if (source.FindIndex(args.Resource) >= 0)
       {
-        AddResource(args.Resource());
+        AddResource(args.Resource);
       }
     }
 

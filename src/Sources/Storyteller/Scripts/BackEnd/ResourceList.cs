@@ -58,16 +58,28 @@ namespace App.Data
         public event TileHandler ResourceRemoved;
         /// <summary>Event raised when a property or link of a resource in this list changes</summary>
         public event IndexHandler IndexChanged;
+
+        public void AddResourceAdded( TileHandler handler ) => ResourceAdded += handler;
+
+        public void RemoveResourceAdded( TileHandler handler ) => ResourceAdded -= handler;
+
+        public void AddResourceRemoved( TileHandler handler ) => ResourceRemoved += handler;
+
+        public void RemoveResourceRemoved( TileHandler handler ) => ResourceRemoved -= handler;
+
+        public void AddIndexChanged( IndexHandler handler ) => IndexChanged += handler;
+
+        public void RemoveIndexChanged( IndexHandler handler ) => IndexChanged -= handler;
         #endregion
 
         /// <summary>Subscribe to the global resource events</summary>
         protected void SubscribeEvents()
         {
             initialized = true;
-            ResourceManager.Instance().ResourceChanged += new EntityHandler( OnResourcePropertyChanged );
-            ResourceManager.Instance().ResourceDeleted += new EventHandler( OnResourceDeleted );
-            ResourceManager.Instance().LinkAdded += new ItemEventHandler( OnLinkChanged );
-            ResourceManager.Instance().LinkDeleted += new ItemEventHandler( OnLinkChanged );
+            ResourceStore.GetInstance().ResourceChanged += new EntityHandler( OnResourcePropertyChanged );
+            ResourceStore.GetInstance().ResourceDeleted += new EventHandler( OnResourceDeleted );
+            ResourceStore.GetInstance().LinkAdded += new ItemEventHandler( OnLinkChanged );
+            ResourceStore.GetInstance().LinkDeleted += new ItemEventHandler( OnLinkChanged );
         }
 
         /// <summary>
@@ -97,13 +109,13 @@ namespace App.Data
                 index = resources.Count;
                 if( sortSpec != null)
                 {
-                    index = GetInsertIndex( ResourceManager.Instance().GetResource( id ) );
+                    index = GetInsertIndex( ResourceStore.GetInstance().GetResource( id ) );
                 }
                 resources.Insert( index, id );
             }
             if( ResourceAdded != null)
             {
-                ResourceAdded( this, new ResourceIdEventArgs( ResourceManager.Instance().GetResource( id ), index ) );
+                ResourceAdded( this, new ResourceIdEventArgs( ResourceStore.GetInstance().GetResource( id ), index ) );
             }
         }
 
@@ -309,7 +321,7 @@ namespace App.Data
             get{
             try
             {
-                return ResourceManager.Instance().GetResource( resources.GetAt( offset ) );
+                return ResourceStore.GetInstance().GetResource( resources.GetAt( offset ) );
             }
             catch( ResourceException)
             {
@@ -351,17 +363,17 @@ namespace App.Data
         {
             if( initialized)
             {
-                ResourceManager.Instance().ResourceChanged -= new EntityHandler( OnResourcePropertyChanged );
-                ResourceManager.Instance().ResourceDeleted -= new EventHandler( OnResourceDeleted );
-                ResourceManager.Instance().LinkAdded -= new ItemEventHandler( OnLinkChanged );
-                ResourceManager.Instance().LinkDeleted -= new ItemEventHandler( OnLinkChanged );
+                ResourceStore.GetInstance().ResourceChanged -= new EntityHandler( OnResourcePropertyChanged );
+                ResourceStore.GetInstance().ResourceDeleted -= new EventHandler( OnResourceDeleted );
+                ResourceStore.GetInstance().LinkAdded -= new ItemEventHandler( OnLinkChanged );
+                ResourceStore.GetInstance().LinkDeleted -= new ItemEventHandler( OnLinkChanged );
             }
         }
 
         /// <summary>
         ///     Returns if any resource in this list has the property with the specified name
         /// </summary>
-        public bool AnyHasPropertyNamed( string caption) => AnyHasProperty( ResourceManager.Instance().GetId( caption ) );
+        public bool AnyHasPropertyNamed( string caption) => AnyHasProperty( ResourceStore.GetInstance().GetPropertyId( caption ) );
 
         /// <summary>
         ///     Returns if any resource in this list has the property with the specified Id
@@ -372,7 +384,7 @@ namespace App.Data
             {
                 for( int i = 0 ; i < resources.Count ; i++ )
                 {
-                    IRecord res = ResourceManager.Instance().GetResource( resources.GetAt( i ) );
+                    IRecord res = ResourceStore.GetInstance().GetResource( resources.GetAt( i ) );
                     if( res.HasProperty( id))
                     {
                         return true;
@@ -385,7 +397,7 @@ namespace App.Data
         /// <summary>
         ///     Returns if all resources in this list have the property with the specified name
         /// </summary>
-        public bool AllHavePropertyNamed( string caption) => AllHaveProperty( ResourceManager.Instance().GetId( caption ) );
+        public bool AllHavePropertyNamed( string caption) => AllHaveProperty( ResourceStore.GetInstance().GetPropertyId( caption ) );
 
         /// <summary>
         ///     Returns if all resources in this list have the property with the specified Id
@@ -400,7 +412,7 @@ namespace App.Data
                 }
                 for( int i = 0 ; i < resources.Count ; i++ )
                 {
-                    IRecord res = ResourceManager.Instance().GetResource( resources.GetAt( i ) );
+                    IRecord res = ResourceStore.GetInstance().GetResource( resources.GetAt( i ) );
                     if( ! res.HasProperty( id))
                     {
                         return false;
@@ -440,7 +452,7 @@ namespace App.Data
         /// <summary>
         ///     Returns a string of the property whose name is specified from the instance which corresponds to the number set
         /// </summary>
-        public string GetFormattedValue( int numset, string caption) => FormatValue( numset, ResourceManager.Instance().GetId( caption ) );
+        public string GetFormattedValue( int numset, string caption) => FormatValue( numset, ResourceStore.GetInstance().GetPropertyId( caption ) );
 
         /// <summary>
         ///     Returns a string of the property whose PropertyId is specified from the instance which corresponds to the number
@@ -449,7 +461,7 @@ namespace App.Data
         public virtual string FormatValue( int numset, int pid)
         {
             IRecord res = this[ numset];
-            if( ResourceManager.Instance().GetDataType( pid ) == ItemKind.Link )
+            if( ResourceStore.GetInstance().GetPropertyType( pid ) == ItemKind.Link )
             {
                 return res.GetTextProperty( pid );
             }
@@ -471,7 +483,7 @@ namespace App.Data
         /// <summary>
         ///     Returns if value exists in the instance property string which corresponds to the number set.
         /// </summary>
-        public bool HasValueNamed( int numset, string caption) => HasValue( numset, ResourceManager.Instance().GetId( caption ) );
+        public bool HasValueNamed( int numset, string caption) => HasValue( numset, ResourceStore.GetInstance().GetPropertyId( caption ) );
 
         /// <summary>
         ///     Returns if value exists in the instance property string which corresponds to the number set.
@@ -578,7 +590,7 @@ namespace App.Data
             /// <summary>
             ///     Returns the current enumerated item
             /// </summary>
-            public object Current => ResourceManager.Instance().GetResource( (int)reEn.Current );
+            public object Current => ResourceStore.GetInstance().GetResource( (int)reEn.Current );
 
             /// <summary>
             ///     Advances to the next resource in the list
@@ -644,7 +656,7 @@ namespace App.Data
                 ArrayList previous_order = new ArrayList( resources.Count );
                 foreach( int res_id in resources)
                 {
-                    previous_order.Add( ResourceManager.Instance().GetResource( res_id));
+                    previous_order.Add( ResourceStore.GetInstance().GetResource( res_id));
                 }
                 sortSpec = nSort;
                 try
@@ -733,7 +745,7 @@ namespace App.Data
         {
             for( int i = resources.Count - 1 ; i >= 0 ; i-- )
             {
-                IRecord res = ResourceManager.Instance().GetResource( resources.GetAt( i ) );
+                IRecord res = ResourceStore.GetInstance().GetResource( resources.GetAt( i ) );
                 res.Delete();
             }
         }
@@ -838,7 +850,7 @@ namespace App.Data
                     }
                     else
                     {
-                        pidArray[ i] = ResourceManager.Instance().GetId( item_name);
+                        pidArray[ i] = ResourceStore.GetInstance().GetPropertyId( item_name);
                     }
                     types[ i] = getSortType( pidArray[ i]);
                 }
@@ -862,7 +874,7 @@ namespace App.Data
                         }
                     default:
                         {
-                            return ResourceManager.Instance().GetDataType( pid);
+                            return ResourceStore.GetInstance().GetPropertyType( pid);
                         }
                 }
             }
@@ -881,7 +893,7 @@ namespace App.Data
                             {
                                 properties_list += " ";
                             }
-                            properties_list += ResourceManager.Instance().GetName( prop_id);
+                            properties_list += ResourceStore.GetInstance().GetPropertyName( prop_id);
                         }
                 }
                 return properties_list;
@@ -918,8 +930,8 @@ namespace App.Data
                     {
                         return 0;
                     }
-                    IRecord res1 = ResourceManager.Instance().GetResource( (int)x);
-                    IRecord res2 = ResourceManager.Instance().GetResource( (int)y);
+                    IRecord res1 = ResourceStore.GetInstance().GetResource( (int)x);
+                    IRecord res2 = ResourceStore.GetInstance().GetResource( (int)y);
                     // Compare using CompareEntries to avoid repeat resource loads
                     return CompareEntries( res1, res2 );
                 }
@@ -1078,7 +1090,7 @@ namespace App.Caching
 
         public void Save()
         {
-            IRecord restRes = ResourceManager.Instance().CreateResource( GetTypeName() );
+            IRecord restRes = ResourceStore.GetInstance().CreateResource( GetTypeName() );
             try
             {
                 restRes.SetProperty( LinkRestrictions.GetTextPid(), restText );
@@ -1236,13 +1248,13 @@ namespace App.Caching
                     {
                         if( link_restriction.IsSatisfiedBy( res) == false)
                         {
-                            throw new ResourceException( "Updated resource doesn't correspond to link restrictions on property " + ResourceManager.Instance().GetName( link_restriction.GetPropertyId()) );
+                            throw new ResourceException( "Updated resource doesn't correspond to link restrictions on property " + ResourceStore.GetInstance().GetPropertyName( link_restriction.GetPropertyId()) );
                         }
                     }
                 }
             }
         }
-        static ResourceManager pm_cacheing = null;
+        static ResourceStore pm_cacheing = null;
     }
 }
 
@@ -1264,10 +1276,10 @@ namespace AnimationEditor
         private ItemKind propertyType;
         private object minPropertyValue;
         private object maxPropertyValue;
-        private ResourceManager cacheManager;
+        private ResourceStore cacheManager;
         private bool isNot = false;
 
-        internal SelectResourceList( ResourceManager cm, string strType, int strProperty, object leftPara, object rightPara, bool connect, bool notFlag) : base( connect )
+        internal SelectResourceList( ResourceStore cm, string strType, int strProperty, object leftPara, object rightPara, bool connect, bool notFlag) : base( connect )
         {
             cacheManager = cm;
             if( leftPara != null && rightPara != null && ( (IComparable)leftPara ).CompareTo( (IComparable)rightPara ) > 0 )
@@ -1282,18 +1294,18 @@ namespace AnimationEditor
                 maxPropertyValue = rightPara;
             }
             pidProperty = strProperty;
-            propertyType = cacheManager.GetDataType( pidProperty );
+            propertyType = cacheManager.GetPropertyType( pidProperty );
             ValidateParameters();
             intro( strType, connect, notFlag );
         }
 
-        internal SelectResourceList( ResourceManager cm, string strType, int strProperty, bool connect, bool notFlag) : base( connect )
+        internal SelectResourceList( ResourceStore cm, string strType, int strProperty, bool connect, bool notFlag) : base( connect )
         {
             cacheManager = cm;
             minPropertyValue = null;
             maxPropertyValue = null;
             pidProperty = strProperty;
-            propertyType = cacheManager.GetDataType( pidProperty );
+            propertyType = cacheManager.GetPropertyType( pidProperty );
             // Construct the list
             intro( strType, connect, notFlag );
         }
@@ -1375,7 +1387,7 @@ namespace AnimationEditor
                     {
                         results = cacheManager.QueryProperties( pidProperty );
                         addIdResults( results, "Id" );
-                        if( ! cacheManager.IsReverseIndexed( pidProperty))
+                        if( ! cacheManager.IsDirectedLink( pidProperty))
                         {
                             addIdResults( results, "Id2" );
                         }
@@ -1596,10 +1608,10 @@ namespace AnimationEditor
             buf.Append( "(" );
             if( pidType != -1)
             {
-                buf.Append( cacheManager.GetGivenAlias( pidType));
+                buf.Append( cacheManager.GetTypeName( pidType));
                 buf.Append( "/" );
             }
-            buf.Append( cacheManager.GetName( pidProperty));
+            buf.Append( cacheManager.GetPropertyName( pidProperty));
             buf.Append( ":" );
             buf.Append( minPropertyValue == null ? "null" : minPropertyValue.ToString());
             buf.Append( "-" );
@@ -1618,8 +1630,8 @@ namespace AnimationEditor
 
         internal TypeResourceList2( string type_nspace_text, bool connectToEvents) : base( connectToEvents )
         {
-            value_id = ResourceManager.Instance().GetTypeId( type_nspace_text);
-            IItemCollection results = ResourceManager.Instance().GetTypes( type_nspace_text);
+            value_id = ResourceStore.GetInstance().GetTypeId( type_nspace_text);
+            IItemCollection results = ResourceStore.GetInstance().GetTypes( type_nspace_text);
             try
             {
                 for( int i = 0 ; i < ((ICollection)results).Count ; i ++ )
@@ -1718,8 +1730,8 @@ namespace AnimationEditor
 
             foreach( IDataTable subList in theLists)
             {
-                subList.ResourceAdded += new TileHandler( ChangedHandler );
-                subList.ResourceRemoved += new TileHandler( RemovedHandler );
+                subList.AddResourceAdded( new TileHandler( ChangedHandler ) );
+                subList.AddResourceRemoved( new TileHandler( RemovedHandler ) );
             }
         }
 

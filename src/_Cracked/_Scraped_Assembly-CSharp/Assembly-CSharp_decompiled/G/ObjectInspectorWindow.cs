@@ -62,12 +62,12 @@ namespace App.Editor.Panels
 		public void ResetPreviewSpot()
 		{
 			IListenerHolder listenerHolder = null;
-			CheatController.GetKeyCheats().saveLevel();
-			CheatController.GetKeyCheats().reloadLevel();
+			CheatController.GetKeyCheats().SaveTempFile();
+			CheatController.GetKeyCheats().ReloadTempLevel();
 			listenerHolder = Globals.Events.registerListener<LevelLoadedEvent>(delegate(LevelLoadedEvent levelLoadedEvent)
 			{
 				listenerHolder.unlisten();
-				CheatController.GetKeyCheats().restoreSelection();
+				CheatController.GetKeyCheats().RestoreSelection();
 			}, false);
 		}
 
@@ -76,9 +76,9 @@ namespace App.Editor.Panels
 			nextY = 4.45f;
 			ClearPanels();
 			objectType = Str.Empty;
-			if (CheatController.GetKeyCheats().getSelectedEntity() != null)
+			if (CheatController.GetKeyCheats().GetSingleSelected() != null)
 			{
-				SerializerReference serializerReference = CheatController.GetKeyCheats().getSelectedEntity().GetComponentById<SerializerReference>(SerializerReference.TypeId);
+				SerializerReference serializerReference = CheatController.GetKeyCheats().GetSingleSelected().GetComponentById<SerializerReference>(SerializerReference.TypeId);
 				if (serializerReference != null)
 				{
 					objectType = serializerReference.Serializer.getObjectType();
@@ -87,9 +87,9 @@ namespace App.Editor.Panels
 				ShowTransformPanel();
 				ShowSelectorPanel();
 			}
-			else if (CheatController.GetKeyCheats().getSelectionCount() > 1)
+			else if (CheatController.GetKeyCheats().GetSelectedCount() > 1)
 			{
-				setTextAsIs("TitleText", "Selected: " + CheatController.GetKeyCheats().getSelectionCount());
+				setTextAsIs("TitleText", "Selected: " + CheatController.GetKeyCheats().GetSelectedCount());
 				multiSelectPanel.UpdateFolding();
 				multiSelectPanel.transform.localPosition = new Vector3(0f, nextY, -0.1f + panels.Count * 0.01f);
 				panels.Add(multiSelectPanel);
@@ -101,7 +101,7 @@ namespace App.Editor.Panels
 		protected void ShowSelectedObject()
 		{
 			setTextAsIs("TitleText", objectType.String);
-			MeshAnimation meshAnimation = CheatController.GetKeyCheats().getSelectedEntity().GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
+			MeshAnimation meshAnimation = CheatController.GetKeyCheats().GetSingleSelected().GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
 			if (meshAnimation != null)
 			{
 				meshAnimatorPanel.LoadAnimator(meshAnimation);
@@ -114,7 +114,7 @@ namespace App.Editor.Panels
 
 		private void ShowTransformPanel()
 		{
-			TransformController transformController = CheatController.GetKeyCheats().getSelectedEntity().GetComponentById<TransformController>(TransformController.TypeId);
+			TransformController transformController = CheatController.GetKeyCheats().GetSingleSelected().GetComponentById<TransformController>(TransformController.TypeId);
 			if (transformController != null)
 			{
 				transformPanel.BindGlobals(objectType, transformController);
@@ -160,7 +160,7 @@ namespace App.Editor.Panels
 
 		private void onResetToDefaultsButtonPressed(NIButtonBase button)
 		{
-			if (CheatController.GetKeyCheats().getSelectedEntity() != null)
+			if (CheatController.GetKeyCheats().GetSingleSelected() != null)
 			{
 				if (meshAnimatorPanel != null)
 				{
@@ -176,7 +176,7 @@ namespace App.Editor.Panels
 				}
 				ResetPreviewSpot();
 			}
-			else if (CheatController.GetKeyCheats().getSelectionCount() > 1 && multiSelectPanel != null)
+			else if (CheatController.GetKeyCheats().GetSelectedCount() > 1 && multiSelectPanel != null)
 			{
 				multiSelectPanel.ClearCategories();
 			}

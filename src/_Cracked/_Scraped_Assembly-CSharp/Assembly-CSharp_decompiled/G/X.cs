@@ -22,8 +22,8 @@ namespace App.Editor.Panels
 			{
 				childByName.addListener((NIButtonBase.onButtonPressed)delegate(NIButtonBase b)
 				{
-					CheatController.GetKeyCheats().levelLogic.setWindowLogic(ActionKind.properties);
-					CheatController.GetKeyCheats().levelLogic.showWindow();
+					CheatController.GetKeyCheats().editorWindow.SetAdditionalWindowType(ActionKind.Properties);
+					CheatController.GetKeyCheats().editorWindow.RevealAdditionalWindow();
 				});
 			}
 			NIButton childByName2 = getChildByName<NIButton>("GlobalsButton");
@@ -31,8 +31,8 @@ namespace App.Editor.Panels
 			{
 				childByName2.addListener((NIButtonBase.onButtonPressed)delegate
 				{
-					CheatController.GetKeyCheats().levelLogic.setWindowLogic(ActionKind.globals);
-					CheatController.GetKeyCheats().levelLogic.showWindow();
+					CheatController.GetKeyCheats().editorWindow.SetAdditionalWindowType(ActionKind.Globals);
+					CheatController.GetKeyCheats().editorWindow.RevealAdditionalWindow();
 				});
 			}
 			NIButton childByName3 = getChildByName<NIButton>("LayersButton");
@@ -40,8 +40,8 @@ namespace App.Editor.Panels
 			{
 				childByName3.addListener((NIButtonBase.onButtonPressed)delegate
 				{
-					CheatController.GetKeyCheats().levelLogic.setWindowLogic(ActionKind.layers);
-					CheatController.GetKeyCheats().levelLogic.showWindow();
+					CheatController.GetKeyCheats().editorWindow.SetAdditionalWindowType(ActionKind.Layers);
+					CheatController.GetKeyCheats().editorWindow.RevealAdditionalWindow();
 				});
 			}
 			NIButton childByName4 = getChildByName<NIButton>("CopyToClipboardButton");

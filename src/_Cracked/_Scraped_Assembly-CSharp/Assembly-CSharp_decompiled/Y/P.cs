@@ -53,23 +53,23 @@ namespace App.Editor.Panels
 			}
 			if (!string.IsNullOrEmpty(levelName))
 			{
-				CheatController.GetKeyCheats().setChosenChecks(EditorConfig.GetInt("Level" + levelName + "_ChosenLayer"), false);
+				CheatController.GetKeyCheats().SetCurrentLayer(EditorConfig.GetInt("Level" + levelName + "_ChosenLayer"), false);
 			}
-			CheatController.GetKeyCheats().setButtons();
-			CheatController.GetKeyCheats().updateButtonAvailability();
+			CheatController.GetKeyCheats().LoadFrozenLayers();
+			CheatController.GetKeyCheats().LoadHiddenLayers();
 			for (int i = 0; i < GameSettings.LayersNumber(); i++)
 			{
 				freezeChecks[i] = getChildByName<NICheckbox>("layer" + i + "FreezeCheck");
 				hideChecks[i] = getChildByName<NICheckbox>("layer" + i + "HideCheck");
 				int index = i;
-				freezeChecks[i].setChecked(CheatController.GetKeyCheats().getFreezeCheck(i));
+				freezeChecks[i].setChecked(CheatController.GetKeyCheats().IsLayerFrozen(i));
 				freezeChecks[i].addListener(delegate
 				{
 					bool flag = freezeChecks[index].isChecked();
 					setFreezeCheck(index, flag, levelName);
 					EditorConfig.Save();
 				});
-				hideChecks[i].setChecked(!CheatController.GetKeyCheats().getHideCheck(i));
+				hideChecks[i].setChecked(!CheatController.GetKeyCheats().IsLayerHidden(i));
 				hideChecks[i].addListener(delegate
 				{
 					bool flag2 = hideChecks[index].isChecked();
@@ -81,7 +81,7 @@ namespace App.Editor.Panels
 				{
 					chosenChecks[i].addListener(delegate
 					{
-						CheatController.GetKeyCheats().setChosenChecks(index, true);
+						CheatController.GetKeyCheats().SetCurrentLayer(index, true);
 						EditorConfig.SetInt("Level" + levelName + "_ChosenLayer", index);
 					});
 				}
@@ -114,7 +114,7 @@ namespace App.Editor.Panels
 			{
 				if (chosenChecks[i] != null)
 				{
-					chosenChecks[i].setChecked(i == CheatController.GetKeyCheats().getChosenLayer());
+					chosenChecks[i].setChecked(i == CheatController.GetKeyCheats().GetCurrentLayer());
 				}
 			}
 		}
@@ -122,10 +122,10 @@ namespace App.Editor.Panels
 		private void setHideCheck(int index, bool bisChecked, string levelName)
 		{
 			hideChecks[index].setChecked(bisChecked);
-			CheatController.GetKeyCheats().setHideCheck(index, !bisChecked);
+			CheatController.GetKeyCheats().SetLayerHidden(index, !bisChecked);
 			if (bisChecked)
 			{
-				CheatController.GetKeyCheats().updateButtonAvailability(index, true);
+				CheatController.GetKeyCheats().ClearLayerSelection(index, true);
 			}
 			if (!string.IsNullOrEmpty(levelName))
 			{
@@ -136,10 +136,10 @@ namespace App.Editor.Panels
 		private void setFreezeCheck(int index, bool bisChecked, string levelName)
 		{
 			freezeChecks[index].setChecked(bisChecked);
-			CheatController.GetKeyCheats().setFreezeCheck(index, bisChecked);
+			CheatController.GetKeyCheats().SetLayerFrozen(index, bisChecked);
 			if (bisChecked)
 			{
-				CheatController.GetKeyCheats().updateButtonAvailability(index, true);
+				CheatController.GetKeyCheats().ClearLayerSelection(index, true);
 			}
 			if (!string.IsNullOrEmpty(levelName))
 			{

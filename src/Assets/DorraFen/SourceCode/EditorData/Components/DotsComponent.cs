@@ -81,7 +81,7 @@ namespace EditorPanels
                     myResetPosText.setActive(myGlobalDotCheckbox.isChecked());
 
                     DotRegistry.SaveDotTypes();
-                    CheatController.GetKeyCheats().editorWindow.UpdatePositions();
+                    CheatController.GetKeyCheats().editorWindow.RevealAdditionalWindow();
 
                     if (dotsControlComponent != null)
                     {

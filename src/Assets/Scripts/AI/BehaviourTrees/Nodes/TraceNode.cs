@@ -14,6 +14,7 @@ namespace ni.ai.b3.nodes
 
         public override NodeResult doJob(Entity entity, Blackboard blackboard, NodeResult childResult = NodeResult.Running)
         {
+            EditorFactories.Logger.Log(myText);
             return NodeResult.Success;
         }
     }

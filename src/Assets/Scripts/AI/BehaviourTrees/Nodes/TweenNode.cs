@@ -28,9 +28,11 @@ namespace ni.ai.b3.nodes
 
             if (time >= 0)
             {
+                myOperation(myDelay > 0f ? 1f - time / myDelay : 1f);
                 return NodeResult.Running;
             }
 
+            myOperation(1f);
             return NodeResult.Success;
         }
     }

@@ -131,7 +131,7 @@ public class MeshAnimatorEditor : HookSubscriber
     public void AddKeyFrames(Str partName, MeshAnimator part, int frame, bool sequenceCurrentFrame = false, bool cameraCurrentIndex = false)
     {
         if (_process == null) return;
-        List<DropdownItem> list = _process.GetSequenceWindow().GetItems();
+        List<DropdownItem> list = _process.GetSequenceWindow().GetSequenceItems();
         App.Caching.Entity partInfo = _allParts.GetValue(partName);
         for (int i = 0; i < list.Count; i++)
         {
@@ -151,7 +151,7 @@ public class MeshAnimatorEditor : HookSubscriber
                     KeyFrameBuilder.AddToSequence(keyFrame, sequence.myCameras.Add(j));
                     if (sequenceCurrentFrame)
                     {
-                        KeyFrameBuilder.AddToSequence(keyFrame, ((DropdownItem)((WeightedPanel)list[i]).GetChildren()[j]).ComputeTotalWeight());
+                        if (((DropdownItem)((WeightedPanel)list[i]).GetChildren()[j]).SelectChecked) KeyFrameBuilder.AddToSequence(KeyFrameBuilder.CreateKeyFrame(partName, partInfo, GetCurrentFrame()), sequence.myCameras.Add(j));
                     }
                 }
             }
@@ -161,7 +161,7 @@ public class MeshAnimatorEditor : HookSubscriber
                 KeyFrameBuilder.AddToSequence(keyFrame2, sequence);
                 if (sequenceCurrentFrame)
                 {
-                    KeyFrameBuilder.AddToSequence(keyFrame2, list[i].ComputeTotalWeight());
+                    if (list[i].SelectChecked) KeyFrameBuilder.AddToSequence(KeyFrameBuilder.CreateKeyFrame(partName, partInfo, GetCurrentFrame()), sequence);
                 }
             }
         }
@@ -174,7 +174,7 @@ public class MeshAnimatorEditor : HookSubscriber
             bool flag = false;
             if (_process != null)
             {
-                flag = _process.GetSequenceWindow().AllCamerasMode;
+                flag = _process.GetSequenceWindow().CurrentSequenceSelected;
             }
 
             Sequence sequence = _ma.getSequence(_ma.getCurrentSequenceName());
@@ -220,7 +220,7 @@ public class MeshAnimatorEditor : HookSubscriber
         bool flag = false;
         if (_process != null)
         {
-            flag = _process.GetSequenceWindow().AllCamerasMode;
+            flag = _process.GetSequenceWindow().CurrentSequenceSelected;
         }
 
         updateParts();
@@ -623,7 +623,7 @@ public class MeshAnimatorEditor : HookSubscriber
         case KeyCode.S:
             if (Globals.Windows.isAnyControlPressed())
             {
-                SaveAnimator(_process.MainPanel.NameField.getText(), _categoryCurrent);
+                SaveAnimator(_process.MainPanel.NewObjectNameInput.getText(), _categoryCurrent);
             }
 
             break;
@@ -681,7 +681,7 @@ public class MeshAnimatorEditor : HookSubscriber
             _massPartNames.Remove(str);
             _allParts.Remove(str);
             LayoutParts();
-            _process.GetLayersWindow().Rebuild();
+            _process.GetLayersWindow().RebuildLayerParts();
             RefreshEditedObject();
             break;
         }
@@ -767,7 +767,7 @@ public class MeshAnimatorEditor : HookSubscriber
             ClearParts();
             if (_process != null)
             {
-                _process.GetSequenceWindow().Reset();
+                _process.GetSequenceWindow().ClearSequenceItems();
             }
         }
 
@@ -831,7 +831,7 @@ public class MeshAnimatorEditor : HookSubscriber
         {
             _process.SetObjectNameText(filename.String);
             _process.GetEditorCanvas().addChild(_ma, default(UnityEngine.Vector3), false);
-            _process.GetSequenceWindow().Refresh();
+            _process.GetSequenceWindow().RebuildSequenceList();
             _process.RefreshTimelineKeyFrames();
             _process.SetMainPanelEnabled(false);
         }
@@ -960,7 +960,7 @@ public class MeshAnimatorEditor : HookSubscriber
         }
 
         AnimatorSerializer animatorSerializer = new AnimatorSerializer(string.Empty, AnimatorType.meshAnimator);
-        AnimatorObjectSerializer animatorObjectSerializer = new AnimatorObjectSerializer(outputFileName, category);
+        AnimatorObjectSerializer animatorObjectSerializer = new AnimatorObjectSerializer(outputFileName, category, true);
         animatorSerializer.addObject(animatorObjectSerializer);
         UnorderedList<Str> sequences = _ma.getSequences();
         for (int i = 0; i < sequences.Count(); i++)
@@ -1049,7 +1049,7 @@ public class MeshAnimatorEditor : HookSubscriber
             if (_process != null)
             {
                 _process.ShowMainPanel();
-                _process.GetLayersWindow().Refresh();
+                _process.GetLayersWindow().Reload();
             }
         }
     }
@@ -1088,7 +1088,7 @@ public class MeshAnimatorEditor : HookSubscriber
             KeyFrameBuilder.AddToSequence(KeyFrameBuilder.CreateKeyFrame(mySequenceName, partInfo, 0), sequence);
         }
 
-        _process.GetSequenceWindow().Refresh();
+        _process.GetSequenceWindow().RebuildSequenceList();
     }
 
     private static Sequence createCameraSubframe()

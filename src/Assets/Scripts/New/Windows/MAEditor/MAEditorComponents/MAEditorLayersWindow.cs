@@ -123,11 +123,11 @@ namespace App.Editor.Panels {
 		}
 
 		private void onPropertiesButtonClicked(NIButtonBase obj) {
-			editor.GetEditedObject().SelectAdditionalWindow(global::EditorFactories.ActionKind.Properties);
-			editor.GetEditedObject().ShowAdditionalContent();
+			editor.GetEditedObject().SetCurrentWindowType(global::EditorFactories.ActionKind.Properties);
+			editor.GetEditedObject().ShowMainPanel();
 		}
 		private void onSequencesButtonClicked(NIButtonBase obj) {
-			editor.GetEditedObject().GetSequencesWindow().setActive(!(editor.GetEditedObject().GetSequencesWindow().isActive()));
+			editor.GetEditedObject().GetSequenceWindow().setActive(!(editor.GetEditedObject().GetSequenceWindow().isActive()));
 		}
 
 		protected override void onDrag(Vector3 startFirstPos, Vector3 currentFirstPos) {

@@ -108,11 +108,11 @@ namespace App.Editor.Panels {
 			}
 		}
 		private void onLayersButtonClicked(NIButtonBase obj) {
-			editor.GetEditedObject().SelectAdditionalWindow(global::EditorFactories.ActionKind.Layers);
-			editor.GetEditedObject().ShowAdditionalContent();
+			editor.GetEditedObject().SetCurrentWindowType(global::EditorFactories.ActionKind.Layers);
+			editor.GetEditedObject().ShowMainPanel();
 		}
 		private void onSequencesButtonClicked(NIButtonBase obj) {
-			editor.GetEditedObject().GetSequencesWindow().setActive(!(editor.GetEditedObject().GetSequencesWindow().isActive()));
+			editor.GetEditedObject().GetSequenceWindow().setActive(!(editor.GetEditedObject().GetSequenceWindow().isActive()));
 		}
 
 		private void OnComponentFolded(ComponentFoldedEvent foldedEvent) {

@@ -1,5 +1,4 @@
 namespace ni.game.tutorial {
-	using ni.game.logic.components;
 	using UnityEngine;
 	using UnityEngine.UI;
 	using ni.game.logic.features;

@@ -34,7 +34,7 @@ namespace App.Editor.Panels
             
             _moveToCategoryDropDownList.initialize(AnimatorRegistry.getCategories());
 
-            List<Events.Entity> objects = CheatController.GetKeyCheats().GetSelectedObjects();
+            List<Events.Entity> objects = CheatController.GetKeyCheats().GetSelectedEntities();
             string category = AnimatorRegistry.getCategory(objects[0].GetComponentById<MeshAnimation>(MeshAnimation.TypeId).Animator.getName());
             bool allTheSame = true;
             for (int i = 0; i < objects.Count; i++) if (category != AnimatorRegistry.getCategory(objects[i].GetComponentById<MeshAnimation>(MeshAnimation.TypeId).Animator.getName())) { allTheSame = false; break; }
@@ -58,7 +58,7 @@ namespace App.Editor.Panels
 
         public void ClearCategories()
         {
-            List<Events.Entity> objects = CheatController.GetKeyCheats().GetSelectedObjects();
+            List<Events.Entity> objects = CheatController.GetKeyCheats().GetSelectedEntities();
             for (int i = 0; i < objects.Count; i++)
             {
                 AnimatorRegistry.removeObjectCategoryFromRegistry(objects[i].GetComponentById<MeshAnimation>(MeshAnimation.TypeId).Animator.getName().String);

@@ -48,7 +48,7 @@ namespace App.Editor.Panels
         
         private void OnNameChanged()
         {
-            Events.Entity object_ = CheatController.GetKeyCheats().GetPlacingObject();
+            Events.Entity object_ = CheatController.GetKeyCheats().GetSingleSelected();
             if(object_ != null)
             {
                 NameBinding nc = object_.GetComponentById<NameBinding>(NameBinding.TypeId);
@@ -57,12 +57,12 @@ namespace App.Editor.Panels
                     nc.SetEntityName(object_, Str.create(_inputFieldObject.getText().Trim()));
                 }
             }
-            CheatController.GetKeyCheats().MapObjectsControl.UpdateObjectNames();
+            CheatController.GetKeyCheats().editorWindow.HidePropertiesWindowIfOpen();
         }
 
         private void OnLocaleNameChanged()
         {
-            App.Caching.Entity object_ = CheatController.GetKeyCheats().GetPlacingObject();
+            App.Caching.Entity object_ = CheatController.GetKeyCheats().GetSingleSelected();
             if(object_ != null)
             {
                 NameBinding nc = object_.GetComponentById<NameBinding>(NameBinding.TypeId);

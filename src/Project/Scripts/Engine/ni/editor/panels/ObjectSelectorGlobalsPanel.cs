@@ -59,7 +59,7 @@ namespace App.Editor.Panels
 
         private GroupMembership getSelectorComponent()
         {
-            Entity entity = CheatController.GetKeyCheats().GetPlacingObject();
+            Entity entity = CheatController.GetKeyCheats().GetSingleSelected();
             if (entity != null)
             {
                 return entity.GetComponentById<GroupMembership>(GroupMembership.TypeId);

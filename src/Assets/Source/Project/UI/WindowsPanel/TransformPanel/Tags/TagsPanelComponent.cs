@@ -39,7 +39,7 @@ namespace App.Editor.Panels
 				return true;
 			}
 			
-			LabelData tagsComponent = CheatController.GetKeyCheats().GetSelectedEntity().GetComponentById<LabelData>(LabelData.TypeId);
+			LabelData tagsComponent = CheatController.GetKeyCheats().GetSingleSelected().GetComponentById<LabelData>(LabelData.TypeId);
 			if (tagsComponent != null)
 			{	
 				tagsInputField.setText(entity.GetComponentById<LabelData>(LabelData.TypeId).Label);
@@ -52,7 +52,7 @@ namespace App.Editor.Panels
 		
 		private void OnTagsChanged()
 		{
-			Entity entity = CheatController.GetKeyCheats().GetSelectedEntity();
+			Entity entity = CheatController.GetKeyCheats().GetSingleSelected();
 			if (entity != null && entity.HasComponentById(LabelData.TypeId)) 
 			{
 				entity.GetComponentById<LabelData>(LabelData.TypeId).Label = tagsInputField.getText();
