@@ -17,7 +17,57 @@ namespace UnityEngine
 
 		public static T Load<T>(string path) where T : Object
 		{
-			return typeof(T).IsAssignableFrom(typeof(TextAsset)) ? (T)(Object)LoadText(path) : null;
+			if (typeof(T).IsAssignableFrom(typeof(TextAsset)))
+			{
+				return (T)(Object)LoadText(path);
+			}
+			if (typeof(T).IsAssignableFrom(typeof(Texture2D)) || typeof(T) == typeof(Sprite))
+			{
+				Texture2D texture = LoadTexture(path);
+				if (texture == null || typeof(T) != typeof(Sprite))
+				{
+					return (T)(Object)texture;
+				}
+				return (T)(Object)new Sprite(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(texture.width * 0.5f, texture.height * 0.5f), 100f);
+			}
+			if (typeof(T) == typeof(GameObject))
+			{
+				return (T)(Object)LoadPrefab(path);
+			}
+			return null;
+		}
+
+		// A prefab stands as a text file that names the UnityEngine components of its root object, one a line.
+		private static GameObject LoadPrefab(string path)
+		{
+			string file = Path.Combine(Root(), path + ".prefab");
+			if (!File.Exists(file))
+			{
+				return null;
+			}
+			GameObject prefab = new GameObject(Path.GetFileName(path));
+			foreach (string line in File.ReadAllLines(file))
+			{
+				if (line.Trim().Length > 0)
+				{
+					prefab.AddComponent(Type.GetType("UnityEngine." + line.Trim()));
+				}
+			}
+			return prefab;
+		}
+
+		// Images are PNG files beside the text assets.
+		private static Texture2D LoadTexture(string path)
+		{
+			string file = Path.Combine(Root(), path + ".png");
+			if (!File.Exists(file))
+			{
+				return null;
+			}
+			Texture2D texture = new Texture2D(1, 1);
+			texture.LoadImage(File.ReadAllBytes(file));
+			texture.name = Path.GetFileName(path);
+			return texture;
 		}
 
 		public static T[] LoadAll<T>(string path) where T : Object
