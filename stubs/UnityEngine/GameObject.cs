@@ -101,6 +101,11 @@ namespace UnityEngine
 			}
 			Component component = (Component)Activator.CreateInstance(componentType, true);
 			Attach(component);
+			// As in Unity, a new mesh collider takes the mesh of the object's mesh filter.
+			if (component is MeshCollider collider && FindComponent(typeof(MeshFilter)) is MeshFilter filter)
+			{
+				collider.sharedMesh = filter.sharedMesh;
+			}
 			if (component is Behaviour behaviour)
 			{
 				behaviour.RefreshState();

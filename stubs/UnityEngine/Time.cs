@@ -1,17 +1,14 @@
 // A plain stand-in for Unity's engine.
-using System.Diagnostics;
-
 namespace UnityEngine
 {
 	public static class Time
 	{
-		private static readonly Stopwatch ourClock = Stopwatch.StartNew();
-
 		public static float deltaTime { get; private set; }
 
+		// The host steps the frames: real time is the time of the frames that it stepped.
 		public static float realtimeSinceStartup
 		{
-			get { return (float)ourClock.Elapsed.TotalSeconds; }
+			get { return unscaledTime; }
 		}
 
 		public static float time { get; private set; }

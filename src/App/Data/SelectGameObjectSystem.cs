@@ -1,43 +1,39 @@
 namespace App.Data
 {
-    using UnityEngine;
-    using UnityEngine.EventSystems;
+    using System.Collections.Generic;
+    using App.Caching;
+    using App.Collections;
+    using AppGlobals;
 
+    // Updates each frame the objects that registered for updates (their ObjectReference is active).
     public class SelectGameObjectSystem : BaseSystem
     {
-        private GameObject mySelected;
+        private IIndexedCollection<Entity> myEntities;
+        private List<Entity> myBuffer = new List<Entity>();
+
+        public override void initialize(TextRenderer world)
+        {
+            base.initialize(world);
+            myEntities = world.GetGroup(world.AllOf(typeof(Events.ObjectReference)).GetMatcher());
+        }
 
         protected override void update(float deltaTime)
         {
-            if (!Input.GetMouseButtonDown(0) || EventSystem.current == null || EventSystem.current.IsPointerOverGameObject())
+            myBuffer.Clear();
+            myEntities.Remove(myBuffer);
+            for (int i = 0; i < myBuffer.Count; i++)
             {
-                return;
-            }
-
-            GameObject selected = null;
-            if (ServiceLocator.Instance != null)
-            {
-                Events.TransformController transform = ServiceLocator.Instance.GetMember<Events.TransformController>(Events.TransformController.TypeId);
-                if (transform != null && transform.BaseObject != null)
+                Events.ObjectReference reference = myBuffer[i].GetComponentById<Events.ObjectReference>(Events.ObjectReference.TypeId);
+                if (reference != null && reference.IsActive && reference.Target != null)
                 {
-                    selected = transform.BaseObject._sys_gameObject;
+                    reference.Target._update();
                 }
-            }
-
-            if (selected != mySelected)
-            {
-                mySelected = selected;
-                EventSystem.current.SetSelectedGameObject(selected, null);
             }
         }
 
         protected override void onUnload()
         {
-            mySelected = null;
-            if (EventSystem.current != null)
-            {
-                EventSystem.current.SetSelectedGameObject(null, null);
-            }
+            myBuffer.Clear();
         }
     }
 }

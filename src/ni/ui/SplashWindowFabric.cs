@@ -5,7 +5,7 @@ namespace ni.ui
 	public class SplashWindowFabric : BaseObjectFabric<UIWindowBaseObject>
 	{
 		public SplashWindowFabric()
-			: base(true, false)
+			: base(false, true)
 		{
 		}
 	}

@@ -8,7 +8,7 @@ namespace ni.game.based
 		private readonly bool myNeedLoadFromFile;
 		private readonly bool myCallOnCreate;
 
-		public BaseObjectFabric(bool needLoadFromFile, bool callOnCreate)
+		public BaseObjectFabric(bool callOnCreate, bool needLoadFromFile)
 		{
 			myNeedLoadFromFile = needLoadFromFile;
 			myCallOnCreate = callOnCreate;

@@ -1,0 +1,39 @@
+using AppGlobals;
+using hermes.ui;
+using ni.game.based.text;
+using ni.game.based.ui;
+using ni.ui;
+using Xunit;
+
+[Collection("Game")]
+public class StartTests
+{
+	[Fact]
+	public void TheBootGoesThroughTheSplashScreensToTheMainMenu()
+	{
+		Game.Boot();
+		Game.FramesUntil(() => Game.LoadedWindows.Contains("Data/Windows/mainMenuStandard"));
+
+		Assert.Equal(new[] { "Data/Windows/splash", "Data/Windows/splash2", "Data/Windows/mainMenuStandard" }, Game.LoadedWindows.GetRange(0, 3));
+		MainMenuWindow menu = (MainMenuWindow)Game.LoadedWindowObjects["Data/Windows/mainMenuStandard"];
+		foreach (string button in new[] { "ExitButton", "NewbieModeButton", "ExpertModeButton", "RelaxModeButton" })
+		{
+			Assert.NotNull(menu.getChildByName<NIButtonMesh>(button));
+		}
+		Assert.Empty(Globals.Errors.getAllExceptions());
+	}
+
+	[Fact]
+	public void ADamagedProfilesFileIsReportedAndANewPlayerIsAskedFor()
+	{
+		Game.Boot();
+		Game.FramesUntil(() => Game.TopWindow<InfoWindow>() != null || Game.TopWindow<CreatePlayerWindow>() != null);
+
+		InfoWindow info = Game.TopWindow<InfoWindow>();
+		Assert.NotNull(info);
+		Assert.Equal("The players' file is damaged.", info.getChildByName<TextObjectTMP>("infoText").getText());
+		Game.Click(info.getChildByName<NIButtonMesh>("OK_button"));
+		Game.FramesUntil(() => Game.TopWindow<CreatePlayerWindow>() != null);
+		Assert.Equal(0, Globals.Tracker.GetPlayerCount());
+	}
+}
