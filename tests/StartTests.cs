@@ -37,3 +37,29 @@ public class StartTests
 		Assert.Equal(0, Globals.Tracker.GetPlayerCount());
 	}
 }
+
+[Collection("Game")]
+public class WindowLayerTests
+{
+	[Fact]
+	public void WindowsOfAHigherLayerAndLaterWindowsOfALayerStandNearerTheCamera()
+	{
+		Game.Boot();
+		Game.FramesUntil(() => Game.LoadedWindows.Contains("Data/Windows/mainMenuStandard"));
+		ni.utils.str.Str layout = ni.utils.str.Str.create("Data/Windows/InfoTooltip");
+		UIWindowBaseObject popup = Globals.Windows.openWindow<UIWindowBaseObject>(layout, WindowType.Popup);
+		UIWindowBaseObject first = Globals.Windows.openWindow<UIWindowBaseObject>(layout, WindowType.Form);
+		UIWindowBaseObject second = Globals.Windows.openWindow<UIWindowBaseObject>(layout, WindowType.Form);
+
+		Assert.True(popup.transform.position.z < second.transform.position.z);
+		Assert.True(second.transform.position.z < first.transform.position.z);
+		Globals.Windows.removeWindow(first);
+		Assert.Equal(Globals.Windows.getLayerZBase(WindowType.Form), second.transform.position.z);
+
+		foreach (UIWindowBaseObject window in new[] { popup, second, first })
+		{
+			Globals.Windows.removeWindow(window);
+			window.destroy();
+		}
+	}
+}
