@@ -7,7 +7,7 @@ using ni.ui;
 using UnityEngine;
 
 // The host's part, as example/ plays it, for the tests: one boot per test process (the game's state is static),
-// frames, and clicks through the stand-in's Input. The boot starts over a damaged profiles file.
+// frames, and clicks through the stand-in's Input. Each test project runs in its own process, with its own boot.
 public static class Game
 {
 	private static bool myBooted;
@@ -20,7 +20,8 @@ public static class Game
 
 	public static readonly Dictionary<string, UIWindowBaseObject> LoadedWindowObjects = new Dictionary<string, UIWindowBaseObject>();
 
-	public static void Boot()
+	// The profiles file that the boot finds, if any, is given as text.
+	public static void Boot(string profilesFile = null)
 	{
 		if (myBooted)
 		{
@@ -28,7 +29,10 @@ public static class Game
 		}
 		myBooted = true;
 		Directory.CreateDirectory(SaveFolder);
-		File.WriteAllText(Path.Combine(SaveFolder, "profiles.txt"), "{ \"players\": [ damaged");
+		if (profilesFile != null)
+		{
+			File.WriteAllText(Path.Combine(SaveFolder, "profiles.txt"), profilesFile);
+		}
 		Environment.SetEnvironmentVariable("HOME", Home);
 		Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
 		Directory.SetCurrentDirectory(Path.Combine(AppContext.BaseDirectory, "../../../../src"));

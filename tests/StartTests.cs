@@ -8,10 +8,16 @@ using Xunit;
 [Collection("Game")]
 public class StartTests
 {
+	// The boot of these tests starts over a damaged profiles file.
+	public static void Boot()
+	{
+		Game.Boot("{ \"players\": [ damaged");
+	}
+
 	[Fact]
 	public void TheBootGoesThroughTheSplashScreensToTheMainMenu()
 	{
-		Game.Boot();
+		StartTests.Boot();
 		Game.FramesUntil(() => Game.LoadedWindows.Contains("Data/Windows/mainMenuStandard"));
 
 		Assert.Equal(new[] { "Data/Windows/splash", "Data/Windows/splash2", "Data/Windows/mainMenuStandard" }, Game.LoadedWindows.GetRange(0, 3));
@@ -26,7 +32,7 @@ public class StartTests
 	[Fact]
 	public void ADamagedProfilesFileIsReportedAndANewPlayerIsAskedFor()
 	{
-		Game.Boot();
+		StartTests.Boot();
 		Game.FramesUntil(() => Game.TopWindow<InfoWindow>() != null || Game.TopWindow<CreatePlayerWindow>() != null);
 
 		InfoWindow info = Game.TopWindow<InfoWindow>();
@@ -44,7 +50,7 @@ public class WindowLayerTests
 	[Fact]
 	public void WindowsOfAHigherLayerAndLaterWindowsOfALayerStandNearerTheCamera()
 	{
-		Game.Boot();
+		StartTests.Boot();
 		Game.FramesUntil(() => Game.LoadedWindows.Contains("Data/Windows/mainMenuStandard"));
 		ni.utils.str.Str layout = ni.utils.str.Str.create("Data/Windows/InfoTooltip");
 		UIWindowBaseObject popup = Globals.Windows.openWindow<UIWindowBaseObject>(layout, WindowType.Popup);
