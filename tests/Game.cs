@@ -35,7 +35,13 @@ public static class Game
 		}
 		Environment.SetEnvironmentVariable("HOME", Home);
 		Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
-		Directory.SetCurrentDirectory(Path.Combine(AppContext.BaseDirectory, "../../../../src"));
+		// tests/bin/... for the tests at the top, tests/<Area>/bin/... for an area's project.
+		string root = AppContext.BaseDirectory;
+		while (!Directory.Exists(Path.Combine(root, "src", "Assets")))
+		{
+			root = Path.GetDirectoryName(Path.TrimEndingDirectorySeparator(root));
+		}
+		Directory.SetCurrentDirectory(Path.Combine(root, "src"));
 		Globals.Events.registerListener<UIWindowLoadedEvent>(evt =>
 		{
 			LoadedWindows.Add(evt.windowPath.String);
