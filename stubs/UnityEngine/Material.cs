@@ -70,6 +70,12 @@ namespace UnityEngine
 			myFloats[nameID] = value;
 		}
 
+		public float GetFloat(string name)
+		{
+			myFloats.TryGetValue(Shader.PropertyToID(name), out float value);
+			return value;
+		}
+
 		public void SetColor(string name, Color value)
 		{
 			SetColor(Shader.PropertyToID(name), value);
