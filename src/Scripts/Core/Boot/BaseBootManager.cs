@@ -331,6 +331,7 @@ namespace ni.core
             DotRegistry.LoadConfig();
 
             Globals.Text.registerSystem((BaseSystem)new AddMineSystem());
+            Globals.Text.registerSystem((BaseSystem)new MeshAnimationSystem());
 
             if (GameSettings.DebugMode())
             {
