@@ -35,7 +35,12 @@ public static class Game
 		}
 		Environment.SetEnvironmentVariable("HOME", Home);
 		Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
-		Directory.SetCurrentDirectory(Path.Combine(AppContext.BaseDirectory, "../../../../src"));
+		string root = AppContext.BaseDirectory;
+		while (!Directory.Exists(Path.Combine(root, "src", "Assets")))
+		{
+			root = Path.GetDirectoryName(Path.TrimEndingDirectorySeparator(root));
+		}
+		Directory.SetCurrentDirectory(Path.Combine(root, "src"));
 		Globals.Events.registerListener<UIWindowLoadedEvent>(evt =>
 		{
 			LoadedWindows.Add(evt.windowPath.String);
@@ -71,8 +76,8 @@ public static class Game
 		return Globals.Windows.getWindowOnTop() as T;
 	}
 
-	// A left click on the object's position on the screen, pressed for one frame.
-	public static void Click(BaseObject target)
+	// Puts the mouse on the object's position on the screen and steps a frame.
+	public static void Hover(BaseObject target)
 	{
 		Camera camera = Globals.MainCamera();
 		Vector3 bottomLeft = camera.ScreenToWorldPoint(new Vector3(0f, 0f, 0f));
@@ -82,9 +87,22 @@ public static class Game
 			(position.x - bottomLeft.x) / (topRight.x - bottomLeft.x) * Screen.width,
 			(position.y - bottomLeft.y) / (topRight.y - bottomLeft.y) * Screen.height, 0f);
 		Frames(1);
+	}
+
+	// A left click on the object's position on the screen, pressed for one frame.
+	public static void Click(BaseObject target)
+	{
+		Hover(target);
 		Input.SetMouseButton(0, true);
 		Frames(1);
 		Input.SetMouseButton(0, false);
 		Frames(2);
+	}
+
+	// Types the text into the object's input field, as the player's keys would.
+	public static void Type(BaseObject field, string text)
+	{
+		field.transform.Find("Canvas").Find("InputField").GetComponent<TMPro.TMP_InputField>().text = text;
+		Frames(1);
 	}
 }

@@ -34,7 +34,23 @@ namespace UnityEngine
 			{
 				return (T)(Object)LoadPrefab(path);
 			}
+			if (typeof(ScriptableObject).IsAssignableFrom(typeof(T)))
+			{
+				return LoadScriptableObject<T>(path);
+			}
 			return null;
+		}
+
+		// A scriptable object's asset (a font asset...) stands as an empty <path>.asset file: an instance of the asked type.
+		private static T LoadScriptableObject<T>(string path) where T : Object
+		{
+			if (!File.Exists(Path.Combine(Root(), path + ".asset")))
+			{
+				return null;
+			}
+			T asset = (T)Activator.CreateInstance(typeof(T), true);
+			asset.name = Path.GetFileName(path);
+			return asset;
 		}
 
 		// A prefab stands as a text file that names the UnityEngine components of its root object, one a line.

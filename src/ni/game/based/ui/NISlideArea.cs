@@ -119,9 +119,9 @@ namespace ni.game.based.ui
 						x = 0f;
 					}
 					UIWindowBaseObject item = myItems[i];
-					addChild(item, new Vector3(x + item.getWindowWidth() / 2f, y - item.getWindowHeight() / 2f, 0f), true);
-					x += item.getWindowWidth() + myColumnGap;
-					rowHeight = Mathf.Max(rowHeight, item.getWindowHeight());
+					addChild(item, new Vector3(x + item.getWindowSize().x / 2f, y - item.getWindowSize().y / 2f, 0f), true);
+					x += item.getWindowSize().x + myColumnGap;
+					rowHeight = Mathf.Max(rowHeight, item.getWindowSize().y);
 				}
 				myContentHeight = myItems.Count > 0 ? rowHeight - y : 0f;
 			}
