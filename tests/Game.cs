@@ -79,14 +79,34 @@ public static class Game
 	// Puts the mouse on the object's position on the screen and steps a frame.
 	public static void Hover(BaseObject target)
 	{
+		MoveMouse(target.transform.position);
+	}
+
+	// Puts the mouse on a point of the world and steps a frame.
+	public static void MoveMouse(Vector3 position)
+	{
 		Camera camera = Globals.MainCamera();
 		Vector3 bottomLeft = camera.ScreenToWorldPoint(new Vector3(0f, 0f, 0f));
 		Vector3 topRight = camera.ScreenToWorldPoint(new Vector3(Screen.width, Screen.height, 0f));
-		Vector3 position = target.transform.position;
 		Input.mousePosition = new Vector3(
 			(position.x - bottomLeft.x) / (topRight.x - bottomLeft.x) * Screen.width,
 			(position.y - bottomLeft.y) / (topRight.y - bottomLeft.y) * Screen.height, 0f);
 		Frames(1);
+	}
+
+	// Presses the left button on the object, moves the mouse by the offset in world units in a few steps and releases it.
+	public static void Drag(BaseObject target, Vector3 offset)
+	{
+		Vector3 start = target.transform.position;
+		MoveMouse(start);
+		Input.SetMouseButton(0, true);
+		Frames(1);
+		for (int step = 1; step <= 4; step++)
+		{
+			MoveMouse(start + offset * (step / 4f));
+		}
+		Input.SetMouseButton(0, false);
+		Frames(2);
 	}
 
 	// A left click on the object's position on the screen, pressed for one frame.

@@ -81,3 +81,115 @@ public class ProfileTests
 		Assert.Empty(Globals.Errors.getAllExceptions());
 	}
 }
+
+[Collection("Game")]
+public class MainMenuTests
+{
+	[Fact]
+	public void AGameModeButtonShowsItsInfoPopupWhenHovered()
+	{
+		NIButtonMesh expert = Menus.MainMenu().getChildByName<NIButtonMesh>("ExpertModeButton");
+		LobbyInfoPopup popup = (LobbyInfoPopup)typeof(MainMenuWindow).GetField("myGameplayModesTooltip", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+		Game.Hover(expert);
+		Game.FramesUntil(() => popup.isActive());
+		Assert.Equal("Expert: beat the time for stars.", popup.getChildByName<NITextContainer>("myTitleHolder").Text.getText());
+		Game.MoveMouse(new UnityEngine.Vector3(8.5f, 4.8f, 0f));
+		Game.FramesUntil(() => !popup.isActive());
+	}
+
+	[Fact]
+	public void ExitAsksForConfirmationAndNoKeepsTheGame()
+	{
+		ConfirmationWindowMesh confirm = Menus.Open<ConfirmationWindowMesh>("ExitButton");
+		Assert.Equal("Exit the game?", confirm.getChildByName<TextObjectTMP>("FirstText").getText());
+		Game.Click(confirm.getChildByName<NIButtonMesh>("Cancel_button"));
+		Game.FramesUntil(() => Game.TopWindow<MainMenuWindow>() != null);
+		Assert.False(confirm.isAlive());
+	}
+}
+
+[Collection("Game")]
+public class OptionsTests
+{
+	[Fact]
+	public void VolumesFullscreenHintsAndCursorAreKeptAndReadBack()
+	{
+		OptionsWindow options = Menus.Open<OptionsWindow>("OptionsButton");
+		NIScrollMesh sound = options.getChildByName<NIScrollMesh>("SoundScroll");
+		sound.setPercentage(0.5f);
+		Game.Drag(options.getChildByName<NIButtonMesh>("SoundScrollButton"), new UnityEngine.Vector3(1f, 0f, 0f));
+		Assert.Equal(0.75f, Globals.Objects.GetSoundVolume(), 2);
+		Assert.Equal(0.75f, UnityEngine.PlayerPrefs.GetFloat("AudioManagerSettings_volumeSound", 0f), 2);
+		options.getChildByName<NIScrollMesh>("MusicScroll").setPercentage(0.5f);
+		Game.Drag(options.getChildByName<NIButtonMesh>("MusicScrollButton"), new UnityEngine.Vector3(-1f, 0f, 0f));
+		Assert.Equal(0.25f, UnityEngine.PlayerPrefs.GetFloat("AudioManagerSettings_volumeMusic", 0f), 2);
+
+		bool fullscreen = UnityEngine.Screen.fullScreen;
+		bool hints = Globals.Tracker.GetBool("CURRENT_HINT_CHECKBOX_STATE", App.Collections.GameSettings.ShowHints());
+		bool cursor = Globals.Tracker.GetBool("CUSTOM_CURSOR_CHECKBOX_STATE", true);
+		foreach (string checkbox in new[] { "fullscreenCheckbox", "hintsCheckbox", "cursorCheckbox" })
+		{
+			Game.Click(options.getChildByName<NICheckboxMesh>(checkbox));
+		}
+		Game.Click(options.getChildByName<NIButtonMesh>("BackButton"));
+		Game.FramesUntil(() => Game.TopWindow<MainMenuWindow>() != null);
+		Assert.Equal(!fullscreen, UnityEngine.Screen.fullScreen);
+
+		ProfileStorage restarted = new ProfileStorage();
+		restarted.LoadFromFile();
+		Assert.Equal(!hints, restarted.GetBool("CURRENT_HINT_CHECKBOX_STATE", App.Collections.GameSettings.ShowHints()));
+		Assert.Equal(!cursor, restarted.GetBool("CUSTOM_CURSOR_CHECKBOX_STATE", true));
+
+		options = Menus.Open<OptionsWindow>("OptionsButton");
+		Assert.Equal(0.75f, options.getChildByName<NIScrollMesh>("SoundScroll").getPercentage(), 2);
+		Assert.Equal(!fullscreen, options.getChildByName<NICheckboxMesh>("fullscreenCheckbox").isChecked());
+		Assert.Equal(!hints, options.getChildByName<NICheckboxMesh>("hintsCheckbox").isChecked());
+		Assert.Equal(!cursor, options.getChildByName<NICheckboxMesh>("cursorCheckbox").isChecked());
+		Game.Click(options.getChildByName<NIButtonMesh>("BackButton"));
+		Game.FramesUntil(() => Game.TopWindow<MainMenuWindow>() != null);
+		Assert.Empty(Globals.Errors.getAllExceptions());
+	}
+}
+
+[Collection("Game")]
+public class AuthorsTests
+{
+	[Fact]
+	public void TheAuthorsWindowListsTheCreditsScrollsAndGoesBack()
+	{
+		AuthorsWindow authors = Menus.Open<AuthorsWindow>("AuthorsButton");
+		IGridLayout grid = authors.getChildByName<NISlideArea>("NISlideArea").getContentContainer();
+		Assert.Equal("Game design", ((BaseObject)grid.getVisibleItemView(0)).getChildByName<TextObjectTMP>("lineText").getText());
+		Assert.Equal("Music", ((BaseObject)grid.getVisibleItemView(3)).getChildByName<TextObjectTMP>("lineText").getText());
+		BaseObject content = authors.getChildByName<BaseObject>("Content");
+		float start = content.transform.localPosition.y;
+		Game.Frames(60);
+		Assert.NotEqual(start, content.transform.localPosition.y);
+		Game.Click(authors.getChildByName<NIButtonMesh>("BackButton"));
+		Game.FramesUntil(() => Game.TopWindow<MainMenuWindow>() != null);
+		Assert.False(authors.isAlive());
+	}
+}
+
+[Collection("Game")]
+public class AchievesTests
+{
+	[Fact]
+	public void TheAchievementsWindowListsTheAchievementsWithTheirStateFromTheProfile()
+	{
+		Menus.MainMenu();
+		Globals.Tracker.SetBool("achieve_ACHIEVE_COMPLETED_achieve1", true);
+		ni.game.achievements.AchieveManager.reset("achieve");
+		AchievesWindow achieves = Menus.Open<AchievesWindow>("AchievesButton");
+		Assert.Equal("Collected: 1/2", achieves.getChildByName<TextObjectTMP>("CollectedText").getText());
+		IGridLayout grid = achieves.getChildByName<NISlideArea>("NISlideArea").getContentContainer();
+		BaseObject first = (BaseObject)grid.getVisibleItemView(0);
+		BaseObject second = (BaseObject)grid.getVisibleItemView(1);
+		Assert.Equal("Rich", first.getChildByName<TextObjectTMP>("achieveName").getText());
+		Assert.Equal("achievementsico0", first.getChildByName<MeshAnimatorObject>("achieveLogo").getResName().String);
+		Assert.Equal("achieveicon1", second.getChildByName<MeshAnimatorObject>("achieveLogo").getResName().String);
+		Game.Click(achieves.getChildByName<NIButtonMesh>("BackButton"));
+		Game.FramesUntil(() => Game.TopWindow<MainMenuWindow>() != null);
+		Assert.Empty(Globals.Errors.getAllExceptions());
+	}
+}
