@@ -38,7 +38,7 @@ public static class Game
 		string root = AppContext.BaseDirectory;
 		while (!Directory.Exists(Path.Combine(root, "src", "Assets")))
 		{
-			root = Path.GetDirectoryName(Path.TrimEndingDirectorySeparator(root));
+			root = Path.GetDirectoryName(root.TrimEnd('/'));
 		}
 		Directory.SetCurrentDirectory(Path.Combine(root, "src"));
 		Globals.Events.registerListener<UIWindowLoadedEvent>(evt =>

@@ -6,6 +6,7 @@ using ni.game.based;
 using ni.game.based.text;
 using ni.game.based.ui;
 using ni.ui;
+using ni.utils.str;
 using Xunit;
 
 // The menus' tests share one boot, over a profiles file with one player, "Ann"; each test opens its screen from the main menu.
@@ -16,6 +17,12 @@ public static class Menus
 		Game.Boot("{\"currentPlayer\": 0, \"nextFileId\": 1, \"values\": {}, \"players\": [{\"name\": \"Ann\", \"file\": \"player0.txt\"}]}");
 		Game.FramesUntil(() => Game.TopWindow<MainMenuWindow>() != null);
 		return Game.TopWindow<MainMenuWindow>();
+	}
+
+	// The game errors kept since the given count: a test checks only its own.
+	public static System.Collections.Generic.IEnumerable<System.Exception> ErrorsSince(int count)
+	{
+		return System.Linq.Enumerable.Skip(Globals.Errors.getAllExceptions(), count);
 	}
 
 	public static T Open<T>(string button) where T : UIWindowBaseObject
@@ -52,6 +59,8 @@ public class ProfileTests
 	[Fact]
 	public void APlayerIsCreatedChangedAndDeletedAndTheProfilesAreLoadedBack()
 	{
+		Menus.MainMenu();
+		int errors = Globals.Errors.getAllExceptions().Count;
 		ChangePlayerWindow change = Menus.Open<ChangePlayerWindow>("ChangePlayerButton");
 		CreatePlayerWindow create = Menus.Click<CreatePlayerWindow>(change, "CreatePlayerButton");
 		Game.Type(create.getChildByName<InputFieldObject>("UserNameInputField"), "Bob");
@@ -78,7 +87,7 @@ public class ProfileTests
 		Assert.Equal("Ann", restarted.GetCurrentPlayerName());
 		Game.Click(change.getChildByName<NIButtonMesh>("BackButton"));
 		Game.FramesUntil(() => Game.TopWindow<MainMenuWindow>() != null);
-		Assert.Empty(Globals.Errors.getAllExceptions());
+		Assert.Empty(Menus.ErrorsSince(errors));
 	}
 }
 
@@ -114,6 +123,8 @@ public class OptionsTests
 	[Fact]
 	public void VolumesFullscreenHintsAndCursorAreKeptAndReadBack()
 	{
+		Menus.MainMenu();
+		int errors = Globals.Errors.getAllExceptions().Count;
 		OptionsWindow options = Menus.Open<OptionsWindow>("OptionsButton");
 		NIScrollMesh sound = options.getChildByName<NIScrollMesh>("SoundScroll");
 		sound.setPercentage(0.5f);
@@ -147,7 +158,7 @@ public class OptionsTests
 		Assert.Equal(!cursor, options.getChildByName<NICheckboxMesh>("cursorCheckbox").isChecked());
 		Game.Click(options.getChildByName<NIButtonMesh>("BackButton"));
 		Game.FramesUntil(() => Game.TopWindow<MainMenuWindow>() != null);
-		Assert.Empty(Globals.Errors.getAllExceptions());
+		Assert.Empty(Menus.ErrorsSince(errors));
 	}
 }
 
@@ -178,6 +189,8 @@ public class AchievesTests
 	public void TheAchievementsWindowListsTheAchievementsWithTheirStateFromTheProfile()
 	{
 		Menus.MainMenu();
+		int errors = Globals.Errors.getAllExceptions().Count;
+		Menus.MainMenu();
 		Globals.Tracker.SetBool("achieve_ACHIEVE_COMPLETED_achieve1", true);
 		ni.game.achievements.AchieveManager.reset("achieve");
 		AchievesWindow achieves = Menus.Open<AchievesWindow>("AchievesButton");
@@ -190,6 +203,113 @@ public class AchievesTests
 		Assert.Equal("achieveicon1", second.getChildByName<MeshAnimatorObject>("achieveLogo").getResName().String);
 		Game.Click(achieves.getChildByName<NIButtonMesh>("BackButton"));
 		Game.FramesUntil(() => Game.TopWindow<MainMenuWindow>() != null);
-		Assert.Empty(Globals.Errors.getAllExceptions());
+		Assert.Empty(Menus.ErrorsSince(errors));
+	}
+}
+
+[Collection("Game")]
+public class MapTests
+{
+	// The expert's progress: levels 1 to 12 passed, three stars on level 1, level 1 played twice.
+	private static void setProgress()
+	{
+		for (int level = 1; level <= 12; level++)
+		{
+			Globals.Tracker.SetBool("expert_COMPLETED_LEVEL_" + level, true);
+		}
+		Globals.Tracker.SetInt("expert_STARS_LEVEL_1", 3);
+		Globals.Tracker.SetInt("expert_PLAY_TIMES_LEVEL_1", 2);
+	}
+
+	[Fact]
+	public void TheMapShowsTheProgressItsPopupsAndPickingALevelStartsIt()
+	{
+		Menus.MainMenu();
+		setProgress();
+		Globals.Tracker.SetBool("MAP_COMICS_PLAYED", false);
+		Game.Click(Menus.MainMenu().getChildByName<NIButtonMesh>("ExpertModeButton"));
+		Game.FramesUntil(() => Game.TopWindow<HermesMapWindow>() != null);
+		HermesMapWindow map = Game.TopWindow<HermesMapWindow>();
+		Assert.Equal("expert", Globals.GetCurrentMode().String);
+		Assert.True(Globals.Tracker.GetBool("MAP_COMICS_PLAYED", false));
+		Assert.Equal("Passed levels: 2 of 2", map.getChildByName<TextObjectTMP>("InfoText").getText());
+
+		NIButtonMesh level1 = map.getChildByName<NIButtonMesh>("PlayLevelButton1");
+		Assert.Equal(3, level1.getChildByName<MeshAnimatorObject>("starsIcon").myMeshAnimator.getCurrentSequenceFrame());
+		Game.Hover(level1);
+		MapInfoPopup levelPopup = (MapInfoPopup)typeof(HermesMapWindow).GetField("myMapInfoPopup", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+		Game.FramesUntil(() => levelPopup.isActive());
+		Assert.Equal("Level 1", levelPopup.getChildByName<NITextContainer>("myTitleHolder").Text.getText());
+		Assert.Equal("Played 2 times", levelPopup.getChildByName<NITextContainer>("myDescriptorHolder").Text.getText());
+
+		BonusButtonInfoPopup bonusPopup = (BonusButtonInfoPopup)typeof(HermesMapWindow).GetField("myBonusButtonInfoPopup", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+		Game.Hover(map.getChildByName<NIButtonMesh>("BonusButton0"));
+		Game.FramesUntil(() => bonusPopup.isActive());
+		Assert.Equal("Casket of Pandora", bonusPopup.getChildByName<NITextContainer>("myTitleHolder").Text.getText());
+		Assert.Equal("mapbonusbtn4", map.getChildByName<NIButtonMesh>("BonusButton3").getResName().String);
+
+		int loadedLevel = 0;
+		Globals.Events.registerListener<LevelPreLoadEvent>(evt => { if (loadedLevel == 0) loadedLevel = LevelObject.getLevelObject().getLevelNum(); }, false);
+		Game.Click(map.getChildByName<NIButtonMesh>("PlayLevelButton2"));
+		Game.FramesUntil(() => loadedLevel != 0);
+		Assert.Equal(2, loadedLevel);
+		Globals.Events.fireEvent(new ni.game.gameresources.events.ActionEvent("GOTO_MENU", null));
+		Game.FramesUntil(() => Game.TopWindow<MainMenuWindow>() != null);
+	}
+}
+
+[Collection("Game")]
+public class OlympusTests
+{
+	private static OlympusWindow openOlympus(int faith)
+	{
+		Menus.MainMenu();
+		Globals.SetGameplayMode(Str.create("expert"));
+		for (int level = 1; level <= 3; level++)
+		{
+			Globals.Tracker.SetBool("expert_COMPLETED_LEVEL_" + level, true);
+		}
+		Globals.Tracker.SetInt("expert_GLOBAL_FAITH_IN_GODS", faith);
+		Globals.Tracker.SetBool("expertrising_stairs_BOUGHT", false);
+		Globals.Tracker.SetBool("MAP_COMICS_PLAYED", true);
+		Globals.Events.fireEvent(new ni.game.gameresources.events.ActionEvent("GOTO_MAP_FROM_LOBBY", null));
+		Game.FramesUntil(() => Game.TopWindow<HermesMapWindow>() != null);
+		return Menus.Click<OlympusWindow>(Game.TopWindow<HermesMapWindow>(), "OlympusButton");
+	}
+
+	private static void backToTheMenu()
+	{
+		Globals.Events.fireEvent(new ni.game.gameresources.events.ActionEvent("GOTO_MENU", null));
+		Game.FramesUntil(() => Game.TopWindow<MainMenuWindow>() != null);
+	}
+
+	[Fact]
+	public void FaithIsSpentOnAMonumentAndTheMonumentIsKeptInTheProfile()
+	{
+		OlympusWindow olympus = openOlympus(150);
+		Assert.Equal("100", olympus.getChildByName<NIButtonMesh>("olympusbtn0").getChildByName<TextObjectTMP>("ButtonText").getText());
+		Game.Click(olympus.getChildByName<NIButtonMesh>("olympusbtn0"));
+		Game.Frames(5);
+		Assert.Equal(50, Globals.Tracker.GetInt("expert_GLOBAL_FAITH_IN_GODS"));
+		Assert.Equal("Open: 1", olympus.getChildByName<TextObjectTMP>("OpenItemsCountText").getText());
+
+		ProfileStorage restarted = new ProfileStorage();
+		restarted.LoadFromFile();
+		Assert.True(restarted.GetBool("expertrising_stairs_BOUGHT"));
+		Assert.Equal(50, restarted.GetInt("expert_GLOBAL_FAITH_IN_GODS"));
+		backToTheMenu();
+	}
+
+	[Fact]
+	public void AMonumentCostingMoreThanTheFaithCannotBeBought()
+	{
+		OlympusWindow olympus = openOlympus(150);
+		NIButtonMesh temple = olympus.getChildByName<NIButtonMesh>("olympusbtn1");
+		Assert.False(temple.isEnabled());
+		Game.Click(temple);
+		Game.Frames(5);
+		Assert.Equal(150, Globals.Tracker.GetInt("expert_GLOBAL_FAITH_IN_GODS"));
+		Assert.False(Globals.Tracker.GetBool("experttemple_zeus_BOUGHT"));
+		backToTheMenu();
 	}
 }
