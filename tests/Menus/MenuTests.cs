@@ -253,7 +253,13 @@ public class MapTests
 		Game.Click(map.getChildByName<NIButtonMesh>("PlayLevelButton2"));
 		Game.FramesUntil(() => loadedLevel != 0);
 		Assert.Equal(2, loadedLevel);
+		Game.Frames(120);
 		Globals.Events.fireEvent(new ni.game.gameresources.events.ActionEvent("GOTO_MENU", null));
+		Game.Frames(120);
+		if (hermes.HermesLevel.myLevelStartWindow != null && hermes.HermesLevel.myLevelStartWindow.isActive())
+		{
+			hermes.HermesLevel.myLevelStartWindow.hideNow();
+		}
 		Game.FramesUntil(() => Game.TopWindow<MainMenuWindow>() != null);
 	}
 }
