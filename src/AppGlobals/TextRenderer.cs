@@ -25,11 +25,6 @@ namespace AppGlobals
             myUpdating = false;
         }
 
-        public bool isUpdating()
-        {
-            return myUpdating;
-        }
-
         public bool IsReady()
         {
             return !myUpdating;
