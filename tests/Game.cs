@@ -35,7 +35,12 @@ public static class Game
 		}
 		Environment.SetEnvironmentVariable("HOME", Home);
 		Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
-		Directory.SetCurrentDirectory(Path.Combine(AppContext.BaseDirectory, "../../../../src"));
+		string root = AppContext.BaseDirectory;
+		while (!Directory.Exists(Path.Combine(root, "src", "Assets")))
+		{
+			root = Path.GetDirectoryName(root.TrimEnd('/'));
+		}
+		Directory.SetCurrentDirectory(Path.Combine(root, "src"));
 		Globals.Events.registerListener<UIWindowLoadedEvent>(evt =>
 		{
 			LoadedWindows.Add(evt.windowPath.String);

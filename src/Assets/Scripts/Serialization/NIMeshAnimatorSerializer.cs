@@ -428,6 +428,8 @@ namespace ni.serialization
 
 			base.createEntity(myMeshAnimator.getEntity());
 
+			myEntity.AddComponent(Globals.Text.CreateComponent<DotRegistry>()).AddComponent(Globals.Text.CreateComponent<MeshAnimation>());
+
 			TransformController translationScaleAndRotationComponent = myEntity.GetComponentById<TransformController>(TransformController.TypeId);
 
 			translationScaleAndRotationComponent.BaseObject = myMeshAnimator;

@@ -67,12 +67,12 @@ namespace ni.game.based
             mySpotGraph = new Graph<SpotNode>();
         }
 
+        // one list of objects; each keeps its layer (the mesh animators' "layerNumber"; spots stand on layer 0)
         public override void serialize(JsonSerializer serializer)
         {
-            JsonSerializer.Array layers = serializer.addArray("layers");
+            JsonSerializer.Array objects = serializer.addArray("objects");
             for (int layer = 0; layer < myLayers.Count; ++layer)
             {
-                JsonSerializer.Array objects = layers.addItem().addArray("objects");
                 List<Entity> entities = myLayers[layer];
                 for (int i = 0; i < entities.Count; ++i)
                 {
@@ -91,20 +91,14 @@ namespace ni.game.based
         {
             base._unSerializeImpl(serializer, false);
 
-            JsonSerializer.Array layers = serializer.getArray("layers");
-            if (layers != null)
+            JsonSerializer.Array objects = serializer.getArray("objects");
+            if (objects != null)
             {
-                for (int layer = 0; layer < layers.size() && layer < myLayers.Count; ++layer)
+                for (int i = 0; i < objects.size(); ++i)
                 {
-                    JsonSerializer.Array objects = layers.getItem(layer).getArray("objects");
-                    if (objects == null)
-                    {
-                        continue;
-                    }
-                    for (int i = 0; i < objects.size(); ++i)
-                    {
-                        addEntity(layer, createEntity(objects.getItem(i)));
-                    }
+                    Entity entity = createEntity(objects.getItem(i));
+                    int layer = entity.GetComponentById<ResetCounter>(ResetCounter.TypeId).Value;
+                    addEntity(Mathf.Clamp(layer, 0, myLayers.Count - 1), entity);
                 }
             }
             updateZOrder();

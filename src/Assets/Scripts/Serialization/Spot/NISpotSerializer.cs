@@ -107,6 +107,8 @@ namespace ni.serialization
 
 			Entity entity = base.createEntity(spotObject.getEntity());
 
+			entity.AddComponent(Globals.Text.CreateComponent<DotRegistry>()).AddComponent(Globals.Text.CreateComponent<SpotReference>());
+
 			SpotReference spotComponent = entity.GetComponentById<SpotReference>(Globals.Text.GetTypeId<SpotReference>());
 
 			spotComponent.Spot = spotObject;
