@@ -40,6 +40,8 @@ namespace ni.game.based
         public static MeshAnimatorImpl popMeshAnimator(Str resName, bool returnNull = false)
         {
             Stack<MeshAnimatorImpl> pool = getMeshAnimatorPool(resName);
+            // animators pooled by objects of an unloaded scene went down with it
+            while (pool.Count > 0 && !pool.Peek().isAlive()) { pool.Pop(); }
             if (pool.Count == 0)
             {
                 return AnimatorRegistry.createFromResource(resName, false, returnNull) as MeshAnimatorImpl;
