@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text.Encodings.Web;
+using System.Text.Json;
+using System.Text.Json.Nodes;
 using AppGlobals;
 using ni.game.based;
 using ni.ui;
@@ -20,8 +23,10 @@ public static class Game
 
 	public static readonly Dictionary<string, UIWindowBaseObject> LoadedWindowObjects = new Dictionary<string, UIWindowBaseObject>();
 
-	// The profiles file that the boot finds, if any, is given as text.
-	public static void Boot(string profilesFile = null)
+	// The profiles file that the boot finds, if any, is given as text. Settings, if given, are sysConfig keys that
+	// this process's own settings file gives otherwise: the game then runs in Home, where the loaders find that file
+	// (Assets/Resources/<path>.txt from the current directory) before the project's resources.
+	public static void Boot(string profilesFile = null, Dictionary<string, string> settings = null)
 	{
 		if (myBooted)
 		{
@@ -42,6 +47,19 @@ public static class Game
 			root = Path.GetDirectoryName(Path.TrimEndingDirectorySeparator(root));
 		}
 		Directory.SetCurrentDirectory(Path.Combine(root, "src"));
+		if (settings != null)
+		{
+			Application.dataPath = Path.Combine(root, "src", "Assets");
+			string config = Path.Combine(Home, "Assets", "Resources", "Common", "Config");
+			Directory.CreateDirectory(config);
+			JsonObject sysConfig = JsonNode.Parse(File.ReadAllText(Path.Combine(Application.dataPath, "Resources", "Common", "Config", "sysConfig.txt"))).AsObject();
+			foreach (KeyValuePair<string, string> setting in settings)
+			{
+				sysConfig[setting.Key] = setting.Value;
+			}
+			File.WriteAllText(Path.Combine(config, "sysConfig.txt"), sysConfig.ToJsonString(new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }));
+			Directory.SetCurrentDirectory(Home);
+		}
 		Globals.Events.registerListener<UIWindowLoadedEvent>(evt =>
 		{
 			LoadedWindows.Add(evt.windowPath.String);
@@ -92,5 +110,20 @@ public static class Game
 		Frames(1);
 		Input.SetMouseButton(0, false);
 		Frames(2);
+	}
+
+	// Presses the keys together (the first ones held as modifiers) for one frame, and releases them.
+	public static void Press(params KeyCode[] keys)
+	{
+		foreach (KeyCode key in keys)
+		{
+			Input.SetKey(key, true);
+		}
+		Frames(1);
+		for (int i = keys.Length - 1; i >= 0; i--)
+		{
+			Input.SetKey(keys[i], false);
+		}
+		Frames(1);
 	}
 }

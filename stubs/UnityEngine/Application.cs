@@ -13,9 +13,13 @@ namespace UnityEngine
 
 		public static int targetFrameRate { get; set; } = -1;
 
+		private static string myDataPath;
+
+		// The project's Assets folder: the current directory's unless the host sets it.
 		public static string dataPath
 		{
-			get { return Path.Combine(Directory.GetCurrentDirectory(), "Assets"); }
+			get { return myDataPath ?? Path.Combine(Directory.GetCurrentDirectory(), "Assets"); }
+			set { myDataPath = value; }
 		}
 
 		public static string persistentDataPath

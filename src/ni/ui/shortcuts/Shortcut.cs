@@ -44,6 +44,11 @@ namespace ni.ui.shortcuts
 			return myRepeat;
 		}
 
+		public bool hasAction()
+		{
+			return myAction != null;
+		}
+
 		public bool matches(KeyCode keyCode, bool control, bool alt, bool shift)
 		{
 			return myKeyCode != KeyCode.None && myKeyCode == keyCode && myControl == control && myAlt == alt && myShift == shift;

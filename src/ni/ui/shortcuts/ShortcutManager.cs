@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using App.Collections;
 using AppGlobals;
+using System;
+using ni.serialization;
 using ni.utils.str;
 using UnityEngine;
 
@@ -13,8 +15,24 @@ namespace ni.ui.shortcuts
 		private readonly List<KeyValuePair<KeyCode, Shortcut>> myPressed = new List<KeyValuePair<KeyCode, Shortcut>>();
 		private bool myIsListening;
 
+		private static readonly Str str_ConfigShortcuts = Str.create("Config/shortcuts");
+
 		public ShortcutManager()
 		{
+			loadShortcutCombinations(str_ConfigShortcuts);
+		}
+
+		// Key bindings as data: {"shortcuts":[{"action":"gameplay.pause","key":"P","control":true}, ...]}
+		public void loadShortcutCombinations(Str path)
+		{
+			JsonSerializer config = JsonSerializer.createFromTextFile(path, false);
+			JsonSerializer.Array shortcuts = config == null ? null : config.getArray("shortcuts");
+			for (int i = 0; shortcuts != null && i < shortcuts.size(); i++)
+			{
+				JsonSerializer item = shortcuts.getItem(i);
+				KeyCode keyCode = (KeyCode)Enum.Parse(typeof(KeyCode), item.getString("key"));
+				myCombinations.Add(new Shortcut(keyCode, item.getStr("action"), item.getBool("control"), item.getBool("alt"), item.getBool("shift"), null, null, false, null));
+			}
 		}
 
 		public void addShortcut(Shortcut shortcut)
@@ -73,8 +91,8 @@ namespace ni.ui.shortcuts
 				{
 					continue;
 				}
-				Shortcut action;
-				if (myActions.TryGetValue(combinations[i].getActionName(), out action) && action.execute())
+				Shortcut action = combinations[i];
+				if (action.hasAction() ? action.execute() : myActions.TryGetValue(action.getActionName(), out action) && action.execute())
 				{
 					myPressed.Add(new KeyValuePair<KeyCode, Shortcut>(evt.myKeyCode, action));
 				}
