@@ -234,7 +234,7 @@ namespace EditorFactories {
         }
 
         private static void SlowDownTime() {
-            global::EditorFactories.TweenManager.AddTween(new global::Events.FloatTween(1.5f, 1f, 0f, (slowTimeEase == null) ? (slowTimeEase = new FloatCombiner(global::EditorFactories.EaseCurves2.EaseOut)) : slowTimeEase, ApplySlowTimeScale, false));
+            global::EditorFactories.TweenManager.AddTween(new global::Events.FloatTween(1.5f, 1f, 0f, (slowTimeEase == null) ? (slowTimeEase = new FloatCombiner(global::EditorFactories.EaseCurves2.EaseOut)) : slowTimeEase, ApplySlowTimeScale, true));
         }
 
         private static bool CanSlowDownTime() {
@@ -242,7 +242,7 @@ namespace EditorFactories {
         }
 
         private static void SpeedUpTime() {
-            global::EditorFactories.TweenManager.AddTween(new global::Events.FloatTween(1.5f, 0f, 1f, (fastTimeEase == null) ? (fastTimeEase = new FloatCombiner(global::EditorFactories.EaseCurves2.EaseIn)) : fastTimeEase, ApplyFastTimeScale, false));
+            global::EditorFactories.TweenManager.AddTween(new global::Events.FloatTween(1.5f, 0f, 1f, (fastTimeEase == null) ? (fastTimeEase = new FloatCombiner(global::EditorFactories.EaseCurves2.EaseIn)) : fastTimeEase, ApplyFastTimeScale, true));
         }
 
         private static bool CanSpeedUpTime() {
