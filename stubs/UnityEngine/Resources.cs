@@ -59,8 +59,8 @@ namespace UnityEngine
 		// Images are PNG files beside the text assets.
 		private static Texture2D LoadTexture(string path)
 		{
-			string file = Path.Combine(Root(), path + ".png");
-			if (!File.Exists(file))
+			string file = FindIgnoringCase(Path.Combine(Root(), path + ".png"));
+			if (file == null || !File.Exists(file))
 			{
 				return null;
 			}
@@ -124,12 +124,35 @@ namespace UnityEngine
 			return Path.Combine(Application.dataPath, "Resources");
 		}
 
+		// Unity's resource paths ignore case.
+		private static string FindIgnoringCase(string path)
+		{
+			if (File.Exists(path) || Directory.Exists(path))
+			{
+				return path;
+			}
+			string parent = Path.GetDirectoryName(path);
+			parent = string.IsNullOrEmpty(parent) ? null : FindIgnoringCase(parent);
+			if (parent == null || !Directory.Exists(parent))
+			{
+				return null;
+			}
+			foreach (string entry in Directory.EnumerateFileSystemEntries(parent))
+			{
+				if (string.Equals(Path.GetFileName(entry), Path.GetFileName(path), StringComparison.OrdinalIgnoreCase))
+				{
+					return entry;
+				}
+			}
+			return null;
+		}
+
 		private static TextAsset LoadText(string path)
 		{
 			foreach (string extension in TextExtensions)
 			{
-				string file = Path.Combine(Root(), path + extension);
-				if (File.Exists(file))
+				string file = FindIgnoringCase(Path.Combine(Root(), path + extension));
+				if (file != null && File.Exists(file))
 				{
 					return new TextAsset(Path.GetFileName(path), File.ReadAllBytes(file));
 				}
