@@ -98,18 +98,48 @@ public static class Game
 	// A left click on the object's position on the screen, pressed for one frame.
 	public static void Click(BaseObject target)
 	{
-		Camera camera = Globals.MainCamera();
-		Vector3 bottomLeft = camera.ScreenToWorldPoint(new Vector3(0f, 0f, 0f));
-		Vector3 topRight = camera.ScreenToWorldPoint(new Vector3(Screen.width, Screen.height, 0f));
-		Vector3 position = target.transform.position;
-		Input.mousePosition = new Vector3(
-			(position.x - bottomLeft.x) / (topRight.x - bottomLeft.x) * Screen.width,
-			(position.y - bottomLeft.y) / (topRight.y - bottomLeft.y) * Screen.height, 0f);
+		ClickAt(target.transform.position);
+	}
+
+	// A left click on a world point, with the given keys held.
+	public static void ClickAt(Vector3 position, params KeyCode[] held)
+	{
+		Drag(position, position, held);
+	}
+
+	// Presses the left button on one world point, moves to another in a few frames, and releases it there.
+	public static void Drag(Vector3 from, Vector3 to, params KeyCode[] held)
+	{
+		foreach (KeyCode key in held)
+		{
+			Input.SetKey(key, true);
+		}
+		MoveMouse(from);
 		Frames(1);
 		Input.SetMouseButton(0, true);
 		Frames(1);
+		for (int i = 1; i <= 4 && from != to; i++)
+		{
+			MoveMouse(from + (to - from) * (i / 4f));
+			Frames(1);
+		}
 		Input.SetMouseButton(0, false);
 		Frames(2);
+		foreach (KeyCode key in held)
+		{
+			Input.SetKey(key, false);
+		}
+		Frames(1);
+	}
+
+	public static void MoveMouse(Vector3 position)
+	{
+		Camera camera = Globals.MainCamera();
+		Vector3 bottomLeft = camera.ScreenToWorldPoint(new Vector3(0f, 0f, 0f));
+		Vector3 topRight = camera.ScreenToWorldPoint(new Vector3(Screen.width, Screen.height, 0f));
+		Input.mousePosition = new Vector3(
+			(position.x - bottomLeft.x) / (topRight.x - bottomLeft.x) * Screen.width,
+			(position.y - bottomLeft.y) / (topRight.y - bottomLeft.y) * Screen.height, 0f);
 	}
 
 	// Presses the keys together (the first ones held as modifiers) for one frame, and releases them.

@@ -89,9 +89,10 @@ namespace TMPro
 			}
 		}
 
+		// As Unity's, a field that is not active in the scene takes no focus.
 		public void OnPointerClick(PointerEventData eventData)
 		{
-			if (!interactable)
+			if (!interactable || !isActiveAndEnabled)
 			{
 				return;
 			}
