@@ -32,6 +32,11 @@ public static class Cheats
 	public static HermesLevel StartLevel(int number = 1)
 	{
 		Boot();
+		// an editor left open by another test is closed as its exit button does
+		if (CheatController.GetKeyCheats() != null)
+		{
+			CheatController.GetKeyCheats().CloseEditor();
+		}
 		Globals.Errors.clearExceptions();
 		LevelObject previous = LevelObject.getLevelObject();
 		Globals.Events.fireEvent<ActionEvent>(new ActionEvent("PLAY_LEVEL_" + number, null));

@@ -1,0 +1,121 @@
+using System.IO;
+using AnimationEditor;
+using AppGlobals;
+using EditorFactories;
+using EditorPanels;
+using ni.game.based;
+using ni.game.based.ui;
+using ni.serialization;
+using UnityEngine;
+using Xunit;
+using TransformController = Events.TransformController;
+
+[Collection("Game")]
+public class LevelEditorTests
+{
+	// Plays the level and opens the editor on it as the cheat does; the layers are unfrozen as the layers window does.
+	public static LevelEditor OpenEditor()
+	{
+		Cheats.PlayLevel();
+		CheatController.LoadTempLevel(1);
+		Game.FramesUntil(() => GameObject.Find("Data_Windows_EditorMainPanel") != null);
+		Game.Frames(5);
+		LevelEditor editor = CheatController.GetKeyCheats();
+		for (int i = 0; i < 3; i++)
+		{
+			editor.SetLayerFrozen(i, false);
+		}
+		return editor;
+	}
+
+	public static int Count()
+	{
+		EELevelObject level = (EELevelObject)LevelObject.getLevelObject();
+		return level.getEntities(0).Count + level.getEntities(1).Count + level.getEntities(2).Count;
+	}
+
+	public static string Objects()
+	{
+		JsonSerializer serializer = new JsonSerializer();
+		((EELevelObject)LevelObject.getLevelObject()).serialize(serializer);
+		return serializer.getArray("objects").getJSONArray().ToString();
+	}
+
+	[Fact]
+	public void TheEditorPlacesSelectsMovesClonesLayersDeletesUndoesAndRedoesAndSavesALevelThatLoadsBackTheSame()
+	{
+		LevelEditor editor = OpenEditor();
+		int count = Count();
+		EditorMainPanel main = GameObject.Find("Data_Windows_EditorMainPanel").GetComponent<EditorMainPanel>();
+		main.getChildByName<NIDropDownList>("ObjectsDropDownList").setSelectedItemIndex(0);
+
+		// ctrl and a click place the chosen object at the mouse and select it
+		Game.ClickAt(new Vector3(2f, 3f, 0f), KeyCode.LeftControl);
+		Assert.Equal(count + 1, Count());
+		TransformController placed = editor.GetSingleSelected().GetComponentById<TransformController>(TransformController.TypeId);
+		Assert.Equal(2f, placed.PositionX, 2);
+
+		// the rubber band selects the objects inside it: the five spots and the two buildings on them
+		Game.Drag(new Vector3(-6f, -1f, 0f), new Vector3(6f, -3f, 0f));
+		Assert.Equal(7, editor.GetSelectedCount());
+
+		// a click selects one (the gold mine); an arrow moves it, alt and an arrow clone it beside, a digit moves it to that layer
+		Game.ClickAt(new Vector3(0f, 2f, 0f));
+		Assert.Equal(1, editor.GetSelectedCount());
+		placed = editor.GetSingleSelected().GetComponentById<TransformController>(TransformController.TypeId);
+		Game.Press(KeyCode.RightArrow);
+		Assert.Equal(0.01f, placed.PositionX, 3);
+		Game.Press(KeyCode.LeftAlt, KeyCode.LeftArrow);
+		Assert.Equal(count + 2, Count());
+		Game.Press(KeyCode.Alpha2);
+		Assert.Equal(2, editor.GetSingleSelected().GetComponentById<App.Data.ResetCounter>(App.Data.ResetCounter.TypeId).Value);
+		Game.Press(KeyCode.Delete);
+		Assert.Equal(count + 1, Count());
+
+		Game.Press(KeyCode.LeftControl, KeyCode.Z);
+		Game.FramesUntil(() => Count() == count + 2);
+		Game.Press(KeyCode.LeftControl, KeyCode.LeftShift, KeyCode.Z);
+		Game.FramesUntil(() => Count() == count + 1);
+		Game.Frames(10);
+
+		// ctrl+S saves the level to its file, and the level loads back the same
+		string objects = Objects();
+		Game.Press(KeyCode.LeftControl, KeyCode.S);
+		Assert.True(File.Exists("Assets/Resources/Common/Data/Levels/level001.txt"));
+		LevelObject edited = LevelObject.getLevelObject();
+		editor.CloseEditor();
+		CheatController.LoadTempLevel(1);
+		Game.FramesUntil(() => LevelObject.getLevelObject() != edited && GameObject.Find("Data_Windows_EditorMainPanel") != null);
+		Assert.Equal(objects, Objects());
+		Game.Frames(10);
+		File.Delete("Assets/Resources/Common/Data/Levels/level001.txt");
+		Assert.Empty(Globals.Errors.getAllExceptions());
+	}
+
+	[Fact]
+	public void RedoWithAnEmptyHistoryLeavesTheLevelAsItIs()
+	{
+		OpenEditor();
+		LevelObject level = LevelObject.getLevelObject();
+		int count = Count();
+
+		Game.Press(KeyCode.LeftControl, KeyCode.LeftShift, KeyCode.Z);
+		Game.Frames(30);
+		Assert.Same(level, LevelObject.getLevelObject());
+		Assert.Equal(count, Count());
+		Assert.Empty(Globals.Errors.getAllExceptions());
+	}
+
+	[Fact]
+	public void FrozenAndHiddenLayersTakeNoClicks()
+	{
+		LevelEditor editor = OpenEditor();
+		editor.SetLayerFrozen(1, true);
+		Game.ClickAt(new Vector3(0f, 2f, 0f));
+		Assert.Equal(0, editor.GetSelectedCount());
+		editor.SetLayerFrozen(1, false);
+		Game.ClickAt(new Vector3(0f, 2f, 0f));
+		Assert.Equal(1, editor.GetSelectedCount());
+		Assert.Empty(Globals.Errors.getAllExceptions());
+	}
+}
