@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text.Encodings.Web;
+using System.Text.Json;
+using System.Text.Json.Nodes;
 using AppGlobals;
 using ni.game.based;
 using ni.ui;
@@ -20,8 +23,10 @@ public static class Game
 
 	public static readonly Dictionary<string, UIWindowBaseObject> LoadedWindowObjects = new Dictionary<string, UIWindowBaseObject>();
 
-	// The profiles file that the boot finds, if any, is given as text.
-	public static void Boot(string profilesFile = null)
+	// The profiles file that the boot finds, if any, is given as text. Settings, if given, are sysConfig keys that
+	// this process's own settings file gives otherwise: the game then runs in Home, where the loaders find that file
+	// (Assets/Resources/<path>.txt from the current directory) before the project's resources.
+	public static void Boot(string profilesFile = null, Dictionary<string, string> settings = null)
 	{
 		if (myBooted)
 		{
@@ -42,6 +47,19 @@ public static class Game
 			root = Path.GetDirectoryName(Path.TrimEndingDirectorySeparator(root));
 		}
 		Directory.SetCurrentDirectory(Path.Combine(root, "src"));
+		if (settings != null)
+		{
+			Application.dataPath = Path.Combine(root, "src", "Assets");
+			string config = Path.Combine(Home, "Assets", "Resources", "Common", "Config");
+			Directory.CreateDirectory(config);
+			JsonObject sysConfig = JsonNode.Parse(File.ReadAllText(Path.Combine(Application.dataPath, "Resources", "Common", "Config", "sysConfig.txt"))).AsObject();
+			foreach (KeyValuePair<string, string> setting in settings)
+			{
+				sysConfig[setting.Key] = setting.Value;
+			}
+			File.WriteAllText(Path.Combine(config, "sysConfig.txt"), sysConfig.ToJsonString(new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }));
+			Directory.SetCurrentDirectory(Home);
+		}
 		Globals.Events.registerListener<UIWindowLoadedEvent>(evt =>
 		{
 			LoadedWindows.Add(evt.windowPath.String);
@@ -77,12 +95,6 @@ public static class Game
 		return Globals.Windows.getWindowOnTop() as T;
 	}
 
-	// Puts the mouse on the object's position on the screen and steps a frame.
-	public static void Hover(BaseObject target)
-	{
-		MoveMouse(target.transform.position);
-	}
-
 	// Puts the mouse on a point of the world and steps a frame.
 	public static void MoveMouse(Vector3 position)
 	{
@@ -95,29 +107,66 @@ public static class Game
 		Frames(1);
 	}
 
-	// Presses the left button on the object, moves the mouse by the offset in world units in a few steps and releases it.
-	public static void Drag(BaseObject target, Vector3 offset)
+	// Puts the mouse on the object's position on the screen and steps a frame.
+	public static void Hover(BaseObject target)
 	{
-		Vector3 start = target.transform.position;
-		MoveMouse(start);
-		Input.SetMouseButton(0, true);
-		Frames(1);
-		for (int step = 1; step <= 4; step++)
-		{
-			MoveMouse(start + offset * (step / 4f));
-		}
-		Input.SetMouseButton(0, false);
-		Frames(2);
+		MoveMouse(target.transform.position);
 	}
 
 	// A left click on the object's position on the screen, pressed for one frame.
 	public static void Click(BaseObject target)
 	{
-		Hover(target);
+		ClickAt(target.transform.position);
+	}
+
+	// A left click on a world point, with the given keys held.
+	public static void ClickAt(Vector3 position, params KeyCode[] held)
+	{
+		Drag(position, position, held);
+	}
+
+	// Presses the left button on the object, moves the mouse by the offset in world units in a few steps and releases it.
+	public static void Drag(BaseObject target, Vector3 offset)
+	{
+		Drag(target.transform.position, target.transform.position + offset);
+	}
+
+	// Presses the left button on one world point, moves to another in a few frames, and releases it there.
+	public static void Drag(Vector3 from, Vector3 to, params KeyCode[] held)
+	{
+		foreach (KeyCode key in held)
+		{
+			Input.SetKey(key, true);
+		}
+		MoveMouse(from);
 		Input.SetMouseButton(0, true);
 		Frames(1);
+		for (int i = 1; i <= 4 && from != to; i++)
+		{
+			MoveMouse(from + (to - from) * (i / 4f));
+		}
 		Input.SetMouseButton(0, false);
 		Frames(2);
+		foreach (KeyCode key in held)
+		{
+			Input.SetKey(key, false);
+		}
+		Frames(1);
+	}
+
+	// Presses the keys together (the first ones held as modifiers) for one frame, and releases them.
+	public static void Press(params KeyCode[] keys)
+	{
+		foreach (KeyCode key in keys)
+		{
+			Input.SetKey(key, true);
+		}
+		Frames(1);
+		for (int i = keys.Length - 1; i >= 0; i--)
+		{
+			Input.SetKey(keys[i], false);
+		}
+		Frames(1);
 	}
 
 	// Types the text into the object's input field, as the player's keys would.

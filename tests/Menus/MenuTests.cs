@@ -198,7 +198,7 @@ public class AchievesTests
 		IGridLayout grid = achieves.getChildByName<NISlideArea>("NISlideArea").getContentContainer();
 		BaseObject first = (BaseObject)grid.getVisibleItemView(0);
 		BaseObject second = (BaseObject)grid.getVisibleItemView(1);
-		Assert.Equal("Rich", first.getChildByName<TextObjectTMP>("achieveName").getText());
+		Assert.Equal("First prayer", first.getChildByName<TextObjectTMP>("achieveName").getText());
 		Assert.Equal("achievementsico0", first.getChildByName<MeshAnimatorObject>("achieveLogo").getResName().String);
 		Assert.Equal("achieveicon1", second.getChildByName<MeshAnimatorObject>("achieveLogo").getResName().String);
 		Game.Click(achieves.getChildByName<NIButtonMesh>("BackButton"));
@@ -250,16 +250,23 @@ public class MapTests
 
 		int loadedLevel = 0;
 		Globals.Events.registerListener<LevelPreLoadEvent>(evt => { if (loadedLevel == 0) loadedLevel = LevelObject.getLevelObject().getLevelNum(); }, false);
-		Game.Click(map.getChildByName<NIButtonMesh>("PlayLevelButton2"));
-		Game.FramesUntil(() => loadedLevel != 0);
-		Assert.Equal(2, loadedLevel);
-		Game.Frames(120);
-		Globals.Events.fireEvent(new ni.game.gameresources.events.ActionEvent("GOTO_MENU", null));
-		Game.Frames(120);
-		if (hermes.HermesLevel.myLevelStartWindow != null && hermes.HermesLevel.myLevelStartWindow.isActive())
-		{
-			hermes.HermesLevel.myLevelStartWindow.hideNow();
-		}
+		Game.Click(level1);
+		Game.FramesUntil(() => loadedLevel != 0 && hermes.HermesLevel.myLevelStartWindow != null && hermes.HermesLevel.myLevelStartWindow.isActive());
+		Assert.Equal(1, loadedLevel);
+
+		// Back to the menu as a player goes: start the level, pause, the map, its back button.
+		hermes.HermesLevel level = (hermes.HermesLevel)LevelObject.getLevelObject();
+		Game.Click(hermes.HermesLevel.myLevelStartWindow.getChildByName<NIButtonMesh>("StartButton"));
+		Game.FramesUntil(() => EditorFactories.GameTime.IsWaitingForTouch());
+		Game.Click(level);
+		Game.FramesUntil(() => level.isGameplayStarted() && !Globals.IsPaused());
+		Game.Click(hermes.HermesBootManager.myLevelMainUIWindow.getChildByName<LevelStatusPanel>("LevelStatusPanel").getChildByName<NIButtonMesh>("PauseButton"));
+		UIWindowPauseObject pause = null;
+		Game.FramesUntil(() => (pause = Game.TopWindow<UIWindowPauseObject>()) != null);
+		int mapLoads = Game.LoadedWindows.FindAll(path => path == "Data/Windows/map").Count;
+		Game.Click(pause.getChildByName<NIButtonMesh>("MapButton"));
+		Game.FramesUntil(() => Game.LoadedWindows.FindAll(path => path == "Data/Windows/map").Count > mapLoads);
+		Game.Click(Game.LoadedWindowObjects["Data/Windows/map"].getChildByName<NIButtonMesh>("BackButton"));
 		Game.FramesUntil(() => Game.TopWindow<MainMenuWindow>() != null);
 	}
 }
