@@ -53,7 +53,8 @@ namespace UnityEngine
 			return asset;
 		}
 
-		// A prefab stands as a text file that names the UnityEngine components of its root object, one a line.
+		// A prefab stands as a text file that names the components of its root object, one a line: a UnityEngine type
+		// (its name after "UnityEngine.") or a full type name of a loaded assembly; "Child/Path: Type" puts it on a child.
 		private static GameObject LoadPrefab(string path)
 		{
 			string file = Path.Combine(Root(), path + ".prefab");
@@ -66,10 +67,37 @@ namespace UnityEngine
 			{
 				if (line.Trim().Length > 0)
 				{
-					prefab.AddComponent(Type.GetType("UnityEngine." + line.Trim()));
+					GameObject target = prefab;
+					string typeName = line.Trim();
+					int colon = typeName.IndexOf(':');
+					if (colon >= 0)
+					{
+						foreach (string childName in typeName.Substring(0, colon).Trim().Split('/'))
+						{
+							Transform child = target.transform.Find(childName);
+							if (child == null)
+							{
+								child = new GameObject(childName).transform;
+								child.SetParent(target.transform, false);
+							}
+							target = child.gameObject;
+						}
+						typeName = typeName.Substring(colon + 1).Trim();
+					}
+					target.AddComponent(FindType(typeName));
 				}
 			}
 			return prefab;
+		}
+
+		private static Type FindType(string typeName)
+		{
+			Type type = Type.GetType("UnityEngine." + typeName);
+			foreach (System.Reflection.Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				type = type ?? assembly.GetType(typeName);
+			}
+			return type;
 		}
 
 		// Images are PNG files beside the text assets.

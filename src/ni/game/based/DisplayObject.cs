@@ -1,3 +1,4 @@
+using ni.serialization;
 using ni.utils.material;
 using UnityEngine;
 
@@ -8,6 +9,17 @@ namespace ni.game.based
 		protected MaterialSettings myCurrentMaterialSettings = new MaterialSettings(new Vector4(0f, 0f, 0f, 0f), Color.white);
 
 		protected DisplayObject() { }
+
+		// A control placed in a layout takes its place from the layout's transform keys.
+		protected override void _unSerializeImpl(JsonSerializer serializer, bool callOnCreate)
+		{
+			base._unSerializeImpl(serializer, false);
+			unSerializeTransformData(serializer);
+			if (callOnCreate)
+			{
+				onCreated();
+			}
+		}
 
 		protected virtual void setMaterial(Material material)
 		{

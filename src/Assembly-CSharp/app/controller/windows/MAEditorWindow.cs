@@ -53,12 +53,12 @@ namespace EditorPanels {
             TransformUtils.SetPositionZ(this.editorCanvas.transform, 900F);
             this.addChild(this.editorCanvas, default(Vector3), false);
             this.MainPanel =
-                Globals.Windows.openWindow<EditorToolbarWindow>(Str.create("Data/Windows/MAEditorComponents/MeshAnimatorEditorMainPanel"), WindowType.System, default(Vector3), null);
+                Globals.Windows.openWindow<EditorToolbarWindow>(Str.create("Data/Windows/MAEditorComponents/MeshAnimatorEditorMainPanel"), WindowType.HUD, default(Vector3), null);
             this.MainPanel.SetParentWindow(this);
-            this.propertiesWindow = Globals.Windows.openWindow<ObjectInfoWindow>(Str.create("Data/Windows/MAEditorComponents/MeshAnimatorEditorPropertiesWindow"), WindowType.System, default(Vector3), null);
-            this.layersWindow = Globals.Windows.openWindow<LayerPartsWindow>(Str.create("Data/Windows/MAEditorComponents/MeshAnimatorEditorLayersWindow"), WindowType.System, default(Vector3), null);
+            this.propertiesWindow = Globals.Windows.openWindow<ObjectInfoWindow>(Str.create("Data/Windows/MAEditorComponents/MeshAnimatorEditorPropertiesWindow"), WindowType.HUD, default(Vector3), null);
+            this.layersWindow = Globals.Windows.openWindow<LayerPartsWindow>(Str.create("Data/Windows/MAEditorComponents/MeshAnimatorEditorLayersWindow"), WindowType.HUD, default(Vector3), null);
             this.layersWindow.hideNow();
-            this.sequenceWindow = Globals.Windows.openWindow<SequenceWindow>(Str.create("Data/Windows/MAEditorComponents/MeshAnimatorEditorSequenceWindow"), WindowType.System, default(Vector3), null);
+            this.sequenceWindow = Globals.Windows.openWindow<SequenceWindow>(Str.create("Data/Windows/MAEditorComponents/MeshAnimatorEditorSequenceWindow"), WindowType.HUD, default(Vector3), null);
             this.MainPanel.SetAdditionalWindow(this.propertiesWindow);
             var lpositionX = EditorConfig.GetFloat("AdditionalWindowPositionX", CameraUtils.getRightTopPoint().x - this.propertiesWindow.getWindowSize().x / 2F);
             this.propertiesWindow.transform.position = TransformUtils.WithX(this.propertiesWindow.transform.position, lpositionX);

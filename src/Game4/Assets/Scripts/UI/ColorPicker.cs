@@ -19,14 +19,14 @@ namespace ni.ui
 			colorPicker.transform.parent = UIHelper.getOrCreateCanvas().transform;
 			colorPicker.transform.localPosition = new Vector3(0, 0, 0);
 
-			Transform titleContainer = colorPicker.transform.Find("TitleContainer");
+			Transform titleContainer = colorPicker.getPrefabInstance().transform.Find("TitleContainer");
 			Transform colorImage = titleContainer.transform.Find("ColorImage");
 			ClickAction clickAction = colorImage.GetComponent<ClickAction>();
 			clickAction.addClickDelegate(() => {
 				colorPicker.destroyPrefabInstance();
 			});
 
-			Transform colorTextField = colorPicker.transform.Find("ColorField");
+			Transform colorTextField = colorPicker.getPrefabInstance().transform.Find("ColorField");
 
 
 			InputField inputField = colorTextField.GetComponent<InputField>();
