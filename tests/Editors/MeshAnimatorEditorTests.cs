@@ -18,16 +18,16 @@ using TransformController = Events.TransformController;
 [Collection("Game")]
 public class MeshAnimatorEditorTests
 {
-	// Opens the editor through its window fabric, as registered by the cheats, on the last chosen category (the editor's config).
+	private const string EditorConfigFile = "Assets/Resources/Common/Config/levelEditorConfig.txt";
+
+	private static string myEditorConfig;
+
+	// Opens the editor through its window fabric, as registered by the cheats, over a level (its exit goes back to the
+	// state before), on the last chosen category (the editor's config).
 	public static MeshAnimatorEditorWindow OpenEditor()
 	{
-		Cheats.Boot();
-		if (CheatController.GetDebugCheats() != null)
-		{
-			CheatController.GetDebugCheats().CloseEditor();
-			Game.Frames(5);
-		}
-		Globals.Errors.clearExceptions();
+		Cheats.PlayLevel();
+		myEditorConfig = File.Exists(EditorConfigFile) ? File.ReadAllText(EditorConfigFile) : "{}";
 		EditorConfig.SetString("LastSelectedObjectCategory", "maeditor", true);
 		CheatController.CreateDebugCheats();
 		MeshAnimatorEditorWindow window = Globals.Windows.openWindow<MeshAnimatorEditorWindow>(MeshAnimatorEditorWindow.WindowName, WindowType.HUD, default(Vector3), null);
@@ -62,14 +62,115 @@ public class MeshAnimatorEditorTests
 		PickObject(window, "maeditorhero");
 		Assert.True(editor.HasCompositeRoot());
 		Assert.Equal(new[] { "Main", "body", "head" }, editor.GetPartNames().ConvertAll(s => s.String));
-		Console.WriteLine("seqs " + editor.GetMeshAnimator().getSequences().Count() + " timeline key0 " + window.IsKeyFrame(0));
+		Assert.Equal(2, editor.GetMeshAnimator().getSequences().Count());
+		Assert.True(window.IsKeyFrame(0));
 
-		// the head, clicked in the scene, is selected
-		App.Caching.Entity head = editor.GetPartByName(Str.create("head"));
-		MeshAnimator headAnimator = head.GetComponentById<App.Data.MeshAnimation>(App.Data.MeshAnimation.TypeId).Animator;
-		Console.WriteLine("head at " + headAnimator.transform.position.x + ":" + headAnimator.transform.position.y);
-		Game.Click(headAnimator);
-		Console.WriteLine("selected " + editor.GetSelectedPart());
-		foreach (var e in Globals.Errors.getAllExceptions()) Console.WriteLine("GAMEERR " + e);
+		// the timeline: a click on frame 5 shows it, the key button makes it a key frame of the sequence
+		Timeline(window, "Frame5");
+		Timeline(window, "Key");
+		Assert.True(window.IsKeyFrame(5));
+		Assert.Equal(5, editor.GetCurrentFrame());
+
+		// the head, picked as the parts list does, is selected; moved on this key frame as a drag moves it
+		Events.Entity head = editor.GetPartByName(Str.create("head"));
+		editor.SelectPart(head);
+		TransformController headTransform = head.GetComponentById<TransformController>(TransformController.TypeId);
+		Assert.True(headTransform.Enabled);
+		headTransform.PositionX += 1f;
+
+		// the colour picker: a colour typed in its field reaches the panel's callback, which tints the head
+		Color picked = Color.white;
+		PrefabObject picker = ColorPickerWindow.create(Color.white, color => picked = color);
+		picker.getPrefabInstance().transform.Find("ColorField").GetComponent<UnityEngine.UI.InputField>().text = "#FF000080";
+		head.GetComponentById<App.Data.MeshAnimation>(App.Data.MeshAnimation.TypeId).Animator.RendererHolder.setRGBT(new Vector4(picked.r, picked.g, picked.b, picked.a));
+		Assert.Equal(1f, picked.r);
+		Assert.Equal(0f, picked.g);
+		// a click on its colour image closes it
+		picker.getPrefabInstance().transform.Find("TitleContainer").Find("ColorImage").GetComponent<ClickAction>().OnPointerClick(null);
+		Assert.Null(picker.getPrefabInstance());
+
+		// back on frame 0, saved to its file and loaded again, as the save button and the switch to an object do, the animation is the same
+		Timeline(window, "Frame0");
+		string before = Saved(editor);
+		editor.SaveAnimator(window.MainPanel.NewObjectNameInput.getText(), null, true);
+		Assert.True(File.Exists(MeshAnimatorEditor.GetCustomAnimationPath("maeditorhero")));
+		editor.LoadAnimator(Str.create("maeditorhero"));
+		Assert.Equal(before, Saved(editor));
+		Assert.Contains("\"frame\": 5", before);
+		Assert.Contains("\"greenTint\": 0", before);
+		Assert.Empty(Globals.Errors.getAllExceptions());
+		Directory.Delete("Assets/Resources/Common/Animation", true);
+		editor.CloseEditor();
+		Game.FramesUntil(() => Game.TopWindow<hermes.ui.MainMenuWindow>() != null);
+		Assert.Null(CheatController.GetDebugCheats());
+		// the editors' config (window places, last category) goes back as the level editor's tests left it
+		File.WriteAllText(EditorConfigFile, myEditorConfig);
+		EditorConfig.Load();
+	}
+
+	public static void Timeline(MeshAnimatorEditorWindow window, string name)
+	{
+		Transform found = window.TimelinePanel.gameObject.transform.Find(name);
+		if (found == null)
+		{
+			found = window.TimelinePanel.getTimelineGrid().gameObject.transform.Find(name);
+		}
+		found.GetComponent<ButtonStd>().onClick.Invoke();
+		Game.Frames(2);
+	}
+
+	// A composite as the editor saves it, with one sequence and the given parts.
+	private static AnimatorObjectSerializer Composite(string baseName, params AnimatorPartSerializer[] parts)
+	{
+		AnimatorObjectSerializer composite = new AnimatorObjectSerializer("maeditorbroken", "maeditor", true);
+		AnimatorSequenceSerializer sequence = new AnimatorSequenceSerializer("idle0", 30);
+		AnimatorFrameSerializer frame = new AnimatorFrameSerializer();
+		frame.W = 1f;
+		frame.H = 1f;
+		frame.CU = 1f;
+		frame.CV = 1f;
+		sequence.addFrame(frame);
+		composite.addSequence(sequence);
+		if (baseName != null)
+		{
+			composite.Serializer.add("base", baseName);
+		}
+		foreach (AnimatorPartSerializer part in parts)
+		{
+			composite.addPart(part);
+		}
+		return composite;
+	}
+
+	[Fact]
+	public void ASavedCompositeWhosePartNoAtlasHoldsLoadsWithAnErrorAnimatorInItsPlace()
+	{
+		Cheats.Boot();
+		Globals.Errors.clearExceptions();
+		AnimatorObjectSerializer composite = Composite(null, new AnimatorPartSerializer("mabody", "body", PartTypeEnum.normal), new AnimatorPartSerializer("nosuchanimator", "ghost", PartTypeEnum.shadow));
+
+		MeshAnimator animator = AnimatorRegistry.createFromJson(composite.Serializer, false, Str.create("maeditorbroken"));
+
+		Assert.Equal("mabody", animator.getPart(Str.create("body")).getName().String);
+		MeshAnimator ghost = animator.getPart(Str.create("ghost"));
+		Assert.Equal("nosuchanimator", ghost.getName().String);
+		Assert.Equal("Error - nosuchanimator", ghost.GetComponent<MeshRenderer>().sharedMaterial.name);
+		Assert.Same(ghost, animator.getShadow());
+		animator.destroy();
+	}
+
+	[Fact]
+	public void ACompositeWhoseBasePartHasNoBaseJsonTakesAnErrorAnimatorForIt()
+	{
+		Cheats.Boot();
+		AnimatorObjectSerializer composite = Composite("mabody", new AnimatorPartSerializer("maeditorbroken", "self", PartTypeEnum.normal));
+
+		MeshAnimator animator = AnimatorRegistry.createFromJson(composite.Serializer, false, Str.create("maeditorbroken"));
+
+		MeshAnimator self = animator.getPart(Str.create("self"));
+		Assert.NotNull(self);
+		Assert.Equal("maeditorbroken", self.getName().String);
+		Assert.Equal("Error - maeditorbroken", self.GetComponent<MeshRenderer>().sharedMaterial.name);
+		animator.destroy();
 	}
 }
