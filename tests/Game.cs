@@ -76,8 +76,8 @@ public static class Game
 		return Globals.Windows.getWindowOnTop() as T;
 	}
 
-	// A left click on the object's position on the screen, pressed for one frame.
-	public static void Click(BaseObject target)
+	// A click (left by default) on the object's position on the screen, pressed for one frame.
+	public static void Click(BaseObject target, int button = 0)
 	{
 		Camera camera = Globals.MainCamera();
 		Vector3 bottomLeft = camera.ScreenToWorldPoint(new Vector3(0f, 0f, 0f));
@@ -87,9 +87,9 @@ public static class Game
 			(position.x - bottomLeft.x) / (topRight.x - bottomLeft.x) * Screen.width,
 			(position.y - bottomLeft.y) / (topRight.y - bottomLeft.y) * Screen.height, 0f);
 		Frames(1);
-		Input.SetMouseButton(0, true);
+		Input.SetMouseButton(button, true);
 		Frames(1);
-		Input.SetMouseButton(0, false);
+		Input.SetMouseButton(button, false);
 		Frames(2);
 	}
 }

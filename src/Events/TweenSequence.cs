@@ -91,7 +91,7 @@ namespace Events
 				rewind();
 			}
 			myRunning = true;
-			float delta = GameTime.GetDelta(!myUnscaled);
+			float delta = GameTime.GetDelta(myUnscaled); // callers pass true for gameplay tweens, false for UI tweens that run while the game is paused
 			if (myDelayLeft > 0f)
 			{
 				myDelayLeft -= delta;

@@ -72,6 +72,12 @@ namespace hermes.ui
                 }
             }, false);
 
+            listenEvents<LevelUnLoadedEvent>((LevelUnLoadedEvent evt) =>
+            {
+                // loading a level or a window clears the ticker that held the show job
+                myShowQueueJob = null;
+            }, false);
+
             addDestroyHandler(new ni.events.HookHandler(() =>
             {
                 if (myTween1 != null)

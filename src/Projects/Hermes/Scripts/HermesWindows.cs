@@ -34,6 +34,14 @@ namespace hermes.ui
                 });
             }
             myReplayButton = getChildByName<NIButtonMesh>("ReplayButton");
+            NIButtonMesh mapButton = getChildByName<NIButtonMesh>("MapButton");
+            if (mapButton != null)
+            {
+                mapButton.addListener(delegate (NIButtonBaseMesh evt)
+                {
+                    closeWindow();
+                });
+            }
         }
 
         public override void showNow()

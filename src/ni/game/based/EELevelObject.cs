@@ -27,6 +27,7 @@ namespace ni.game.based
         private const float SPOT_LINK_RADIUS_FACTOR = 2f;
 
         private static readonly List<Str> mySpotTypeNames = createSpotTypeNames();
+        private static readonly Str str_BlockedSpot = Str.create("BlockedSpot");
 
         private List<List<Entity>> myLayers = new List<List<Entity>>();
         private UnorderedList<App.Caching.Entity> mySpots = new UnorderedList<App.Caching.Entity>();
@@ -145,6 +146,18 @@ namespace ni.game.based
                 return;
             }
             Globals.Descriptors.bindEntity((Entity)entity);
+
+            // a spot blocker stands on its nearest spot until an unblockSpot action frees it
+            GameObjectDescriptor descriptor = Globals.Descriptors.getGameObjectDescriptor((Entity)entity);
+            if (descriptor != null && descriptor.isSpotBlocker())
+            {
+                Spot spot = findNearestSpot(entity.GetComponentById<TransformController>(TransformController.TypeId).GetPosition());
+                if (spot != null)
+                {
+                    spot.mySpotData.addBlocker((Entity)entity);
+                    entity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId).values.SetValue(str_BlockedSpot, spot);
+                }
+            }
         }
 
         public List<Entity> getEntities(int layer)

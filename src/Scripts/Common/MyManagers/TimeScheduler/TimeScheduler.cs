@@ -100,6 +100,7 @@ namespace AppGlobals
 			this.currentNode = null;
 			this.nextNode = null;
 			this.jobQueue.Clear();
+			this.pendingJobIds.Clear();
 			this.nextUpdateTime = this.noJobTime;
 		}
 
