@@ -113,10 +113,14 @@ public static class Game
 		MoveMouse(target.transform.position);
 	}
 
-	// A left click on the object's position on the screen, pressed for one frame.
-	public static void Click(BaseObject target)
+	// A click (left by default) on the object's position on the screen, pressed for one frame.
+	public static void Click(BaseObject target, int button = 0)
 	{
-		ClickAt(target.transform.position);
+		MoveMouse(target.transform.position);
+		Input.SetMouseButton(button, true);
+		Frames(1);
+		Input.SetMouseButton(button, false);
+		Frames(3);
 	}
 
 	// A left click on a world point, with the given keys held.

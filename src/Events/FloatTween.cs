@@ -13,7 +13,7 @@ namespace Events
 		private float myValue;
 		private FloatCombiner myEasing;
 		private ObjectAction myOnUpdate;
-		private readonly bool myUnscaled;
+		private readonly bool myScaled;
 		private float myTime;
 		private float myDelay;
 		private float myDelayLeft;
@@ -25,7 +25,7 @@ namespace Events
 		private ClearAction myCompletedCallback;
 		private Str myKey;
 
-		public FloatTween(float duration, float from, float to, FloatCombiner easing, ObjectAction onUpdate, bool unscaled = false)
+		public FloatTween(float duration, float from, float to, FloatCombiner easing, ObjectAction onUpdate, bool scaled = false)
 		{
 			myDuration = duration;
 			myFrom = from;
@@ -33,7 +33,7 @@ namespace Events
 			myValue = from;
 			myEasing = easing;
 			myOnUpdate = onUpdate;
-			myUnscaled = unscaled;
+			myScaled = scaled;
 		}
 
 		public static FloatTween c()
@@ -99,7 +99,7 @@ namespace Events
 				rewind();
 			}
 			myRunning = true;
-			float delta = GameTime.GetDelta(!myUnscaled);
+			float delta = GameTime.GetDelta(myScaled);
 			if (myDelayLeft > 0f)
 			{
 				myDelayLeft -= delta;

@@ -6,7 +6,7 @@ namespace Events
 	public class TweenSequence : IDisposableHandle
 	{
 		private readonly IDisposableHandle[] myTweens;
-		private readonly bool myUnscaled;
+		private readonly bool myScaled;
 		private int myIndex;
 		private float myTime;
 		private bool myForward = true;
@@ -21,13 +21,13 @@ namespace Events
 		private ClearAction myCompletedCallback;
 		private Str myKey;
 
-		public TweenSequence(IDisposableHandle[] tweens, bool unscaled)
+		public TweenSequence(IDisposableHandle[] tweens, bool scaled)
 		{
 			myTweens = tweens ?? new IDisposableHandle[0];
-			myUnscaled = unscaled;
+			myScaled = scaled;
 		}
 
-		public TweenSequence(IDisposableHandle tween, bool unscaled) : this(new IDisposableHandle[] { tween }, unscaled)
+		public TweenSequence(IDisposableHandle tween, bool scaled) : this(new IDisposableHandle[] { tween }, scaled)
 		{
 		}
 
@@ -91,7 +91,7 @@ namespace Events
 				rewind();
 			}
 			myRunning = true;
-			float delta = GameTime.GetDelta(!myUnscaled);
+			float delta = GameTime.GetDelta(myScaled);
 			if (myDelayLeft > 0f)
 			{
 				myDelayLeft -= delta;

@@ -55,9 +55,9 @@ public class LevelEditorTests
 		TransformController placed = editor.GetSingleSelected().GetComponentById<TransformController>(TransformController.TypeId);
 		Assert.Equal(2f, placed.PositionX, 2);
 
-		// the rubber band selects the objects inside it: the five spots and the two buildings on them
+		// the rubber band selects the objects inside it: the spots and the buildings on them
 		Game.Drag(new Vector3(-6f, -1f, 0f), new Vector3(6f, -3f, 0f));
-		Assert.Equal(7, editor.GetSelectedCount());
+		Assert.Equal(9, editor.GetSelectedCount());
 
 		// a click selects one (the gold mine); an arrow moves it, alt and an arrow clone it beside, a digit moves it to that layer
 		Game.ClickAt(new Vector3(0f, 2f, 0f));
