@@ -21,8 +21,7 @@ using ni.utils.math;
 using ni.utils.str;
 using Xunit;
 
-// Each test starts a level the way the map's level popup does (the ActionEvent "PLAY_LEVEL_<n>") and plays it
-// through frames and clicks.
+// Each test starts a level from the map and plays it through frames and clicks.
 [Collection("Game")]
 public class LevelTests
 {
@@ -51,14 +50,21 @@ public class LevelTests
 		}
 	}
 
-	// Starts the level and waits for its start window.
+	// Goes to the map (as the pause window's and the win popup's map buttons do), picks the level there and waits for
+	// its start window. A level after the first is open once the one before it is passed.
 	public static HermesLevel StartLevel(int number = 1)
 	{
 		Boot();
+		if (number > 1)
+		{
+			Globals.Tracker.SetBool(Globals.GetCurrentMode().String + "_COMPLETED_LEVEL_" + (number - 1), true);
+		}
 		LevelObject previous = LevelObject.getLevelObject();
-		Globals.Events.fireEvent<ActionEvent>(new ActionEvent("PLAY_LEVEL_" + number, null));
+		int maps = MapLoads();
+		Globals.Events.fireEvent<ActionEvent>(new ActionEvent("GOTO_MAP", null));
+		Game.FramesUntil(() => MapLoads() > maps);
+		Game.Click(Game.LoadedWindowObjects["Data/Windows/map"].getChildByName<NIButtonMesh>("PlayLevelButton" + number));
 		Game.FramesUntil(() => LevelObject.getLevelObject() != previous && HermesLevel.myLevelStartWindow != null && HermesLevel.myLevelStartWindow.isActive());
-		// what an earlier test left behind (the map's layout, that comes with the map, [B8]) is not this level's
 		myErrorsAtStart = Globals.Errors.getAllExceptions().Count;
 		return (HermesLevel)LevelObject.getLevelObject();
 	}
@@ -123,9 +129,10 @@ public class LevelTests
 		Game.FramesUntil(() => Game.TopWindow<UIWindowPauseObject>() != null);
 		NoNewErrors();
 		Actions.Clear();
+		int maps = MapLoads();
 		Game.Click(pause.getChildByName<NIButtonMesh>("MapButton"));
 		Game.FramesUntil(() => Actions.Contains("GOTO_MAP") && !pause.isActive());
-		WaitForTheMap();
+		Game.FramesUntil(() => MapLoads() > maps);
 	}
 
 	[Fact]
@@ -218,9 +225,10 @@ public class LevelTests
 
 		NoNewErrors();
 		Actions.Clear();
+		int maps = MapLoads();
 		Game.Click(win.getChildByName<NIButtonMesh>("NextButton"));
 		Game.FramesUntil(() => Actions.Contains("GOTO_MAP") && !win.isActive());
-		WaitForTheMap();
+		Game.FramesUntil(() => MapLoads() > maps);
 
 		// the map's level popup starts the next level
 		HermesLevel next = StartLevel(2);
@@ -242,12 +250,9 @@ public class LevelTests
 		Assert.True(Globals.Tracker.GetBool("achieve_ACHIEVE_COMPLETED_achieve0"));
 	}
 
-	// The map's layout comes with the map ([B8]); until then its loading ends in an error.
-	private static void WaitForTheMap()
+	private static int MapLoads()
 	{
-		int loaded = Game.LoadedWindows.Count;
-		int errors = Globals.Errors.getAllExceptions().Count;
-		Game.FramesUntil(() => Game.LoadedWindows.Count > loaded || Globals.Errors.getAllExceptions().Count > errors);
+		return Game.LoadedWindows.FindAll(path => path == "Data/Windows/map").Count;
 	}
 
 	private static LevelMenuPopup Menu()
