@@ -269,6 +269,36 @@ public class MapTests
 		Game.Click(Game.LoadedWindowObjects["Data/Windows/map"].getChildByName<NIButtonMesh>("BackButton"));
 		Game.FramesUntil(() => Game.TopWindow<MainMenuWindow>() != null);
 	}
+
+	[Fact]
+	public void TheComicsShowOnTheFirstVisitOfTheMapAndItsClicksGoThroughTheirFrames()
+	{
+		Menus.MainMenu();
+		int errors = Globals.Errors.getAllExceptions().Count;
+		Globals.Tracker.SetBool("MAP_COMICS_PLAYED", false);
+		Game.Click(Menus.MainMenu().getChildByName<NIButtonMesh>("ExpertModeButton"));
+		Game.FramesUntil(() => Game.TopWindow<ComicsWindow>() != null);
+		ComicsWindow comics = Game.TopWindow<ComicsWindow>();
+		Assert.Equal("Zeus sends Hermes down to the land of men.", comics.getChildByName<TextObjectTMP>("ComicsText").getText());
+		Game.Click(comics.getChildByName<NIButtonMesh>("NextButton"));
+		Game.Frames(5);
+		Assert.Equal("His temples wait for their faithful.", comics.getChildByName<TextObjectTMP>("ComicsText").getText());
+		Assert.Equal("comics1", comics.getChildByName<MeshAnimatorObject>("BackScreen").getResName().String);
+		Assert.False(Globals.Tracker.GetBool("MAP_COMICS_PLAYED", false));
+		Game.Click(comics.getChildByName<NIButtonMesh>("NextButton"));
+		Game.FramesUntil(() => Game.TopWindow<HermesMapWindow>() != null);
+		Assert.True(Globals.Tracker.GetBool("MAP_COMICS_PLAYED", false));
+
+		// The second visit goes straight to the map.
+		Game.Click(Game.TopWindow<HermesMapWindow>().getChildByName<NIButtonMesh>("BackButton"));
+		bool comicsShown = false;
+		Game.Click(Menus.MainMenu().getChildByName<NIButtonMesh>("ExpertModeButton"));
+		Game.FramesUntil(() => (comicsShown |= Game.TopWindow<ComicsWindow>() != null) || Game.TopWindow<HermesMapWindow>() != null);
+		Assert.False(comicsShown);
+		Game.Click(Game.TopWindow<HermesMapWindow>().getChildByName<NIButtonMesh>("BackButton"));
+		Game.FramesUntil(() => Game.TopWindow<MainMenuWindow>() != null);
+		Assert.Empty(Menus.ErrorsSince(errors));
+	}
 }
 
 [Collection("Game")]
