@@ -6,6 +6,7 @@ using EditorPanels;
 using ni.game.based;
 using ni.game.based.ui;
 using ni.serialization;
+using ni.ui;
 using UnityEngine;
 using Xunit;
 using TransformController = Events.TransformController;
@@ -13,7 +14,7 @@ using TransformController = Events.TransformController;
 [Collection("Game")]
 public class LevelEditorTests
 {
-	// Plays the level and opens the editor on it as the cheat does; the layers are unfrozen as the layers window does.
+	// Plays the level and opens the editor on it as the cheat does; the layers are unfrozen with their checks in the layers window.
 	public static LevelEditor OpenEditor()
 	{
 		Cheats.PlayLevel();
@@ -23,9 +24,31 @@ public class LevelEditorTests
 		LevelEditor editor = CheatController.GetKeyCheats();
 		for (int i = 0; i < 3; i++)
 		{
-			editor.SetLayerFrozen(i, false);
+			if (editor.IsLayerFrozen(i))
+			{
+				Game.Click(Panel("LayersButton", "EditorLayersWindow").getChildByName<NICheckbox>("layer" + i + "FreezeCheck"));
+			}
 		}
 		return editor;
+	}
+
+	// The editor's open window of that layout, after a click on its tab button (in the toolbar window shown), if one is given.
+	public static UIWindowBase Panel(string tabButton, string layout)
+	{
+		if (tabButton != null)
+		{
+			foreach (string toolbar in new[] { "EditorPropertiesWindow", "EditorLayersWindow", "EditorGlobalsWindow" })
+			{
+				GameObject window = GameObject.Find("Data_Windows_" + toolbar);
+				if (window != null)
+				{
+					Game.Click(window.GetComponent<UIWindowBase>().getChildByName<NIButton>(tabButton));
+					break;
+				}
+			}
+		}
+		Game.Frames(2);
+		return GameObject.Find("Data_Windows_" + layout).GetComponent<UIWindowBase>();
 	}
 
 	public static int Count()
@@ -47,7 +70,10 @@ public class LevelEditorTests
 		LevelEditor editor = OpenEditor();
 		int count = Count();
 		EditorMainPanel main = GameObject.Find("Data_Windows_EditorMainPanel").GetComponent<EditorMainPanel>();
-		main.getChildByName<NIDropDownList>("ObjectsDropDownList").setSelectedItemIndex(0);
+		PreviewDropdownList list = main.getChildByName<PreviewDropdownList>("ObjectsDropDownList");
+		Game.Click(list.getChildByName<NIButton>("DropdownButton"));
+		// the item's button is clicked beside the spot's preview on it
+		Game.ClickAt(list.getChildByName<NIButton>("DropdownListButton0").transform.position + new Vector3(0.25f, 0f, 0f));
 
 		// ctrl and a click place the chosen object at the mouse and select it
 		Game.ClickAt(new Vector3(2f, 3f, 0f), KeyCode.LeftControl);
@@ -110,10 +136,11 @@ public class LevelEditorTests
 	public void FrozenAndHiddenLayersTakeNoClicks()
 	{
 		LevelEditor editor = OpenEditor();
-		editor.SetLayerFrozen(1, true);
+		NICheckbox freeze = Panel("LayersButton", "EditorLayersWindow").getChildByName<NICheckbox>("layer1FreezeCheck");
+		Game.Click(freeze);
 		Game.ClickAt(new Vector3(0f, 2f, 0f));
 		Assert.Equal(0, editor.GetSelectedCount());
-		editor.SetLayerFrozen(1, false);
+		Game.Click(freeze);
 		Game.ClickAt(new Vector3(0f, 2f, 0f));
 		Assert.Equal(1, editor.GetSelectedCount());
 		Assert.Empty(Globals.Errors.getAllExceptions());
