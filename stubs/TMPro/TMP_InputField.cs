@@ -103,6 +103,12 @@ namespace TMPro
 			myFocused = true;
 		}
 
+		// As Unity's, a field that goes inactive or away ends its edit.
+		private void OnDisable()
+		{
+			EndEdit();
+		}
+
 		internal void EndEdit()
 		{
 			if (!myFocused)

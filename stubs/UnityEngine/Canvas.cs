@@ -4,6 +4,20 @@ namespace UnityEngine
 	[RequireComponent(typeof(RectTransform))]
 	public class Canvas : Behaviour
 	{
-		public RenderMode renderMode { get; set; }
+		private RenderMode myRenderMode;
+
+		// An overlay canvas spans the screen, as Unity drives its rectangle.
+		public RenderMode renderMode
+		{
+			get { return myRenderMode; }
+			set
+			{
+				myRenderMode = value;
+				if (value == RenderMode.ScreenSpaceOverlay && transform is RectTransform rect)
+				{
+					rect.sizeDelta = new Vector2(Screen.width, Screen.height);
+				}
+			}
+		}
 	}
 }

@@ -30,6 +30,8 @@ public class MeshAnimatorEditorTests
 		myEditorConfig = File.Exists(EditorConfigFile) ? File.ReadAllText(EditorConfigFile) : "{}";
 		EditorConfig.SetString("LastSelectedObjectCategory", "maeditor", true);
 		CheatController.CreateDebugCheats();
+		// the game pauses under the editor, as it does under the level editor (its exit unpauses it)
+		Globals.IsPaused(true);
 		MeshAnimatorEditorWindow window = Globals.Windows.openWindow<MeshAnimatorEditorWindow>(MeshAnimatorEditorWindow.WindowName, WindowType.HUD, default(Vector3), null);
 		Game.Frames(5);
 		return window;
@@ -71,41 +73,67 @@ public class MeshAnimatorEditorTests
 		Assert.True(window.IsKeyFrame(5));
 		Assert.Equal(5, editor.GetCurrentFrame());
 
-		// the head, picked as the parts list does, is selected; moved on this key frame as a drag moves it
+		// a click on the head selects it; an arrow moves it on this key frame
 		Events.Entity head = editor.GetPartByName(Str.create("head"));
-		editor.SelectPart(head);
+		MeshAnimator headAnimator = head.GetComponentById<App.Data.MeshAnimation>(App.Data.MeshAnimation.TypeId).Animator;
+		Game.Click(headAnimator);
 		TransformController headTransform = head.GetComponentById<TransformController>(TransformController.TypeId);
 		Assert.True(headTransform.Enabled);
-		headTransform.PositionX += 1f;
+		float x = headTransform.PositionX;
+		Game.Press(KeyCode.RightArrow);
+		Assert.Equal(x + 0.01f, headTransform.PositionX, 3);
 
-		// the colour picker: a colour typed in its field reaches the panel's callback, which tints the head
-		Color picked = Color.white;
-		PrefabObject picker = ColorPickerWindow.create(Color.white, color => picked = color);
-		picker.getPrefabInstance().transform.Find("ColorField").GetComponent<UnityEngine.UI.InputField>().text = "#FF000080";
-		head.GetComponentById<App.Data.MeshAnimation>(App.Data.MeshAnimation.TypeId).Animator.RendererHolder.setRGBT(new Vector4(picked.r, picked.g, picked.b, picked.a));
-		Assert.Equal(1f, picked.r);
-		Assert.Equal(0f, picked.g);
+		// the colour picker from the properties panel's button: a colour typed in its field tints the object that the panel shows
+		MeshAnimator shown = editor.GetSelectedPart().GetComponentById<App.Data.MeshAnimation>(App.Data.MeshAnimation.TypeId).Animator;
+		Game.Click(GameObject.Find("Data_Windows_MAEditorComponents_MeshAnimatorEditorPropertiesWindow").GetComponent<BaseObject>().getChildByName<NIButton>("ColorPickerButton"));
+		Transform picker = ColorPicker();
+		picker.Find("ColorField").GetComponent<UnityEngine.UI.InputField>().text = "#FF000080";
+		Assert.Equal(1f, shown.RendererHolder.getRGBT().x);
+		Assert.Equal(0f, shown.RendererHolder.getRGBT().y);
 		// a click on its colour image closes it
-		picker.getPrefabInstance().transform.Find("TitleContainer").Find("ColorImage").GetComponent<ClickAction>().OnPointerClick(null);
-		Assert.Null(picker.getPrefabInstance());
+		picker.Find("TitleContainer").Find("ColorImage").GetComponent<ClickAction>().OnPointerClick(null);
+		Game.Frames(1);
+		Assert.Null(ColorPicker());
 
-		// back on frame 0, saved to its file and loaded again, as the save button and the switch to an object do, the animation is the same
+		// back on frame 0, saved to its file with the save button and loaded again as the switch to an object does, the animation is the same
 		Timeline(window, "Frame0");
 		string before = Saved(editor);
-		editor.SaveAnimator(window.MainPanel.NewObjectNameInput.getText(), null, true);
+		Game.Click(window.MainPanel.SaveButton);
 		Assert.True(File.Exists(MeshAnimatorEditor.GetCustomAnimationPath("maeditorhero")));
 		editor.LoadAnimator(Str.create("maeditorhero"));
 		Assert.Equal(before, Saved(editor));
 		Assert.Contains("\"frame\": 5", before);
-		Assert.Contains("\"greenTint\": 0", before);
 		Assert.Empty(Globals.Errors.getAllExceptions());
+		// the exit button asks whether to save; its action button saves and closes the editor
+		Game.Click(window.MainPanel.ExitButton);
+		Game.FramesUntil(() => GameObject.Find("Data_Windows_confirmationWindow") != null);
+		// its opening tween takes half a second
+		Game.Frames(40);
+		Game.Click(GameObject.Find("Data_Windows_confirmationWindow").GetComponent<ConfirmationWindowMesh>().getChildByName<NIButtonMesh>("Action_button"));
 		Directory.Delete("Assets/Resources/Common/Animation", true);
-		editor.CloseEditor();
 		Game.FramesUntil(() => Game.TopWindow<hermes.ui.MainMenuWindow>() != null);
 		Assert.Null(CheatController.GetDebugCheats());
 		// the editors' config (window places, last category) goes back as the level editor's tests left it
 		File.WriteAllText(EditorConfigFile, myEditorConfig);
 		EditorConfig.Load();
+	}
+
+	// The colour picker's window on the UI canvas, if one is open.
+	private static Transform ColorPicker()
+	{
+		Transform canvas = UIHelper.getOrCreateCanvas().transform;
+		for (int i = 0; i < canvas.childCount; i++)
+		{
+			Transform prefab = canvas.GetChild(i);
+			for (int j = 0; j < prefab.childCount; j++)
+			{
+				if (prefab.GetChild(j).Find("ColorField") != null)
+				{
+					return prefab.GetChild(j);
+				}
+			}
+		}
+		return null;
 	}
 
 	public static void Timeline(MeshAnimatorEditorWindow window, string name)

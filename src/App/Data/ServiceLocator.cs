@@ -10,6 +10,7 @@ namespace App.Data
         public static Events.Entity HoverEnteredEntity;
         public static Events.Entity HoverLeftEntity;
         private Events.Entity myHoveredEntity;
+        private IIndexedCollection<Entity> myAnimated;
 
         public ServiceLocator()
         {
@@ -21,14 +22,48 @@ namespace App.Data
             Globals.Objects.TryPlaySound(GameSettings.DefaultButtonClickSound(), false, 8, false);
         }
 
+        public override void initialize(TextRenderer world)
+        {
+            base.initialize(world);
+            myAnimated = world.GetGroup(world.AllOf(typeof(MeshAnimation)).GetMatcher());
+        }
+
+        // The entity under the mouse: the one whose mesh animator takes the top collider, else the last hovered one.
         public T GetMember<T>(int typeId) where T : Component2
         {
-            if (myHoveredEntity == null)
+            Entity entity = getEntityUnderMouse();
+            if (entity == null)
+            {
+                entity = myHoveredEntity;
+            }
+
+            if (entity == null)
             {
                 return null;
             }
 
-            return myHoveredEntity.GetComponentById<T>(typeId);
+            return entity.GetComponentById<T>(typeId);
+        }
+
+        private Entity getEntityUnderMouse()
+        {
+            UnityEngine.Collider collider = Globals.Windows.getTopCollision().collider;
+            if (collider == null || myAnimated == null)
+            {
+                return null;
+            }
+
+            ni.game.based.BaseObject target = Globals.Windows.getRegisteredCollider(collider);
+            for (int i = 0; i < myAnimated.Count(); i++)
+            {
+                MeshAnimation animation = myAnimated.Add(i).GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
+                if (animation != null && animation.Animator != null && animation.Animator == target)
+                {
+                    return myAnimated.Add(i);
+                }
+            }
+
+            return null;
         }
 
         protected override void update(float deltaTime)

@@ -21,7 +21,8 @@ namespace ni.game.based
 
 		public BaseObject createInstance()
 		{
-			return BaseObject.createObject<T>(typeof(T), myCallOnCreate);
+			// a window loaded from its file gets onCreated from the load
+			return BaseObject.createObject<T>(typeof(T), myCallOnCreate && !myNeedLoadFromFile);
 		}
 
 		public Type getType()
