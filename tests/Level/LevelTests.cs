@@ -64,6 +64,14 @@ public class LevelTests
 		Globals.Events.fireEvent<ActionEvent>(new ActionEvent("GOTO_MAP", null));
 		Game.FramesUntil(() => MapLoads() > maps);
 		Game.Click(Game.LoadedWindowObjects["Data/Windows/map"].getChildByName<NIButtonMesh>("PlayLevelButton" + number));
+		if (number == 2)
+		{
+			// level 2's briefing (Data/Briefings/briefing002) shows its comics before the level and its start window
+			Game.FramesUntil(() => Game.TopWindow<ComicsWindow>() != null);
+			Assert.Equal("Hermes comes down to the second valley.", Game.TopWindow<ComicsWindow>().getChildByName<TextObjectTMP>("ComicsText").getText());
+			Assert.False(HermesLevel.myLevelStartWindow != null && HermesLevel.myLevelStartWindow.isActive());
+			Game.Click(Game.TopWindow<ComicsWindow>().getChildByName<NIButtonMesh>("NextButton"));
+		}
 		Game.FramesUntil(() => LevelObject.getLevelObject() != previous && HermesLevel.myLevelStartWindow != null && HermesLevel.myLevelStartWindow.isActive());
 		myErrorsAtStart = Globals.Errors.getAllExceptions().Count;
 		return (HermesLevel)LevelObject.getLevelObject();
