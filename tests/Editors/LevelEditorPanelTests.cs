@@ -2,6 +2,7 @@ using AnimationEditor;
 using AppGlobals;
 using ni.game.based;
 using ni.game.based.ui;
+using ni.ui;
 using UnityEngine;
 using Xunit;
 using static LevelEditorTests;
@@ -23,6 +24,21 @@ public class LevelEditorPanelTests
 		Assert.False(animation.Animator.isActive());
 		Game.Click(hide);
 		Assert.True(animation.Animator.isActive());
+		Assert.Empty(Globals.Errors.getAllExceptions());
+	}
+
+	[Fact]
+	public void TagsTypedInThePropertiesPanelGoOnTheSelectedObjectAndIntoTheSavedLevel()
+	{
+		LevelEditor editor = OpenEditor();
+		UIWindowBase properties = Panel("PropertiesButton", "EditorPropertiesWindow");
+		Game.ClickAt(new Vector3(0f, 2f, 0f));
+		Assert.Equal(1, editor.GetSelectedCount());
+		Game.Frames(2);
+
+		Game.Type(properties.getChildByName<InputFieldObject>("TagsInputField"), "mine,gold");
+		Assert.Equal("mine,gold", editor.GetSingleSelected().GetComponentById<Events.LabelData>(Events.LabelData.TypeId).Label);
+		Assert.Contains("\"tags\":\"mine,gold\"", Objects());
 		Assert.Empty(Globals.Errors.getAllExceptions());
 	}
 }
