@@ -41,4 +41,18 @@ public class LevelEditorPanelTests
 		Assert.Contains("\"tags\":\"mine,gold\"", Objects());
 		Assert.Empty(Globals.Errors.getAllExceptions());
 	}
+
+	[Fact]
+	public void ANameTypedInThePropertiesPanelNamesTheSelectedObjectForTheScripts()
+	{
+		LevelEditor editor = OpenEditor();
+		UIWindowBase properties = Panel("PropertiesButton", "EditorPropertiesWindow");
+		Game.ClickAt(new Vector3(0f, 2f, 0f));
+		Assert.Equal(1, editor.GetSelectedCount());
+		Game.Frames(2);
+
+		Game.Type(properties.getChildByName<InputFieldObject>("NameInputField"), "goldMine ");
+		Assert.Same(editor.GetSingleSelected(), App.Data.NameBinding.GetFirstEntityByName(ni.utils.str.Str.create("goldMine")));
+		Assert.Empty(Globals.Errors.getAllExceptions());
+	}
 }
