@@ -55,4 +55,21 @@ public class LevelEditorPanelTests
 		Assert.Same(editor.GetSingleSelected(), App.Data.NameBinding.GetFirstEntityByName(ni.utils.str.Str.create("goldMine")));
 		Assert.Empty(Globals.Errors.getAllExceptions());
 	}
+
+	[Fact]
+	public void AGlobalScaleSetInTheGlobalsWindowScalesTheSelectedObjectsType()
+	{
+		LevelEditor editor = OpenEditor();
+		Panel("GlobalsButton", "EditorGlobalsWindow");
+		Game.ClickAt(new Vector3(0f, 2f, 0f));
+		Assert.Equal(1, editor.GetSelectedCount());
+		Game.Frames(2);
+		Events.TransformController selected = editor.GetSingleSelected().GetComponentById<Events.TransformController>(Events.TransformController.TypeId);
+		float scale = selected.GetScaleX();
+
+		UIWindowBaseObject globals = GameObject.Find("TransformPanelGlobals").GetComponent<UIWindowBaseObject>();
+		Game.Click(globals.getChildByName<NISpinControl>("ScaleXSpin").getChildByName<NIButton>("SpinUpButton"));
+		Assert.Equal(scale * 2f, selected.GetScaleX(), 3);
+		Assert.Empty(Globals.Errors.getAllExceptions());
+	}
 }
