@@ -72,4 +72,24 @@ public class LevelEditorPanelTests
 		Assert.Equal(scale * 2f, selected.GetScaleX(), 3);
 		Assert.Empty(Globals.Errors.getAllExceptions());
 	}
+
+	[Fact]
+	public void InsertAddsADotToTheSelectedObjectAndThePropertiesPanelListsItAsSelected()
+	{
+		LevelEditor editor = OpenEditor();
+		UIWindowBase properties = Panel("PropertiesButton", "EditorPropertiesWindow");
+		Game.ClickAt(new Vector3(0f, 2f, 0f));
+		Assert.Equal(1, editor.GetSelectedCount());
+		App.Data.DotRegistry dots = editor.GetSingleSelected().GetComponentById<App.Data.DotRegistry>(App.Data.DotRegistry.TypeId);
+		int count = dots.AddDots(new System.Collections.Generic.List<ni.game.spots.Dot>()).Count;
+
+		Game.Press(KeyCode.Insert);
+		Game.Frames(2);
+		System.Collections.Generic.List<ni.game.spots.Dot> added = dots.AddDots(new System.Collections.Generic.List<ni.game.spots.Dot>());
+		Assert.Equal(count + 1, added.Count);
+		Assert.Same(added[count], editor.selectedDot);
+		NIDropDownList list = properties.getChildByName<NIDropDownList>("DotsList");
+		Assert.Equal(count + 1, list.getSelectedItemIndex());
+		Assert.Empty(Globals.Errors.getAllExceptions());
+	}
 }
