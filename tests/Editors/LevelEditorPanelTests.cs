@@ -1,0 +1,95 @@
+using AnimationEditor;
+using AppGlobals;
+using ni.game.based;
+using ni.game.based.ui;
+using ni.ui;
+using UnityEngine;
+using Xunit;
+using static LevelEditorTests;
+
+// The level editor's panels for the level and the selected object, worked through their controls.
+[Collection("Game")]
+public class LevelEditorPanelTests
+{
+	[Fact]
+	public void HidingALayerInTheLayersWindowHidesItsObjectsAndShowingItShowsThem()
+	{
+		OpenEditor();
+		EELevelObject level = (EELevelObject)LevelObject.getLevelObject();
+		App.Data.MeshAnimation animation = level.getEntities(1)[0].GetComponentById<App.Data.MeshAnimation>(App.Data.MeshAnimation.TypeId);
+		NICheckbox hide = Panel("LayersButton", "EditorLayersWindow").getChildByName<NICheckbox>("layer1HideCheck");
+		Assert.True(animation.Animator.isActive());
+
+		Game.Click(hide);
+		Assert.False(animation.Animator.isActive());
+		Game.Click(hide);
+		Assert.True(animation.Animator.isActive());
+		Assert.Empty(Globals.Errors.getAllExceptions());
+	}
+
+	[Fact]
+	public void TagsTypedInThePropertiesPanelGoOnTheSelectedObjectAndIntoTheSavedLevel()
+	{
+		LevelEditor editor = OpenEditor();
+		UIWindowBase properties = Panel("PropertiesButton", "EditorPropertiesWindow");
+		Game.ClickAt(new Vector3(0f, 2f, 0f));
+		Assert.Equal(1, editor.GetSelectedCount());
+		Game.Frames(2);
+
+		Game.Type(properties.getChildByName<InputFieldObject>("TagsInputField"), "mine,gold");
+		Assert.Equal("mine,gold", editor.GetSingleSelected().GetComponentById<Events.LabelData>(Events.LabelData.TypeId).Label);
+		Assert.Contains("\"tags\":\"mine,gold\"", Objects());
+		Assert.Empty(Globals.Errors.getAllExceptions());
+	}
+
+	[Fact]
+	public void ANameTypedInThePropertiesPanelNamesTheSelectedObjectForTheScripts()
+	{
+		LevelEditor editor = OpenEditor();
+		UIWindowBase properties = Panel("PropertiesButton", "EditorPropertiesWindow");
+		Game.ClickAt(new Vector3(0f, 2f, 0f));
+		Assert.Equal(1, editor.GetSelectedCount());
+		Game.Frames(2);
+
+		Game.Type(properties.getChildByName<InputFieldObject>("NameInputField"), "goldMine ");
+		Assert.Same(editor.GetSingleSelected(), App.Data.NameBinding.GetFirstEntityByName(ni.utils.str.Str.create("goldMine")));
+		Assert.Empty(Globals.Errors.getAllExceptions());
+	}
+
+	[Fact]
+	public void AGlobalScaleSetInTheGlobalsWindowScalesTheSelectedObjectsType()
+	{
+		LevelEditor editor = OpenEditor();
+		Panel("GlobalsButton", "EditorGlobalsWindow");
+		Game.ClickAt(new Vector3(0f, 2f, 0f));
+		Assert.Equal(1, editor.GetSelectedCount());
+		Game.Frames(2);
+		Events.TransformController selected = editor.GetSingleSelected().GetComponentById<Events.TransformController>(Events.TransformController.TypeId);
+		float scale = selected.GetScaleX();
+
+		UIWindowBaseObject globals = GameObject.Find("TransformPanelGlobals").GetComponent<UIWindowBaseObject>();
+		Game.Click(globals.getChildByName<NISpinControl>("ScaleXSpin").getChildByName<NIButton>("SpinUpButton"));
+		Assert.Equal(scale * 2f, selected.GetScaleX(), 3);
+		Assert.Empty(Globals.Errors.getAllExceptions());
+	}
+
+	[Fact]
+	public void InsertAddsADotToTheSelectedObjectAndThePropertiesPanelListsItAsSelected()
+	{
+		LevelEditor editor = OpenEditor();
+		UIWindowBase properties = Panel("PropertiesButton", "EditorPropertiesWindow");
+		Game.ClickAt(new Vector3(0f, 2f, 0f));
+		Assert.Equal(1, editor.GetSelectedCount());
+		App.Data.DotRegistry dots = editor.GetSingleSelected().GetComponentById<App.Data.DotRegistry>(App.Data.DotRegistry.TypeId);
+		int count = dots.AddDots(new System.Collections.Generic.List<ni.game.spots.Dot>()).Count;
+
+		Game.Press(KeyCode.Insert);
+		Game.Frames(2);
+		System.Collections.Generic.List<ni.game.spots.Dot> added = dots.AddDots(new System.Collections.Generic.List<ni.game.spots.Dot>());
+		Assert.Equal(count + 1, added.Count);
+		Assert.Same(added[count], editor.selectedDot);
+		NIDropDownList list = properties.getChildByName<NIDropDownList>("DotsList");
+		Assert.Equal(count + 1, list.getSelectedItemIndex());
+		Assert.Empty(Globals.Errors.getAllExceptions());
+	}
+}
