@@ -1,107 +1,71 @@
 using EditorFactories;
-using ni.utils.str;
 
 namespace Events
 {
-	public class TweenSequence : IDisposableHandle
+	public class TweenSequence : TweenBase
 	{
 		private readonly IDisposableHandle[] myTweens;
-		private readonly bool myScaled;
 		private int myIndex;
-		private float myTime;
 		private bool myForward = true;
-		private float myDelay;
-		private float myDelayLeft;
-		private bool myLoop;
 		private bool myPingPong;
-		private bool myRunning;
-		private bool myCompleted;
-		private bool myDestroyed;
-		private bool myCompletedFired;
-		private ClearAction myCompletedCallback;
-		private Str myKey;
 
-		public TweenSequence(IDisposableHandle[] tweens, bool scaled)
+		public TweenSequence(IDisposableHandle[] tweens, bool scaled) : base(scaled)
 		{
 			myTweens = tweens ?? new IDisposableHandle[0];
-			myScaled = scaled;
 		}
 
 		public TweenSequence(IDisposableHandle tween, bool scaled) : this(new IDisposableHandle[] { tween }, scaled)
 		{
 		}
 
-		public Str GetKey()
+		public override IDisposableHandle Animate(float duration, object target, FloatCombiner easing = null, ObjectAction onUpdate = null)
 		{
-			return myKey;
+			if (myTweens.Length == 0)
+			{
+				return this;
+			}
+			return myTweens[myIndex].Animate(duration, target, easing, onUpdate);
 		}
 
-		public void SetKey(Str key)
+		public IDisposableHandle SetPingPong(bool pingPong)
 		{
-			myKey = key;
+			myPingPong = pingPong;
+			return this;
 		}
 
-		public void Start()
+		internal override float getTotalDuration()
 		{
-			if (myDestroyed)
+			float total = 0f;
+			for (int i = 0; i < myTweens.Length; i++)
 			{
-				return;
+				total += durationOf(myTweens[i]);
 			}
-			rewind();
-			myRunning = true;
+			return total;
 		}
 
-		public bool IsRunning()
+		internal override void rewind()
 		{
-			return myRunning && !myCompleted && !myDestroyed;
-		}
-
-		public float GetProgress()
-		{
-			float total = getTotalDuration();
-			if (total <= 0f)
+			base.rewind();
+			myIndex = 0;
+			myForward = true;
+			for (int i = 0; i < myTweens.Length; i++)
 			{
-				return myCompleted ? 1f : 0f;
-			}
-			return UnityEngine.Mathf.Clamp01(myTime / total);
-		}
-
-		public void Stop(bool complete = false)
-		{
-			if (myDestroyed)
-			{
-				return;
-			}
-			if (complete && !myCompleted)
-			{
-				myForward = true;
-				seek(getTotalDuration());
-			}
-			myRunning = false;
-		}
-
-		public void Play(bool restart = false)
-		{
-			if (myDestroyed)
-			{
-				return;
-			}
-			if (restart || myCompleted)
-			{
-				rewind();
-			}
-			myRunning = true;
-			float delta = GameTime.GetDelta(myScaled);
-			if (myDelayLeft > 0f)
-			{
-				myDelayLeft -= delta;
-				if (myDelayLeft > 0f)
+				TweenBase tween = myTweens[i] as TweenBase;
+				if (tween != null)
 				{
-					return;
+					tween.rewind();
 				}
-				delta = -myDelayLeft;
-				myDelayLeft = 0f;
 			}
+		}
+
+		internal override void seek(float time)
+		{
+			myForward = true;
+			base.seek(time);
+		}
+
+		protected override void advance(float delta)
+		{
 			float total = getTotalDuration();
 			float time = myForward ? myTime + delta : myTime - delta;
 			if (myPingPong && total > 0f)
@@ -134,111 +98,15 @@ namespace Events
 			seek(time);
 		}
 
-		public void destroy(bool suppressCompletedDelegate = false)
+		protected override void onDestroy()
 		{
-			if (myDestroyed)
-			{
-				return;
-			}
-			myDestroyed = true;
-			myRunning = false;
 			for (int i = 0; i < myTweens.Length; i++)
 			{
 				myTweens[i].destroy(true);
 			}
-			if (!suppressCompletedDelegate && !myCompleted)
-			{
-				fireCompleted();
-			}
 		}
 
-		public IDisposableHandle Animate(float duration, object target, FloatCombiner easing = null, ObjectAction onUpdate = null)
-		{
-			if (myTweens.Length == 0)
-			{
-				return this;
-			}
-			return myTweens[myIndex].Animate(duration, target, easing, onUpdate);
-		}
-
-		public void SetCompletedCallback(ClearAction callback)
-		{
-			myCompletedCallback = callback;
-		}
-
-		public void SetDelay(float delay)
-		{
-			myDelay = delay;
-			myDelayLeft = delay;
-		}
-
-		public bool IsCompleted()
-		{
-			return myCompleted || myDestroyed;
-		}
-
-		public IDisposableHandle SetLoop(bool loop)
-		{
-			myLoop = loop;
-			return this;
-		}
-
-		public IDisposableHandle SetPingPong(bool pingPong)
-		{
-			myPingPong = pingPong;
-			return this;
-		}
-
-		internal float getTotalDuration()
-		{
-			float total = 0f;
-			for (int i = 0; i < myTweens.Length; i++)
-			{
-				total += durationOf(myTweens[i]);
-			}
-			return total;
-		}
-
-		internal void rewind()
-		{
-			myTime = 0f;
-			myIndex = 0;
-			myForward = true;
-			myDelayLeft = myDelay;
-			myCompleted = false;
-			myCompletedFired = false;
-			for (int i = 0; i < myTweens.Length; i++)
-			{
-				FloatTween floatTween = myTweens[i] as FloatTween;
-				if (floatTween != null)
-				{
-					floatTween.rewind();
-				}
-				TweenSequence sequence = myTweens[i] as TweenSequence;
-				if (sequence != null)
-				{
-					sequence.rewind();
-				}
-			}
-		}
-
-		internal void seek(float time)
-		{
-			float total = getTotalDuration();
-			moveTo(time);
-			myCompleted = myTime >= total;
-			if (myCompleted)
-			{
-				myRunning = false;
-				fireCompleted();
-			}
-			else
-			{
-				myCompletedFired = false;
-			}
-		}
-
-		private void moveTo(float time)
+		protected override void moveTo(float time)
 		{
 			myTime = UnityEngine.Mathf.Clamp(time, 0f, getTotalDuration());
 			if (myTweens.Length == 0)
@@ -272,49 +140,21 @@ namespace Events
 
 		private static float durationOf(IDisposableHandle tween)
 		{
-			FloatTween floatTween = tween as FloatTween;
-			if (floatTween != null)
-			{
-				return floatTween.getTotalDuration();
-			}
-			TweenSequence sequence = tween as TweenSequence;
-			if (sequence != null)
-			{
-				return sequence.getTotalDuration();
-			}
-			return 0f;
+			TweenBase part = tween as TweenBase;
+			return part != null ? part.getTotalDuration() : 0f;
 		}
 
 		private static void seekChild(IDisposableHandle tween, float time)
 		{
-			FloatTween floatTween = tween as FloatTween;
-			if (floatTween != null)
+			TweenBase part = tween as TweenBase;
+			if (part != null)
 			{
-				floatTween.seek(time);
-				return;
-			}
-			TweenSequence sequence = tween as TweenSequence;
-			if (sequence != null)
-			{
-				sequence.seek(time);
+				part.seek(time);
 				return;
 			}
 			if (!tween.IsCompleted())
 			{
 				tween.Stop(true);
-			}
-		}
-
-		private void fireCompleted()
-		{
-			if (myCompletedFired)
-			{
-				return;
-			}
-			myCompletedFired = true;
-			if (myCompletedCallback != null)
-			{
-				myCompletedCallback();
 			}
 		}
 	}
