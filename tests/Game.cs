@@ -123,6 +123,14 @@ public static class Game
 		Frames(3);
 	}
 
+	// The world point under the centre of an overlay canvas's UI element, whose positions are in screen pixels.
+	public static Vector3 UIPoint(RectTransform area)
+	{
+		Rect rect = area.rect;
+		Vector3 centre = area.position + new Vector3(rect.x + rect.width / 2f, rect.y + rect.height / 2f, 0f);
+		return Globals.MainCamera().ScreenToWorldPoint(centre);
+	}
+
 	// A left click on a world point, with the given keys held.
 	public static void ClickAt(Vector3 position, params KeyCode[] held)
 	{

@@ -35,16 +35,22 @@ namespace UnityEngine.EventSystems
 
 		public bool IsPointerOverGameObject()
 		{
-			Vector3 pointer = Input.mousePosition;
-			Graphic.ourGraphics.RemoveAll(graphic => graphic == null);
-			foreach (Graphic graphic in Graphic.ourGraphics)
+			return RaycastPointer() != null;
+		}
+
+		// The topmost graphic of an active overlay canvas under the mouse.
+		internal GameObject RaycastPointer()
+		{
+			Canvas.ourCanvases.RemoveAll(canvas => canvas == null);
+			Graphic hit = null;
+			foreach (Canvas canvas in Canvas.ourCanvases)
 			{
-				if (graphic.IsHitAt(pointer))
+				if (canvas.isActiveAndEnabled && canvas.renderMode == RenderMode.ScreenSpaceOverlay)
 				{
-					return true;
+					hit = canvas.RaycastAt(Input.mousePosition) ?? hit;
 				}
 			}
-			return false;
+			return hit != null ? hit.gameObject : null;
 		}
 	}
 }

@@ -1,18 +1,9 @@
 // A plain stand-in for Unity's engine.
-using System.Collections.Generic;
-
 namespace UnityEngine.UI
 {
 	[RequireComponent(typeof(RectTransform))]
 	public class Graphic : MonoBehaviour
 	{
-		internal static readonly List<Graphic> ourGraphics = new List<Graphic>();
-
-		public Graphic()
-		{
-			ourGraphics.Add(this);
-		}
-
 		public Color color { get; set; } = Color.white;
 
 		public RectTransform rectTransform

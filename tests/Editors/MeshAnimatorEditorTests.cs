@@ -91,8 +91,7 @@ public class MeshAnimatorEditorTests
 		Assert.Equal(1f, shown.RendererHolder.getRGBT().x);
 		Assert.Equal(0f, shown.RendererHolder.getRGBT().y);
 		// a click on its colour image closes it
-		picker.Find("TitleContainer").Find("ColorImage").GetComponent<ClickAction>().OnPointerClick(null);
-		Game.Frames(1);
+		Game.ClickAt(Game.UIPoint((RectTransform)picker.Find("TitleContainer").Find("ColorImage")));
 		Assert.Null(ColorPicker());
 
 		// back on frame 0, saved to its file with the save button and loaded again as the switch to an object does, the animation is the same
@@ -143,7 +142,7 @@ public class MeshAnimatorEditorTests
 		{
 			found = window.TimelinePanel.getTimelineGrid().gameObject.transform.Find(name);
 		}
-		found.GetComponent<ButtonStd>().onClick.Invoke();
+		Game.ClickAt(Game.UIPoint((RectTransform)found));
 		Game.Frames(2);
 	}
 
