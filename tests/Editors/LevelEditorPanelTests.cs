@@ -92,4 +92,24 @@ public class LevelEditorPanelTests
 		Assert.Equal(count + 1, list.getSelectedItemIndex());
 		Assert.Empty(Globals.Errors.getAllExceptions());
 	}
+
+	[Fact]
+	public void InsertMakesASpotForTheNewDotOnTheSelectedObjectAndShowsIt()
+	{
+		LevelEditor editor = OpenEditor();
+		Game.ClickAt(new Vector3(0f, 2f, 0f));
+		Assert.Equal(1, editor.GetSelectedCount());
+		int count = editor.GetSpots().Count();
+
+		Game.Press(KeyCode.Insert);
+		Game.Frames(2);
+		ni.game.spots.Dot dot = editor.selectedDot;
+		Spot spot = editor.FindSpotForDot(dot);
+		Assert.NotNull(spot);
+		Assert.Equal(count + 1, editor.GetSpots().Count());
+		Assert.True(spot.isActive());
+		Assert.Equal(dot.myPosition.x, spot.transform.localPosition.x, 3);
+		Assert.Equal(dot.myPosition.y, spot.transform.localPosition.y, 3);
+		Assert.Empty(Globals.Errors.getAllExceptions());
+	}
 }
