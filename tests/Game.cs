@@ -65,7 +65,8 @@ public static class Game
 			LoadedWindows.Add(evt.windowPath.String);
 			LoadedWindowObjects[evt.windowPath.String] = evt.windowObject;
 		}, false);
-		new GameObject("Main Camera").AddComponent<Camera>();
+		// the scene's camera stands in front of z=0, where Unity puts a new scene's Main Camera (the editor's dot spots sit at z=0)
+		new GameObject("Main Camera").AddComponent<Camera>().transform.position = new Vector3(0f, 0f, -10f);
 		new GameObject("Launcher").AddComponent<ni.core.Launcher>();
 	}
 

@@ -112,4 +112,41 @@ public class LevelEditorPanelTests
 		Assert.Equal(dot.myPosition.y, spot.transform.localPosition.y, 3);
 		Assert.Empty(Globals.Errors.getAllExceptions());
 	}
+	[Fact]
+	public void DraggingTheSelectedObjectWithTheMouseMovesIt()
+	{
+		LevelEditor editor = OpenEditor();
+		Game.ClickAt(new Vector3(0f, 2f, 0f));
+		Assert.Equal(1, editor.GetSelectedCount());
+		Events.TransformController selected = editor.GetSingleSelected().GetComponentById<Events.TransformController>(Events.TransformController.TypeId);
+		float x = selected.PositionX;
+		float y = selected.PositionY;
+
+		// the drag begins on the mouse's first step; the object follows the rest of its way
+		Game.Drag(new Vector3(0f, 2f, 0f), new Vector3(1f, 1.5f, 0f));
+		Assert.Equal(x + 0.75f, selected.PositionX, 2);
+		Assert.Equal(y - 0.375f, selected.PositionY, 2);
+		Assert.Empty(Globals.Errors.getAllExceptions());
+	}
+
+	[Fact]
+	public void DraggingADotsSpotMovesTheDotAndNotTheObject()
+	{
+		LevelEditor editor = OpenEditor();
+		Game.ClickAt(new Vector3(0f, 2f, 0f));
+		Game.Press(KeyCode.Insert);
+		Game.Frames(2);
+		Events.TransformController selected = editor.GetSingleSelected().GetComponentById<Events.TransformController>(Events.TransformController.TypeId);
+		float x = selected.PositionX;
+		ni.game.spots.Dot dot = editor.selectedDot;
+		Spot spot = editor.FindSpotForDot(dot);
+		Vector3 from = spot.transform.position;
+		float dotX = dot.myPosition.x;
+
+		Game.Drag(from, from + new Vector3(0.5f, 0f, 0f));
+		Assert.Equal(x, selected.PositionX, 3);
+		Assert.InRange(dot.myPosition.x, dotX + 0.2f, dotX + 0.5f);
+		Assert.Equal(spot.transform.localPosition.x, dot.myPosition.x, 3);
+		Assert.Empty(Globals.Errors.getAllExceptions());
+	}
 }
