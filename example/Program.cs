@@ -13,6 +13,7 @@ public static class Program
 		Application.isEditor = false;
 		GameObject camera = new GameObject("Main Camera");
 		camera.AddComponent<Camera>();
+		camera.transform.position = new Vector3(0f, 0f, -10f);
 		new GameObject("Launcher").AddComponent<ni.core.Launcher>();
 		for (int frame = 0; frame < frames; frame++)
 		{
