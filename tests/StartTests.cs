@@ -41,6 +41,19 @@ public class StartTests
 		Game.Click(info.getChildByName<NIButtonMesh>("OK_button"));
 		Game.FramesUntil(() => Game.TopWindow<CreatePlayerWindow>() != null);
 		Assert.Equal(0, Globals.Tracker.GetPlayerCount());
+
+		// A damaged player file: the menu reports the player and deletes it.
+		System.IO.File.WriteAllText(System.IO.Path.Combine(Game.SaveFolder, "profiles.txt"), "{\"currentPlayer\": 0, \"nextFileId\": 2, \"players\": [{\"name\": \"Max\", \"file\": \"player1.txt\"}]}");
+		System.IO.File.WriteAllText(System.IO.Path.Combine(Game.SaveFolder, "player1.txt"), "{ damaged");
+		Globals.Tracker.LoadFromFile();
+		Game.TopWindow<CreatePlayerWindow>().destroy();
+		Globals.Events.fireEvent(new ni.game.gameresources.events.ActionEvent("GOTO_MENU", null));
+		Game.FramesUntil(() => Game.TopWindow<InfoWindow>() != null);
+		Assert.Equal("The profile of Max is damaged.", Game.TopWindow<InfoWindow>().getChildByName<TextObjectTMP>("infoText").getText());
+		Assert.Equal(0, Globals.Tracker.GetPlayerCount());
+		Game.Click(Game.TopWindow<InfoWindow>().getChildByName<NIButtonMesh>("OK_button"));
+		Game.FramesUntil(() => Game.TopWindow<CreatePlayerWindow>() != null);
+		Assert.Empty(Globals.Errors.getAllExceptions());
 	}
 }
 

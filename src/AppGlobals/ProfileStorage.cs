@@ -217,10 +217,12 @@ namespace AppGlobals
 
         public void setCurrentPlayerIndex(int index)
         {
+            myCurrentPlayerIndex = -1;
             getPlayerValues(index);
 
             myCurrentPlayerIndex = index;
             myIsDirty = true;
+            Save(false);
 
             Globals.Events.fireEvent(new IntPayloadEvent(index));
         }

@@ -63,10 +63,16 @@ public class ProfileTests
 		int errors = Globals.Errors.getAllExceptions().Count;
 		ChangePlayerWindow change = Menus.Open<ChangePlayerWindow>("ChangePlayerButton");
 		CreatePlayerWindow create = Menus.Click<CreatePlayerWindow>(change, "CreatePlayerButton");
+		Game.Type(create.getChildByName<InputFieldObject>("UserNameInputField"), "");
+		Game.Click(create.getChildByName<NIButtonMesh>("CreatePlayer_button"));
+		Assert.Equal("Type a name.", create.getChildByName<TextObjectTMP>("TEXT_INCORRECT_ENTER").getText());
 		Game.Type(create.getChildByName<InputFieldObject>("UserNameInputField"), "Bob");
 		Game.Click(create.getChildByName<NIButtonMesh>("CreatePlayer_button"));
 		Game.FramesUntil(() => Game.TopWindow<ChangePlayerWindow>() != null);
 		Assert.Equal("Bob", Globals.Tracker.GetCurrentPlayerName());
+		ProfileStorage restarted = new ProfileStorage();
+		restarted.LoadFromFile();
+		Assert.Equal("Bob", restarted.GetCurrentPlayerName());
 
 		selectPlayer(change, "Ann");
 		Game.Click(change.getChildByName<NIButtonMesh>("SelectPlayerButton"));
@@ -81,7 +87,7 @@ public class ProfileTests
 		Game.FramesUntil(() => Game.TopWindow<ChangePlayerWindow>() != null);
 		Assert.Equal(1, Globals.Tracker.GetPlayerCount());
 
-		ProfileStorage restarted = new ProfileStorage();
+		restarted = new ProfileStorage();
 		restarted.LoadFromFile();
 		Assert.Equal(1, restarted.GetPlayerCount());
 		Assert.Equal("Ann", restarted.GetCurrentPlayerName());
