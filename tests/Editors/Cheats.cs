@@ -19,7 +19,7 @@ public static class Cheats
 	public static void Boot()
 	{
 		Game.Boot("{ \"currentPlayer\": 0, \"nextFileId\": 1, \"players\": [ { \"name\": \"Tester\", \"file\": \"player0.txt\" } ] }",
-			new Dictionary<string, string> { ["DebugMode"] = "true", ["CheatMode"] = "true", ["FastRunLevelNumber"] = "-1", ["ShowSplash1"] = "false", ["ShowSplash2"] = "false" });
+			new Dictionary<string, string> { ["DebugMode"] = "true", ["CheatMode"] = "true", ["ShowSplash1"] = "false", ["ShowSplash2"] = "false" });
 		if (Actions.Count == 0)
 		{
 			Actions.Add("boot");
