@@ -229,6 +229,7 @@ public class LevelTests
 		Assert.Equal(3, Globals.Tracker.GetInt(profile + "_STARS_LEVEL_1"));
 		Assert.True(Globals.Tracker.GetInt(profile + "_BEST_TIME_LEVEL_1") > 0);
 		Assert.True(Globals.Tracker.GetInt(profile + "_FAITH_IN_GODS_1") >= 1);
+		Assert.StartsWith("Faith in gods: ", win.getChildByName<TextObjectTMP>("FaithInGodsLabel").getText());
 		Assert.True(Globals.Tracker.GetBool(profile + "_COMPLETED_LEVEL_1"));
 
 		NoNewErrors();
