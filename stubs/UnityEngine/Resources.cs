@@ -34,6 +34,10 @@ namespace UnityEngine
 			{
 				return (T)(Object)LoadPrefab(path);
 			}
+			if (typeof(T) == typeof(AudioClip))
+			{
+				return (T)(Object)LoadClip(path);
+			}
 			if (typeof(ScriptableObject).IsAssignableFrom(typeof(T)))
 			{
 				return LoadScriptableObject<T>(path);
@@ -112,6 +116,19 @@ namespace UnityEngine
 			texture.LoadImage(File.ReadAllBytes(file));
 			texture.name = Path.GetFileName(path);
 			return texture;
+		}
+
+		// Sounds and music are WAV files (a 44-byte header, then the samples) beside the text assets: the clip keeps its
+		// name and length, and plays nothing.
+		private static AudioClip LoadClip(string path)
+		{
+			string file = FindIgnoringCase(Path.Combine(Root(), path + ".wav"));
+			if (file == null || !File.Exists(file))
+			{
+				return null;
+			}
+			byte[] wav = File.ReadAllBytes(file);
+			return new AudioClip(Path.GetFileName(path), (wav.Length - 44) / (float)BitConverter.ToInt32(wav, 28));
 		}
 
 		public static T[] LoadAll<T>(string path) where T : Object

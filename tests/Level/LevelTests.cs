@@ -212,6 +212,17 @@ public class LevelTests
 	}
 
 	[Fact]
+	public void TheLevelsScriptStartsItsMusic()
+	{
+		StartLevel();
+		Game.FramesUntil(() => Globals.Objects.GetCurrentMusicName() == "level");
+		float time = Globals.Objects.GetMusicTime();
+		Game.Frames(10);
+		Assert.NotEqual(time, Globals.Objects.GetMusicTime());
+		NoNewErrors();
+	}
+
+	[Fact]
 	public void TasksCompleteOnTheirTriggersAndTheCompletedLevelIsSavedAndNextLeadsOn()
 	{
 		HermesLevel level = PlayLevel();

@@ -138,6 +138,8 @@ public class OptionsTests
 		Game.Drag(options.getChildByName<NIButtonMesh>("SoundScrollButton"), new UnityEngine.Vector3(1f, 0f, 0f));
 		Assert.Equal(0.75f, Globals.Objects.GetSoundVolume(), 2);
 		Assert.Equal(0.75f, UnityEngine.PlayerPrefs.GetFloat("AudioManagerSettings_volumeSound", 0f), 2);
+		App.Collections.HashMap<Str, List<UnityEngine.AudioSource>> sources = (App.Collections.HashMap<Str, List<UnityEngine.AudioSource>>)typeof(AudioManager).GetField("sourcesByClip", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Globals.Objects);
+		Assert.Contains(sources.GetValue(Str.create("Audio/Sounds/ui/click")), source => !source.mute && System.Math.Abs(source.volume - 0.75f) < 0.01f);
 		options.getChildByName<NIScrollMesh>("MusicScroll").setPercentage(0.5f);
 		Game.Drag(options.getChildByName<NIButtonMesh>("MusicScrollButton"), new UnityEngine.Vector3(-1f, 0f, 0f));
 		Assert.Equal(0.25f, UnityEngine.PlayerPrefs.GetFloat("AudioManagerSettings_volumeMusic", 0f), 2);

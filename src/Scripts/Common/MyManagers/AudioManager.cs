@@ -717,7 +717,7 @@ namespace AppGlobals
             if (registryItem != null)
             {
                 int num = NIMathUtils.randomNormal(0, 100);
-                if (num > registryItem.weight)
+                if (num >= registryItem.weight)
                 {
                     num -= registryItem.weight;
                     index = num%registryItem.values.Count;
