@@ -118,8 +118,7 @@ namespace UnityEngine
 			return texture;
 		}
 
-		// Sounds and music are WAV files (a 44-byte header, then the samples) beside the text assets: the clip keeps its
-		// name and length, and plays nothing.
+		// Sounds and music are WAV files (a 44-byte header, then the samples) beside the text assets.
 		private static AudioClip LoadClip(string path)
 		{
 			string file = FindIgnoringCase(Path.Combine(Root(), path + ".wav"));
