@@ -6,6 +6,8 @@ using hermes;
 using hermes.ui;
 using ni.camera;
 using ni.game.based;
+using ni.game.logic;
+using ni.game.logic.workqueue;
 using UnityEngine;
 using Xunit;
 
@@ -74,12 +76,15 @@ public class CheatTests
 	{
 		Cheats.PlayLevel();
 		Cheats.Actions.Clear();
+		int workers = UnitWorkQueue.getWorkersAtBaseCount(SystemStrings.str_worker);
 
 		Game.Press(KeyCode.LeftControl, KeyCode.Alpha1);
 		Game.Press(KeyCode.LeftControl, KeyCode.Alpha3);
 		Game.Press(KeyCode.LeftControl, KeyCode.LeftShift, KeyCode.Alpha3);
-		Assert.Equal(new[] { "boosterstart:booster.wood.amulet", "boosterstart:booster.runspeed.amulet", "boosterstart:booster.worker.add.amulet" },
+		Assert.Equal(new[] { "boosterstart:booster.wood", "boosterstart:booster.runspeed", "boosterstart:booster.worker.add" },
 			Cheats.Actions.FindAll(action => action.StartsWith("boosterstart:")));
+		Assert.Equal(1.5f, EELevelObject.myCharacterRunSpeedCoeff);
+		Assert.Equal(workers + 1, UnitWorkQueue.getWorkersAtBaseCount(SystemStrings.str_worker));
 
 		EELevelObject level = (EELevelObject)LevelObject.getLevelObject();
 		Events.SpotReference spot = level.getSpots().Add(0).GetComponentById<Events.SpotReference>(Events.SpotReference.TypeId);

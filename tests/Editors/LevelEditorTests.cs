@@ -14,11 +14,11 @@ using TransformController = Events.TransformController;
 [Collection("Game")]
 public class LevelEditorTests
 {
-	// Plays the level and opens the editor on it as the cheat does; the layers are unfrozen with their checks in the layers window.
+	// Plays the level and opens the editor on it with its key; the layers are unfrozen with their checks in the layers window.
 	public static LevelEditor OpenEditor()
 	{
 		Cheats.PlayLevel();
-		CheatController.LoadTempLevel(1);
+		Game.Press(KeyCode.LeftControl, KeyCode.LeftShift, KeyCode.L);
 		Game.FramesUntil(() => GameObject.Find("Data_Windows_EditorMainPanel") != null);
 		Game.Frames(5);
 		LevelEditor editor = CheatController.GetKeyCheats();
@@ -110,7 +110,7 @@ public class LevelEditorTests
 		Assert.True(File.Exists("Assets/Resources/Common/Data/Levels/level001.txt"));
 		LevelObject edited = LevelObject.getLevelObject();
 		editor.CloseEditor();
-		CheatController.LoadTempLevel(1);
+		Game.Press(KeyCode.LeftControl, KeyCode.LeftShift, KeyCode.L);
 		Game.FramesUntil(() => LevelObject.getLevelObject() != edited && GameObject.Find("Data_Windows_EditorMainPanel") != null);
 		Assert.Equal(objects, Objects());
 		Game.Frames(10);

@@ -22,19 +22,16 @@ public class MeshAnimatorEditorTests
 
 	private static string myEditorConfig;
 
-	// Opens the editor through its window fabric, as registered by the cheats, over a level (its exit goes back to the
-	// state before), on the last chosen category (the editor's config).
+	// Opens the editor with its key over a level (its exit goes back to the state before), on the last chosen
+	// category (the editor's config).
 	public static MeshAnimatorEditorWindow OpenEditor()
 	{
 		Cheats.PlayLevel();
 		myEditorConfig = File.Exists(EditorConfigFile) ? File.ReadAllText(EditorConfigFile) : "{}";
 		EditorConfig.SetString("LastSelectedObjectCategory", "maeditor", true);
-		CheatController.CreateDebugCheats();
-		// the game pauses under the editor, as it does under the level editor (its exit unpauses it)
-		Globals.IsPaused(true);
-		MeshAnimatorEditorWindow window = Globals.Windows.openWindow<MeshAnimatorEditorWindow>(MeshAnimatorEditorWindow.WindowName, WindowType.HUD, default(Vector3), null);
+		Game.Press(KeyCode.LeftControl, KeyCode.LeftShift, KeyCode.A);
 		Game.Frames(5);
-		return window;
+		return CheatController.GetDebugCheats().GetEditedObject();
 	}
 
 	// Picks an object from the toolbar's objects list.

@@ -73,6 +73,10 @@ namespace EditorFactories {
 
         private static readonly Str shortcutTimeSlower = Str.create("gameplay.time.slower");
 
+        private static readonly Str shortcutOpenLevelEditor = Str.create("cheat.openLevelEditor");
+
+        private static readonly Str shortcutOpenMeshAnimatorEditor = Str.create("cheat.openMeshAnimatorEditor");
+
         private static global::AnimationEditor.LevelEditor levelEditor = null;
 
         private static global::AnimationEditor.MeshAnimatorEditor meshAnimatorEditor = null;
@@ -192,6 +196,8 @@ namespace EditorFactories {
             global::AppGlobals.Globals.Shortcuts.registerShortcutAction(shortcutReturnZoom, ReturnZoom, CanReturnZoom, false);
             global::AppGlobals.Globals.Shortcuts.registerShortcutAction(shortcutTimeFaster, IncreaseTimeScale, CanIncreaseTimeScale, false);
             global::AppGlobals.Globals.Shortcuts.registerShortcutAction(shortcutTimeSlower, DecreaseTimeScale, CanDecreaseTimeScale, false);
+            global::AppGlobals.Globals.Shortcuts.registerShortcutAction(shortcutOpenLevelEditor, OpenLevelEditor, CanOpenLevelEditor, false);
+            global::AppGlobals.Globals.Shortcuts.registerShortcutAction(shortcutOpenMeshAnimatorEditor, OpenMeshAnimatorEditor, CanOpenMeshAnimatorEditor, false);
             global::AppGlobals.Globals.Windows.registerWindowFabric(global::EditorPanels.MeshAnimatorEditorWindow.WindowName, new EditorWindowFabric());
             global::AppGlobals.Globals.Windows.registerWindowFabric(global::EditorPanels.LevelEditorWindow.WindowName, new LevelEditorWindowFactory());
             global::AppGlobals.Globals.Events.registerListener<KeyDownEvent>(OnKeyDown, false);
@@ -308,7 +314,7 @@ namespace EditorFactories {
         }
 
         private static void BoostWood() {
-            global::AppGlobals.Globals.Events.fireEvent<BoosterEvent>(new BoosterEvent(Str.create("booster.wood.amulet")));
+            global::AppGlobals.Globals.Events.fireEvent<BoosterEvent>(new BoosterEvent(Str.create("booster.wood")));
         }
 
         private static bool CanBoostWood() {
@@ -316,7 +322,7 @@ namespace EditorFactories {
         }
 
         private static void BoostStone() {
-            global::AppGlobals.Globals.Events.fireEvent<BoosterEvent>(new BoosterEvent(Str.create("booster.stone.amulet")));
+            global::AppGlobals.Globals.Events.fireEvent<BoosterEvent>(new BoosterEvent(Str.create("booster.stone")));
         }
 
         private static bool CanBoostStone() {
@@ -324,7 +330,7 @@ namespace EditorFactories {
         }
 
         private static void BoostRunSpeed() {
-            global::AppGlobals.Globals.Events.fireEvent<BoosterEvent>(new BoosterEvent(Str.create("booster.runspeed.amulet")));
+            global::AppGlobals.Globals.Events.fireEvent<BoosterEvent>(new BoosterEvent(Str.create("booster.runspeed")));
         }
 
         private static bool CanBoostRunSpeed() {
@@ -332,7 +338,7 @@ namespace EditorFactories {
         }
 
         private static void BoostJobSpeed() {
-            global::AppGlobals.Globals.Events.fireEvent<BoosterEvent>(new BoosterEvent(Str.create("booster.jobspeed.amulet")));
+            global::AppGlobals.Globals.Events.fireEvent<BoosterEvent>(new BoosterEvent(Str.create("booster.jobspeed")));
         }
 
         private static bool CanBoostJobSpeed() {
@@ -348,7 +354,7 @@ namespace EditorFactories {
         }
 
         private static void BoostGather() {
-            global::AppGlobals.Globals.Events.fireEvent<BoosterEvent>(new BoosterEvent(Str.create("booster.gather.amulet")));
+            global::AppGlobals.Globals.Events.fireEvent<BoosterEvent>(new BoosterEvent(Str.create("booster.gather")));
         }
 
         private static bool CanBoostGather() {
@@ -356,7 +362,7 @@ namespace EditorFactories {
         }
 
         private static void BoostProduce() {
-            global::AppGlobals.Globals.Events.fireEvent<BoosterEvent>(new BoosterEvent(Str.create("booster.produce.amulet")));
+            global::AppGlobals.Globals.Events.fireEvent<BoosterEvent>(new BoosterEvent(Str.create("booster.produce")));
         }
 
         private static bool CanBoostProduce() {
@@ -364,7 +370,7 @@ namespace EditorFactories {
         }
 
         private static void BoostProductionSpeed() {
-            global::AppGlobals.Globals.Events.fireEvent<BoosterEvent>(new BoosterEvent(Str.create("booster.productionspeed.amulet")));
+            global::AppGlobals.Globals.Events.fireEvent<BoosterEvent>(new BoosterEvent(Str.create("booster.productionspeed")));
         }
 
         private static bool CanBoostProductionSpeed() {
@@ -372,7 +378,7 @@ namespace EditorFactories {
         }
 
         private static void BoostWorkerRunSpeed() {
-            global::AppGlobals.Globals.Events.fireEvent<BoosterEvent>(new BoosterEvent(Str.create("booster.worker.runspeed.amulet")));
+            global::AppGlobals.Globals.Events.fireEvent<BoosterEvent>(new BoosterEvent(Str.create("booster.worker.runspeed")));
         }
 
         private static bool CanBoostWorkerRunSpeed() {
@@ -380,7 +386,7 @@ namespace EditorFactories {
         }
 
         private static void BoostWorkerJobSpeed() {
-            global::AppGlobals.Globals.Events.fireEvent<BoosterEvent>(new BoosterEvent(Str.create("booster.worker.jobspeed.amulet")));
+            global::AppGlobals.Globals.Events.fireEvent<BoosterEvent>(new BoosterEvent(Str.create("booster.worker.jobspeed")));
         }
 
         private static bool CanBoostWorkerJobSpeed() {
@@ -388,7 +394,7 @@ namespace EditorFactories {
         }
 
         private static void BoostWorkerAdd() {
-            global::AppGlobals.Globals.Events.fireEvent<BoosterEvent>(new BoosterEvent(Str.create("booster.worker.add.amulet")));
+            global::AppGlobals.Globals.Events.fireEvent<BoosterEvent>(new BoosterEvent(Str.create("booster.worker.add")));
         }
 
         private static bool CanBoostWorkerAdd() {
@@ -451,6 +457,24 @@ namespace EditorFactories {
         }
 
         private static bool CanDecreaseTimeScale() {
+            return !global::AppGlobals.Globals.IsPaused();
+        }
+
+        private static void OpenLevelEditor() {
+            LoadTempLevel(LevelObject.getLevelObject().getLevelNum());
+        }
+
+        private static bool CanOpenLevelEditor() {
+            return !global::AppGlobals.Globals.IsPaused() && LevelObject.getLevelObject() != null;
+        }
+
+        private static void OpenMeshAnimatorEditor() {
+            CreateDebugCheats();
+            global::AppGlobals.Globals.IsPaused(true);
+            global::AppGlobals.Globals.Windows.openWindow<global::EditorPanels.MeshAnimatorEditorWindow>(global::EditorPanels.MeshAnimatorEditorWindow.WindowName, WindowType.HUD, default(Vector3), null);
+        }
+
+        private static bool CanOpenMeshAnimatorEditor() {
             return !global::AppGlobals.Globals.IsPaused();
         }
 

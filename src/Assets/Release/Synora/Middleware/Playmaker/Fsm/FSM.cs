@@ -843,12 +843,12 @@ namespace hermes
 				}
 			} break;
 			case "booster.wood": {
-				CalcVarBase woodVar = Globals.MainLogic.getVariable(Str.create(AppConfig.BoosterWoodAmuletVariable()));
+				CalcVarBase woodVar = Globals.MainLogic.tryGetVariable(Str.create(AppConfig.BoosterWoodAmuletVariable()));
 				if (woodVar != null)
 					woodVar.inc(AppConfig.BoosterWoodAmuletIncValue());
 			} break;
 			case "booster.stone": {
-				CalcVarBase workResource = Globals.MainLogic.getVariable(Str.create(AppConfig.BoosterStoneAmuletVariable()));
+				CalcVarBase workResource = Globals.MainLogic.tryGetVariable(Str.create(AppConfig.BoosterStoneAmuletVariable()));
 				if (workResource != null)
 					workResource.inc(AppConfig.BoosterStoneAmuletIncValue());
 			} break;
