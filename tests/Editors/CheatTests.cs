@@ -6,8 +6,10 @@ using hermes;
 using hermes.ui;
 using ni.camera;
 using ni.game.based;
+using ni.game.based.ui;
 using ni.game.logic;
 using ni.game.logic.workqueue;
+using ni.utils.debug;
 using UnityEngine;
 using Xunit;
 
@@ -64,6 +66,26 @@ public class CheatTests
 
 		Game.Press(KeyCode.F1);
 		Game.FramesUntil(() => Game.TopWindow<DebugOptionsWindow>() != null);
+		// each option of the cheat window takes a click where it stands and switches its setting; a second click switches it back
+		DebugOptionsWindow options = Game.TopWindow<DebugOptionsWindow>();
+		Game.Click(options.getChildByName<NICheckboxMesh>("FPSCheckbox1"));
+		Assert.Equal(30, Application.targetFrameRate);
+		Game.Click(options.getChildByName<NICheckboxMesh>("FPSCheckbox2"));
+		Assert.Equal(60, Application.targetFrameRate);
+		Assert.False(options.getChildByName<NICheckboxMesh>("FPSCheckbox1").isChecked());
+		bool stats = Globals.GetBootManager().isDebugStatsShown();
+		Game.Click(options.getChildByName<NICheckboxMesh>("DebugStatsCheckbox"));
+		Assert.NotEqual(stats, Globals.GetBootManager().isDebugStatsShown());
+		Game.Click(options.getChildByName<NICheckboxMesh>("DebugStatsCheckbox"));
+		foreach ((string name, string setting) in new[] { ("ShowSpotsCheckbox", "ShowSpotsInPlayMode"), ("ShowTutorialsCheckbox", "AlwaysShowTutorials"),
+			("ShowComicsAndDialogsCheckbox", "ShowComicsAndDialogs"), ("EnableLogsCheckbox", "EnableLogs"), ("MovingIndicatorsCheckbox", "EnableMovingIndicators") })
+		{
+			NICheckboxMesh option = options.getChildByName<NICheckboxMesh>(name);
+			bool was = option.isChecked();
+			Game.Click(option);
+			Assert.Equal(!was, DebugConfig.getBool(setting, was));
+			Game.Click(option);
+		}
 		Game.Press(KeyCode.F2);
 		Assert.NotNull(GameObject.Find("ResourcesBalancePanel"));
 		Game.Press(KeyCode.LeftControl, KeyCode.T);
