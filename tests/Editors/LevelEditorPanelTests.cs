@@ -28,13 +28,19 @@ public class LevelEditorPanelTests
 	}
 
 	[Fact]
-	public void TagsTypedInThePropertiesPanelGoOnTheSelectedObjectAndIntoTheSavedLevel()
+	public void TheXSpinInThePropertiesPanelMovesTheSelectedObjectAndTagsTypedThereGoOnItAndIntoTheSavedLevel()
 	{
 		LevelEditor editor = OpenEditor();
 		UIWindowBase properties = Panel("PropertiesButton", "EditorPropertiesWindow");
 		Game.ClickAt(new Vector3(0f, 2f, 0f));
 		Assert.Equal(1, editor.GetSelectedCount());
 		Game.Frames(2);
+
+		// the up arrow of the X position's spin moves the object by the spin's step
+		Events.TransformController selected = editor.GetSingleSelected().GetComponentById<Events.TransformController>(Events.TransformController.TypeId);
+		float x = selected.PositionX;
+		Game.Click(properties.getChildByName<NISpinControl>("PositionXSpin").getChildByName<NIButton>("SpinUpButton"));
+		Assert.Equal(x + 1f, selected.PositionX, 3);
 
 		Game.Type(properties.getChildByName<InputFieldObject>("TagsInputField"), "mine,gold");
 		Assert.Equal("mine,gold", editor.GetSingleSelected().GetComponentById<Events.LabelData>(Events.LabelData.TypeId).Label);
