@@ -16,6 +16,8 @@ namespace UnityEngine.EventSystems
 			if (down && !myWasDown)
 			{
 				myPressed = ClickTarget(system.RaycastPointer());
+				// as Unity's, a press selects what it presses (nothing, off the UI), which ends another field's edit
+				system.SetSelectedGameObject(myPressed, null);
 			}
 			else if (!down && myWasDown)
 			{

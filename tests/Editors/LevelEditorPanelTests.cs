@@ -86,6 +86,11 @@ public class LevelEditorPanelTests
 		UIWindowBase properties = Panel("PropertiesButton", "EditorPropertiesWindow");
 		Game.ClickAt(new Vector3(0f, 2f, 0f));
 		Assert.Equal(1, editor.GetSelectedCount());
+		// a second after the panel's fields come (each takes the focus then), a click in the tags field focuses it, and a click
+		// on a spin's arrow ends its edit, so that Insert goes to the editor again
+		Game.Frames(70);
+		Game.ClickAt(Game.UIPoint((RectTransform)properties.getChildByName<InputFieldObject>("TagsInputField").transform.Find("Canvas").Find("InputField")));
+		Game.Click(properties.getChildByName<NISpinControl>("PositionXSpin").getChildByName<NIButton>("SpinUpButton"));
 		App.Data.DotRegistry dots = editor.GetSingleSelected().GetComponentById<App.Data.DotRegistry>(App.Data.DotRegistry.TypeId);
 		int count = dots.AddDots(new System.Collections.Generic.List<ni.game.spots.Dot>()).Count;
 
