@@ -78,8 +78,14 @@ public class LevelEditorTests
 		// ctrl and a click place the chosen object at the mouse and select it
 		Game.ClickAt(new Vector3(2f, 3f, 0f), KeyCode.LeftControl);
 		Assert.Equal(count + 1, Count());
-		TransformController placed = editor.GetSingleSelected().GetComponentById<TransformController>(TransformController.TypeId);
+		App.Caching.Entity spot = editor.GetSingleSelected();
+		TransformController placed = spot.GetComponentById<TransformController>(TransformController.TypeId);
 		Assert.Equal(2f, placed.PositionX, 2);
+		// it takes clicks as the loaded objects do: a click off the objects deselects it, a click on it selects it again
+		Game.ClickAt(new Vector3(6f, -4f, 0f));
+		Assert.Equal(0, editor.GetSelectedCount());
+		Game.ClickAt(new Vector3(2f, 3f, 0f));
+		Assert.Same(spot, editor.GetSingleSelected());
 
 		// the rubber band selects the objects inside it: the spots and the buildings on them
 		Game.Drag(new Vector3(-6f, -1f, 0f), new Vector3(6f, -3f, 0f));
