@@ -26,11 +26,10 @@ public class TableDatabaseTests
 	public void RowsOfATableComeInTheOrderOfTheirIndexAndAreThereAfterReopening()
 	{
 		string folder = Path.Combine(Path.GetTempPath(), "hermes-db-" + Guid.NewGuid().ToString("N"));
-		Catalog catalog = new Catalog(folder, "hermes", 1);
-		TableSchema schema = catalog.AddTable("Workers");
+		Database database = new Database(folder, "hermes", 1);
+		TableSchema schema = database.AddTable("Workers");
 		schema.AddColumn("Name", LayerKind.String, true);
 		schema.AddColumn("Hired", LayerKind.DateTime, false);
-		Database database = new Database(catalog);
 		database.Open();
 		IContext workers = database.OpenContext("Workers");
 		foreach (string name in new[] { "Zeus", "Ares", "Hera" })
@@ -44,7 +43,7 @@ public class TableDatabaseTests
 		Assert.Equal(new[] { "Zeus", "Hera", "Ares" }, Names(workers.SelectAll("Name", ModeKind.Inverted)));
 		database.Close();
 
-		Database reopened = new Database(new Catalog(folder, "hermes", 1));
+		Database reopened = new Database(folder, "hermes", 1);
 		reopened.Open();
 		IContext again = reopened.OpenContext("Workers");
 		Assert.Equal(3, again.RowCount);

@@ -7,7 +7,7 @@ using App.Collections;
 namespace App.Data
 {
 	// An open database: the tables of a catalog, with their rows, indexes and blobs in one directory.
-	internal class Database : ICommandContext, IController
+	public class Database : ICommandContext, IController
 	{
 		private const int DefaultCacheSize = 1024;
 
@@ -17,13 +17,13 @@ namespace App.Data
 
 		private HashMap<string, object> myTables = new HashMap<string, object>();
 
-		public Database(Catalog catalog) : this(catalog, DefaultCacheSize)
+		public Database(string path, string name, int version) : this(path, name, version, DefaultCacheSize)
 		{
 		}
 
-		public Database(Catalog catalog, int cacheSize)
+		public Database(string path, string name, int version, int cacheSize)
 		{
-			myCatalog = catalog;
+			myCatalog = new Catalog(path, name, version);
 			myCacheSize = cacheSize;
 		}
 
@@ -42,9 +42,15 @@ namespace App.Data
 			get { return myCatalog.GetVersion(); }
 		}
 
-		public int GetCacheSize()
+		internal int GetCacheSize()
 		{
 			return myCacheSize;
+		}
+
+		// Defines a table before the first Open; a database that exists takes its tables from its files.
+		public TableSchema AddTable(string name)
+		{
+			return myCatalog.AddTable(name);
 		}
 
 		public void Open()
@@ -85,7 +91,7 @@ namespace App.Data
 			myCatalog.SetMode(ResultCode.None);
 		}
 
-		public IHostContext OpenTable(string name, TableSchema schema)
+		IHostContext ICommandContext.OpenTable(string name, TableSchema schema)
 		{
 			Table table = new Table(this, schema);
 			myTables.SetValue(name, table);
