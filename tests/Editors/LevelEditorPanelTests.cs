@@ -39,8 +39,10 @@ public class LevelEditorPanelTests
 		// the up arrow of the X position's spin moves the object by the spin's step
 		Events.TransformController selected = editor.GetSingleSelected().GetComponentById<Events.TransformController>(Events.TransformController.TypeId);
 		float x = selected.PositionX;
+		float shown = selected.BaseObject.transform.position.x;
 		Game.Click(properties.getChildByName<NISpinControl>("PositionXSpin").getChildByName<NIButton>("SpinUpButton"));
 		Assert.Equal(x + 1f, selected.PositionX, 3);
+		Assert.Equal(shown + 1f, selected.BaseObject.transform.position.x, 2);
 
 		Game.Type(properties.getChildByName<InputFieldObject>("TagsInputField"), "mine,gold");
 		Assert.Equal("mine,gold", editor.GetSingleSelected().GetComponentById<Events.LabelData>(Events.LabelData.TypeId).Label);
@@ -133,10 +135,10 @@ public class LevelEditorPanelTests
 		float x = selected.PositionX;
 		float y = selected.PositionY;
 
-		// the drag begins on the mouse's first step; the object follows the rest of its way
+		// the drag begins on the mouse's second step; the object follows the rest of its way
 		Game.Drag(new Vector3(0f, 2f, 0f), new Vector3(1f, 1.5f, 0f));
-		Assert.Equal(x + 0.75f, selected.PositionX, 2);
-		Assert.Equal(y - 0.375f, selected.PositionY, 2);
+		Assert.Equal(x + 0.5f, selected.PositionX, 2);
+		Assert.Equal(y - 0.25f, selected.PositionY, 2);
 		Assert.Empty(Globals.Errors.getAllExceptions());
 	}
 

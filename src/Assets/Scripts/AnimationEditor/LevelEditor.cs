@@ -585,10 +585,10 @@ namespace AnimationEditor
 			}
 			Vector3 position = LevelObject.getLevelObject().transform.position;
 			LevelObject.getLevelObject().transform.localScale = Vector3.one;
+			eelevelObject.addEntity(this.currentLayer, entity);
 			TransformController transform = entity.GetComponentById<TransformController>(TransformController.TypeId);
 			transform.PositionX = (x - position.x) / LevelEditor.zoom;
 			transform.PositionY = (y - position.y) / LevelEditor.zoom;
-			eelevelObject.addEntity(this.currentLayer, entity);
 			this.SetupEntityInteraction(entity);
 			eelevelObject.updateZOrder();
 			LevelObject.getLevelObject().transform.localScale = new Vector3(LevelEditor.zoom, LevelEditor.zoom, 1f);

@@ -332,6 +332,7 @@ namespace ni.core
 
             Globals.Text.registerSystem((BaseSystem)new AddMineSystem());
             Globals.Text.registerSystem((BaseSystem)new MeshAnimationSystem());
+            Globals.Text.registerSystem((BaseSystem)new TransformSystem());
 
             if (GameSettings.DebugMode())
             {
