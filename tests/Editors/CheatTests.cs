@@ -139,4 +139,26 @@ public class CheatTests
 		Assert.Equal(3f, camera.orthographicSize);
 		Assert.Empty(Globals.Errors.getAllExceptions());
 	}
+
+	[Fact]
+	public void TheMainMenusDebugMapButtonOpensTheDebugMapWhoseLevelsStart()
+	{
+		Cheats.Boot();
+		if (CheatController.GetKeyCheats() != null)
+		{
+			CheatController.GetKeyCheats().CloseEditor();
+		}
+		Globals.Errors.clearExceptions();
+		Globals.Events.fireEvent(new ni.game.gameresources.events.ActionEvent("GOTO_MENU", null));
+		Game.FramesUntil(() => Game.TopWindow<MainMenuWindow>() != null);
+
+		Game.Click(Game.TopWindow<MainMenuWindow>().getChildByName<NIButtonMesh>("DebugMapButton"));
+		Game.FramesUntil(() => Game.TopWindow<HermesMapWindow>() != null);
+		Assert.Same(Game.LoadedWindowObjects["Data/Windows/debugMap"], Game.TopWindow<HermesMapWindow>());
+		LevelObject previous = LevelObject.getLevelObject();
+		Game.Click(Game.TopWindow<HermesMapWindow>().getChildByName<NIButtonMesh>("PlayLevelButton1"));
+		Game.FramesUntil(() => LevelObject.getLevelObject() != previous && HermesLevel.myLevelStartWindow != null && HermesLevel.myLevelStartWindow.isActive());
+		Assert.Equal(1, LevelObject.getLevelObject().getLevelNum());
+		Assert.Empty(Globals.Errors.getAllExceptions());
+	}
 }

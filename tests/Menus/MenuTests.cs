@@ -282,21 +282,6 @@ public class MapTests
 	}
 
 	[Fact]
-	public void TheDebugMapOpensWithTheLevelsAndGoesBack()
-	{
-		Menus.MainMenu();
-		int errors = Globals.Errors.getAllExceptions().Count;
-		Globals.SetGameplayMode(Str.create("expert"));
-		Globals.Events.fireEvent(new ni.game.gameresources.events.ActionEvent("GOTO_DEBUG_MAP", null));
-		Game.FramesUntil(() => Game.TopWindow<HermesMapWindow>() != null);
-		Assert.Same(Game.LoadedWindowObjects["Data/Windows/debugMap"], Game.TopWindow<HermesMapWindow>());
-		Assert.True(Game.TopWindow<HermesMapWindow>().getChildByName<NIButtonMesh>("PlayLevelButton1").isEnabled());
-		Game.Click(Game.TopWindow<HermesMapWindow>().getChildByName<NIButtonMesh>("BackButton"));
-		Game.FramesUntil(() => Game.TopWindow<MainMenuWindow>() != null);
-		Assert.Empty(Menus.ErrorsSince(errors));
-	}
-
-	[Fact]
 	public void TheComicsShowOnTheFirstVisitOfTheMapAndItsClicksGoThroughTheirFrames()
 	{
 		Menus.MainMenu();
