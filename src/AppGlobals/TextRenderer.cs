@@ -85,6 +85,10 @@ namespace AppGlobals
             this.RemoveEntity(entity);
             entity.Listener = null;
             entity.RemoveAllComponents();
+            // the root keeps the version that the entity had while alive: isAlive() compares it with the new one
+            Entity root = new Entity();
+            root.SetVersion(entity.GetVersion());
+            entity.SetRoot(root);
             entity.SetVersion(entity.GetVersion() + 1);
         }
 
