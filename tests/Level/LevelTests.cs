@@ -80,7 +80,11 @@ public class LevelTests
 	// Starts the level, closes its start window, and clicks once to start the gameplay.
 	public static HermesLevel PlayLevel(int number = 1)
 	{
-		HermesLevel level = StartLevel(number);
+		return Begin(StartLevel(number));
+	}
+
+	public static HermesLevel Begin(HermesLevel level)
+	{
 		Game.Click(HermesLevel.myLevelStartWindow.getChildByName<NIButtonMesh>("StartButton"));
 		Game.FramesUntil(() => !HermesLevel.myLevelStartWindow.isActive() && GameTime.IsWaitingForTouch());
 		Game.Click(level);
@@ -129,9 +133,14 @@ public class LevelTests
 
 		Game.Click(status.getChildByName<NIButtonMesh>("PauseButton"));
 		UIWindowPauseObject pause = null;
-		Game.FramesUntil(() => (pause = Game.TopWindow<UIWindowPauseObject>()) != null);
+		Game.FramesUntil(() => (pause = Game.TopWindow<UIWindowPauseObject>()) != null && GameTime.Paused());
+		float time = Globals.GetLevelTime();
+		Game.Frames(120);
+		Assert.Equal(time, Globals.GetLevelTime());
 		Game.Click(pause.getChildByName<NIButtonMesh>("ContinueButton"));
 		Game.FramesUntil(() => Game.TopWindow<UIWindowPauseObject>() == null && !GameTime.Paused());
+		Game.Frames(10);
+		Assert.True(Globals.GetLevelTime() > time);
 
 		Game.Click(status.getChildByName<NIButtonMesh>("PauseButton"));
 		Game.FramesUntil(() => Game.TopWindow<UIWindowPauseObject>() != null);
@@ -241,6 +250,33 @@ public class LevelTests
 		// the map's level popup starts the next level
 		HermesLevel next = StartLevel(2);
 		Assert.Equal(2, next.getLevelNum());
+	}
+
+	[Fact]
+	public void ReplayInThePauseWindowAndTheWinPopupRestartsTheLevel()
+	{
+		HermesLevel level = PlayLevel();
+		Game.Click(HermesBootManager.myLevelMainUIWindow.getChildByName<LevelStatusPanel>("LevelStatusPanel").getChildByName<NIButtonMesh>("PauseButton"));
+		UIWindowPauseObject pause = null;
+		Game.FramesUntil(() => (pause = Game.TopWindow<UIWindowPauseObject>()) != null && GameTime.Paused());
+		Game.Click(pause.getChildByName<NIButtonMesh>("ReplayButton"));
+		Game.FramesUntil(() => LevelObject.getLevelObject() != level && HermesLevel.myLevelStartWindow != null && HermesLevel.myLevelStartWindow.isActive());
+		Assert.False(pause.isActive());
+
+		level = Begin((HermesLevel)LevelObject.getLevelObject());
+		Assert.Equal(1, level.getLevelNum());
+		Game.Click(HermesBootManager.myLevelMainUIWindow.getChildByName<LevelStatusPanel>("LevelStatusPanel").getChildByName<NIButtonMesh>("PauseButton"));
+		Game.FramesUntil(() => Game.TopWindow<UIWindowPauseObject>() != null && GameTime.Paused());
+		Game.Click(pause.getChildByName<NIButtonMesh>("ContinueButton"));
+		SetGold(30);
+		Game.Click(Animator("temple"));
+		LevelWinPopup win = ((HermesBootManager)Globals.GetBootManager()).myLevelWinPopup;
+		Game.FramesUntil(() => Game.TopWindow<LevelWinPopup>() == win, 900);
+		Game.Click(win.getChildByName<NIButtonMesh>("RestartButton"));
+		Game.FramesUntil(() => LevelObject.getLevelObject() != level && HermesLevel.myLevelStartWindow != null && HermesLevel.myLevelStartWindow.isActive());
+		Assert.Equal(1, LevelObject.getLevelObject().getLevelNum());
+		Assert.False(win.isActive());
+		NoNewErrors();
 	}
 
 	[Fact]

@@ -262,7 +262,7 @@ public class MapTests
 		Game.FramesUntil(() => level.isGameplayStarted() && !Globals.IsPaused());
 		Game.Click(hermes.HermesBootManager.myLevelMainUIWindow.getChildByName<LevelStatusPanel>("LevelStatusPanel").getChildByName<NIButtonMesh>("PauseButton"));
 		UIWindowPauseObject pause = null;
-		Game.FramesUntil(() => (pause = Game.TopWindow<UIWindowPauseObject>()) != null);
+		Game.FramesUntil(() => (pause = Game.TopWindow<UIWindowPauseObject>()) != null && EditorFactories.GameTime.Paused());
 		int mapLoads = Game.LoadedWindows.FindAll(path => path == "Data/Windows/map").Count;
 		Game.Click(pause.getChildByName<NIButtonMesh>("MapButton"));
 		Game.FramesUntil(() => Game.LoadedWindows.FindAll(path => path == "Data/Windows/map").Count > mapLoads);

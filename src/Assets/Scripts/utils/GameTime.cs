@@ -22,7 +22,7 @@ namespace EditorFactories
 			return waitingForTouch;
 		}
 
-		static bool pausedTemporarily = false;
+		static bool pausedTemporarily = true;
 
 		static bool waitingForTouch = false;
 	}

@@ -35,12 +35,15 @@ namespace hermes.ui
             }
             myReplayButton = getChildByName<NIButtonMesh>("ReplayButton");
             NIButtonMesh mapButton = getChildByName<NIButtonMesh>("MapButton");
-            if (mapButton != null)
+            foreach (NIButtonMesh button in new NIButtonMesh[] { myReplayButton, mapButton })
             {
-                mapButton.addListener(delegate (NIButtonBaseMesh evt)
+                if (button != null)
                 {
-                    closeWindow();
-                });
+                    button.addListener(delegate (NIButtonBaseMesh evt)
+                    {
+                        closeWindow();
+                    });
+                }
             }
         }
 
