@@ -227,7 +227,7 @@ namespace AppGlobals
 
         public bool hasVariable(string key)
         {
-            return getCurrentValues().hasKey(key);
+            return GetBool(key);
         }
 
         public int GetInt(string key, int defaultValue = 0)

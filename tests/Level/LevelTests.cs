@@ -143,7 +143,7 @@ public class LevelTests
 		Assert.True(Globals.GetLevelTime() > time);
 
 		Game.Click(status.getChildByName<NIButtonMesh>("PauseButton"));
-		Game.FramesUntil(() => Game.TopWindow<UIWindowPauseObject>() != null);
+		Game.FramesUntil(() => Game.TopWindow<UIWindowPauseObject>() != null && GameTime.Paused());
 		NoNewErrors();
 		Actions.Clear();
 		int maps = MapLoads();
@@ -277,6 +277,24 @@ public class LevelTests
 		Assert.Equal(1, LevelObject.getLevelObject().getLevelNum());
 		Assert.False(win.isActive());
 		NoNewErrors();
+	}
+
+	[Fact]
+	public void ALevelLeftUnfinishedKeepsTheNextLevelClosed()
+	{
+		Boot();
+		Globals.Tracker.SetBool(Globals.GetCurrentMode().String + "_COMPLETED_LEVEL_1", false);
+		PlayLevel();
+		int maps = MapLoads();
+		Globals.Events.fireEvent<ActionEvent>(new ActionEvent("GOTO_MAP", null));
+		Game.FramesUntil(() => MapLoads() > maps);
+
+		UIWindowBaseObject map = Game.LoadedWindowObjects["Data/Windows/map"];
+		Assert.Equal("Passed levels: 0 of 2", map.getChildByName<TextObjectTMP>("InfoText").getText());
+		Assert.False(map.getChildByName<NIButtonMesh>("PlayLevelButton2").isEnabled());
+		Game.Click(map.getChildByName<NIButtonMesh>("PlayLevelButton2"));
+		Game.Frames(60);
+		Assert.Null(LevelObject.getLevelObject());
 	}
 
 	[Fact]
