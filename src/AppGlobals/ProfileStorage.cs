@@ -133,9 +133,9 @@ namespace AppGlobals
         {
             myIsLevelActive = isActive;
 
-            if (!isActive && myIsSavePending)
+            if (!isActive)
             {
-                Save(false);
+                Globals.PrimaryHandler.AddJob(0L, () => Save(false), "ProfileStorage.Save");
             }
         }
 

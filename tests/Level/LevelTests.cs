@@ -242,10 +242,15 @@ public class LevelTests
 
 		NoNewErrors();
 		Actions.Clear();
+		float achieveTime = Globals.Tracker.GetFloat("achieve_userprofile.levelTime");
 		int maps = MapLoads();
 		Game.Click(win.getChildByName<NIButtonMesh>("NextButton"));
 		Game.FramesUntil(() => Actions.Contains("GOTO_MAP") && !win.isActive());
 		Game.FramesUntil(() => MapLoads() > maps);
+		Game.FramesUntil(() => Saved().GetInt(profile + "_PLAY_TIMES_LEVEL_1") == Globals.Tracker.GetInt(profile + "_PLAY_TIMES_LEVEL_1"));
+		Assert.True(Saved().GetBool(profile + "_COMPLETED_LEVEL_1"));
+		// the achievements' counters of the level, which AchieveManager.save hands to the tracker on leaving
+		Assert.NotEqual(achieveTime, Saved().GetFloat("achieve_userprofile.levelTime"));
 
 		// the map's level popup starts the next level
 		HermesLevel next = StartLevel(2);
@@ -310,6 +315,14 @@ public class LevelTests
 
 		StartLevel();
 		Assert.True(Globals.Tracker.GetBool("achieve_ACHIEVE_COMPLETED_achieve0"));
+	}
+
+	// The profiles as the next start of the game reads them from the file.
+	private static ProfileStorage Saved()
+	{
+		ProfileStorage saved = new ProfileStorage();
+		saved.LoadFromFile();
+		return saved;
 	}
 
 	private static int MapLoads()
