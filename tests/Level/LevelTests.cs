@@ -17,6 +17,7 @@ using ni.game.logic.workqueue;
 using ni.game.tutorial;
 using ni.manuscript;
 using ni.ui;
+using ni.utils.calc;
 using ni.utils.math;
 using ni.utils.str;
 using Xunit;
@@ -176,7 +177,22 @@ public class LevelTests
 		Game.Click(Animator("house"));
 		Game.FramesUntil(() => Menu().isActive());
 		Assert.Equal(1, Menu().getChildByName<NIButtonMesh>("Button") != null ? 1 : 0);
-		Game.FramesUntil(() => HermesBootManager.myLevelMainUIWindow.myHermesLevelInfoPopup.isActive());
+		HermesLevelInfoPopup2 info = HermesBootManager.myLevelMainUIWindow.myHermesLevelInfoPopup;
+		Game.FramesUntil(() => info.isActive());
+		Assert.Equal("House", info.getChildByName<NITextContainer>("myTitleHolder").Text.getText());
+
+		// the house's menu offers queued work: its popup shows the offering, and queueing it pays its cost
+		NIButtonMesh offering = Menu().getChildByName<NIButtonMesh>("Button");
+		Game.Hover(offering);
+		Game.FramesUntil(() => info.isActive() && info.getChildByName<NITextContainer>("myTitleHolder").Text.getText() == "Offering");
+		Assert.Equal("A worker brings an offering to the gods.", info.getChildByName<NITextContainer>("myDescriptorHolder").Text.getText());
+		CalcVarBase goldVar = Globals.MainLogic.getVariable(Str.create("gold"));
+		float spent = 0f;
+		ulong listener = goldVar.addValueListener((calcVar, oldValue, newValue) => spent += Math.Max(0f, TypeConvert.asFloat(oldValue) - TypeConvert.asFloat(newValue)));
+		Game.Click(offering);
+		goldVar.removeValueListener(listener);
+		Assert.Equal(1f, spent);
+		Assert.True(UnitWorkQueue.isEntityMarked(Object("house")));
 		NoNewErrors();
 	}
 

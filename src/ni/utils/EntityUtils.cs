@@ -143,13 +143,13 @@ namespace ni.utils
 
 		public static string getLocalizedName(App.Caching.Entity entity)
 		{
-			NameBinding nameBinding = entity.GetComponentById<NameBinding>(NameBinding.TypeId);
-			if (nameBinding == null)
+			FeatureCallbackRegistry registry = entity.GetComponentById<FeatureCallbackRegistry>(FeatureCallbackRegistry.TypeId);
+			if (registry == null || registry.descriptor == null)
 			{
 				return string.Empty;
 			}
 
-			return Globals.Platform.LocalizeKey(nameBinding.DefaultName);
+			return registry.descriptor.getLocalizedName();
 		}
 
 		public static Vector3 getPosition(App.Caching.Entity entity)
