@@ -420,7 +420,10 @@ public class LevelTests
 	public void ABoosterButtonWithNoBoosterLeftDoesNothing()
 	{
 		HermesLevel level = PlayLevel();
-		NIButtonMesh booster = HermesBootManager.myLevelMainUIWindow.getChildByName<LevelTasksPanel>("LevelTasksPanel").getChildByName<NIButtonMesh>("BonusButton2");
+		LevelTasksPanel tasks = HermesBootManager.myLevelMainUIWindow.getChildByName<LevelTasksPanel>("LevelTasksPanel");
+		NIButtonMesh booster = tasks.getChildByName<NIButtonMesh>("BonusButton2");
+		// the level's one booster, in the first slot, is ready beside the empty second one
+		Game.FramesUntil(() => tasks.getChildByName<NIButtonMesh>("BonusButton1").isActive());
 		Actions.Clear();
 
 		Game.Click(booster);
