@@ -255,6 +255,9 @@ public class LevelTests
 		Assert.True(Globals.Tracker.GetInt(profile + "_BEST_TIME_LEVEL_1") > 0);
 		Assert.True(Globals.Tracker.GetInt(profile + "_FAITH_IN_GODS_1") >= 1);
 		Assert.True(Globals.Tracker.GetBool(profile + "_COMPLETED_LEVEL_1"));
+		Assert.True(win.getChildByName<TextObjectTMP>("YourTimeValue").isActive());
+		Assert.Matches(@"^\d+:\d\d$", win.getChildByName<TextObjectTMP>("YourTimeValue").getText());
+		Assert.Equal(StringUtils.millisecondsToTimeString(Globals.Tracker.GetInt(profile + "_BEST_TIME_LEVEL_1")), win.getChildByName<TextObjectTMP>("BestTimeValue").getText());
 
 		NoNewErrors();
 		Actions.Clear();
