@@ -133,9 +133,9 @@ namespace AppGlobals
         {
             myIsLevelActive = isActive;
 
-            if (!isActive && myIsSavePending)
+            if (!isActive)
             {
-                Save(false);
+                Globals.PrimaryHandler.AddJob(0L, () => Save(false), "ProfileStorage.Save");
             }
         }
 
@@ -229,7 +229,7 @@ namespace AppGlobals
 
         public bool hasVariable(string key)
         {
-            return getCurrentValues().hasKey(key);
+            return GetBool(key);
         }
 
         public int GetInt(string key, int defaultValue = 0)

@@ -17,6 +17,7 @@ using ni.game.logic.workqueue;
 using ni.game.tutorial;
 using ni.manuscript;
 using ni.ui;
+using ni.utils.calc;
 using ni.utils.math;
 using ni.utils.str;
 using Xunit;
@@ -80,7 +81,11 @@ public class LevelTests
 	// Starts the level, closes its start window, and clicks once to start the gameplay.
 	public static HermesLevel PlayLevel(int number = 1)
 	{
-		HermesLevel level = StartLevel(number);
+		return Begin(StartLevel(number));
+	}
+
+	public static HermesLevel Begin(HermesLevel level)
+	{
 		Game.Click(HermesLevel.myLevelStartWindow.getChildByName<NIButtonMesh>("StartButton"));
 		Game.FramesUntil(() => !HermesLevel.myLevelStartWindow.isActive() && GameTime.IsWaitingForTouch());
 		Game.Click(level);
@@ -129,12 +134,17 @@ public class LevelTests
 
 		Game.Click(status.getChildByName<NIButtonMesh>("PauseButton"));
 		UIWindowPauseObject pause = null;
-		Game.FramesUntil(() => (pause = Game.TopWindow<UIWindowPauseObject>()) != null);
+		Game.FramesUntil(() => (pause = Game.TopWindow<UIWindowPauseObject>()) != null && GameTime.Paused());
+		float time = Globals.GetLevelTime();
+		Game.Frames(120);
+		Assert.Equal(time, Globals.GetLevelTime());
 		Game.Click(pause.getChildByName<NIButtonMesh>("ContinueButton"));
 		Game.FramesUntil(() => Game.TopWindow<UIWindowPauseObject>() == null && !GameTime.Paused());
+		Game.Frames(10);
+		Assert.True(Globals.GetLevelTime() > time);
 
 		Game.Click(status.getChildByName<NIButtonMesh>("PauseButton"));
-		Game.FramesUntil(() => Game.TopWindow<UIWindowPauseObject>() != null);
+		Game.FramesUntil(() => Game.TopWindow<UIWindowPauseObject>() != null && GameTime.Paused());
 		NoNewErrors();
 		Actions.Clear();
 		int maps = MapLoads();
@@ -167,7 +177,22 @@ public class LevelTests
 		Game.Click(Animator("house"));
 		Game.FramesUntil(() => Menu().isActive());
 		Assert.Equal(1, Menu().getChildByName<NIButtonMesh>("Button") != null ? 1 : 0);
-		Game.FramesUntil(() => HermesBootManager.myLevelMainUIWindow.myHermesLevelInfoPopup.isActive());
+		HermesLevelInfoPopup2 info = HermesBootManager.myLevelMainUIWindow.myHermesLevelInfoPopup;
+		Game.FramesUntil(() => info.isActive());
+		Assert.Equal("House", info.getChildByName<NITextContainer>("myTitleHolder").Text.getText());
+
+		// the house's menu offers queued work: its popup shows the offering, and queueing it pays its cost
+		NIButtonMesh offering = Menu().getChildByName<NIButtonMesh>("Button");
+		Game.Hover(offering);
+		Game.FramesUntil(() => info.isActive() && info.getChildByName<NITextContainer>("myTitleHolder").Text.getText() == "Offering");
+		Assert.Equal("A worker brings an offering to the gods.", info.getChildByName<NITextContainer>("myDescriptorHolder").Text.getText());
+		CalcVarBase goldVar = Globals.MainLogic.getVariable(Str.create("gold"));
+		float spent = 0f;
+		ulong listener = goldVar.addValueListener((calcVar, oldValue, newValue) => spent += Math.Max(0f, TypeConvert.asFloat(oldValue) - TypeConvert.asFloat(newValue)));
+		Game.Click(offering);
+		goldVar.removeValueListener(listener);
+		Assert.Equal(1f, spent);
+		Assert.True(UnitWorkQueue.isEntityMarked(Object("house")));
 		NoNewErrors();
 	}
 
@@ -242,17 +267,70 @@ public class LevelTests
 		Assert.True(Globals.Tracker.GetInt(profile + "_FAITH_IN_GODS_1") >= 1);
 		Assert.StartsWith("Faith in gods: ", win.getChildByName<TextObjectTMP>("FaithInGodsLabel").getText());
 		Assert.True(Globals.Tracker.GetBool(profile + "_COMPLETED_LEVEL_1"));
+		Assert.True(win.getChildByName<TextObjectTMP>("YourTimeValue").isActive());
+		Assert.Matches(@"^\d+:\d\d$", win.getChildByName<TextObjectTMP>("YourTimeValue").getText());
+		Assert.Equal(StringUtils.millisecondsToTimeString(Globals.Tracker.GetInt(profile + "_BEST_TIME_LEVEL_1")), win.getChildByName<TextObjectTMP>("BestTimeValue").getText());
 
 		NoNewErrors();
 		Actions.Clear();
+		float achieveTime = Globals.Tracker.GetFloat("achieve_userprofile.levelTime");
 		int maps = MapLoads();
 		Game.Click(win.getChildByName<NIButtonMesh>("NextButton"));
 		Game.FramesUntil(() => Actions.Contains("GOTO_MAP") && !win.isActive());
 		Game.FramesUntil(() => MapLoads() > maps);
+		Game.FramesUntil(() => Saved().GetInt(profile + "_PLAY_TIMES_LEVEL_1") == Globals.Tracker.GetInt(profile + "_PLAY_TIMES_LEVEL_1"));
+		Assert.True(Saved().GetBool(profile + "_COMPLETED_LEVEL_1"));
+		// the achievements' counters of the level, which AchieveManager.save hands to the tracker on leaving
+		Assert.NotEqual(achieveTime, Saved().GetFloat("achieve_userprofile.levelTime"));
 
 		// the map's level popup starts the next level
 		HermesLevel next = StartLevel(2);
 		Assert.Equal(2, next.getLevelNum());
+	}
+
+	[Fact]
+	public void ReplayInThePauseWindowAndTheWinPopupRestartsTheLevel()
+	{
+		HermesLevel level = PlayLevel();
+		Game.Click(HermesBootManager.myLevelMainUIWindow.getChildByName<LevelStatusPanel>("LevelStatusPanel").getChildByName<NIButtonMesh>("PauseButton"));
+		UIWindowPauseObject pause = null;
+		Game.FramesUntil(() => (pause = Game.TopWindow<UIWindowPauseObject>()) != null && GameTime.Paused());
+		Game.Click(pause.getChildByName<NIButtonMesh>("ReplayButton"));
+		Game.FramesUntil(() => LevelObject.getLevelObject() != level && HermesLevel.myLevelStartWindow != null && HermesLevel.myLevelStartWindow.isActive());
+		Assert.False(pause.isActive());
+
+		level = Begin((HermesLevel)LevelObject.getLevelObject());
+		Assert.Equal(1, level.getLevelNum());
+		Game.Click(HermesBootManager.myLevelMainUIWindow.getChildByName<LevelStatusPanel>("LevelStatusPanel").getChildByName<NIButtonMesh>("PauseButton"));
+		Game.FramesUntil(() => Game.TopWindow<UIWindowPauseObject>() != null && GameTime.Paused());
+		Game.Click(pause.getChildByName<NIButtonMesh>("ContinueButton"));
+		SetGold(30);
+		Game.Click(Animator("temple"));
+		LevelWinPopup win = ((HermesBootManager)Globals.GetBootManager()).myLevelWinPopup;
+		Game.FramesUntil(() => Game.TopWindow<LevelWinPopup>() == win, 900);
+		Game.Click(win.getChildByName<NIButtonMesh>("RestartButton"));
+		Game.FramesUntil(() => LevelObject.getLevelObject() != level && HermesLevel.myLevelStartWindow != null && HermesLevel.myLevelStartWindow.isActive());
+		Assert.Equal(1, LevelObject.getLevelObject().getLevelNum());
+		Assert.False(win.isActive());
+		NoNewErrors();
+	}
+
+	[Fact]
+	public void ALevelLeftUnfinishedKeepsTheNextLevelClosed()
+	{
+		Boot();
+		Globals.Tracker.SetBool(Globals.GetCurrentMode().String + "_COMPLETED_LEVEL_1", false);
+		PlayLevel();
+		int maps = MapLoads();
+		Globals.Events.fireEvent<ActionEvent>(new ActionEvent("GOTO_MAP", null));
+		Game.FramesUntil(() => MapLoads() > maps);
+
+		UIWindowBaseObject map = Game.LoadedWindowObjects["Data/Windows/map"];
+		Assert.Equal("Passed levels: 0 of 2", map.getChildByName<TextObjectTMP>("InfoText").getText());
+		Assert.False(map.getChildByName<NIButtonMesh>("PlayLevelButton2").isEnabled());
+		Game.Click(map.getChildByName<NIButtonMesh>("PlayLevelButton2"));
+		Game.Frames(60);
+		Assert.Null(LevelObject.getLevelObject());
 	}
 
 	[Fact]
@@ -268,6 +346,14 @@ public class LevelTests
 
 		StartLevel();
 		Assert.True(Globals.Tracker.GetBool("achieve_ACHIEVE_COMPLETED_achieve0"));
+	}
+
+	// The profiles as the next start of the game reads them from the file.
+	private static ProfileStorage Saved()
+	{
+		ProfileStorage saved = new ProfileStorage();
+		saved.LoadFromFile();
+		return saved;
 	}
 
 	private static int MapLoads()
@@ -349,7 +435,10 @@ public class LevelTests
 	public void ABoosterButtonWithNoBoosterLeftDoesNothing()
 	{
 		HermesLevel level = PlayLevel();
-		NIButtonMesh booster = HermesBootManager.myLevelMainUIWindow.getChildByName<LevelTasksPanel>("LevelTasksPanel").getChildByName<NIButtonMesh>("BonusButton2");
+		LevelTasksPanel tasks = HermesBootManager.myLevelMainUIWindow.getChildByName<LevelTasksPanel>("LevelTasksPanel");
+		NIButtonMesh booster = tasks.getChildByName<NIButtonMesh>("BonusButton2");
+		// the level's one booster, in the first slot, is ready beside the empty second one
+		Game.FramesUntil(() => tasks.getChildByName<NIButtonMesh>("BonusButton1").isActive());
 		Actions.Clear();
 
 		Game.Click(booster);
