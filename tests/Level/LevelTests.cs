@@ -334,6 +334,18 @@ public class LevelTests
 	}
 
 	[Fact]
+	public void ALevelLeftAfterItsBirdsHaveFlownGoesToTheMap()
+	{
+		PlayLevel();
+		// the eagles' first flight comes 30 to 60 seconds into the level; the level's unload destroys the birds
+		Game.FramesUntil(() => UnityEngine.GameObject.Find("BirdsHolder").transform.childCount > 0, 3700);
+		int maps = MapLoads();
+		Globals.Events.fireEvent<ActionEvent>(new ActionEvent("GOTO_MAP", null));
+		Game.FramesUntil(() => MapLoads() > maps);
+		NoNewErrors();
+	}
+
+	[Fact]
 	public void AnAchievementReachedInPlayShowsTheFoundPopupAndIsSaved()
 	{
 		HermesLevel level = PlayLevel();
