@@ -25,8 +25,6 @@ namespace AppGlobals
         private int myNextFileId;
         private bool myIsAvailable;
         private bool myIsDirty;
-        private bool myIsLevelActive;
-        private bool myIsSavePending;
 
         public bool IsAvailable()
         {
@@ -98,12 +96,6 @@ namespace AppGlobals
                 return;
             }
 
-            if (myIsLevelActive && !force)
-            {
-                myIsSavePending = true;
-                return;
-            }
-
             JsonSerializer file = new JsonSerializer();
             file.add("currentPlayer", myCurrentPlayerIndex);
             file.add("nextFileId", myNextFileId);
@@ -126,13 +118,10 @@ namespace AppGlobals
             new TextFileWriter(getFilePath(ProfileFileName)).write(file.serialize());
 
             myIsDirty = false;
-            myIsSavePending = false;
         }
 
         public void setLevelActive(bool isActive)
         {
-            myIsLevelActive = isActive;
-
             if (!isActive)
             {
                 Globals.PrimaryHandler.AddJob(0L, () => Save(false), "ProfileStorage.Save");
