@@ -17,14 +17,10 @@ namespace App.Data
 
 		private HashMap<string, object> myTables = new HashMap<string, object>();
 
-		public Database(string path, string name, int version) : this(path, name, version, DefaultCacheSize)
-		{
-		}
-
-		public Database(string path, string name, int version, int cacheSize)
+		public Database(string path, string name, int version)
 		{
 			myCatalog = new Catalog(path, name, version);
-			myCacheSize = cacheSize;
+			myCacheSize = DefaultCacheSize;
 		}
 
 		public string Name
