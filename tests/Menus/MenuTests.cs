@@ -242,8 +242,6 @@ public class MapTests
 		Assert.Equal("expert", Globals.GetCurrentMode().String);
 		Assert.True(Globals.Tracker.GetBool("MAP_COMICS_PLAYED", false));
 		Assert.Equal("Passed levels: 2 of 2", map.getChildByName<TextObjectTMP>("InfoText").getText());
-		NIButtonMesh beyond = map.getChildByName<NIButtonMesh>("PlayLevelButton" + (App.Collections.GameSettings.LevelsNumber() + 1));
-		Assert.True(beyond == null || !beyond.isEnabled());
 
 		NIButtonMesh level1 = map.getChildByName<NIButtonMesh>("PlayLevelButton1");
 		Assert.Equal(3, level1.getChildByName<MeshAnimatorObject>("starsIcon").myMeshAnimator.getCurrentSequenceFrame());

@@ -34,16 +34,20 @@ namespace hermes.ui
                 });
             }
             myReplayButton = getChildByName<NIButtonMesh>("ReplayButton");
-            NIButtonMesh mapButton = getChildByName<NIButtonMesh>("MapButton");
-            foreach (NIButtonMesh button in new NIButtonMesh[] { myReplayButton, mapButton })
+            if (myReplayButton != null)
             {
-                if (button != null)
+                myReplayButton.addListener(delegate (NIButtonBaseMesh evt)
                 {
-                    button.addListener(delegate (NIButtonBaseMesh evt)
-                    {
-                        closeWindow();
-                    });
-                }
+                    closeWindow();
+                });
+            }
+            NIButtonMesh mapButton = getChildByName<NIButtonMesh>("MapButton");
+            if (mapButton != null)
+            {
+                mapButton.addListener(delegate (NIButtonBaseMesh evt)
+                {
+                    closeWindow();
+                });
             }
         }
 

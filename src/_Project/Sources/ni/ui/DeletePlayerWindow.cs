@@ -15,7 +15,6 @@ namespace ni.ui
             base.onCreated();
             setFirstText("%DELETE_PLAYER?%");
             setActionButtonText("%DELETE_BTN%");
-            setCancelButtonText("%NO_BTN%");
             setActionDelegate(() =>
             {
                 if (myPlayerIndex >= 0)
