@@ -3,11 +3,13 @@ namespace UnityEngine
 {
 	public class BoxCollider : Collider
 	{
+		public Vector3 center { get; set; }
+
 		public Vector3 size { get; set; } = new Vector3(1f, 1f, 1f);
 
 		internal override bool TryGetWorldBounds(out Bounds result)
 		{
-			result = WorldBounds(new Vector3(0f, 0f, 0f), size);
+			result = WorldBounds(center, size);
 			return true;
 		}
 	}

@@ -106,6 +106,12 @@ namespace UnityEngine
 			{
 				collider.sharedMesh = filter.sharedMesh;
 			}
+			// As in Unity, a new box collider fits the bounds of the object's mesh.
+			if (component is BoxCollider box && FindComponent(typeof(MeshFilter)) is MeshFilter boxFilter && boxFilter.sharedMesh != null)
+			{
+				box.center = boxFilter.sharedMesh.bounds.center;
+				box.size = boxFilter.sharedMesh.bounds.size;
+			}
 			if (component is Behaviour behaviour)
 			{
 				behaviour.RefreshState();
