@@ -51,16 +51,33 @@ public class LevelEditorPanelTests
 	}
 
 	[Fact]
-	public void ANameTypedInThePropertiesPanelNamesTheSelectedObjectForTheScripts()
+	public void TheMeshAnimatorPanelsHueSpinTintsTheSelectedObjectAndANameTypedInTheFocusedNameFieldNamesItForTheScripts()
 	{
 		LevelEditor editor = OpenEditor();
 		UIWindowBase properties = Panel("PropertiesButton", "EditorPropertiesWindow");
 		Game.ClickAt(new Vector3(0f, 2f, 0f));
 		Assert.Equal(1, editor.GetSelectedCount());
-		Game.Frames(2);
+		// a second after the panel's fields come, each has taken the focus once
+		Game.Frames(70);
 
+		// the up arrow of the mesh animator panel's hue spin raises the spin's value and the selected object's hue
+		ni.animation.mesh.MeshAnimator animator = editor.GetSingleSelected().GetComponentById<App.Data.MeshAnimation>(App.Data.MeshAnimation.TypeId).Animator;
+		NISpinControl hue = GameObject.Find("MeshAnimatorComp.").GetComponent<UIWindowBaseObject>().getChildByName<NISpinControl>("HueSpinControl");
+		float value = hue.getValue();
+		float shown = animator.RendererHolder.getHSBA().x;
+		Game.Click(hue.getChildByName<NIButton>("SpinUpButton"));
+		Assert.True(hue.getValue() > value);
+		Assert.Equal(hue.getValue(), animator.RendererHolder.getHSBA().x, 3);
+		Assert.NotEqual(shown, animator.RendererHolder.getHSBA().x);
+
+		// a click focuses the name field, where the name is typed
+		TMPro.TMP_InputField field = properties.getChildByName<InputFieldObject>("NameInputField").transform.Find("Canvas").Find("InputField").GetComponent<TMPro.TMP_InputField>();
+		Game.ClickAt(Game.UIPoint((RectTransform)field.transform));
+		Assert.True(field.isFocused);
 		Game.Type(properties.getChildByName<InputFieldObject>("NameInputField"), "goldMine ");
 		Assert.Same(editor.GetSingleSelected(), App.Data.NameBinding.GetFirstEntityByName(ni.utils.str.Str.create("goldMine")));
+		// a click on the arrow ends the edit
+		Game.Click(hue.getChildByName<NIButton>("SpinUpButton"));
 		Assert.Empty(Globals.Errors.getAllExceptions());
 	}
 

@@ -82,7 +82,7 @@ public class LevelEditorTests
 		TransformController placed = spot.GetComponentById<TransformController>(TransformController.TypeId);
 		Assert.Equal(2f, placed.PositionX, 2);
 		// it takes clicks as the loaded objects do: a click off the objects deselects it, a click on it selects it again
-		Game.ClickAt(new Vector3(6f, -4f, 0f));
+		Game.ClickAt(new Vector3(2f, -4f, 0f));
 		Assert.Equal(0, editor.GetSelectedCount());
 		Game.ClickAt(new Vector3(2f, 3f, 0f));
 		Assert.Same(spot, editor.GetSingleSelected());

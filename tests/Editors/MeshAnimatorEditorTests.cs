@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using AnimationEditor;
+using App.Editor.Panels;
 using AppGlobals;
 using EditorFactories;
 using EditorPanels;
@@ -22,16 +23,53 @@ public class MeshAnimatorEditorTests
 
 	private static string myEditorConfig;
 
-	// Opens the editor with its key over a level (its exit goes back to the state before), on the last chosen
-	// category (the editor's config).
+	// Opens the editor with its key over a level (its exit goes back to the state before) and chooses the category
+	// "maeditor" in the toolbar's categories list.
 	public static MeshAnimatorEditorWindow OpenEditor()
 	{
 		Cheats.PlayLevel();
 		myEditorConfig = File.Exists(EditorConfigFile) ? File.ReadAllText(EditorConfigFile) : "{}";
-		EditorConfig.SetString("LastSelectedObjectCategory", "maeditor", true);
 		Game.Press(KeyCode.LeftControl, KeyCode.LeftShift, KeyCode.A);
 		Game.Frames(5);
-		return CheatController.GetDebugCheats().GetEditedObject();
+		MeshAnimatorEditorWindow window = CheatController.GetDebugCheats().GetEditedObject();
+		ChooseInList(window.MainPanel.getChildByName<DropDownListMesh>("CategoriesDropDownList"), "maeditor");
+		return window;
+	}
+
+	// Opens the list with its button and clicks the item of that name.
+	public static void ChooseInList(DropDownListMesh list, string item)
+	{
+		Game.Click(list.getChildByName<NIButtonMesh>("ButtonShowList"));
+		int index = 0;
+		while (list.getItem(index).String != item)
+		{
+			index++;
+		}
+		Game.Click(list.getChildByName<NIButtonMesh>("ListButton" + index));
+	}
+
+	// Clicks the sequence's item in the sequence window.
+	private static void PickSequence(MeshAnimatorEditorWindow window, string name)
+	{
+		Game.Click(SequenceItem(window.GetSequenceWindow().transform, name).GetItemCheckbox());
+		Assert.Equal(name, CheatController.GetDebugCheats().GetMeshAnimator().getCurrentSequenceName(false).String);
+	}
+
+	private static DropdownItem SequenceItem(Transform parent, string name)
+	{
+		for (int i = 0; i < parent.childCount; i++)
+		{
+			DropdownItem item = parent.GetChild(i).GetComponent<DropdownItem>();
+			if (item == null || item.GetItemText().String != name)
+			{
+				item = SequenceItem(parent.GetChild(i), name);
+			}
+			if (item != null)
+			{
+				return item;
+			}
+		}
+		return null;
 	}
 
 	// Picks an object from the toolbar's objects list.
@@ -63,6 +101,8 @@ public class MeshAnimatorEditorTests
 		Assert.Equal(new[] { "Main", "body", "head" }, editor.GetPartNames().ConvertAll(s => s.String));
 		Assert.Equal(2, editor.GetMeshAnimator().getSequences().Count());
 		Assert.True(window.IsKeyFrame(0));
+		PickSequence(window, "walk");
+		PickSequence(window, "idle0");
 
 		// the timeline: a click on frame 5 shows it, the key button makes it a key frame of the sequence
 		Timeline(window, "Frame5");
@@ -80,9 +120,15 @@ public class MeshAnimatorEditorTests
 		Game.Press(KeyCode.RightArrow);
 		Assert.Equal(x + 0.01f, headTransform.PositionX, 3);
 
-		// the colour picker from the properties panel's button: a colour typed in its field tints the object that the panel shows
+		// the red spin's down arrow in the properties panel tints the object that the panel shows
 		MeshAnimator shown = editor.GetSelectedPart().GetComponentById<App.Data.MeshAnimation>(App.Data.MeshAnimation.TypeId).Animator;
-		Game.Click(GameObject.Find("Data_Windows_MAEditorComponents_MeshAnimatorEditorPropertiesWindow").GetComponent<BaseObject>().getChildByName<NIButton>("ColorPickerButton"));
+		BaseObject properties = GameObject.Find("Data_Windows_MAEditorComponents_MeshAnimatorEditorPropertiesWindow").GetComponent<BaseObject>();
+		float red = shown.RendererHolder.getRGBT().x;
+		Game.Click(properties.getChildByName<NISpinControl>("RedSpinControl").getChildByName<NIButton>("SpinDownButton"));
+		Assert.True(shown.RendererHolder.getRGBT().x < red);
+
+		// the colour picker from the properties panel's button: a colour typed in its field tints the object that the panel shows
+		Game.Click(properties.getChildByName<NIButton>("ColorPickerButton"));
 		Transform picker = ColorPicker();
 		picker.Find("ColorField").GetComponent<UnityEngine.UI.InputField>().text = "#FF000080";
 		Assert.Equal(1f, shown.RendererHolder.getRGBT().x);
@@ -90,6 +136,10 @@ public class MeshAnimatorEditorTests
 		// a click on its colour image closes it
 		Game.ClickAt(Game.UIPoint((RectTransform)picker.Find("TitleContainer").Find("ColorImage")));
 		Assert.Null(ColorPicker());
+		// the parts list selects the body
+		ChooseInList(properties.getChildByName<DropDownListMesh>("SequencePartsList"), "body");
+		Assert.True(editor.GetPartByName(Str.create("body")).GetComponentById<TransformController>(TransformController.TypeId).Enabled);
+		Assert.False(headTransform.Enabled);
 
 		// back on frame 0, saved to its file with the save button and loaded again as the switch to an object does, the animation is the same
 		Timeline(window, "Frame0");
@@ -99,6 +149,14 @@ public class MeshAnimatorEditorTests
 		editor.LoadAnimator(Str.create("maeditorhero"));
 		Assert.Equal(before, Saved(editor));
 		Assert.Contains("\"frame\": 5", before);
+
+		// the new sequence button makes a sequence each time
+		foreach (string name in new[] { "run", "jump" })
+		{
+			Game.Type(window.GetSequenceWindow().NewSequenceNameField, name);
+			Game.Click(window.GetSequenceWindow().getChildByName<NIButtonMesh>("NewSequenceButton"));
+		}
+		Assert.Equal(4, editor.GetMeshAnimator().getSequences().Count());
 		Assert.Empty(Globals.Errors.getAllExceptions());
 		// the exit button asks whether to save; its action button saves and closes the editor
 		Game.Click(window.MainPanel.ExitButton);
