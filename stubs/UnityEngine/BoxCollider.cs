@@ -3,13 +3,13 @@ namespace UnityEngine
 {
 	public class BoxCollider : Collider
 	{
-		public Vector3 center { get; set; }
+		internal Vector3 Center { get; set; }
 
 		public Vector3 size { get; set; } = new Vector3(1f, 1f, 1f);
 
 		internal override bool TryGetWorldBounds(out Bounds result)
 		{
-			result = WorldBounds(center, size);
+			result = WorldBounds(Center, size);
 			return true;
 		}
 	}

@@ -109,7 +109,7 @@ namespace UnityEngine
 			// As in Unity, a new box collider fits the bounds of the object's mesh.
 			if (component is BoxCollider box && FindComponent(typeof(MeshFilter)) is MeshFilter boxFilter && boxFilter.sharedMesh != null)
 			{
-				box.center = boxFilter.sharedMesh.bounds.center;
+				box.Center = boxFilter.sharedMesh.bounds.center;
 				box.size = boxFilter.sharedMesh.bounds.size;
 			}
 			if (component is Behaviour behaviour)
