@@ -110,6 +110,11 @@ public class MeshAnimatorEditorTests
 		Assert.True(window.IsKeyFrame(5));
 		Assert.Equal(5, editor.GetCurrentFrame());
 
+		// a click on the body, at the screen's middle, selects it
+		Events.Entity body = editor.GetPartByName(Str.create("body"));
+		Game.Click(body.GetComponentById<App.Data.MeshAnimation>(App.Data.MeshAnimation.TypeId).Animator);
+		Assert.True(body.GetComponentById<TransformController>(TransformController.TypeId).Enabled);
+
 		// a click on the head selects it; an arrow moves it on this key frame
 		Events.Entity head = editor.GetPartByName(Str.create("head"));
 		MeshAnimator headAnimator = head.GetComponentById<App.Data.MeshAnimation>(App.Data.MeshAnimation.TypeId).Animator;
@@ -137,8 +142,10 @@ public class MeshAnimatorEditorTests
 		Game.ClickAt(Game.UIPoint((RectTransform)picker.Find("TitleContainer").Find("ColorImage")));
 		Assert.Null(ColorPicker());
 		// the parts list selects the body
-		ChooseInList(properties.getChildByName<DropDownListMesh>("SequencePartsList"), "body");
-		Assert.True(editor.GetPartByName(Str.create("body")).GetComponentById<TransformController>(TransformController.TypeId).Enabled);
+		DropDownListMesh parts = properties.getChildByName<DropDownListMesh>("SequencePartsList");
+		ChooseInList(parts, "body");
+		Assert.Equal("body", parts.getSelectedItem().String);
+		Assert.True(body.GetComponentById<TransformController>(TransformController.TypeId).Enabled);
 		Assert.False(headTransform.Enabled);
 
 		// back on frame 0, saved to its file with the save button and loaded again as the switch to an object does, the animation is the same

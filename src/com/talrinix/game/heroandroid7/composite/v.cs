@@ -118,8 +118,8 @@ public class MeshAnimatorEditor : HookSubscriber
 
     public App.Caching.Entity GetSelectedPart()
     {
-        if (_toolObjs.Count == 1)
-            return _toolObjs[0];
+        if (_selectedParts.Count == 1)
+            return _selectedParts[0];
         return _independentObj;
     }
 
