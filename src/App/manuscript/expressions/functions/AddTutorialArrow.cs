@@ -82,7 +82,7 @@ namespace ni.manuscript.expressions.functions {
             }
 
             var dirToBalloon = pos - windowPos;
-            dirToBalloon = dirToBalloon / (dirToBalloon.magnitude * myDistance);
+            dirToBalloon = dirToBalloon / dirToBalloon.magnitude * myDistance;
             SteeringVelocityUtils.lookAtDirection(dirToBalloon, arrow.transform, 360f);
             var pos3 = (Vector3) (pos - dirToBalloon);
 
