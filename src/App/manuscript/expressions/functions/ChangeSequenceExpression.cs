@@ -40,7 +40,7 @@ namespace ni.manuscript.expressions.functions {
             if (obj != null) {
                 MeshAnimation 				meshAnimatorComponent = obj.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
 
-                meshAnimatorComponent.Animator.stop(delegate {
+                if (meshAnimatorComponent != null) meshAnimatorComponent.Animator.stop(delegate {
 					meshAnimatorComponent.Animator.setSequence(mySequence, false);
 				});
             }
