@@ -95,8 +95,6 @@ namespace ni.manuscript.expressions.functions {
 							}
 						}
 					}
-
-					return false;
 				}
 			}
 
