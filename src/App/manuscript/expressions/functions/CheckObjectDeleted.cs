@@ -65,9 +65,11 @@ namespace ni.manuscript.expressions.functions {
 	        if (obj != null) {
 		        MeshAnimation meshAnimatorComponent = obj.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
 		        if (meshAnimatorComponent == null) {
+			        clear();
 			        return true;
 		        }
 		        if (!meshAnimatorComponent.Animator.isAlive()) {
+			        clear();
 			        return true;
 		        }
 	        }

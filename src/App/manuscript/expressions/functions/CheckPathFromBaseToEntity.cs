@@ -83,6 +83,7 @@ namespace ni.manuscript.expressions.functions {
             if (entities != null &&
                 entities.Count > 0 &&
                 checkPathFromBaseToEntity(entities, setObjectVarExpression)) {
+                clear();
                 return true;
             }
 

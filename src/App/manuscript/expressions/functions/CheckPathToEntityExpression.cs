@@ -91,6 +91,7 @@ namespace ni.manuscript.expressions.functions {
 
 							if (path != null && WorkerBaseFeature.isPathPassable(path)) {
 								getObjectVarExpression.setObjectValue(wholeList[j]);
+								clear();
 								return true;
 							}
 						}
@@ -102,6 +103,7 @@ namespace ni.manuscript.expressions.functions {
 			if (obj != null) {
 				FeatureCallbackRegistry meshComponent = obj.GetComponentById<FeatureCallbackRegistry>(FeatureCallbackRegistry.TypeId);
 				if (meshComponent == null) {
+					clear();
 					return true;
 				}
 
@@ -109,6 +111,7 @@ namespace ni.manuscript.expressions.functions {
 
 				if (queueForWorkFeature != null) {
 					if (checkPathForQueueForWorkFeature(queueForWorkFeature, obj)) {
+						clear();
 						return true;
 					}
 				} else {
@@ -126,6 +129,7 @@ namespace ni.manuscript.expressions.functions {
 
 						if (queueForWorkFeatureInFeatureMenu != null &&
 						    checkPathForQueueForWorkFeature(queueForWorkFeatureInFeatureMenu, obj)) {
+							clear();
 							return true;
 						}
 					}

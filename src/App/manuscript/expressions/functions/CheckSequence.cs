@@ -74,6 +74,7 @@ namespace ni.manuscript.expressions.functions {
                 MeshAnimation meshAnimatorComponent = obj.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
 
                 if (meshAnimatorComponent != null && meshAnimatorComponent.Animator.getCurrentSequenceName(false) == mySequence) {
+                    clear();
                     return true;
                 }
             }
