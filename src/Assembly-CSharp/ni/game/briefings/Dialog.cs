@@ -62,6 +62,10 @@ namespace ni.game.briefings
 
             if (myCurrentFrame < myFrames.Count)
             {
+                if (myPauseWindowEventListener != null)
+                {
+                    myPauseWindowEventListener.unlisten();
+                }
                 myPauseWindowEventListener = Globals.Events.registerListener<PauseWindowEvent>((PauseWindowEvent evt) =>
                 {
                     if (evt.isOpen)
@@ -156,7 +160,7 @@ namespace ni.game.briefings
         public void resume()
         {
             myIsPaused = false;
-            Globals.PrimaryTicker.AddJob(myDialogJob);
+            Globals.PrimaryTicker.Remove(myDialogJob);
         }
 
         public void startNextFrame()
