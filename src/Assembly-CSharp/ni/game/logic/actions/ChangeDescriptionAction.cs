@@ -41,7 +41,8 @@ namespace ni.game.logic.actions
             {
                 WorkBlackboard blackboardComponent =
                     entity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
-                blackboardComponent.values.SetValue(SystemStrings.str_descriptionText, myDescription);
+                if (blackboardComponent != null)
+                    blackboardComponent.values.SetValue(SystemStrings.str_descriptionText, myDescription);
             }
 
             complete();
