@@ -280,6 +280,7 @@ namespace ni.ui
                 );
 
                 rule.addSourceValue(relative.getAbsoluteX(), false);
+                rule.addSourceValue(what.getWidthCalcVar(), false);
 
                 rule.delegateCalcFunction = () => _left(what, relative, isLinked, offsetX, basis);
             }
@@ -338,6 +339,7 @@ namespace ni.ui
                 );
 
                 rule.addSourceValue(relative.getAbsoluteY(), false);
+                rule.addSourceValue(what.getHeightCalcVar(), false);
 
                 rule.delegateCalcFunction = () => _top(what, relative, isLinked, offsetY, basis);
             }
