@@ -18,6 +18,7 @@ namespace hermes.ui
         private static NIContainer myIconsContainer;
         private static List<MeshAnimatorObject> myIcons = new List<MeshAnimatorObject>();
         private static float xOffset = 0.24f;
+        private static Vector3 myIconsContainerBasePosition;
 
         private static readonly Str str_zombiinbase = Str.create("zombiinbase");
         private static Str strWorkerIconsTooltipPath = Str.create("Data/Windows/WorkerIconsTooltip");
@@ -31,6 +32,7 @@ namespace hermes.ui
         protected override void onCreated()
         {
             myIconsContainer = this.getChildByName<NIContainer>("IconsContainer");
+            myIconsContainerBasePosition = myIconsContainer.transform.localPosition;
         }
         
         public void setWorkersAmount(int workersAmount)
@@ -55,7 +57,7 @@ namespace hermes.ui
                 if(isActive && TutorialManager.isDarkenMode)
                     TutorialManager.setDarkenHSBA(myIcons[i].getEntity());
             }
-            myIconsContainer.transform.localPosition = TransformUtils.IncrementX(myIconsContainer.transform.localPosition, -workersAmount * xOffset / 2f);
+            myIconsContainer.transform.localPosition = TransformUtils.IncrementX(myIconsContainerBasePosition, -workersAmount * xOffset / 2f);
         }
 
         public static void growPool(int size)
