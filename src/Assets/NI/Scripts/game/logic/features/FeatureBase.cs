@@ -167,7 +167,7 @@ namespace ni.game.logic.features
                 return myTime;
 
             JsonSerializer.Array conditionsArray = myFeatureJson.getArray("conditions");
-            for (int i = 0; i < conditionsArray.size(); ++i)
+            for (int i = 0; conditionsArray != null && i < conditionsArray.size(); ++i)
             {
                 JsonSerializer condition = conditionsArray.getItem(i);
                 Str type = condition.getStr("type");
