@@ -78,12 +78,13 @@ namespace ni.game.based {
 
             myCamera.targetTexture = tex;
 
-            ownRenderer.sharedMaterial = MaterialUtils.allocMaterialComplexTint("offscreen");
+            var mat = MaterialUtils.allocMaterialComplexTint("offscreen");
+            ownRenderer.sharedMaterial = mat;
             ownRenderer.sharedMaterial.mainTexture = tex;
 
             addDestroyHandler(new HookHandler(delegate {
                 MeshUtils.freeMesh(myMesh);
-                MaterialUtils.freeMaterialComplexTint(ownRenderer.sharedMaterial);
+                MaterialUtils.freeMaterialComplexTint(mat);
                 myCamera.targetTexture = null;
 
                 destroy(tex);
