@@ -1175,7 +1175,7 @@ namespace hermes
 					if (action2 != null)
 					{
 						List<CalcVarBase> variables = ((ChangeVariablesAction)action2).myVariables;
-						if (variables.Count > 0) {
+						if (variables.Count > 0 && myWorkerBase != null) {
 							Vector3 tvec3 = myWorkerBase.GetComponentById<TransformController>(TransformController.TypeId).BaseObject.transform.position;
 							Globals.Events.fireEvent(new ResourcesAddedEvent(variables, tvec3));
 						}
