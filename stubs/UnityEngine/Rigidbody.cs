@@ -3,8 +3,6 @@ namespace UnityEngine
 {
 	public class Rigidbody : Component
 	{
-		private Vector3 myTorque;
-
 		public Vector3 position
 		{
 			get
@@ -15,11 +13,6 @@ namespace UnityEngine
 			{
 				transform.position = value;
 			}
-		}
-
-		public void AddTorque(Vector3 torque)
-		{
-			myTorque += torque;
 		}
 	}
 }

@@ -11,7 +11,9 @@ namespace ni.ai.steering
 
             if (direction.sqrMagnitude > 0.001f)
             {
-                rb.AddTorque(new Vector3(0, 0, 10 * Time.deltaTime));
+                float targetAngle = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
+                float nextAngle = Mathf.LerpAngle(rb.transform.rotation.eulerAngles.z, targetAngle, angle);
+                rb.transform.rotation = Quaternion.Euler(0f, 0f, nextAngle);
             }
         }
 
