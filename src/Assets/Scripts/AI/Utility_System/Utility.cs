@@ -112,11 +112,15 @@ namespace ni.ai.utility
 
         public static bool operator ==(Utility a, Utility b)
         {
+            if (ReferenceEquals(a, null) || ReferenceEquals(b, null))
+                return ReferenceEquals(a, b);
             return NIMathUtils.equal(a.Value, b.Value) && NIMathUtils.equal(a.Weight, b.Weight);
         }
 
         public static bool operator !=(Utility a, Utility b)
         {
+            if (ReferenceEquals(a, null) || ReferenceEquals(b, null))
+                return !ReferenceEquals(a, b);
             return NIMathUtils.notEqual(a.Value, b.Value) || NIMathUtils.notEqual(a.Weight, b.Weight);
         }
 
