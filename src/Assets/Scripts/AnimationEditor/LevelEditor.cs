@@ -741,7 +741,7 @@ namespace AnimationEditor
 				for (int i = 0; i < list.Count; i++)
 				{
 					ResetCounter layer = list[i].GetComponentById<ResetCounter>(ResetCounter.TypeId);
-					Entity clone = this.CloneEntity(list[i], default(Vector2));
+					Entity clone = this.CloneEntity(list[i], offset);
 					eelevelObject.addEntity(layer.Value, clone);
 					this.Select(clone, false, false);
 				}
