@@ -89,7 +89,7 @@ namespace App.Math
 				
 				miscNumbers.Add (51, "51");
 				miscNumbers.Add (52, "52");
-				miscNumbers.Add (53, "51");
+				miscNumbers.Add (53, "53");
 				miscNumbers.Add (54, "54");
 				miscNumbers.Add (55, "55");
 				miscNumbers.Add (56, "56");
