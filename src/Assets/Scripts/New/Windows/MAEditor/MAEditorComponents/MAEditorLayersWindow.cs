@@ -76,6 +76,7 @@ namespace App.Editor.Panels {
 							var indexObject = nameList[newIndex];
 							nameList[newIndex] = nameList[index];
 							nameList[index] = indexObject;
+							SwapPartItems(nameList.Count - 1 - index, nameList.Count - 1 - newIndex);
 
 							editor.LayoutParts();
 
@@ -89,6 +90,7 @@ namespace App.Editor.Panels {
 							var indexObject = nameList[newIndex];
 							nameList[newIndex] = nameList[index];
 							nameList[index] = indexObject;
+							SwapPartItems(nameList.Count - 1 - index, nameList.Count - 1 - newIndex);
 
 							editor.LayoutParts();
 
@@ -109,6 +111,11 @@ namespace App.Editor.Panels {
 			for (int i=0; i<partItems.Count; ++i) {
 				partContainer.AddItem(partItems[i], 0.45f);
 			}
+		}
+		private void SwapPartItems(int a, int b) {
+			var tmp = partItems[a];
+			partItems[a] = partItems[b];
+			partItems[b] = tmp;
 		}
 		public void Reload() {
 			RebuildLayerParts();
