@@ -315,7 +315,9 @@ namespace App.Data
 			}
 			finally
 			{
+				Monitor.Enter(this);
 				forCycle.Dispose();
+				Monitor.Enter(this);
 				forSearch.Dispose();
 			}
 		}
@@ -327,7 +329,15 @@ namespace App.Data
 			{
 				if (firstValue.Equals(secondValue))
 				{
-					return new RowSet(this, firstColumn, firstValue, ModeKind.Normal, PhaseKind.Equal);
+					try
+					{
+						return new RowSet(this, firstColumn, firstValue, ModeKind.Normal, PhaseKind.Equal);
+					}
+					catch (Exception)
+					{
+						Monitor.Exit(this);
+						throw;
+					}
 				}
 				return new RowSet(this, emptyRowIds);
 			}
@@ -354,6 +364,7 @@ namespace App.Data
 				int firstCount = first.Count;
 				if (firstCount == 0)
 				{
+					Monitor.Enter(this);
 					first.Dispose();
 					first = null;
 					return new RowSet(this, emptyRowIds);
@@ -362,6 +373,7 @@ namespace App.Data
 				int secondCount = second.Count;
 				if (secondCount == 0)
 				{
+					Monitor.Enter(this);
 					first.Dispose();
 					first = null;
 					return new RowSet(this, emptyRowIds);
@@ -379,7 +391,10 @@ namespace App.Data
 				{
 					first.Dispose();
 				}
-				Monitor.Exit(this);
+				else
+				{
+					Monitor.Exit(this);
+				}
 				throw;
 			}
 		}
@@ -396,7 +411,15 @@ namespace App.Data
 			Monitor.Enter(this);
 			if (columns.ContainsKey(name))
 			{
-				return new RowSet(this, name, value, order, restriction);
+				try
+				{
+					return new RowSet(this, name, value, order, restriction);
+				}
+				catch (Exception)
+				{
+					Monitor.Exit(this);
+					throw;
+				}
 			}
 			Monitor.Exit(this);
 			throw new ColumnNotFoundException("Column does not exist", name);
@@ -405,7 +428,15 @@ namespace App.Data
 		public IItemCollection SelectAll(string name, ModeKind order)
 		{
 			Monitor.Enter(this);
-			return new RowSet(this, name, order);
+			try
+			{
+				return new RowSet(this, name, order);
+			}
+			catch (Exception)
+			{
+				Monitor.Exit(this);
+				throw;
+			}
 		}
 
 		public IItemCollection SelectRange(string firstColumn, object firstValue, string secondColumn, object from, object to)
@@ -436,6 +467,7 @@ namespace App.Data
 				RowSet second = new RowSet(this, secondColumn, from, to, ModeKind.Normal);
 				if (second.Count == 0)
 				{
+					Monitor.Enter(this);
 					first.Dispose();
 					first = null;
 					return second;
@@ -449,6 +481,10 @@ namespace App.Data
 				{
 					first.Dispose();
 				}
+				else
+				{
+					Monitor.Exit(this);
+				}
 				throw;
 			}
 		}
@@ -456,11 +492,19 @@ namespace App.Data
 		public IItemCollection SelectBetween(string name, object from, object to, ModeKind order)
 		{
 			Monitor.Enter(this);
-			if (from.Equals(to))
+			try
 			{
-				return new RowSet(this, name, from, order, PhaseKind.Equal);
+				if (from.Equals(to))
+				{
+					return new RowSet(this, name, from, order, PhaseKind.Equal);
+				}
+				return new RowSet(this, name, from, to, order);
 			}
-			return new RowSet(this, name, from, to, order);
+			catch (Exception)
+			{
+				Monitor.Exit(this);
+				throw;
+			}
 		}
 
 		public IViewModel GetIndex(string name, out bool isPairIndex)
