@@ -141,12 +141,12 @@ namespace ni.game.logic.actions
                             }
                             else if (isScaleXChanged)
                             {
-                                float scaleX = myScaleX - deltaScaleX * v;
+                                float scaleX = oldScaleX + deltaScaleX * (1 - v);
                                 transformContainer.SetScale(scaleX, oldScaleY);
                             }
                             else if (isScaleYChanged)
                             {
-                                float scaleY = myScaleY - deltaScaleY * v;
+                                float scaleY = oldScaleY + deltaScaleY * (1 - v);
                                 transformContainer.SetScale(oldScaleX, scaleY);
                             }
 
