@@ -174,7 +174,7 @@ namespace ni.game.logic.actions
                     Vector3 entityPos = transCont.GetPosition();
                     Vector3 startPos = smallSelector == null ? entityPos : entityPos + smallSelector.myPosition;
                     Vector3 endPos = DotRegistry.GetDotPosition((App.Caching.Entity)entity, myDot);
-                    TransformUtils.WithZ(startPos, endPos.z + myZOffset);
+                    startPos = TransformUtils.WithZ(startPos, endPos.z + myZOffset);
                     IDisposableHandle tween = TweenFactory.CreateEntityMoveTween((App.Caching.Entity)newEntity, startPos, endPos, true, 0.3f);
 
                     void FinishProduce()
