@@ -105,10 +105,10 @@ namespace Events {
             for (int i = 1; i < lines.Length; i++) {
                 string[] splitString = lines[i].Split('\t');
 
-                for (int j = 0; j < dictionaries.Count; j++) {
+                for (int j = 0; j < dictionaries.Count && j + 1 < splitString.Length; j++) {
                     Str localizationID = Str.create(splitString[0].Trim());
 
-                    if (dictionaries[j].ContainsKey(localizationID)) {
+                    if (dictionaries[j].ContainsKey(localizationID.toLower())) {
                         continue;
                     }
 
