@@ -169,6 +169,7 @@ namespace EditorFactories {
         /// </summary>
         public static void LoadLoggerConfig() {
             TextAsset file = Resources.Load<TextAsset>("Common/Config/loggerConfig");
+            if (file == null) throw new System.IO.FileNotFoundException("Common/Config/loggerConfig");
             ni.serialization.JsonSerializer serializer = new ni.serialization.JsonSerializer();
             serializer.unSerialize(file.text);
             LoggerConfig settings = new LoggerConfig();
