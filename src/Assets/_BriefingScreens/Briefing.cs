@@ -135,6 +135,13 @@ namespace ni.game.briefings {
                     myBalloon = framePopup.getChildByName<Multiline>("Balloon");
                     myBalloonStartPosition = myBalloon.transform.localPosition;
                 }
+                if (myBalloon != null) {
+                    myBalloon.setActive(true);
+                }
+                var activeText = framePopup.getChildByName<TextObjectTMP>("Text");
+                if (activeText != null) {
+                    activeText.setActive(true);
+                }
 
                 if (!string.IsNullOrEmpty(frame.myLeftText)) {
                     if (myBalloon != null) {
