@@ -213,7 +213,7 @@ namespace ni.game.logic.workqueue {
 
 				bRedFlagForShowImpassablePath = workerBaseFeature == null;
 
-				for ( var i = 0; i < path.Count; i++ ) {
+				for ( var i = 0; path != null && i < path.Count; i++ ) {
 					createWayPoint( path, i );
 				}
 
