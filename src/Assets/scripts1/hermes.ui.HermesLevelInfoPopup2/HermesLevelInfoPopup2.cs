@@ -192,8 +192,8 @@ namespace hermes.ui
                         }
 
                         int requiredWorkers = queueForWorkFeature.getWorkersAmount();
-                        Str role = queueForWorkAction.myActor;
-                        int currentWorkers = requiredWorkers - UnitWorkQueue.getTotalWorkersCount(role);
+                        Str role = queueForWorkAction != null ? queueForWorkAction.myActor : null;
+                        int currentWorkers = queueForWorkAction != null ? requiredWorkers - UnitWorkQueue.getTotalWorkersCount(role) : 0;
 
                         if (currentWorkers > 0)
                         {
@@ -230,17 +230,20 @@ namespace hermes.ui
                                 }
                             }
                     
-                            int requiredWorkers = queueForWorkFeature.getWorkersAmount();
-                            Str role = queueForWorkAction.myActor;
-                            line.addIcon(LogicHelper.getIconName(role));
+                            if (queueForWorkAction != null)
+                            {
+                                int requiredWorkers = queueForWorkFeature.getWorkersAmount();
+                                Str role = queueForWorkAction.myActor;
+                                line.addIcon(LogicHelper.getIconName(role));
                     
-                            if (UnitWorkQueue.getTotalWorkersCount(role) < requiredWorkers)
-                            {
-                                line.addText(requiredWorkers.ToString(), str_Red);
-                            }
-                            else
-                            {
-                                line.addText(requiredWorkers.ToString(), str_Green);
+                                if (UnitWorkQueue.getTotalWorkersCount(role) < requiredWorkers)
+                                {
+                                    line.addText(requiredWorkers.ToString(), str_Red);
+                                }
+                                else
+                                {
+                                    line.addText(requiredWorkers.ToString(), str_Green);
+                                }
                             }
                     
                             ++usingLineIndex;
