@@ -346,6 +346,9 @@ namespace App.Data
                 if (!IsLoading)
                     ResourceStore.GetInstance().DeleteProperty (this, ptyId);
             }
+
+            ResourceStore.GetInstance().RaisePropertyChanged ((IRecord) this, ptyId);
+            _displayName = null;
         }
 
         /// <summary>
@@ -667,7 +670,7 @@ namespace App.Data
 
             if (!IsLoading && ResourceStore.GetInstance().IsLoading(res.ResourceId))
             {
-                res.AddLink(-ptyId, this);
+                res.AddLink(ResourceStore.GetInstance().IsDirectedLink (ptyId) ? -ptyId : ptyId, this);
                 return;
             }
 
