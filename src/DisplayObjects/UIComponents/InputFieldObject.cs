@@ -181,7 +181,7 @@ namespace ni.game.based.ui {
 
         private void setFontStyle(string fontStyle) {
             FontStyle.Value = fontStyle;
-            if (fontStyle != myOldFontStyle) {
+            if (fontStyle != myOldFontStyle || myFontStyle == null) {
                 myOldFontStyle = fontStyle;
                 myFontStyle = Globals.FontStyleSet.FindSettings(ni.utils.str.Str.create(fontStyle));
                 myFontAsset = getFontAssetByName(ni.utils.str.Str.create(myFontStyle.FontAsset.name + " SDF"));
