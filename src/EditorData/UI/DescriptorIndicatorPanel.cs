@@ -45,7 +45,7 @@ namespace EditorPanels
 
             Str pathName = ac.Animator.getName();
             string sequenceName = pathName.String + "#" + ac.Animator.getCurrentSequenceName(false);
-            string stateString = sequenceName + "$" + sc.BoundName;
+            string stateString = sequenceName + "$" + sc?.BoundName;
 
             GameObjectDescriptor myDescriptor = Globals.Descriptors.getGameObjectDescriptor(Str.create(stateString));
 
