@@ -43,8 +43,8 @@ namespace ni.game.based.ui
                 forEachChildren<TextObjectTMP>(child =>
                 {
                     var prevPos = child.transform.localPosition;
-                    child.transform.localPosition = TransformUtils.WithZ(prevPos, prevPos.y - 0.01f);
-                    child.TransformDataComponent.PositionZ = prevPos.y - 0.01f;
+                    child.transform.localPosition = TransformUtils.WithZ(prevPos, prevPos.z - 0.01f);
+                    child.TransformDataComponent.PositionZ = prevPos.z - 0.01f;
                     return true;
                 }, true);
             }
@@ -55,8 +55,8 @@ namespace ni.game.based.ui
                 forEachChildren<TextObjectTMP>(child =>
                 {
                     var prevPos = child.transform.localPosition;
-                    child.transform.localPosition = TransformUtils.WithZ(prevPos, prevPos.y + 0.01f);
-                    child.TransformDataComponent.PositionZ = prevPos.y + 0.01f;
+                    child.transform.localPosition = TransformUtils.WithZ(prevPos, prevPos.z + 0.01f);
+                    child.TransformDataComponent.PositionZ = prevPos.z + 0.01f;
                     return true;
                 }, true);
             }
