@@ -61,7 +61,12 @@ namespace ni.events {
       Type tType = anEvent.GetType();
 
       if (myChannels.ContainsKey(tType)) {
-        ((EventChannel<T>)myChannels[tType]).fireEvent(anEvent);
+        object channel = myChannels[tType];
+        if (channel is EventChannel<T>) {
+          ((EventChannel<T>)channel).fireEvent(anEvent);
+        } else {
+          channel.GetType().GetMethod("fireEvent", new Type[] { tType }).Invoke(channel, new object[] { anEvent });
+        }
       }
     }
   }
