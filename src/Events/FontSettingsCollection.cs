@@ -59,7 +59,7 @@ namespace Events {
             var tTextStyleInfo = tTextStyleInfos.getItem(j);
             var tTextStyle = new FontSettings();
             tTextStyle.unSerialize(tTextStyleInfo);
-            myFontStyles.Add(tTextStyle.FamilyName, tTextStyle);
+            myFontStyles[tTextStyle.FamilyName] = tTextStyle;
         }
       }
     }
