@@ -35,10 +35,10 @@ namespace hermes.ui
 				background.TransformDataComponent.PositionX     = -background.getWindowWidth() / 2f;
 			}
 
-			if (infoText != null)
+			if (infoText != null && background != null)
 			{
 				infoText.transform.localPosition = TransformUtils.WithX(infoText.transform.localPosition, background.getWindowWidth() / 2f);
-				infoText.TransformDataComponent.PositionX = -background.getWindowWidth() / 2f;
+				infoText.TransformDataComponent.PositionX = background.getWindowWidth() / 2f;
 			}
 		}
 	}
