@@ -197,7 +197,7 @@ namespace hermes.ui
             //////////////////////////////////////////////////////////////////////////
 			listenEvents<UIWindowLoadedEvent>(delegate(UIWindowLoadedEvent evt) 
 			{
-				if (OlympusWindow.canBuy())
+				if (olympusButton != null && OlympusWindow.canBuy())
 				{
 				    MeshAnimator olympusMeshAnimator = olympusButton.myMeshAnimator;
                     IDisposableHandle tween         = TweenFactory.CreateMeshAnimatorTween(olympusMeshAnimator, false);
