@@ -19,6 +19,9 @@ namespace ni.ai.b3 {
 
 			// We are doing work, so return
 			if ( myCount == -1 ) {
+				if ( result != NodeResult.Running ) {
+					blackboard.popStackEntry ( myContent );
+					}
 				return NodeResult.Running;
 				}
 
