@@ -43,6 +43,7 @@ namespace App.Collections
 			pools.TryGetValue(type, out pool);
 			if (pool == null) {
 				pool = new ObjectPool2(8, new ActivatorFactory(type), null, null);
+				pools.Add(type, pool);
 			}
 			return (T)pool.Acquire ();
 		}
