@@ -18,6 +18,7 @@ namespace ni.game.logic.features
         private float myNextCheckpointValue = 0f;
         private bool isRunning = false;
         private float myTime;
+        private float myCycleTime;
         private ExternalDelegate myTweenExternalDelegate;
 
         private VoidCallback myTweenCompletedDelegate;
@@ -27,6 +28,7 @@ namespace ni.game.logic.features
         public TimerTween(float time, ExternalDelegate externalActionDelegate, VoidCallback tweenCompletedDelegate, bool isTimerRepeatable, SortedDictionary<float, VoidCallback> checkPointActions = null)
         {
             myTime = time / 1000f;
+            myCycleTime = myTime;
             myTweenExternalDelegate = externalActionDelegate;
             myTweenCompletedDelegate = tweenCompletedDelegate;
             myTimerRepeatable = isTimerRepeatable;
@@ -72,6 +74,7 @@ namespace ni.game.logic.features
 
             if (myTimerRepeatable)
             {
+                myTime = myCycleTime;
                 initTween();
                 start();
             }
@@ -132,6 +135,7 @@ namespace ni.game.logic.features
 
             TweenManager.RemoveTween(myTween);
             myTime = remainingTimeInSeconds / coeff;
+            myCycleTime /= coeff;
             initTween(myCurrentValue);
 
             if (isRunning)
