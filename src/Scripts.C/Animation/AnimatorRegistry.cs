@@ -460,6 +460,11 @@ namespace ni.animation
 					splineAnimation.add("atlas", resPath);
 					splineAnimation.add("format", json.getString("format", string.Empty));
 					splineAnimation.add("category", "splineAnimator");
+					if (myObjects.ContainsKey(name))
+					{
+						continue;
+					}
+
 					myObjects.Add(name, splineAnimation);
 					myDuplicateCheckMap.Add(name);
 				}
