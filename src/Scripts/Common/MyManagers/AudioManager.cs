@@ -127,10 +127,11 @@ namespace AppGlobals
                 return null;
             }
             int num = 0;
+            Str str = Str.create(this.settings.soundFolder + '/' + path);
             for (int j = 0; j < this.sounds.Count; j++)
             {
                 AudioSource audioSource = this.sounds[j];
-                if (audioSource != null && audioSource.name == "Sound: " + path)
+                if (audioSource != null && this.IsSourceForClip(audioSource, str))
                 {
                     num++;
                 }
@@ -139,7 +140,6 @@ namespace AppGlobals
             {
                 return null;
             }
-            Str str = Str.create(this.settings.soundFolder + Path.DirectorySeparatorChar + path);
             AudioSource audioSource2 = this.GetFreeSource(str);
             if (audioSource2 == null)
             {
@@ -152,10 +152,10 @@ namespace AppGlobals
 
         public void StopSound(string path)
         {
-            Str str = Str.create(this.settings.soundFolder + Path.DirectorySeparatorChar + path);
+            Str str = Str.create(this.settings.soundFolder + '/' + path);
             for (int i = this.sounds.Count - 1; i >= 0; i--)
             {
-                if (this.sounds[i] != null && this.sounds[i].name == str.String)
+                if (this.sounds[i] != null && this.IsSourceForClip(this.sounds[i], str))
                 {
                     this.StopSource(this.sounds[i]);
                     this.sounds.RemoveAt(i);
@@ -207,7 +207,7 @@ namespace AppGlobals
             this.StopMusic(true);
             if (GameSettings.PlayMusic())
             {
-                Str str = Str.create(this.settings.musicFolder + Path.DirectorySeparatorChar + path);
+                Str str = Str.create(this.settings.musicFolder + '/' + path);
                 AudioSource audioSource = this.GetFreeSource(str);
                 if (audioSource == null)
                 {
@@ -242,17 +242,17 @@ namespace AppGlobals
             {
                 return;
             }
+            Str str = Str.create(this.settings.musicFolder + '/' + path);
             for (int j = 0; j < this.backgroundSources.Count; j++)
             {
                 AudioSource audioSource = this.backgroundSources[j];
-                if (audioSource != null && audioSource.name == "Background music: " + path)
+                if (audioSource != null && this.IsSourceForClip(audioSource, str))
                 {
                     return;
                 }
             }
             if (GameSettings.PlayMusic())
             {
-                Str str = Str.create(this.settings.musicFolder + Path.DirectorySeparatorChar + path);
                 AudioSource audioSource2 = this.GetFreeSource(str);
                 if (audioSource2 == null)
                 {
@@ -308,7 +308,10 @@ namespace AppGlobals
 
         public void PauseMusic()
         {
-            this.musicSource.Pause();
+            if (this.musicSource != null)
+            {
+                this.musicSource.Pause();
+            }
         }
 
         public void ResumeSounds()
@@ -322,7 +325,10 @@ namespace AppGlobals
 
         public void ResumeMusic()
         {
-            this.musicSource.UnPause();
+            if (this.musicSource != null)
+            {
+                this.musicSource.UnPause();
+            }
         }
 
         public void SetAllMuted(bool state)
@@ -383,7 +389,7 @@ namespace AppGlobals
 
         public bool IsMusicPlaying()
         {
-            return this.IsSourceFree(this.musicSource);
+            return this.musicSource != null && this.musicSource.isPlaying;
         }
 
         public float GetSoundVolume()
@@ -422,6 +428,12 @@ namespace AppGlobals
         bool IsSourceFree(AudioSource source)
         {
             return !source.isPlaying && source.clip.loadState != AudioDataLoadState.Loading && (source.ignoreListenerPause || !AudioListener.pause);
+        }
+
+        private bool IsSourceForClip(AudioSource source, Str clipStr)
+        {
+            List<AudioSource> list = this.sourcesByClip.GetValue(clipStr);
+            return list != null && list.Contains(source);
         }
 
 
