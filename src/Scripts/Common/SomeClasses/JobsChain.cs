@@ -119,14 +119,20 @@ namespace AppGlobals
 						this.currentIndex += 1;
 						this.slowStepTimer.Start();
 
+						object result = null;
+						bool failed = false;
 						try
 						{
-							object result = step.Execute(input, this.context);
-							onResult(result);
+							result = step.Execute(input, this.context);
 						}
 						catch (System.Exception exception)
 						{
+							failed = true;
 							onError(exception);
+						}
+						if (!failed)
+						{
+							onResult(result);
 						}
 
 						if (this.slowStepTimer.Stop() > 0.1)
@@ -217,13 +223,18 @@ namespace AppGlobals
 
 		void StartChain()
 		{
+			bool settled = false;
 			try
 			{
 				this.needsStart = false;
-				this.currentChain.owner.Invoke(new ObjectHandler(this.HandleOwnerSuccess), new ObjectHandler(this.HandleOwnerError));
+				this.currentChain.owner.Invoke((value, context) => { settled = true; return this.HandleOwnerSuccess(value, context); }, (value, context) => { settled = true; return this.HandleOwnerError(value, context); });
 			}
 			catch (System.Exception exception)
 			{
+				if (settled)
+				{
+					throw;
+				}
 				this.OnOwnerError(exception);
 			}
 		}
