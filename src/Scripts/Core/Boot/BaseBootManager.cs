@@ -877,6 +877,7 @@ namespace ni.core
             if (Globals.IsPaused ())
             {
                 completed ();
+                return;
             }
 
             processComics(levelObject, false, () =>
@@ -893,6 +894,7 @@ namespace ni.core
             if (Globals.IsPaused())
             {
                 completed();
+                return;
             }
 
             processDialog(levelObject.getDialog("afterwordDialog"), () =>
