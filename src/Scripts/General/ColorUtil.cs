@@ -135,7 +135,7 @@ namespace ni.utils.color
                 b = (int) (trgb[2] * 255.0f);
             }
 
-            return new Color(r, g, b);
+            return new Color(r / 255f, g / 255f, b / 255f);
         }
     }
 }
