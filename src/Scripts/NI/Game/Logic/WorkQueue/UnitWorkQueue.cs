@@ -234,6 +234,8 @@ namespace ni.game.logic.workqueue
             
             if (workersToRemove > 0)
             {
+                UnitWorkQueue.getWorkersOutOfBaseSet(role).Remove(worker);
+                UnitWorkQueue.busyWorker(role, worker);
                 UnitWorkQueue.removeWorker(worker);
                 UnitWorkQueue.setWorkersToRemove(role, workersToRemove - 1);
             }
@@ -337,24 +339,33 @@ namespace ni.game.logic.workqueue
 
         public static void unRegisterWorkersAmount(Str role, int count)
         {
-            HashSet<Entity> baseSet1 = UnitWorkQueue.getWorkersAtBaseSet(role);
-            
-            if ((baseSet1.Count > 0))
+            for (int index = 0; index < count; ++index)
             {
-                using (IEnumerator<Entity> enumerator = baseSet1.GetEnumerator())
+                HashSet<Entity> baseSet1 = UnitWorkQueue.getWorkersAtBaseSet(role);
+                
+                if ((baseSet1.Count > 0))
                 {
-                    if (enumerator.MoveNext())
+                    Entity current = null;
+                    using (IEnumerator<Entity> enumerator = baseSet1.GetEnumerator())
                     {
-                        Entity current = enumerator.Current;
+                        if (enumerator.MoveNext())
+                        {
+                            current = enumerator.Current;
+                        }
+                    }
+                    
+                    if ((current != null))
+                    {
                         HashSet<Entity> baseSet2 = UnitWorkQueue.getWorkersAtBaseSet(role);
                         baseSet2.Remove(current);
+                        UnitWorkQueue.getFreeWorkersAtBaseSet(role).Remove(current);
                         UnitWorkQueue.removeWorker(current);
-                        return;
+                        continue;
                     }
                 }
+                
+                myWorkersRemove.SetValue(role, myWorkersRemove.GetValue(role) + 1);
             }
-            
-            myWorkersRemove.SetValue(role, myWorkersRemove.GetValue(role) + 1);
         }
 
         public static void removeWorker(Entity entity)
