@@ -141,7 +141,7 @@ namespace TMPro
 				lineInfo[i].lineExtents.min = new Vector2(lineLeft, lineTop - myFontSize);
 				lineInfo[i].lineExtents.max = new Vector2(lineLeft + lineWidth, lineTop);
 			}
-			return new TMP_TextInfo { characterCount = text == null ? 0 : text.Length, lineInfo = lineInfo };
+			return new TMP_TextInfo { characterCount = text == null ? 0 : text.Length, lineCount = lines.Length, lineInfo = lineInfo };
 		}
 
 		private void UpdateMesh()

@@ -153,7 +153,7 @@ namespace ni.game.based.text
 
             TMP_TextInfo textInfo = getTextMesh().GetTextInfo(myText);
 
-            if (textInfo.lineInfo.Length == 0)
+            if (textInfo.lineCount == 0)
             {
                 return _getBounds();
             }
@@ -163,8 +163,9 @@ namespace ni.game.based.text
             float maxX = float.MinValue;
             float maxY = float.MinValue;
 
-            foreach (TMP_LineInfo linfo in textInfo.lineInfo)
+            for (int i = 0; i < textInfo.lineCount; ++i)
             {
+                TMP_LineInfo linfo = textInfo.lineInfo[i];
                 var lminX = linfo.lineExtents.min.x;
                 var lmaxX = linfo.lineExtents.max.x;
                 var lminY = linfo.lineExtents.min.y;
@@ -212,7 +213,7 @@ namespace ni.game.based.text
         public override void serialize(JsonSerializer serializer)
         {
             base.serialize(serializer);
-            serializer.add("text", myText);
+            serializer.add("text", myOldText);
             serializer.add("fontStyle", getFontStyle().String);
             serializer.add("alignment", AlignmentList.Value);
 
@@ -433,7 +434,7 @@ namespace ni.game.based.text
         public void setFontStyle(Str fontStyle)
         {
             FontStyle.Value = fontStyle.String;
-            if (fontStyle != myOldFontStyle)
+            if (fontStyle != myOldFontStyle || myFontStyle == null)
             {
                 myOldFontStyle = fontStyle;
                 myFontStyle = Globals.FontStyleSet.FindSettings(fontStyle);
