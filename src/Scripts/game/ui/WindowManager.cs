@@ -85,8 +85,8 @@ namespace ni.ui {
                     if (windowOnTop != this.myOnTopWindow) {
                         this.myOnTopWindow = windowOnTop;
                         this.myOnTopWindow.onWindowOnTopEvent();
-                        return;
                     }
+                    return;
                 }
             }
         }
