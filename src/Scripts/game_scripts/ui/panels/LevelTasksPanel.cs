@@ -251,6 +251,11 @@ namespace hermes.ui {
 					for (var i = 0; i < tasksCount; i++) {
 						myTaskUIContainers[i].setActive(i < tasksCountThanFitToWindow);
 					}
+				} else {
+					arrangeTasks(tasksCount);
+					for (var i = 0; i < tasksCount; i++) {
+						myTaskUIContainers[i].setActive(true);
+					}
 				}
 			}
 		}
