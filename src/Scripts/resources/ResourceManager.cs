@@ -22,7 +22,10 @@ namespace EditorFactories {
 		}
 
 		public void UnloadAsset(Str key) {
-			Resources.UnloadAsset(this.TryGetAsset<UnityEngine.Sprite>(key).Asset());
+			CachedAsset<UnityEngine.Sprite> cached = this.TryGetAsset<UnityEngine.Sprite>(key);
+			if (cached != null) {
+				Resources.UnloadAsset(cached.Asset());
+			}
 			global::AppGlobals.Globals.Platform.CurrentLocale().assetsByKey.Remove(key);
 			this.commonCache.assetsByKey.Remove(key);
 		}
