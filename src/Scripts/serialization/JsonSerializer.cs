@@ -52,7 +52,7 @@ namespace ni.serialization
             if (value.GetType() != typeof(float) && NIMathUtils.TryParse(value.ToString(), out longValue))
                 add(key, longValue);
             else
-                add(key, (float)value);
+                add(key, Convert.ToSingle(value, System.Globalization.CultureInfo.InvariantCulture));
         }
 
         public JsonSerializer addObject(String key)
