@@ -213,7 +213,7 @@ namespace App.Data
         {
             lock( this)
             {
-                if( sortSpec != null && sortSpec.IsIdSort() )
+                if( sortSpec != null && sortSpec.IsIdSort() && sortSpec.IsAscending() )
                 {
                     return resources.BinarySearch( resId );
                 }
