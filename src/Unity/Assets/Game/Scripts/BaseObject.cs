@@ -1310,7 +1310,7 @@ namespace ni.game.based
 			return transform.position.x + getAABB().min.x;
 		}
 		private void absoluteYSetter(IComparable value) {
-			transform.position = TransformUtils.WithY(transform.position, -(float)value + getAABB().min.y);
+			transform.position = TransformUtils.WithY(transform.position, -(float)value - getAABB().min.y);
 		}
 		private IComparable absoluteYGetter() {
 			return -transform.position.y - getAABB().min.y;
