@@ -82,6 +82,7 @@ namespace ni.game.based.text
 
         public static NITextAlignmentOptions fromString(string alignment)
         {
+            alignment = alignment.Replace("Middle", "Midline");
             return new NITextAlignmentOptions((TMPro.TextAlignmentOptions) Enum.Parse(typeof(TMPro.TextAlignmentOptions), alignment));
         }
 
