@@ -80,9 +80,9 @@ namespace ni.game.logic.actions {
                     }
 
                     if (isSpeedChanged) {
-                        ValueProvider speedOverwrite = entity.GetComponentById<ValueProvider>(ValueProvider.TypeId);
+                        ValueProvider speedOverwrite = character.GetComponentById<ValueProvider>(ValueProvider.TypeId);
                         speedOverwrite.Getter = delegate {
-                            WorkBlackboard blackboardOfTarget = entity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
+                            WorkBlackboard blackboardOfTarget = character.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
                             if (blackboardOfTarget != null) {
                                 if (blackboardOfTarget.values.GetValue(
                                         SystemStrings.str_disableMoving) != null
