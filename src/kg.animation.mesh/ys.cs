@@ -690,7 +690,7 @@ namespace ni.animation.mesh
                     }
                 }
 
-                KeyPoint prevKeyPoint = myKeyPoints[nextFrameIndex - 1];
+                KeyPoint prevKeyPoint = myKeyPoints[Mathf.Max(nextFrameIndex - 1, 0)];
                 KeyPoint nextKeyPoint = myKeyPoints[nextFrameIndex];
                 float frameTime = splineTime - prevKeyPoint.time;
                 float lerpValue = frameTime / (nextKeyPoint.time - prevKeyPoint.time);

@@ -39,6 +39,11 @@ namespace UnityEngine
 			return a > b ? a : b;
 		}
 
+		public static int Max(int a, int b)
+		{
+			return a > b ? a : b;
+		}
+
 		public static float Max(params float[] values)
 		{
 			if (values.Length == 0)
