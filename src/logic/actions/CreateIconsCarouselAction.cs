@@ -270,7 +270,7 @@ namespace hermes.logic.actions
 
         private void startIconsShow(Entity buildingOwner)
         {
-            if (!canBeShown())
+            if (!canBeShown() || myIcon == null)
             {
                 return;
             }
