@@ -38,7 +38,10 @@ namespace ni.game.based.ui
         protected override void _unSerializeImpl(JsonSerializer serializer, bool callOnCreate)
         {
             mySpritesPath = serializer.getString("spritesPath", string.Empty);
-            setSprites(mySpritesPath);
+            if (!string.IsNullOrEmpty(mySpritesPath))
+            {
+                setSprites(mySpritesPath);
+            }
             base._unSerializeImpl(serializer, false);
             if (callOnCreate)
             {
