@@ -60,6 +60,7 @@ namespace ni.game.logic
 			serializer.add("action", myAction);
 			myCondition.serialize(serializer);
 			if (myUnlistenAfterCompleted) serializer.add("unlistenAfterCompleted", myUnlistenAfterCompleted);
+			if (myParameter != null && myParameter.ToString().Length > 0) serializer.add("parameter", myParameter.ToString());
 		}
 
 		public void unSerialize(JsonSerializer serializer)
