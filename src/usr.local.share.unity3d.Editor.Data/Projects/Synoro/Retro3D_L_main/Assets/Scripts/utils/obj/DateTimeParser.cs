@@ -53,7 +53,7 @@ namespace EditorFactories {
 				}
 				else if (timeZoneOffsets[zone] != null)
 				{
-					hourOffset = (int)timeZoneOffsets[zone];
+					hourOffset = -(int)timeZoneOffsets[zone];
 					text = text.Substring(0, lastSpace + 1) + "GMT";
 				}
 			}
