@@ -99,6 +99,7 @@ public class LevelEditorTests
 		Assert.Equal(0.01f, placed.PositionX, 3);
 		Game.Press(KeyCode.LeftAlt, KeyCode.LeftArrow);
 		Assert.Equal(count + 2, Count());
+		Assert.Equal(0.01f - 0.1f, editor.GetSingleSelected().GetComponentById<TransformController>(TransformController.TypeId).PositionX, 3);
 		Game.Press(KeyCode.Alpha2);
 		Assert.Equal(2, editor.GetSingleSelected().GetComponentById<App.Data.ResetCounter>(App.Data.ResetCounter.TypeId).Value);
 		Game.Press(KeyCode.Delete);

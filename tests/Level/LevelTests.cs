@@ -204,6 +204,8 @@ public class LevelTests
 		TransformController workerPosition = worker.GetComponentById<TransformController>(TransformController.TypeId);
 		float start = workerPosition.PositionX;
 		SetGold(5);
+		BaseObject icons = WorkerIconsTooltip.getWorkerIconsTooltip().getChildByName<BaseObject>("IconsContainer");
+		float iconsX = icons.transform.localPosition.x;
 
 		Game.Click(Animator("temple"));
 		Game.FramesUntil(() => workerPosition.PositionX > 3f);
@@ -211,6 +213,9 @@ public class LevelTests
 		Game.FramesUntil(() => Var("faithingods") == 1f);
 		Assert.False(UnitWorkQueue.isEntityMarked(Object("temple")));
 		Game.FramesUntil(() => Math.Abs(workerPosition.PositionX - start) < 0.5f);
+		// back at the base, the worker's icon in the HUD stands where it stood at the start
+		Game.FramesUntil(() => UnitWorkQueue.getWorkersAtBaseCount(Str.create("worker")) == 1);
+		Assert.Equal(iconsX, icons.transform.localPosition.x, 3);
 		NoNewErrors();
 	}
 
@@ -397,6 +402,9 @@ public class LevelTests
 		Game.FramesUntil(() => TutorialManager.isFogScreenOpened() && TutorialManager.getArrow() != null);
 		Assert.True(GameTime.Paused());
 		Game.Frames(60);
+		// the script gives the arrow no distance: it stands on its target, the temple
+		UnityEngine.Vector3 arrow = TutorialManager.getArrow().transform.position;
+		Assert.True(float.IsFinite(arrow.x) && float.IsFinite(arrow.y));
 		Game.Click(level);
 		Game.FramesUntil(() => !TutorialManager.isFogScreenOpened() && ManuscriptEngine.getCount() == 0);
 		Assert.False(GameTime.Paused());

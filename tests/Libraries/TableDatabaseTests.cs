@@ -41,6 +41,8 @@ public class TableDatabaseTests
 
 		Assert.Equal(new[] { "Ares", "Hera", "Zeus" }, Names(workers.SelectAll("Name", ModeKind.Normal)));
 		Assert.Equal(new[] { "Zeus", "Hera", "Ares" }, Names(workers.SelectAll("Name", ModeKind.Inverted)));
+		// a pair whose first value is in no row gives no rows
+		Assert.Empty(Names(workers.SelectByPair("Name", "Hermes", "Hired", new DateTime(2022, 1, 4))));
 		database.Close();
 
 		Database reopened = new Database(folder, "hermes", 1);

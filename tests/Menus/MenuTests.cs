@@ -114,6 +114,19 @@ public class MainMenuTests
 	}
 
 	[Fact]
+	public void AButtonsClickSoundPlaysOneAtATimeAndStopsWhenStopped()
+	{
+		Menus.MainMenu();
+		Game.Frames(10);
+		// a mesh button plays its click sound with the limit 0: one at a time
+		UnityEngine.AudioSource click = Globals.Objects.TryPlaySound(App.Collections.GameSettings.DefaultButtonClickSound(), false, 0, false);
+		Assert.True(click.isPlaying);
+		Assert.Null(Globals.Objects.TryPlaySound(App.Collections.GameSettings.DefaultButtonClickSound(), false, 0, false));
+		Globals.Objects.StopSound("ui/click");
+		Assert.False(click.isPlaying);
+	}
+
+	[Fact]
 	public void ExitAsksForConfirmationAndNoKeepsTheGame()
 	{
 		ConfirmationWindowMesh confirm = Menus.Open<ConfirmationWindowMesh>("ExitButton");
@@ -340,8 +353,11 @@ public class OlympusTests
 	{
 		OlympusWindow olympus = openOlympus(150);
 		Assert.Equal("100", olympus.getChildByName<NIButtonMesh>("olympusbtn0").getChildByName<TextObjectTMP>("ButtonText").getText());
+		// the button's text goes back to its own depth when the press ends
+		float depth = olympus.getChildByName<NIButtonMesh>("olympusbtn0").getChildByName<TextObjectTMP>("ButtonText").transform.localPosition.z;
 		Game.Click(olympus.getChildByName<NIButtonMesh>("olympusbtn0"));
 		Game.Frames(5);
+		Assert.Equal(depth, olympus.getChildByName<NIButtonMesh>("olympusbtn0").getChildByName<TextObjectTMP>("ButtonText").transform.localPosition.z, 3);
 		Assert.Equal(50, Globals.Tracker.GetInt("expert_GLOBAL_FAITH_IN_GODS"));
 		Assert.Equal("Open: 1", olympus.getChildByName<TextObjectTMP>("OpenItemsCountText").getText());
 
