@@ -174,15 +174,19 @@ public class LevelTests
 		Assert.Equal(gold - 5, Var("gold"), 0);
 		Assert.True(UnitWorkQueue.isEntityMarked(Object("temple")));
 
+		// the house's popup shows while the mouse stays on it; a click opens its menu, which hides the popup
+		HermesLevelInfoPopup2 info = HermesBootManager.myLevelMainUIWindow.myHermesLevelInfoPopup;
+		Game.Hover(Animator("house"));
+		Game.FramesUntil(() => info.isActive());
+		Assert.Equal("House", info.getChildByName<NITextContainer>("myTitleHolder").Text.getText());
 		Game.Click(Animator("house"));
 		Game.FramesUntil(() => Menu().isActive());
 		Assert.Equal(1, Menu().getChildByName<NIButtonMesh>("Button") != null ? 1 : 0);
-		HermesLevelInfoPopup2 info = HermesBootManager.myLevelMainUIWindow.myHermesLevelInfoPopup;
-		Game.FramesUntil(() => info.isActive());
-		Assert.Equal("House", info.getChildByName<NITextContainer>("myTitleHolder").Text.getText());
 
 		// the house's menu offers queued work: its popup shows the offering, and queueing it pays its cost
 		NIButtonMesh offering = Menu().getChildByName<NIButtonMesh>("Button");
+		// the menu opens with a scale tween; the mouse goes on its button once the menu stands at its size
+		Game.Frames(30);
 		Game.Hover(offering);
 		Game.FramesUntil(() => info.isActive() && info.getChildByName<NITextContainer>("myTitleHolder").Text.getText() == "Offering");
 		Assert.Equal("A worker brings an offering to the gods.", info.getChildByName<NITextContainer>("myDescriptorHolder").Text.getText());

@@ -111,6 +111,15 @@ public class MainMenuTests
 		Assert.Equal("Expert: beat the time for stars.", popup.getChildByName<NITextContainer>("myTitleHolder").Text.getText());
 		Game.MoveMouse(new UnityEngine.Vector3(8.5f, 4.8f, 0f));
 		Game.FramesUntil(() => !popup.isActive());
+
+		// a hover that ends before the popup's delay shows no popup
+		Game.Hover(expert);
+		Game.MoveMouse(new UnityEngine.Vector3(8.5f, 4.8f, 0f));
+		for (int i = 0; i < 120; i++)
+		{
+			Game.Frames(1);
+			Assert.False(popup.isActive());
+		}
 	}
 
 	[Fact]

@@ -123,12 +123,12 @@ namespace ni.ui
 		{
 			if (myShowJob != null)
 			{
-				Globals.SecondaryTicker.Remove(myShowJob);
+				Globals.SecondaryTicker.AddJob(myShowJob);
 				myShowJob = null;
 			}
 			if (myHideJob != null)
 			{
-				Globals.SecondaryTicker.Remove(myHideJob);
+				Globals.SecondaryTicker.AddJob(myHideJob);
 				myHideJob = null;
 			}
 		}
