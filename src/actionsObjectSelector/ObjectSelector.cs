@@ -242,14 +242,14 @@ namespace ni.game.logic
 			{
 				if (!entity.isAlive() || selectorMA == null || !selectorMA.isAlive())
 				{
-					Globals.SecondaryTicker.AddJob(job);
+					Globals.SecondaryTicker.CancelJob(job);
 					return;
 				}
 				Str newSequenceName = checkPathAndAction(entity, objMAComponent, out showSmallSelector);
 				
 				if (newSequenceName == null)
 				{
-					Globals.SecondaryTicker.AddJob(job);
+					Globals.SecondaryTicker.CancelJob(job);
 					removeObjectSelector(selectorName, entity);
 				}
 				else
@@ -274,7 +274,7 @@ namespace ni.game.logic
 			Job jobKey = checkers.GetValue(entity);
 			if (jobKey != null)
 			{
-				Globals.SecondaryTicker.AddJob(jobKey);
+				Globals.SecondaryTicker.CancelJob(jobKey);
 				checkers.SetValue(entity, null);
 			}
 			var selects = getSelects(selectorName);

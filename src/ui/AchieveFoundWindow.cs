@@ -116,7 +116,7 @@ namespace hermes.ui
 
         private void destroyShowJob()
         {
-            Globals.SecondaryTicker.AddJob(myShowQueueJob);
+            Globals.SecondaryTicker.CancelJob(myShowQueueJob);
             myShowQueueJob = null;
         }
 
@@ -195,7 +195,7 @@ namespace hermes.ui
 
             if (myCancelShowAchieveTooltipJob != null)
             {
-                Globals.PrimaryTicker.AddJob(myCancelShowAchieveTooltipJob);
+                Globals.PrimaryTicker.CancelJob(myCancelShowAchieveTooltipJob);
             }
 
             myCancelShowAchieveTooltipJob = Globals.PrimaryTicker.CreateJob(AppConfig.TimeToShowAchieveFoundPopup(), () =>
@@ -210,7 +210,7 @@ namespace hermes.ui
             {
                 if (myCancelShowAchieveTooltipJob != null)
                 {
-                    Globals.PrimaryTicker.AddJob(myCancelShowAchieveTooltipJob);
+                    Globals.PrimaryTicker.CancelJob(myCancelShowAchieveTooltipJob);
                     myCancelShowAchieveTooltipJob = null;
                 }
 

@@ -41,7 +41,7 @@ namespace ni.game.units
 		{
 			if(myJob!=null)
 			{
-				Globals.SecondaryTicker.AddJob(myJob);
+				Globals.SecondaryTicker.CancelJob(myJob);
 				myJob = null;
 			}
 			for (int i = 0; i < myBirds.Count; ++i)
@@ -61,7 +61,7 @@ namespace ni.game.units
 		{
 			if(myJob!=null)
 			{
-				Globals.SecondaryTicker.AddJob(myJob);
+				Globals.SecondaryTicker.CancelJob(myJob);
 				myJob = null;
 			}
 			

@@ -19,7 +19,7 @@ public class SchedulingTests
 		Globals.PrimaryTicker.CreateJob(100, () => ran.Add("late"), "lib.late");
 		Globals.PrimaryTicker.CreateJob(50, () => ran.Add("early"), "lib.early");
 		Job repeating = Globals.PrimaryTicker.CreateJob(40, () => repeats++, "lib.repeat", true);
-		Globals.PrimaryTicker.AddJob(Globals.PrimaryTicker.CreateJob(30, () => ran.Add("cancelled"), "lib.cancelled"));
+		Globals.PrimaryTicker.CancelJob(Globals.PrimaryTicker.CreateJob(30, () => ran.Add("cancelled"), "lib.cancelled"));
 		JobScheduler scheduler = new JobScheduler(false);
 		scheduler.Schedule(20, () => ran.Add("replaced"), "lib.named");
 		scheduler.Schedule(20, () => ran.Add("named"), "lib.named");
@@ -29,7 +29,7 @@ public class SchedulingTests
 		Game.FramesUntil(() => ran.Count == 3, 30);
 		Assert.Equal(new[] { "named", "early", "late" }, ran);
 		Assert.True(repeats >= 2);
-		Globals.PrimaryTicker.AddJob(repeating);
+		Globals.PrimaryTicker.CancelJob(repeating);
 		int stopped = repeats;
 		Game.Frames(10);
 		Assert.Equal(stopped, repeats);

@@ -236,7 +236,7 @@ namespace ni.game.briefings {
 
         public void cancelJob() {
             if (myBriefingJob != null) {
-                Globals.PrimaryTicker.AddJob(myBriefingJob);
+                Globals.PrimaryTicker.CancelJob(myBriefingJob);
             }
         }
     }
@@ -380,7 +380,7 @@ namespace ni.game.briefings {
 
         public void cancelJob() {
             if (myComicsJob != null) {
-                Globals.PrimaryTicker.AddJob(myComicsJob);
+                Globals.PrimaryTicker.CancelJob(myComicsJob);
                 myComicsJob = null;
             }
         }
@@ -388,10 +388,10 @@ namespace ni.game.briefings {
         public void setTimerPause(bool isPaused) {
             if (myComicsJob != null) {
                 if (isPaused) {
-                    Globals.PrimaryTicker.AddJob(myComicsJob);
+                    Globals.PrimaryTicker.CancelJob(myComicsJob);
                 }
                 else {
-                    Globals.PrimaryTicker.Remove(myComicsJob);
+                    Globals.PrimaryTicker.RestartJob(myComicsJob);
                 }
             }
         }

@@ -64,7 +64,7 @@ namespace ni.game.based.ui {
 
             addDestroyHandler(() => {
                 if (myButtonPressedJob != null)
-                    Globals.PrimaryTicker.AddJob(myButtonPressedJob);
+                    Globals.PrimaryTicker.CancelJob(myButtonPressedJob);
             }, null);
         }
 
@@ -164,7 +164,7 @@ namespace ni.game.based.ui {
             string fullName = getFullnameAsWindowControl();
 
             if (myButtonPressedJob != null) {
-                Globals.PrimaryTicker.AddJob(myButtonPressedJob);
+                Globals.PrimaryTicker.CancelJob(myButtonPressedJob);
             }
             myButtonPressedJob = Globals.PrimaryTicker.CreateJob(myTimeBetweenClicksInMilliseconds, () => {
                 // Fire ui events and handlers

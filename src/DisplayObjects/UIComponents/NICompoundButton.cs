@@ -58,7 +58,7 @@ namespace ni.game.based.ui {
         private void cameraOn() {
             myDisableCamera = false;
             if (disableCameraJob != null)
-                Globals.PrimaryTicker.AddJob(disableCameraJob);
+                Globals.PrimaryTicker.CancelJob(disableCameraJob);
             myCameraTexture.getCamera().enabled = true;
             myCameraOn = true;
         }

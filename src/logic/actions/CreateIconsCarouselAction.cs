@@ -239,26 +239,26 @@ namespace hermes.logic.actions
 
         private void cancelAllJobs()
         {
-            Globals.SecondaryTicker.AddJob(myShowJob);
-            Globals.SecondaryTicker.AddJob(myHideIconJob);
-            Globals.SecondaryTicker.AddJob(myHideBackJob);
+            Globals.SecondaryTicker.CancelJob(myShowJob);
+            Globals.SecondaryTicker.CancelJob(myHideIconJob);
+            Globals.SecondaryTicker.CancelJob(myHideBackJob);
         }
 
         private void cancelIconsShow()
         {
-            Globals.SecondaryTicker.AddJob(myShowJob);
+            Globals.SecondaryTicker.CancelJob(myShowJob);
 
             if (myHideIconJob != null)
             {
                 myHideIconJob.Run();
-                Globals.SecondaryTicker.AddJob(myHideIconJob);
+                Globals.SecondaryTicker.CancelJob(myHideIconJob);
                 myHideIconJob = null;
             }
 
             if (myHideBackJob != null)
             {
                 myHideBackJob.Run();
-                Globals.SecondaryTicker.AddJob(myHideBackJob);
+                Globals.SecondaryTicker.CancelJob(myHideBackJob);
                 myHideBackJob = null;
             }
         }
@@ -275,14 +275,14 @@ namespace hermes.logic.actions
                 return;
             }
 
-            Globals.SecondaryTicker.AddJob(myShowJob);
+            Globals.SecondaryTicker.CancelJob(myShowJob);
 
             myShowJob = Globals.SecondaryTicker.CreateJob(NIMathUtils.randomNormal(5000, 7000),
             () =>
             {
                 if (!canBeShown())
                 {
-                    Globals.SecondaryTicker.AddJob(myShowJob);
+                    Globals.SecondaryTicker.CancelJob(myShowJob);
                     myShowJob = Globals.SecondaryTicker.CreateJob(2000,
                     () =>
                     {
@@ -294,7 +294,7 @@ namespace hermes.logic.actions
                 updateIconsToShowList();
                 if (myIconsToShow.Count == 0)
                 {
-                    Globals.SecondaryTicker.AddJob(myShowJob);
+                    Globals.SecondaryTicker.CancelJob(myShowJob);
                     myShowJob = Globals.SecondaryTicker.CreateJob(2000,
                     () =>
                     {

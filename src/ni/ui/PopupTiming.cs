@@ -123,12 +123,12 @@ namespace ni.ui
 		{
 			if (myShowJob != null)
 			{
-				Globals.SecondaryTicker.AddJob(myShowJob);
+				Globals.SecondaryTicker.CancelJob(myShowJob);
 				myShowJob = null;
 			}
 			if (myHideJob != null)
 			{
-				Globals.SecondaryTicker.AddJob(myHideJob);
+				Globals.SecondaryTicker.CancelJob(myHideJob);
 				myHideJob = null;
 			}
 		}

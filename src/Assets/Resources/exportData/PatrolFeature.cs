@@ -215,7 +215,7 @@ namespace ni.game.logic.features
                         int delay = myIdleSequencesTime[idleSequenceIndex];
                         if (delay > 0)
                         {
-                            Globals.SecondaryTicker.AddJob(blackboardComponent.values.GetValue(str_idleSequenceDelayJobPatrol) as Job);
+                            Globals.SecondaryTicker.CancelJob(blackboardComponent.values.GetValue(str_idleSequenceDelayJobPatrol) as Job);
 
                             Job idleSequenceDelayJob = Globals.SecondaryTicker.CreateJob(delay, new VoidAction(() =>
                             {
@@ -280,10 +280,10 @@ namespace ni.game.logic.features
             }
             blackboardComponent.values.Remove(str_listenerPatrol);
 
-            Globals.SecondaryTicker.AddJob(blackboardComponent.values.GetValue(str_idleJobPatrol) as Job);
+            Globals.SecondaryTicker.CancelJob(blackboardComponent.values.GetValue(str_idleJobPatrol) as Job);
             blackboardComponent.values.Remove(str_idleJobPatrol);
 
-            Globals.SecondaryTicker.AddJob(blackboardComponent.values.GetValue(str_idleSequenceDelayJobPatrol) as Job);
+            Globals.SecondaryTicker.CancelJob(blackboardComponent.values.GetValue(str_idleSequenceDelayJobPatrol) as Job);
             blackboardComponent.values.Remove(str_idleSequenceDelayJobPatrol);
         }
     }

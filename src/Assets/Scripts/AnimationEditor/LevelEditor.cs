@@ -646,7 +646,7 @@ namespace AnimationEditor
 		{
 			if (this.highlightJob != null)
 			{
-				Globals.PrimaryTicker.AddJob(this.highlightJob);
+				Globals.PrimaryTicker.CancelJob(this.highlightJob);
 			}
 			this.highlightJob = Globals.PrimaryTicker.CreateJob(0, new VoidAction(this.HighlightNearestSpotsForSelection), "ShowNearestSpotForSelectedEntityJob", false, 0);
 		}

@@ -790,7 +790,7 @@ namespace hermes.ui
             
             if (myFunctionJobTryUpdate != null)
             {
-                Globals.PrimaryTicker.AddJob(myFunctionJobTryUpdate);
+                Globals.PrimaryTicker.CancelJob(myFunctionJobTryUpdate);
                 myFunctionJobTryUpdate = null;
             }
 
@@ -811,7 +811,7 @@ namespace hermes.ui
                 
 
 
-                Globals.PrimaryTicker.AddJob(myFunctionJobTryUpdate);
+                Globals.PrimaryTicker.CancelJob(myFunctionJobTryUpdate);
                 myFunctionJobTryUpdate = null;
 
             }, "123", true, 0);
@@ -1013,7 +1013,7 @@ namespace hermes.ui
         {
             if (myUpdateInfoPopupJob != null)
             {
-                Globals.SecondaryTicker.AddJob(myUpdateInfoPopupJob);
+                Globals.SecondaryTicker.CancelJob(myUpdateInfoPopupJob);
                 myUpdateInfoPopupJob = null;
             }
         }

@@ -216,10 +216,10 @@ namespace hermes.ui
 
             addDestroyHandler(new HookHandler(() =>
             {
-                Globals.PrimaryTicker.AddJob(fireworksSoundJob1);
-                Globals.PrimaryTicker.AddJob(fireworksSoundJob2);
-                Globals.PrimaryTicker.AddJob(fireworksSoundJob3);
-                Globals.PrimaryTicker.AddJob(fireworksSoundJob4);
+                Globals.PrimaryTicker.CancelJob(fireworksSoundJob1);
+                Globals.PrimaryTicker.CancelJob(fireworksSoundJob2);
+                Globals.PrimaryTicker.CancelJob(fireworksSoundJob3);
+                Globals.PrimaryTicker.CancelJob(fireworksSoundJob4);
             }));
         }
 

@@ -218,7 +218,7 @@ namespace hermes.ui
         {
             if (myIncomeProgressbarJob != null)
             {
-                Globals.PrimaryTicker.AddJob(myIncomeProgressbarJob);
+                Globals.PrimaryTicker.CancelJob(myIncomeProgressbarJob);
                 myIncomeProgressbarJob = null;
             }
 

@@ -135,12 +135,12 @@ namespace hermes.ui
 		{
 			if (myShowBonusInfoTooltipJob != null)
 			{
-				Globals.SecondaryTicker.AddJob(myShowBonusInfoTooltipJob);
+				Globals.SecondaryTicker.CancelJob(myShowBonusInfoTooltipJob);
 				myShowBonusInfoTooltipJob = null;
 			}
 			if (myHideBonusInfoTooltipJob != null)
 			{
-				Globals.SecondaryTicker.AddJob(myHideBonusInfoTooltipJob);
+				Globals.SecondaryTicker.CancelJob(myHideBonusInfoTooltipJob);
 				myHideBonusInfoTooltipJob = null;
 			}
 		}
@@ -185,7 +185,7 @@ namespace hermes.ui
 				}
 				if (myBonusProgressJobs[i] != null)
 				{
-					Globals.SecondaryTicker.AddJob(myBonusProgressJobs[i]);
+					Globals.SecondaryTicker.CancelJob(myBonusProgressJobs[i]);
 					myBonusProgressJobs[i] = null;
 				}
 
@@ -342,7 +342,7 @@ namespace hermes.ui
 					setBoosterActive(boosterButtonIndex, false);
 					if (myBonusTimerJobs[boosterButtonIndex] != null)
 					{
-						Globals.SecondaryTicker.AddJob(myBonusTimerJobs[boosterButtonIndex]);
+						Globals.SecondaryTicker.CancelJob(myBonusTimerJobs[boosterButtonIndex]);
 					}
 
 
@@ -471,7 +471,7 @@ namespace hermes.ui
 		{
 			if (myBonusTimerJobs[index] != null)
 			{
-				Globals.SecondaryTicker.AddJob(myBonusTimerJobs[index]);
+				Globals.SecondaryTicker.CancelJob(myBonusTimerJobs[index]);
 			}
 			if (myBonusTimerBacks[index] != null)
 			{
@@ -513,7 +513,7 @@ namespace hermes.ui
 					myBonusMultilineProgressbars[index].setActive(false);
 					if (myBonusMultilineProgressJobs[index] != null)
 					{
-						Globals.SecondaryTicker.AddJob(myBonusMultilineProgressJobs[index]);
+						Globals.SecondaryTicker.CancelJob(myBonusMultilineProgressJobs[index]);
 						myBonusMultilineProgressJobs[index] = null;
 					}
 				}
@@ -527,7 +527,7 @@ namespace hermes.ui
 
 					if (myBonusMultilineProgressJobs[index] != null)
 					{
-						Globals.SecondaryTicker.AddJob(myBonusMultilineProgressJobs[index]);
+						Globals.SecondaryTicker.CancelJob(myBonusMultilineProgressJobs[index]);
 					}
 
 					float maxWidth = getBonusMultilineProgressbarMaxWidth(index);
@@ -569,7 +569,7 @@ namespace hermes.ui
 
 							if (currentTime >= finishTime)
 							{
-								Globals.SecondaryTicker.AddJob(myBonusMultilineProgressJobs[cachedIndex]);
+								Globals.SecondaryTicker.CancelJob(myBonusMultilineProgressJobs[cachedIndex]);
 								myBonusMultilineProgressJobs[cachedIndex] = null;
 								setBonusButtonAvailable(cachedIndex, true);
 

@@ -129,7 +129,7 @@ namespace EditorPanels
 					objectInfoPopup.transform.position = new Vector3(transformController.PositionX, transformController.PositionY, objectInfoPopup.transform.position.z);
 					if (showPopupJob != null)
 					{
-						Globals.PrimaryTicker.AddJob(showPopupJob);
+						Globals.PrimaryTicker.CancelJob(showPopupJob);
 						showPopupJob = null;
 					}
 					showPopupJob = Globals.PrimaryTicker.CreateJob(100, ShowObjectInfoPopupNow, "ShowObjectInfoPopupJob");

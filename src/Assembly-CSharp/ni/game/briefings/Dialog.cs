@@ -154,13 +154,13 @@ namespace ni.game.briefings
         public void pause()
         {
             myIsPaused = true;
-            Globals.PrimaryTicker.AddJob(myDialogJob);
+            Globals.PrimaryTicker.CancelJob(myDialogJob);
         }
 
         public void resume()
         {
             myIsPaused = false;
-            Globals.PrimaryTicker.Remove(myDialogJob);
+            Globals.PrimaryTicker.RestartJob(myDialogJob);
         }
 
         public void startNextFrame()
@@ -183,7 +183,7 @@ namespace ni.game.briefings
         {
             if (myDialogJob != null)
             {
-                Globals.PrimaryTicker.AddJob(myDialogJob);
+                Globals.PrimaryTicker.CancelJob(myDialogJob);
                 myDialogJob = null;
                 return;
             }

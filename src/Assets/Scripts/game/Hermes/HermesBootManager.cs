@@ -309,7 +309,7 @@ namespace hermes
             {
                 WorkBlackboard wcDataComponent = entity.GetComponentById<WorkBlackboard>(WorkBlackboard.BlackboardTypeId);
                 Job job = wcDataComponent.values.GetValue(str_buildingIndicatorUpdateJob) as Job;
-                Globals.SecondaryTicker.AddJob(job);
+                Globals.SecondaryTicker.CancelJob(job);
                 wcDataComponent.values.Remove(str_buildingIndicatorUpdateJob);
 
                 MeshAnimator indicator = baseMesh.getReferencePart(str_buildingIndicator);
@@ -398,7 +398,7 @@ namespace hermes
             {
                 if (!buildingIndicator.isAlive())
                 {
-                    Globals.SecondaryTicker.AddJob(job);
+                    Globals.SecondaryTicker.CancelJob(job);
                     return;
                 }
 
@@ -448,7 +448,7 @@ namespace hermes
 
             buildingIndicator.addDestroyHandler(delegate ()
             {
-                Globals.SecondaryTicker.AddJob(job);
+                Globals.SecondaryTicker.CancelJob(job);
 
                 wcDataComponent.values.Remove(str_buildingIndicatorUpdateJob);
             });
@@ -853,7 +853,7 @@ namespace hermes
                         }, "LevelCompletedJob", false, 0);
 
                         levelObject.addDestroyHandler(delegate () {
-                            Globals.SecondaryTicker.AddJob(jobLevelCompleted);
+                            Globals.SecondaryTicker.CancelJob(jobLevelCompleted);
                         });
                         break;
                 }

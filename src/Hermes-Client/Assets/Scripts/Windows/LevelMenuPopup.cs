@@ -131,7 +131,7 @@ namespace hermes.ui
         {
             if (myCloseJob != null)
             {
-                Globals.PrimaryTicker.AddJob(myCloseJob);
+                Globals.PrimaryTicker.CancelJob(myCloseJob);
                 myCloseJob = null;
             }
         }
@@ -326,7 +326,7 @@ namespace hermes.ui
 
             public void free()
             {
-                Globals.SecondaryTicker.AddJob(myButtonResUpdater);
+                Globals.SecondaryTicker.CancelJob(myButtonResUpdater);
                 
                 myMenuButtonComponentsHolder.addChild(this, Vector3.zero, ignoreResize: false);
                 setActive(false);

@@ -158,7 +158,7 @@ namespace hermes.ui
         {
             if (myTimeProgressbarUpdateJob != null)
             {
-                Globals.SecondaryTicker.AddJob(myTimeProgressbarUpdateJob);
+                Globals.SecondaryTicker.CancelJob(myTimeProgressbarUpdateJob);
             }
         }
 

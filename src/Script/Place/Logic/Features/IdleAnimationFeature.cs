@@ -68,7 +68,7 @@ namespace ni.game.logic.features
             Job oldJob = bbc.values.GetValue(animation.animId) as Job;
             if (oldJob != null)
             {
-                Globals.SecondaryTicker.AddJob(oldJob);
+                Globals.SecondaryTicker.CancelJob(oldJob);
             }
 
             bbc.values.SetValue(animation.animId, job);
@@ -97,7 +97,7 @@ namespace ni.game.logic.features
                 Job oldJob = bbc.values.GetValue(animation.animId) as Job;
                 if (oldJob != null)
                 {
-                    Globals.SecondaryTicker.AddJob(oldJob);
+                    Globals.SecondaryTicker.CancelJob(oldJob);
                     bbc.values.Remove(animation.animId);
                 }
             }

@@ -177,7 +177,7 @@ namespace ni.game.logic.features
                         {
                             selectorUpdateListener.unlisten();
                         }
-                        Globals.SecondaryTicker.AddJob(job);
+                        Globals.SecondaryTicker.CancelJob(job);
                     });
                 }
             }

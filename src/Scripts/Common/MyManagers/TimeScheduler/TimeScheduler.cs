@@ -39,7 +39,7 @@ namespace AppGlobals
 			if (unit != null)
 			{
 				this.jobs.Remove(name);
-				this.processor.AddJob(unit);
+				this.processor.CancelJob(unit);
 			}
 		}
 
@@ -78,7 +78,7 @@ namespace AppGlobals
 			return this.CreateJob(ni.utils.math.NIMathUtils.randomNormal(minDelay, maxDelay), action, name, false, 0);
 		}
 
-		public void AddJob(Job job)
+		public void CancelJob(Job job)
 		{
 			if (job == null)
 			{
@@ -108,7 +108,7 @@ namespace AppGlobals
 		{
 		}
 
-		public void Remove(Job job)
+		public void RestartJob(Job job)
 		{
 			if (job == null)
 			{

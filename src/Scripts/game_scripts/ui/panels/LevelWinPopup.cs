@@ -167,7 +167,7 @@ namespace hermes.ui {
 		
 		private void cancelJobsAndTweens () {
 			for (var i = 0; i < myJobs.Count; i++) {
-				Globals.PrimaryTicker.AddJob(myJobs[i]);
+				Globals.PrimaryTicker.CancelJob(myJobs[i]);
 			}
 			myJobs.Clear();
 			

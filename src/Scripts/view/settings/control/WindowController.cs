@@ -131,7 +131,7 @@ namespace EditorFactories
         void setJobPosition()
         {
             if(setPositionJob != null)
-                Globals.PrimaryTicker.AddJob(setPositionJob);
+                Globals.PrimaryTicker.CancelJob(setPositionJob);
             setPositionJob = Globals.PrimaryTicker.CreateJob(200, setPositionByMonitor, "SetWindowPositionJob", false, 0);
         }
         public void ApplyCameraLayers()

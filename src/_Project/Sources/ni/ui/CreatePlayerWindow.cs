@@ -95,7 +95,7 @@ namespace ni.ui
             {
                 if (myDisplayInputCorrectnessJob != null)
                 {
-                    Globals.PrimaryTicker.AddJob(myDisplayInputCorrectnessJob);
+                    Globals.PrimaryTicker.CancelJob(myDisplayInputCorrectnessJob);
                 }
             }));
 
@@ -180,7 +180,7 @@ namespace ni.ui
         {
             if (myCancelShowErrorTextJob != null)
             {
-                Globals.PrimaryTicker.AddJob(myCancelShowErrorTextJob);
+                Globals.PrimaryTicker.CancelJob(myCancelShowErrorTextJob);
             }
 
             if (myErrorText != null)

@@ -70,7 +70,7 @@ namespace ni.ui
                 destroyTextBoxTween();
                 if (myStartListenClickJob != null)
                 {
-                    Globals.PrimaryTicker.AddJob(myStartListenClickJob);
+                    Globals.PrimaryTicker.CancelJob(myStartListenClickJob);
                 }
                 if (myMouseClickEventListenerHolder != null)
                 {

@@ -157,7 +157,7 @@ namespace ni.game.based.ui
             {
                 if (myButtonPressedJob != null)
                 {
-                    Globals.PrimaryTicker.AddJob(myButtonPressedJob);
+                    Globals.PrimaryTicker.CancelJob(myButtonPressedJob);
                 }
             }));
         }
@@ -264,7 +264,7 @@ namespace ni.game.based.ui
 
             if(myButtonPressedJob != null)
             {
-                Globals.PrimaryTicker.AddJob(myButtonPressedJob);
+                Globals.PrimaryTicker.CancelJob(myButtonPressedJob);
             }
 
             myButtonPressedJob = Globals.PrimaryTicker.CreateJob(myTimeBetweenClicksInMilliseconds, () =>

@@ -366,7 +366,7 @@ namespace ni.game.logic.features
                     {
                         indicatorListener.unlisten();
                     }
-                    Globals.SecondaryTicker.AddJob(job);
+                    Globals.SecondaryTicker.CancelJob(job);
                     da.removeReferencePart(SystemStrings.str_indicator);
                     Globals.SecondaryTicker.CreateJob(0, () =>{
                         if (indicator.isAlive())

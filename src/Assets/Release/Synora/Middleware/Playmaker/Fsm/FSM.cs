@@ -239,7 +239,7 @@ namespace hermes
 					if (evt.isOpen)
 					{
 						if (myStartDialogJob != null && !myStartDialogJob.isDone)
-							Globals.PrimaryTicker.AddJob(myStartDialogJob);
+							Globals.PrimaryTicker.CancelJob(myStartDialogJob);
 					
 						wasTutorialFogScreen = TutorialManager.isFogScreenOpened();
 						if (wasTutorialFogScreen)
@@ -248,7 +248,7 @@ namespace hermes
 					else
 					{
 						if (myStartDialogJob != null && myStartDialogJob.isDone)
-							Globals.PrimaryTicker.Remove(myStartDialogJob);
+							Globals.PrimaryTicker.RestartJob(myStartDialogJob);
 					
 						if (wasTutorialFogScreen && !TutorialManager.isFogScreenOpened())
 							TutorialManager.openFogScreen();
@@ -257,7 +257,7 @@ namespace hermes
 
 				myStartDialog = getDialog("startDialog");
 				myStartDialogJob = Globals.PrimaryTicker.CreateJob(1200, delegate {				
-					Globals.PrimaryTicker.AddJob(myStartDialogJob);
+					Globals.PrimaryTicker.CancelJob(myStartDialogJob);
 					myStartDialogJob = null;
 					if (myStartDialog != null)
 						Globals.GetBootManager().processDialog(myStartDialog, delegate { onStartDialogCompleted(); } );
@@ -268,7 +268,7 @@ namespace hermes
 							myPauseWindowListener.unlisten();
 						}
 					
-						Globals.PrimaryTicker.AddJob(myStartDialogJob);
+						Globals.PrimaryTicker.CancelJob(myStartDialogJob);
 						myStartDialogJob = null;
 						
 						TutorialManager.closeFogScreen();
@@ -323,7 +323,7 @@ namespace hermes
 					myLevelStartWindow.hideNow();
 				}
 
-				Globals.PrimaryTicker.AddJob(myStartDialogJob);
+				Globals.PrimaryTicker.CancelJob(myStartDialogJob);
 				myStartDialogJob = null;
 
 				for (int i = 0; i < myFeaturesUnderBoostItemProductionSpeed.Count; ++i)
@@ -618,7 +618,7 @@ namespace hermes
 				myPauseWindowListener.unlisten ();
 			}
 
-			Globals.PrimaryTicker.AddJob(myStartDialogJob);
+			Globals.PrimaryTicker.CancelJob(myStartDialogJob);
 			myStartDialogJob = null;
 			TutorialManager.closeFogScreen();
 			if ((myStartDialog != null) && myStartDialog.myIsFinished)
@@ -884,7 +884,7 @@ namespace hermes
 				Job boosterEndJob = myBoosterEndJobs[boosterIndex];
 				if (boosterEndJob != null)
 				{
-					Globals.SecondaryTicker.AddJob(boosterEndJob);
+					Globals.SecondaryTicker.CancelJob(boosterEndJob);
 					myBoosterEndJobs[boosterIndex] = null;
 				}
 				
@@ -895,7 +895,7 @@ namespace hermes
 						Job boosterEndJob2 = myBoosterEndJobs[boosterIndex];
 						if (boosterEndJob2 != null)
 						{
-							Globals.SecondaryTicker.AddJob(boosterEndJob2);
+							Globals.SecondaryTicker.CancelJob(boosterEndJob2);
 							myBoosterEndJobs[boosterIndex] = null;
 						}
 						
@@ -999,7 +999,7 @@ namespace hermes
 			}
 			if (myBoosterClickJobs.ContainsKey(boosterName))
 			{
-				Globals.PrimaryTicker.AddJob(myBoosterClickJobs[boosterName]);
+				Globals.PrimaryTicker.CancelJob(myBoosterClickJobs[boosterName]);
 				myBoosterClickJobs.Remove(boosterName);
 			}
 		}

@@ -130,13 +130,13 @@ namespace ni.game.logic.workqueue {
 		//---------------------------------------------------------------------
 		static void destroyImpossiblePath() {
 			if ( myShowImpassablePath != null ) {
-				Globals.PrimaryTicker.AddJob( myShowImpassablePath );
+				Globals.PrimaryTicker.CancelJob( myShowImpassablePath );
 				myShowImpassablePath = null;
 			}
 			if ( myCreateImpassablePath.Count > 0 ) {
 				for ( var i = 0; i < myCreateImpassablePath.Count; i++ ) {
 					Job job = myCreateImpassablePath[i];
-					Globals.PrimaryTicker.AddJob( job );
+					Globals.PrimaryTicker.CancelJob( job );
 				}
 				myCreateImpassablePath.Clear();
 			}

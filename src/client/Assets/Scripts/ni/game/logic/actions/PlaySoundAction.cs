@@ -85,7 +85,7 @@ namespace ni.game.logic.actions {
 
                 LevelObject levelObject = LevelObject.getLevelObject();
                 levelObject.addDestroyHandler(
-                    new HookHandler(() => { Globals.PrimaryTicker.AddJob(idJob); })); // if we reload level all job should be killed
+                    new HookHandler(() => { Globals.PrimaryTicker.CancelJob(idJob); })); // if we reload level all job should be killed
             }
         }
     }

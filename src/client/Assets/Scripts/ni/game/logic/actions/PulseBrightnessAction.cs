@@ -49,7 +49,7 @@ namespace ni.game.logic.actions {
                         }, "stopPulse", false, 0);
 
                     meshAnimator.Animator.addDestroyHandler(new HookHandler(delegate {
-                        Globals.SecondaryTicker.AddJob(idJob);
+                        Globals.SecondaryTicker.CancelJob(idJob);
                         tween.Stop(false);
                         tween.destroy(false);
                     })); // if we reload level all job should be killed
