@@ -112,7 +112,7 @@ namespace AppGlobals
                 group = new EntityGroup(matcher, myComponentCapacity);
                 for (int i = 0; i < myEntities.Count(); i++)
                 {
-                    group.Refresh(myEntities.Add(i));
+                    group.Refresh(myEntities.Get(i));
                 }
 
                 myGroups.Add(matcher.GetKey(), group);
@@ -128,7 +128,7 @@ namespace AppGlobals
             {
                 for (int i = 0; i < mySystems.Count(); i++)
                 {
-                    mySystems.Add(i).tick(deltaTime);
+                    mySystems.Get(i).tick(deltaTime);
                 }
             }
             finally

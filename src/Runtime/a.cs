@@ -468,12 +468,6 @@ namespace App.Collections
 			}
 			return -1;
 		}
-		public T0 Contains(int i)
-		{
-			if (i >= this.items.Length)
-				return default(T0);
-			return this.items[i];
-		}
 		public int Count()
 		{
 			return this.count;
@@ -482,7 +476,7 @@ namespace App.Collections
 		{
 			return this.items.Length;
 		}
-		public bool IndexOf(int i)
+		public bool IsWithinCapacity(int i)
 		{
 			return i < this.Capacity();
 		}
@@ -490,7 +484,7 @@ namespace App.Collections
 		{
 			return count == 0;
 		}
-		public T0 Add(int i)
+		public T0 Get(int i)
 		{
 			if (i >= this.items.Length)
 				return default(T0);
@@ -545,7 +539,7 @@ namespace App.Collections
 
 			this.count = 0;
 		}
-		public List<T0> Remove(List<T0> list)
+		public List<T0> CopyTo(List<T0> list)
 		{
 			for (int i = 0; i < this.count; ++i)
 				list.Add(this.items[i]);

@@ -305,7 +305,7 @@ namespace ni.game.logic
 				FeaturesMenuFeature fmf = ann.descriptor.getFeature(SystemStrings.str_featuresMenu) as FeaturesMenuFeature;
 				if (fmf == null) return null;
 				UnorderedList<FeatureBase> list = fmf.getFeaturesInMenu();
-				feature = list.Add(0);
+				feature = list.Get(0);
 				if (feature == null) return null;
 			}
 			QueueForWorkAction qfw = feature.getActionByType(SystemStrings.str_queueForWork) as QueueForWorkAction;

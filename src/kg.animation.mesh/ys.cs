@@ -259,9 +259,9 @@ namespace ni.animation.mesh
                 {
                     for (int i = 0; i < myCameras.Count(); i++)
                     {
-                        if (myCameras.Add(i) != null)
+                        if (myCameras.Get(i) != null)
                         {
-                            myCameras.Add(i).inSequence = value;
+                            myCameras.Get(i).inSequence = value;
                         }
                     }
                 }
@@ -280,9 +280,9 @@ namespace ni.animation.mesh
                 {
                     for (int i = 0; i < myCameras.Count(); i++)
                     {
-                        if (myCameras.Add(i) != null)
+                        if (myCameras.Get(i) != null)
                         {
-                            myCameras.Add(i).outSequence = value;
+                            myCameras.Get(i).outSequence = value;
                         }
                     }
                 }
@@ -301,9 +301,9 @@ namespace ni.animation.mesh
                 {
                     for (int i = 0; i < myCameras.Count(); i++)
                     {
-                        if (myCameras.Add(i) != null)
+                        if (myCameras.Get(i) != null)
                         {
-                            myCameras.Add(i).endOfAnimationDelegate = value;
+                            myCameras.Get(i).endOfAnimationDelegate = value;
                         }
                     }
                 }
@@ -321,7 +321,7 @@ namespace ni.animation.mesh
             int result = -1;
             for (int i = 0; i < myKeyFrames.Count(); i++)
             {
-                var keyFrame = myKeyFrames.Add(i);
+                var keyFrame = myKeyFrames.Get(i);
                 if (keyFrame.myFrame > result)
                 {
                     result = keyFrame.myFrame;
@@ -336,7 +336,7 @@ namespace ni.animation.mesh
 
             for (int i = myKeyFrames.Count() - 1; i >= 0; i--)
             {
-                if (myKeyFrames.Add(i).myFrame == frameIndex)
+                if (myKeyFrames.Get(i).myFrame == frameIndex)
                 {
                     myKeyFrames.RemoveAt(i);
                 }
@@ -351,7 +351,7 @@ namespace ni.animation.mesh
             if (myKeyFrames == null || myKeyFrames.Count() == 0) return;
             for (int i = 0; i < myKeyFrames.Count(); i++)
             {
-                var keyFrame = myKeyFrames.Add(i);
+                var keyFrame = myKeyFrames.Get(i);
                 if (keyFrame.myFrame == frameIndex)
                 {
                     keyFrames.Add(keyFrame);
@@ -364,7 +364,7 @@ namespace ni.animation.mesh
             if (myKeyFrames == null || myKeyFrames.Count() == 0) return;
             for (int i = 0; i < myKeyFrames.Count(); i++)
             {
-                var keyFrame = myKeyFrames.Add(i);
+                var keyFrame = myKeyFrames.Get(i);
                 if (keyFrame.myPart == part)
                 {
                     keyFrames.Add(keyFrame);
@@ -377,7 +377,7 @@ namespace ni.animation.mesh
             if (myKeyFrames == null || myKeyFrames.Count() == 0) return;
             for (int i = 0; i < myKeyFrames.Count(); i++)
             {
-                var keyFrame = myKeyFrames.Add(i);
+                var keyFrame = myKeyFrames.Get(i);
                 if (keyFrame.myPart == part && keyFrame.myFrame == frameIndex)
                 {
                     keyFrames.Add(keyFrame);
@@ -390,7 +390,7 @@ namespace ni.animation.mesh
             if (myKeyFrames == null || myKeyFrames.Count() == 0) return;
             for (int i = 0; i < myKeyFrames.Count(); i++)
             {
-                var keyFrame = myKeyFrames.Add(i);
+                var keyFrame = myKeyFrames.Get(i);
                 if (keyFrame.myPartName == partName && keyFrame.myFrame == frameIndex)
                 {
                     keyFrames.Add(keyFrame);
@@ -402,7 +402,7 @@ namespace ni.animation.mesh
         {
             for (int i = 0; i < myKeyFrames.Count(); i++)
             {
-                myKeyFrames.Add(i)._reset();
+                myKeyFrames.Get(i)._reset();
             }
         }
     }
@@ -472,7 +472,7 @@ namespace ni.animation.mesh
         {
             for (int i = 0; i < myFrames.Count(); i++)
             {
-                myFrames.Add(i).myRenderer.enabled = isEnabled() && Visible;
+                myFrames.Get(i).myRenderer.enabled = isEnabled() && Visible;
             }
         }
 
@@ -502,7 +502,7 @@ namespace ni.animation.mesh
             name = "SA: " + myName;
 
             processFrames(this, serializer);
-            myRendererHolder = new SplineRendererHolder(TransformUtils.GetOrAddComponent<MeshRenderer>(myFrames.Add(0)), this);
+            myRendererHolder = new SplineRendererHolder(TransformUtils.GetOrAddComponent<MeshRenderer>(myFrames.Get(0)), this);
         }
 
         public override Collider getCollider()
@@ -528,7 +528,7 @@ namespace ni.animation.mesh
 
             for (int i = 0; i < myFrames.Count(); i++)
             {
-                SplineFrame frame = myFrames.Add(i);
+                SplineFrame frame = myFrames.Get(i);
                 if (frame.testAlphaForHit(hit))
                 {
                     return true;
@@ -765,9 +765,9 @@ namespace ni.animation.mesh
             Bounds result = new Bounds(Vector3.zero, Vector3.zero);
             for (int i = 0; i < myFrames.Count(); i++)
             {
-                result.Encapsulate(myFrames.Add(i).recalculateBounds());
-                combineInstances[i].mesh = myFrames.Add(i).getMesh();
-                combineInstances[i].transform = myFrames.Add(i).transform.localToWorldMatrix;
+                result.Encapsulate(myFrames.Get(i).recalculateBounds());
+                combineInstances[i].mesh = myFrames.Get(i).getMesh();
+                combineInstances[i].transform = myFrames.Get(i).transform.localToWorldMatrix;
             }
 
             myMesh.Clear();
@@ -794,18 +794,18 @@ namespace ni.animation.mesh
             {
                 for (int i = 0; i < myFrames.Count(); i++)
                 {
-                    myFrames.Add(i).myRenderer.material.shader = MaterialUtils.shaderHSBA;
-                    myFrames.Add(i).myRenderer.material.SetVector("_HSLAAdjust", RendererHolder.getHSBA());
+                    myFrames.Get(i).myRenderer.material.shader = MaterialUtils.shaderHSBA;
+                    myFrames.Get(i).myRenderer.material.SetVector("_HSLAAdjust", RendererHolder.getHSBA());
                     Vector4 tint = RendererHolder.getRGBT();
                     Vector4 iTint = new Vector4(tint.x * tint.w, tint.y * tint.w, tint.z * tint.w, 1 - tint.w);
-                    myFrames.Add(i).myRenderer.material.SetVector("_Tint", iTint);
+                    myFrames.Get(i).myRenderer.material.SetVector("_Tint", iTint);
                 }
             }
             else
             {
                 for (int i = 0; i < myFrames.Count(); i++)
                 {
-                    myFrames.Add(i).myRenderer.material.shader = MaterialUtils.shaderUnlitTransparent;
+                    myFrames.Get(i).myRenderer.material.shader = MaterialUtils.shaderUnlitTransparent;
                 }
             }
         }
@@ -823,7 +823,7 @@ namespace ni.animation.mesh
 
             for (int i = 0; i < myFrames.Count(); i++)
             {
-                myFrames.Add(i).update(myCurrentTime % myTotalTime / myTotalTime, RendererHolder.getHSBA());
+                myFrames.Get(i).update(myCurrentTime % myTotalTime / myTotalTime, RendererHolder.getHSBA());
             }
         }
 

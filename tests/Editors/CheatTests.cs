@@ -109,7 +109,7 @@ public class CheatTests
 		Assert.Equal(workers + 1, UnitWorkQueue.getWorkersAtBaseCount(SystemStrings.str_worker));
 
 		EELevelObject level = (EELevelObject)LevelObject.getLevelObject();
-		Events.SpotReference spot = level.getSpots().Add(0).GetComponentById<Events.SpotReference>(Events.SpotReference.TypeId);
+		Events.SpotReference spot = level.getSpots().Get(0).GetComponentById<Events.SpotReference>(Events.SpotReference.TypeId);
 		spot.Spot.mySpotData.addBlocker(level.getEntities(1)[0]);
 		Assert.True(spot.Spot.mySpotData.isBlocked());
 		Game.Press(KeyCode.LeftControl, KeyCode.L);

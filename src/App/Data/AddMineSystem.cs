@@ -20,7 +20,7 @@ namespace App.Data
         protected override void update(float deltaTime)
         {
             myBuffer.Clear();
-            myEntities.Remove(myBuffer);
+            myEntities.CopyTo(myBuffer);
             for (int i = 0; i < myBuffer.Count; i++)
             {
                 MeshAnimation animation = myBuffer[i].GetComponentById<MeshAnimation>(MeshAnimation.TypeId);

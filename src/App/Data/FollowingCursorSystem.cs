@@ -21,7 +21,7 @@ namespace App.Data
         protected override void update(float deltaTime)
         {
             myBuffer.Clear();
-            myEntities.Remove(myBuffer);
+            myEntities.CopyTo(myBuffer);
             for (int i = 0; i < myBuffer.Count; i++)
             {
                 this.follow(myBuffer[i], deltaTime);
@@ -76,7 +76,7 @@ namespace App.Data
         protected override void onUnload()
         {
             myBuffer.Clear();
-            myEntities.Remove(myBuffer);
+            myEntities.CopyTo(myBuffer);
             for (int i = 0; i < myBuffer.Count; i++)
             {
                 myBuffer[i].GetComponentById<PathFollower>(PathFollower.TypeId).Reset();

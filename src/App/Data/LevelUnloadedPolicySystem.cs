@@ -22,7 +22,7 @@ namespace App.Data
 
         protected override void onUnload()
         {
-            List<Entity> entities = myEntities.Remove(new List<Entity>());
+            List<Entity> entities = myEntities.CopyTo(new List<Entity>());
             for (int i = 0; i < entities.Count; i++)
             {
                 Events.Entity entity = (Events.Entity)entities[i].GetTail();

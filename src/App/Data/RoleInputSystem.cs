@@ -19,7 +19,7 @@ namespace App.Data
         protected override void update(float deltaTime)
         {
             myBuffer.Clear();
-            myEntities.Remove(myBuffer);
+            myEntities.CopyTo(myBuffer);
             for (int i = 0; i < myBuffer.Count; i++)
             {
                 NodeBlackboardHolder holder = myBuffer[i].GetComponentById<NodeBlackboardHolder>(NodeBlackboardHolder.BlackboardTypeIdValue);
@@ -33,7 +33,7 @@ namespace App.Data
         protected override void onUnload()
         {
             myBuffer.Clear();
-            myEntities.Remove(myBuffer);
+            myEntities.CopyTo(myBuffer);
             for (int i = 0; i < myBuffer.Count; i++)
             {
                 NodeBlackboardHolder holder = myBuffer[i].GetComponentById<NodeBlackboardHolder>(NodeBlackboardHolder.BlackboardTypeIdValue);

@@ -56,10 +56,10 @@ namespace App.Data
             ni.game.based.BaseObject target = Globals.Windows.getRegisteredCollider(collider);
             for (int i = 0; i < myAnimated.Count(); i++)
             {
-                MeshAnimation animation = myAnimated.Add(i).GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
+                MeshAnimation animation = myAnimated.Get(i).GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
                 if (animation != null && animation.Animator != null && animation.Animator == target)
                 {
-                    return myAnimated.Add(i);
+                    return myAnimated.Get(i);
                 }
             }
 

@@ -525,7 +525,7 @@ namespace EditorFactories {
             if(level != null) {
                 global::App.Collections.IIndexedCollection<global::App.Caching.Entity> spots = level.getSpots();
                 for(int i = 0; i < spots.Count(); i++) {
-                    spots.Add(i).GetComponentById<global::Events.SpotReference>(global::Events.SpotReference.TypeId).Spot.mySpotData.removeBlockers();
+                    spots.Get(i).GetComponentById<global::Events.SpotReference>(global::Events.SpotReference.TypeId).Spot.mySpotData.removeBlockers();
                 }
             }
         }

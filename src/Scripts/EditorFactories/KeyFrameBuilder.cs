@@ -26,7 +26,7 @@ namespace EditorFactories
             {
                 for (int i = 0; i < sequence.myCameras.Count(); i++)
                 {
-                    if (sequence.myCameras.Add(i) != null) AddToSequence(frame, sequence.myCameras.Add(i));
+                    if (sequence.myCameras.Get(i) != null) AddToSequence(frame, sequence.myCameras.Get(i));
                 }
             }
             else
@@ -110,7 +110,7 @@ namespace EditorFactories
         {
             for (int i = 0; i < keyFrame.myCommands.Count(); i++)
             {
-                if (keyFrame.myCommands.Add(i).GetType() == typeof(VisibleCommand))
+                if (keyFrame.myCommands.Get(i).GetType() == typeof(VisibleCommand))
                 {
                     keyFrame.myCommands.RemoveAt(i);
                     break;

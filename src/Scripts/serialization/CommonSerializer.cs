@@ -52,7 +52,7 @@ namespace ni.serialization
                 var dotsArray = dotsCA.GetDotList();
                 for (var i = 0; i < dotsArray.Count(); ++i)
                 {
-                    var dot = dotsArray.Add(i);
+                    var dot = dotsArray.Get(i);
                     if (dot.myData == name)
                         return dot;
                 }
@@ -68,7 +68,7 @@ namespace ni.serialization
                 var dotsArray = dotsCA.GetDotList();
                 for (var i = 0; i < dotsArray.Count(); ++i)
                 {
-                    var dot = dotsArray.Add(i);
+                    var dot = dotsArray.Get(i);
                     if (dot.myData == name)
                         dotsResult.Add(dot);
                 }
@@ -83,7 +83,7 @@ namespace ni.serialization
                 var dotsArray = dotsCA.GetDotList();
                 for (var i = 0; i < dotsArray.Count(); ++i)
                 {
-                    var dot = dotsArray.Add(i);
+                    var dot = dotsArray.Get(i);
                     if (dot.myData == name)
                         dotsResult.Add(dot);
                 }
@@ -99,7 +99,7 @@ namespace ni.serialization
             {
                 for (int i = 0; i < globalDots.Count(); i++)
                 {
-                    dotsCA.AddDot(globalDots.Add(i).clone());
+                    dotsCA.AddDot(globalDots.Get(i).clone());
                 }
             }
         }
@@ -112,7 +112,7 @@ namespace ni.serialization
                 JsonSerializer.Array dotsJsonArray = null;
                 for (int i = 0; i < dotsCa.GetDotList().Count(); ++i)
                 {
-                    var dot = dotsCa.GetDotList().Add(i);
+                    var dot = dotsCa.GetDotList().Get(i);
                     var giDot = DotRegistry.FindById(dot.myId);
                     if (giDot != null && giDot.myPosition == dot.myPosition)
                         continue;

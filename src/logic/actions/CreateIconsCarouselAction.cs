@@ -63,7 +63,7 @@ namespace hermes.logic.actions
             IIndexedCollection<App.Caching.Entity> bldgs = Globals.Text.GetGroup(Globals.Text.AllOf(new System.Type[] { typeof(MeshAnimation), typeof(NameBinding) }).GetMatcher());
             for (int i = 0; i < bldgs.Count(); i++)
             {
-                App.Caching.Entity building = bldgs.Add(i);
+                App.Caching.Entity building = bldgs.Get(i);
 
                 if (!EntityUtils.isUnderConstruction(building) && !EntityUtils.isMarked((Entity)building.GetTail()))
                 {

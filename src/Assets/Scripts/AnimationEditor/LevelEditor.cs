@@ -108,7 +108,7 @@ namespace AnimationEditor
 
 		public bool IsLayerFrozen(int num)
 		{
-			return this.frozenLayers.Add(num);
+			return this.frozenLayers.Get(num);
 		}
 
 		public bool IsCurrentLayerFrozen()
@@ -202,7 +202,7 @@ namespace AnimationEditor
 
 		public bool IsLayerHidden(int layer)
 		{
-			return this.visibleLayers.Add(layer);
+			return this.visibleLayers.Get(layer);
 		}
 
 		public bool IsCurrentLayerHidden()
@@ -256,7 +256,7 @@ namespace AnimationEditor
 		{
 			for (int i = 0; i < LevelEditor.clipboard.Count(); i++)
 			{
-				Entity entity = LevelEditor.clipboard.Add(i);
+				Entity entity = LevelEditor.clipboard.Get(i);
 				ConditionalModifier modifier = entity.GetComponentById<ConditionalModifier>(ConditionalModifier.TypeId);
 				modifier.CanApply = true;
 				modifier.apply(entity);
@@ -289,7 +289,7 @@ namespace AnimationEditor
 			graphHandler.levelObject = (EELevelObject)LevelObject.getLevelObject();
 			for (int i = 0; i < LevelEditor.clipboard.Count(); i++)
 			{
-				Entity entity = this.CloneEntity(LevelEditor.clipboard.Add(i), default(Vector2));
+				Entity entity = this.CloneEntity(LevelEditor.clipboard.Get(i), default(Vector2));
 				graphHandler.levelObject.addEntity(this.currentLayer, entity);
 				this.Select(entity, false, false);
 				TransformController transform = entity.GetComponentById<TransformController>(TransformController.TypeId);
@@ -637,7 +637,7 @@ namespace AnimationEditor
 			IIndexedCollection<BaseEntity> levelSpots = eelevelObject.getSpots();
 			for (int i = 0; i < levelSpots.Count(); i++)
 			{
-				SpotReference spotReference = levelSpots.Add(i).GetComponentById<SpotReference>(SpotReference.TypeId);
+				SpotReference spotReference = levelSpots.Get(i).GetComponentById<SpotReference>(SpotReference.TypeId);
 				spotReference.Spot.setFrame(spotReference.Spot.getType());
 			}
 		}
@@ -1066,7 +1066,7 @@ namespace AnimationEditor
 			string value = dot.myId.ToString();
 			for (int i = 0; i < this.spots.Count(); i++)
 			{
-				if (this.spots.Add(i).name == value)
+				if (this.spots.Get(i).name == value)
 				{
 					this.spots.RemoveAt(i).destroy();
 					return;
@@ -1079,9 +1079,9 @@ namespace AnimationEditor
 			string value = dot.myId.ToString();
 			for (int i = 0; i < this.spots.Count(); i++)
 			{
-				if (this.spots.Add(i).name == value)
+				if (this.spots.Get(i).name == value)
 				{
-					return this.spots.Add(i);
+					return this.spots.Get(i);
 				}
 			}
 			return null;
@@ -1263,14 +1263,14 @@ namespace AnimationEditor
 			string value = dot.myId.ToString();
 			for (int i = 0; i < this.spots.Count(); i++)
 			{
-				if (this.spots.Add(i).name == value)
+				if (this.spots.Get(i).name == value)
 				{
-					this.spots.Add(i).setActive(true);
+					this.spots.Get(i).setActive(true);
 					Globals.Events.fireEvent<DotSelectedEvent>(new DotSelectedEvent(dot));
 				}
 				else
 				{
-					this.spots.Add(i).setActive(false);
+					this.spots.Get(i).setActive(false);
 				}
 			}
 		}
@@ -1304,7 +1304,7 @@ namespace AnimationEditor
 				if (num != -1)
 				{
 					IIndexedCollection<BaseEntity> levelSpots = eelevelObject.getSpots();
-					SpotReference spotReference = levelSpots.Add(num).GetComponentById<SpotReference>(SpotReference.TypeId);
+					SpotReference spotReference = levelSpots.Get(num).GetComponentById<SpotReference>(SpotReference.TypeId);
 					spotReference.Spot.setFrame(3);
 				}
 			}

@@ -46,7 +46,7 @@ namespace App.Caching
         {
             for (int i = 0; i < buffer.Count(); i++)
             {
-                QueuedCommand entry = buffer.Contains(i);
+                QueuedCommand entry = buffer.Get(i);
                 switch (entry.kind)
                 {
                     case QueuedCommand.CommandKind.Forward:

@@ -180,7 +180,7 @@ namespace App.Data
                     DotRegistry interactionComponent = targetWorkPlace.GetComponentById<DotRegistry>(DotRegistry.TypeId);
                     for (int i = 0; i < dotsInsideShapesBuff.Count(); i++)
                     {
-                        interactionComponent.RemoveId(dotsInsideShapesBuff.Add(i).myId);
+                        interactionComponent.RemoveId(dotsInsideShapesBuff.Get(i).myId);
                     }
                     feature.doActions(targetWorkPlace, () =>
                     {

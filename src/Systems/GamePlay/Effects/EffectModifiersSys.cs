@@ -175,8 +175,8 @@ namespace App.Caching {
         public virtual Component2 RemoveComponent(System.Type type) {
             TypeIdRegistry registryEntry = TypeIdRegistry.GetForType(type);
             int id = registryEntry.GetId();
-            if (componentsById.IndexOf(id)) {
-                Component2 component = componentsById.Contains(id);
+            if (componentsById.IsWithinCapacity(id)) {
+                Component2 component = componentsById.Get(id);
                 if (component != null && this.RemoveComponentById(id)) {
                     if (Listener != null) {
                         Listener.QueueReverse(this);
@@ -193,12 +193,12 @@ namespace App.Caching {
 
         public virtual void RemoveAllComponents() {
             for (int i = components.Count() - 1; i >= 0; i--) {
-                this.RemoveComponent(components.Add(i).GetType());
+                this.RemoveComponent(components.Get(i).GetType());
             }
         }
 
         public T GetComponentById<T>(int id) where T : Component2 {
-            return (T)((object)root.componentsById.Add(id));
+            return (T)((object)root.componentsById.Get(id));
         }
 
         public T GetComponent<T>(System.Type type) where T : Component2 {
@@ -207,7 +207,7 @@ namespace App.Caching {
 
         private T FindComponent<T>(TypeIdRegistry registryEntry) where T : Component2 {
             int id = registryEntry.GetId();
-            return id >= componentsById.Capacity() ? null : (T)((object)componentsById.Contains(registryEntry.GetId()));
+            return id >= componentsById.Capacity() ? null : (T)((object)componentsById.Get(registryEntry.GetId()));
         }
 
         public virtual bool HasComponent(System.Type type) {
@@ -252,7 +252,7 @@ namespace App.Caching {
         }
 
         protected bool RemoveComponentById(int id) {
-            Component2 component = componentsById.Contains(id);
+            Component2 component = componentsById.Get(id);
             if (component != null) {
                 components.Remove(component);
                 componentsById.SetAt(id, (Component2)null);
@@ -702,7 +702,7 @@ namespace App.Data {
 
         public virtual void apply(global::Events.Entity entity) {
             for (int i = 0; i < Modifiers.Count(); i++) {
-                Modifiers.Add(i).apply(entity);
+                Modifiers.Get(i).apply(entity);
             }
         }
 

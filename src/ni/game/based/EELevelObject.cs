@@ -324,7 +324,7 @@ namespace ni.game.based
             Vector2 point = position;
             for (int i = 0; i < mySpots.Count(); ++i)
             {
-                TransformController transformController = mySpots.Add(i).GetComponentById<TransformController>(TransformController.TypeId);
+                TransformController transformController = mySpots.Get(i).GetComponentById<TransformController>(TransformController.TypeId);
                 float distance = (transformController.GetPositionXY() - point).sqrMagnitude;
                 if (distance < minDistance)
                 {
@@ -342,7 +342,7 @@ namespace ni.game.based
             {
                 return null;
             }
-            return mySpots.Add(index).GetComponentById<SpotReference>(SpotReference.TypeId).Spot;
+            return mySpots.Get(index).GetComponentById<SpotReference>(SpotReference.TypeId).Spot;
         }
 
         // spots link to the spots within twice their radii, and each spot at least to its nearest one
@@ -352,7 +352,7 @@ namespace ni.game.based
             List<SpotNode> nodes = new List<SpotNode>();
             for (int i = 0; i < mySpots.Count(); ++i)
             {
-                App.Caching.Entity entity = mySpots.Add(i);
+                App.Caching.Entity entity = mySpots.Get(i);
                 Spot spot = entity.GetComponentById<SpotReference>(SpotReference.TypeId).Spot;
                 if (spot.mySpotData == null || spot.mySpotData.myEntity != entity)
                 {

@@ -364,7 +364,7 @@ namespace ni.game.based.ui
 
         public void initialize(UnorderedList<Str> allItems)
         {
-            initialize(allItems.Remove(new List<Str>()));
+            initialize(allItems.CopyTo(new List<Str>()));
         }
 
 

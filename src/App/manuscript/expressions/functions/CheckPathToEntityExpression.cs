@@ -121,8 +121,8 @@ namespace ni.manuscript.expressions.functions {
 						UnorderedList<FeatureBase> feturesInMenu = featureMenu.getFeaturesInMenu();
 						QueueForWorkFeature queueForWorkFeatureInFeatureMenu = null;
 						for (int i = 0; i < feturesInMenu.Count(); i++) {
-							if (feturesInMenu.Add(i).GetType() == typeof(QueueForWorkFeature)) {
-								queueForWorkFeatureInFeatureMenu = (QueueForWorkFeature) feturesInMenu.Add(i);
+							if (feturesInMenu.Get(i).GetType() == typeof(QueueForWorkFeature)) {
+								queueForWorkFeatureInFeatureMenu = (QueueForWorkFeature) feturesInMenu.Get(i);
 								break;
 							}
 						}

@@ -54,7 +54,7 @@ namespace EditorPanels {
             for (int i = 0; i < sequences.Count(); i++) {
                 var sequencesItem = Globals.Windows.createAsControl<DropdownItem>("SequenceListItem");
                 sequencesItem.loadFromFile(SequenceItemPath);
-                sequencesItem.SetItemText(sequences.Add(i));
+                sequencesItem.SetItemText(sequences.Get(i));
                 sequencesItem.SelectChecked = true;
 
                 void onSelectChanged(NIButtonBase button) {
@@ -77,14 +77,14 @@ namespace EditorPanels {
                 }
 
                 sequencesItem.GetItemCheckbox().addListener(onSequencePressed);
-                if (meshAnimator.getCurrentSequenceName(false) == sequences.Add(i)) {
+                if (meshAnimator.getCurrentSequenceName(false) == sequences.Get(i)) {
                     sequencesItem.GetItemCheckbox().setChecked(true);
                     this.CurrentSequenceSelected = true;
                 }
 
                 this.sequenceItems.Add(sequencesItem);
                 this.sequenceContainer.AddItem(sequencesItem, 0.45F);
-                var cameras = meshAnimator.getSequence(sequences.Add(i)).myCameras;
+                var cameras = meshAnimator.getSequence(sequences.Get(i)).myCameras;
                 if (cameras != null) {
                     for (int j = 0; j < cameras.Count(); j++) {
                         var cameraItem = Globals.Windows.createAsControl<DropdownItem>("CameraListItem");

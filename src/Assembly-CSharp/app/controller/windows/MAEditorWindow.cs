@@ -99,7 +99,7 @@ namespace EditorPanels {
                 var seq = capturedMeshAnimator.getCurrentSequence();
                 if (seq.myKeyFrames != null) {
                     for (int i = 0; i < seq.myKeyFrames.Count(); i++) {
-                        KeyFrame captured = seq.myKeyFrames.Add(i);
+                        KeyFrame captured = seq.myKeyFrames.Get(i);
                         this.timelinePanel.getTimelineGrid().setKeyFrame(captured.myFrame, true, false);
                     }
 

@@ -24,13 +24,12 @@ namespace App.Collections
     {
         bool Contains(T item);
         int IndexOf(T item);
-        T Contains(int index);
         int Count();
         int Capacity();
-        bool IndexOf(int index);
+        bool IsWithinCapacity(int index);
         bool IsEmpty();
-        T Add(int index);
-        List<T> Remove(List<T> items);
+        T Get(int index);
+        List<T> CopyTo(List<T> items);
     }
 
     public interface IActivatable

@@ -123,7 +123,7 @@ namespace ni.game.logic.actions
                 var size = myExpressions.Count();
                 for (int i = 0; i < size; i++)
                 {
-                    myExpressions.Add(i).commit();
+                    myExpressions.Get(i).commit();
                 }
             }
 

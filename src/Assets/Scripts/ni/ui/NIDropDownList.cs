@@ -266,7 +266,7 @@ namespace ni.game.based.ui
 		
 		public void initialize(UnorderedList<Str> allItems)
 		{
-			initialize(allItems.Remove(new List<Str>()));
+			initialize(allItems.CopyTo(new List<Str>()));
 		}
 		
 		public void initialize(System.Collections.Generic.List<string> allItems) {

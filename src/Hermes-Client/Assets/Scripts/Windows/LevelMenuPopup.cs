@@ -141,7 +141,7 @@ namespace hermes.ui
             UnorderedList<FeatureBase> featuresInMenu = showFeaturesMenuEvent.myFeaturesMenuFeature.getFeaturesInMenu();
             for (int i = featuresInMenu.Count() - 1; i >= 0; i--)
             {
-                FeatureBase feature = featuresInMenu.Add(i);
+                FeatureBase feature = featuresInMenu.Get(i);
                 if (feature.getMinLevel() > LevelObject.getLevelObject().getLevelNum() || !feature.checkSwitchVar())
                 {
                     continue;

@@ -113,12 +113,12 @@ public static class Globals
 
     public static Str GetModeName(int index)
     {
-        return Globals.modeNames.Add(index);
+        return Globals.modeNames.Get(index);
     }
 
     public static bool GetModeFlag(int index)
     {
-        return Globals.modeFlags.Add(index);
+        return Globals.modeFlags.Get(index);
     }
 
     public static int GetModeCount()
@@ -128,7 +128,7 @@ public static class Globals
 
     public static bool IsCurrentModeFlagged()
     {
-        return Globals.modeFlags.Add(Globals.GetCurrentModeIndex());
+        return Globals.modeFlags.Get(Globals.GetCurrentModeIndex());
     }
 
     public static int GetCurrentModeIndex()

@@ -83,7 +83,7 @@ namespace ni.game.logic.features
             int cnt = myAnimations.Count();
             for(int i=0;i<cnt;++i)
             {
-                Animation animation = myAnimations.Add(i);
+                Animation animation = myAnimations.Get(i);
                 queue(entity, mac, animation, bbc);
             }
         }
@@ -93,7 +93,7 @@ namespace ni.game.logic.features
             int cnt = myAnimations.Count();
             for (int i = 0; i < cnt; ++i)
             {
-                Animation animation = myAnimations.Add(i);
+                Animation animation = myAnimations.Get(i);
                 Job oldJob = bbc.values.GetValue(animation.animId) as Job;
                 if (oldJob != null)
                 {

@@ -112,9 +112,9 @@ namespace ni.game.logic.features
             int count = myActionsBeforeWorkTarget.Count();
             for (int i = 0; i < count; i++)
             {
-                if (myActionsBeforeWorkTarget.Add(i).getType() == actionType)
+                if (myActionsBeforeWorkTarget.Get(i).getType() == actionType)
                 {
-                    return myActionsBeforeWorkTarget.Add(i);
+                    return myActionsBeforeWorkTarget.Get(i);
                 }
             }
 

@@ -48,9 +48,9 @@ namespace App.Data
         {
             for (int i = 0; i < querryResults.Count(); i++)
             {
-                if ((object)querryResults.Add(i).myData == (object)data)
+                if ((object)querryResults.Get(i).myData == (object)data)
                 {
-                    return querryResults.Add(i);
+                    return querryResults.Get(i);
                 }
             }
             return null;
@@ -67,15 +67,15 @@ namespace App.Data
             querryResults.Remove(dot);
         }
 
-        public List<Dot> AddDots(List<Dot> dots) => querryResults.Remove(dots);
+        public List<Dot> AddDots(List<Dot> dots) => querryResults.CopyTo(dots);
 
         public Dot FindDotById(long id)
         {
             for (int i = 0; i < querryResults.Count(); i++)
             {
-                if (querryResults.Add(i).myId == id)
+                if (querryResults.Get(i).myId == id)
                 {
-                    return querryResults.Add(i);
+                    return querryResults.Get(i);
                 }
             }
             return null;
@@ -87,7 +87,7 @@ namespace App.Data
         {
             for (int i = 0; i < touchedDotModelsBuffer.Count(); i++)
             {
-                Dot dot = touchedDotModelsBuffer.Add(i);
+                Dot dot = touchedDotModelsBuffer.Get(i);
                 if (!p(dot))
                 {
                     return;
@@ -222,7 +222,7 @@ namespace App.Data
             {
                 for (int i = fastArray.Count() - 1; i >= 0; i--)
                 {
-                    if (fastArray.Add(i) == toRetouch)
+                    if (fastArray.Get(i) == toRetouch)
                     {
                         fastArray.RemoveAt(i);
                     }
@@ -230,7 +230,7 @@ namespace App.Data
             }
             for (int g = touchedDotModelsBuffer.Count() - 1; g >= 0; g--)
             {
-                if (toRetouch.myId == touchedDotModelsBuffer.Add(g).myId)
+                if (toRetouch.myId == touchedDotModelsBuffer.Get(g).myId)
                 {
                     DotRegistry.saveDot(touchedDotModelsBuffer.RemoveAt(g), true);
                 }
@@ -248,7 +248,7 @@ namespace App.Data
                 UnorderedList<Dot> addeeShapes = addeeDotsConsumerComponent.querryResults;
                 for (int z = addeeShapes.Count() - 1; z >= 0; z--)
                 {
-                    if ((object)addeeShapes.Add(z).myData == (object)type)
+                    if ((object)addeeShapes.Get(z).myData == (object)type)
                     {
                         addeeShapes.RemoveAt(z);
                     }
@@ -256,7 +256,7 @@ namespace App.Data
                 UnorderedList<Dot> shapesNodeShapes = shapesNodeDotsConsumerComponent.querryResults;
                 for (int k = 0; k < shapesNodeShapes.Count(); k++)
                 {
-                    Dot dot = shapesNodeShapes.Add(k);
+                    Dot dot = shapesNodeShapes.Get(k);
                     if ((object)dot.myData == (object)type)
                     {
                         addeeShapes.Add(dot);

@@ -148,7 +148,7 @@ namespace ni.game.based
 					}
 					IIndexedCollection<Component2> comps = myEntity.GetComponentList();
 					for(int i = 0; i < comps.Count(); ++i) {
-						Component2 comp = comps.Add(i);
+						Component2 comp = comps.Get(i);
 						comp.Reset();
 					}
 				}

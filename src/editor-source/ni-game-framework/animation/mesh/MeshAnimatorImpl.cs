@@ -174,7 +174,7 @@ namespace ni.animation.mesh
 
         public override Str getSequenceName(int sequenceIndex)
         {
-            return mySequencesNames.Add(sequenceIndex);
+            return mySequencesNames.Get(sequenceIndex);
         }
 
         public override Sequence getSequence(Str sequenceName)
@@ -278,7 +278,7 @@ namespace ni.animation.mesh
                 }
             };
 
-            Sequence inSequence = mySequences.Add(sequence.inSequence.myIndex);
+            Sequence inSequence = mySequences.Get(sequence.inSequence.myIndex);
             if (inSequence != null)
             {
                 inSequence.endOfAnimationDelegate = delegate
@@ -330,32 +330,32 @@ namespace ni.animation.mesh
             mySequenceChangesCount++;
             lastProcessedFrame = -1;
 
-            Sequence sequence = mySequences.Add(sequenceIndex);
+            Sequence sequence = mySequences.Get(sequenceIndex);
             if (sequence == null)
             {
-                sequence = mySequences.Add(myDefaultSequence);
+                sequence = mySequences.Get(myDefaultSequence);
             }
             myBaseSequence = sequence;
 
             if (sequence.myCameras != null && !sequence.myCameras.IsEmpty())
             {
                 //trying to get specific sequence for camera
-                if (sequence.myCameras.Add(myCurrentCamera) != null)
+                if (sequence.myCameras.Get(myCurrentCamera) != null)
                 {
-                    myCurrentSequence = sequence.myCameras.Add(myCurrentCamera);
+                    myCurrentSequence = sequence.myCameras.Get(myCurrentCamera);
                 }
-                else if (sequence.myCameras.Add(6) != null)
+                else if (sequence.myCameras.Get(6) != null)
                 {
-                    myCurrentSequence = sequence.myCameras.Add(6);
+                    myCurrentSequence = sequence.myCameras.Get(6);
                 }
                 else
                 {
                     //sequence not found, so just get any of them
                     for (int i = 0; i < sequence.myCameras.Count(); i++)
                     {
-                        if (sequence.myCameras.Add(i) != null)
+                        if (sequence.myCameras.Get(i) != null)
                         {
-                            myCurrentSequence = sequence.myCameras.Add(i);
+                            myCurrentSequence = sequence.myCameras.Get(i);
                             break;
                         }
                     }
@@ -384,7 +384,7 @@ namespace ni.animation.mesh
 
                 if (sequencePart.myIndependent)
                 {
-                    sequencePart.mySequencePart.setSequence(mySequencesNames.Add(sequenceIndex), forceSwitching);
+                    sequencePart.mySequencePart.setSequence(mySequencesNames.Get(sequenceIndex), forceSwitching);
                 }
                 else
                 {
@@ -572,14 +572,14 @@ namespace ni.animation.mesh
         {
             if (myCurrentSequence == null)
             {
-                return mySequencesNames.Add(getDefaultSequence());
+                return mySequencesNames.Get(getDefaultSequence());
             }
             if (getMainSequenceName && myCurrentSequence.myMainSequenceName != null)
             {
                 return myCurrentSequence.myMainSequenceName;
             }
 
-            return mySequencesNames.Add(myCurrentSequence.myIndex);
+            return mySequencesNames.Get(myCurrentSequence.myIndex);
         }
 
         public override int getCurrentSequenceFPS()
@@ -599,7 +599,7 @@ namespace ni.animation.mesh
             {
                 for(int i=0;i<sequence.myCameras.Count();i++)
                 {
-                    Sequence cameraSequence = sequence.myCameras.Add(i);
+                    Sequence cameraSequence = sequence.myCameras.Get(i);
                     if (cameraSequence != null)
                     {
                         setSequenceCoeff(cameraSequence,fps);
@@ -623,9 +623,9 @@ namespace ni.animation.mesh
                 {
                     for (int i = 0; i < myBaseSequence.myCameras.Count(); i++)
                     {
-                        if (myBaseSequence.myCameras.Add(i) != null)
+                        if (myBaseSequence.myCameras.Get(i) != null)
                         {
-                            myBaseSequence.myCameras.Add(i).myFPS = fps;
+                            myBaseSequence.myCameras.Get(i).myFPS = fps;
                         }
                     }
                 }
@@ -641,11 +641,11 @@ namespace ni.animation.mesh
             {
                 if (isComposite())
                 {
-                    setSequenceFPSForComposite(mySequences.Add(sequenceIndex), fps);
+                    setSequenceFPSForComposite(mySequences.Get(sequenceIndex), fps);
                 }
                 else
                 {
-                    mySequences.Add(sequenceIndex).myFPS = fps;
+                    mySequences.Get(sequenceIndex).myFPS = fps;
                     if (sequenceIndex == getCurrentSequenceIndex())
                     {
                         setCurrentSequenceFPS(fps);
@@ -675,7 +675,7 @@ namespace ni.animation.mesh
             {
                 for(int i=0;i<sequence.myCameras.Count();i++)
                 {
-                    Sequence cameraSequence = sequence.myCameras.Add(i);
+                    Sequence cameraSequence = sequence.myCameras.Get(i);
                     if (cameraSequence != null)
                     {
                         _fitSequenceLength(cameraSequence, time);
@@ -693,7 +693,7 @@ namespace ni.animation.mesh
             int sequenceIndex = getSequenceIndex(sequenceName);
             if (sequenceIndex >= 0)
             {
-                Sequence inSequence = mySequences.Add(sequenceIndex).inSequence;
+                Sequence inSequence = mySequences.Get(sequenceIndex).inSequence;
                 if (inSequence != null)
                 {
                     fitSequenceLength(inSequence, time);
@@ -706,7 +706,7 @@ namespace ni.animation.mesh
             int sequenceIndex = getSequenceIndex(sequenceName);
             if (sequenceIndex >= 0)
             {
-                Sequence outSequence = mySequences.Add(sequenceIndex).outSequence;
+                Sequence outSequence = mySequences.Get(sequenceIndex).outSequence;
                 if (outSequence != null)
                 {
                     fitSequenceLength(outSequence, time);
@@ -794,7 +794,7 @@ namespace ni.animation.mesh
             int keyFramesCount = keyFrames.Count();
             for (int i = 0; i < keyFramesCount; i++)
             {
-                KeyFrame keyFrame = keyFrames.Add(i);
+                KeyFrame keyFrame = keyFrames.Get(i);
 
                 if (currentSequenceFrame == keyFrame.myFrame)
                 {
@@ -816,7 +816,7 @@ namespace ni.animation.mesh
             {
                 for (int i = 0; i < keyFramesCount; i++)
                 {
-                    KeyFrame keyFrame = keyFrames.Add(i);
+                    KeyFrame keyFrame = keyFrames.Get(i);
 
                     if (currentSequenceFrame == keyFrame.myFrame)
                     {
@@ -1068,12 +1068,12 @@ namespace ni.animation.mesh
             {
                 for (int sequenceIndex=0; sequenceIndex < mySequences.Count(); sequenceIndex++)
                 {
-                    Sequence sequence = mySequences.Add(sequenceIndex);
+                    Sequence sequence = mySequences.Get(sequenceIndex);
                     if (sequence.myKeyFrames!=null)
                     {
                         for (int i = sequence.myKeyFrames.Count() - 1; i >=0; i--)
                         {
-                            KeyFrame keyFrame = sequence.myKeyFrames.Add(i);
+                            KeyFrame keyFrame = sequence.myKeyFrames.Get(i);
                             if (keyFrame.getPart(this) == part)
                             {
                                 sequence.myKeyFrames.RemoveAt(i);
@@ -1087,12 +1087,12 @@ namespace ni.animation.mesh
                     {
                         for (int i = 0; i < sequence.myCameras.Count(); i++)
                         {
-                            Sequence keyFrameSequence = sequence.myCameras.Add(i);
+                            Sequence keyFrameSequence = sequence.myCameras.Get(i);
                             if (keyFrameSequence != null && keyFrameSequence.myKeyFrames != null)
                             {
                                 for (int j = keyFrameSequence.myKeyFrames.Count() - 1; j >= 0; j--)
                                 {
-                                    KeyFrame keyFrame = keyFrameSequence.myKeyFrames.Add(j);
+                                    KeyFrame keyFrame = keyFrameSequence.myKeyFrames.Get(j);
                                     if (keyFrame.getPart(this) == part)
                                     {
                                         keyFrameSequence.myKeyFrames.RemoveAt(j);
@@ -1175,10 +1175,10 @@ namespace ni.animation.mesh
             
             for(int i=0;i<mySequences.Count();i++)
             {
-                Sequence sequence = mySequences.Add(i);
+                Sequence sequence = mySequences.Get(i);
                 sequence.myIndex = i;
 
-                if (myDefaultSequence == -1 && ReferenceEquals(mySequencesNames.Add(i), SystemStrings.str_idle0))
+                if (myDefaultSequence == -1 && ReferenceEquals(mySequencesNames.Get(i), SystemStrings.str_idle0))
                 {
                     myDefaultSequence = i;
                 }
@@ -1309,7 +1309,7 @@ namespace ni.animation.mesh
                 if (sequenceName.String.Contains("In"))
                 {
                     Sequence tempSequence = processSequence(sequenceData, sequenceName);
-                    tempSequence = mySequences.Add(tempSequence.myIndex);
+                    tempSequence = mySequences.Get(tempSequence.myIndex);
                     if (!myInSequences.Contains(tempSequence))
                     {
                         tempSequence.myMainSequenceName = Str.create(sequenceName.String.Substring(0, inOrOutIndex));
@@ -1322,7 +1322,7 @@ namespace ni.animation.mesh
                 if (sequenceName.String.Contains("Out"))
                 {
                     Sequence tempSequence = processSequence(sequenceData, sequenceName);
-                    tempSequence = mySequences.Add(tempSequence.myIndex);
+                    tempSequence = mySequences.Get(tempSequence.myIndex);
                     if (!myOutSequences.Contains(tempSequence))
                     {
                         tempSequence.myMainSequenceName = Str.create(sequenceName.String.Substring(0, inOrOutIndex));
@@ -1504,19 +1504,19 @@ namespace ni.animation.mesh
             {
                 for (int i = 0, n = mySequences.Count(); i < n; i++)
                 {
-                    if (mySequences.Add(i).myCameras != null)
+                    if (mySequences.Get(i).myCameras != null)
                     {
-                        for (int j = 0, m = mySequences.Add(i).myCameras.Count(); j < m; j++)
+                        for (int j = 0, m = mySequences.Get(i).myCameras.Count(); j < m; j++)
                         {
-                            if (mySequences.Add(i).myCameras.Add(j) != null)
+                            if (mySequences.Get(i).myCameras.Get(j) != null)
                             {
-                                removeZFromKeyFrames(mySequences.Add(i).myCameras.Add(j).myKeyFrames);
+                                removeZFromKeyFrames(mySequences.Get(i).myCameras.Get(j).myKeyFrames);
                             }
                         }
                     }
                     else
                     {
-                        removeZFromKeyFrames(mySequences.Add(i).myKeyFrames);
+                        removeZFromKeyFrames(mySequences.Get(i).myKeyFrames);
                     }
                 }
             }
@@ -1530,9 +1530,9 @@ namespace ni.animation.mesh
                 {
                     for (int j = 0, m = myUpParts.Count; j < m; j++)
                     {
-                        if (ReferenceEquals(keyFrames.Add(i).myPartName, myUpParts[j].mySequenceName))
+                        if (ReferenceEquals(keyFrames.Get(i).myPartName, myUpParts[j].mySequenceName))
                         {
-                            keyFrames.Add(i).removeZKeyParameter();
+                            keyFrames.Get(i).removeZKeyParameter();
                         }
                     }
                 }

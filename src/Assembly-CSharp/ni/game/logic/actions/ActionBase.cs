@@ -39,7 +39,7 @@ namespace ni.game.logic.actions
                 if (mySoundPathOptions.Count() > 0)
                 {
                     int index = NIMathUtils.randomNormal(0, mySoundPathOptions.Count());
-                    return mySoundPathOptions.Add(index);
+                    return mySoundPathOptions.Get(index);
                 }
                 else
                 {
@@ -227,7 +227,7 @@ namespace ni.game.logic.actions
         {
             try
             {
-                actions.Add(index)
+                actions.Get(index)
                     .process(feature, entity, new VoidCallback(
                         () =>
                         {

@@ -103,7 +103,7 @@ namespace EditorFactories
                 IIndexedCollection<ni.game.spots.Dot> dots = registry.GetDotList();
                 for (int i = 0; i < dots.Count(); i++)
                 {
-                    locator.CreateSpotForDot(entity, dots.Add(i), locator);
+                    locator.CreateSpotForDot(entity, dots.Get(i), locator);
                 }
             }
         }
@@ -118,7 +118,7 @@ namespace EditorFactories
                 {
                     for (int i = 0; i < dots.Count(); i++)
                     {
-                        locator.CreateSpotForDot(entity, dots.Add(i), locator);
+                        locator.CreateSpotForDot(entity, dots.Get(i), locator);
                     }
                 }
                 else

@@ -150,7 +150,7 @@ namespace EditorPanels
                 var spotObjects = levelObject.getSpots();
                 if (spotObjects.Count() > 0)
                 {
-                    var partSpot = spotObjects.Add(0).GetComponentById<SpotReference>(SpotReference.TypeId);
+                    var partSpot = spotObjects.Get(0).GetComponentById<SpotReference>(SpotReference.TypeId);
                     var renderer = partSpot.Spot.GetComponent<MeshRenderer>();
                     visibleSpotSatate = renderer.enabled;
                 }
@@ -175,7 +175,7 @@ namespace EditorPanels
 
                     for (var i = 0; i < spotObjects.Count(); i++)
                     {
-                        var partSpot = spotObjects.Add(i).GetComponentById<SpotReference>(SpotReference.TypeId);
+                        var partSpot = spotObjects.Get(i).GetComponentById<SpotReference>(SpotReference.TypeId);
                         var renderer = partSpot.Spot.GetComponent<MeshRenderer>();
                         renderer.enabled = mySpotsCheckbox.isChecked();
                     }

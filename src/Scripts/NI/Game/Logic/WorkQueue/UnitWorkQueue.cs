@@ -527,7 +527,7 @@ namespace ni.game.logic.workqueue
                 
                 for (int index = 0; index < myDotsResult.Count(); ++index)
                 {
-                    interactionComponent.RemoveId(myDotsResult.Add(index).myId);
+                    interactionComponent.RemoveId(myDotsResult.Get(index).myId);
                 }
                 
                 eventInfoTmp.cancelWork();

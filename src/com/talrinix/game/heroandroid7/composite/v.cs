@@ -140,7 +140,7 @@ public class MeshAnimatorEditor : HookSubscriber
             {
                 for (int j = 0; j < sequence.myCameras.Count(); j++)
                 {
-                    if (sequence.myCameras.Add(j) == null) continue;
+                    if (sequence.myCameras.Get(j) == null) continue;
                     KeyFrame keyFrame = KeyFrameBuilder.CreateKeyFrame(partName, partInfo, frame);
                     if (cameraCurrentIndex)
                     {
@@ -148,10 +148,10 @@ public class MeshAnimatorEditor : HookSubscriber
                         keyFrame.myCamera = j;
                     }
 
-                    KeyFrameBuilder.AddToSequence(keyFrame, sequence.myCameras.Add(j));
+                    KeyFrameBuilder.AddToSequence(keyFrame, sequence.myCameras.Get(j));
                     if (sequenceCurrentFrame)
                     {
-                        if (((DropdownItem)((WeightedPanel)list[i]).GetChildren()[j]).SelectChecked) KeyFrameBuilder.AddToSequence(KeyFrameBuilder.CreateKeyFrame(partName, partInfo, GetCurrentFrame()), sequence.myCameras.Add(j));
+                        if (((DropdownItem)((WeightedPanel)list[i]).GetChildren()[j]).SelectChecked) KeyFrameBuilder.AddToSequence(KeyFrameBuilder.CreateKeyFrame(partName, partInfo, GetCurrentFrame()), sequence.myCameras.Get(j));
                     }
                 }
             }
@@ -186,8 +186,8 @@ public class MeshAnimatorEditor : HookSubscriber
             {
                 for (int i = 0; i < sequence.myCameras.Count(); i++)
                 {
-                    if (sequence.myCameras.Add(i) == null) continue;
-                    addCurrentFrameDataForSelecterParts(frame, sequence.myCameras.Add(i), i);
+                    if (sequence.myCameras.Get(i) == null) continue;
+                    addCurrentFrameDataForSelecterParts(frame, sequence.myCameras.Get(i), i);
                 }
             }
         }
@@ -203,7 +203,7 @@ public class MeshAnimatorEditor : HookSubscriber
             if (orderedCameraKey != -1)
             {
                 Sequence sequence2 = parts[i].mySequencePart.getSequence(parts[i].mySequencePart.getCurrentSequenceName());
-                if (sequence2.myCameras != null && sequence2.myCameras.Add(orderedCameraKey) != null)
+                if (sequence2.myCameras != null && sequence2.myCameras.Get(orderedCameraKey) != null)
                 {
                     keyFrame.myCamera = orderedCameraKey;
                 }
@@ -230,9 +230,9 @@ public class MeshAnimatorEditor : HookSubscriber
             if (sequence.myCameras != null)
             {
                 int cameraIndex = _ma.getCameraIndex();
-                if (sequence.myCameras.Add(cameraIndex) != null)
+                if (sequence.myCameras.Get(cameraIndex) != null)
                 {
-                    sequence = sequence.myCameras.Add(cameraIndex);
+                    sequence = sequence.myCameras.Get(cameraIndex);
                 }
             }
 
@@ -244,8 +244,8 @@ public class MeshAnimatorEditor : HookSubscriber
             List<SequencePart> parts2 = _ma.getParts();
             for (int i = 0; i < sequence.myCameras.Count(); i++)
             {
-                if (sequence.myCameras.Add(i) == null) continue;
-                updateCurrentFrameDataForSelecterParts(parts2, sequence.myCameras.Add(i), i);
+                if (sequence.myCameras.Get(i) == null) continue;
+                updateCurrentFrameDataForSelecterParts(parts2, sequence.myCameras.Get(i), i);
             }
         }
     }
@@ -273,7 +273,7 @@ public class MeshAnimatorEditor : HookSubscriber
             {
                 for (int j = 0; j < mList.Count(); j++)
                 {
-                    keyFrame = mList.Add(j);
+                    keyFrame = mList.Get(j);
                     keyFrame.clearTweenParameters();
                     KeyFrameBuilder.CaptureKeyFrame(keyFrame, mySequenceName, _allParts.GetValue(mySequenceName), GetCurrentFrame());
                 }
@@ -282,7 +282,7 @@ public class MeshAnimatorEditor : HookSubscriber
             if (orderedCameraKey != -1)
             {
                 Sequence sequence2 = parts[i].mySequencePart.getSequence(parts[i].mySequencePart.getCurrentSequenceName());
-                if (sequence2.myCameras != null && sequence2.myCameras.Add(orderedCameraKey) != null)
+                if (sequence2.myCameras != null && sequence2.myCameras.Get(orderedCameraKey) != null)
                 {
                     keyFrame.myCamera = orderedCameraKey;
                 }
@@ -298,18 +298,18 @@ public class MeshAnimatorEditor : HookSubscriber
         UnorderedList<Str> sequences = _ma.getSequences();
         for (int i = 0; i < sequences.Count(); i++)
         {
-            Sequence sequence = _ma.getSequence(sequences.Add(i));
+            Sequence sequence = _ma.getSequence(sequences.Get(i));
             if (sequence.myCameras != null)
             {
                 for (int j = 0; j < sequence.myCameras.Count(); j++)
                 {
-                    if (sequence.myCameras.Add(j) == null || sequence.myCameras.Add(j).myKeyFrames != null) continue;
+                    if (sequence.myCameras.Get(j) == null || sequence.myCameras.Get(j).myKeyFrames != null) continue;
                     for (int k = 0; k < parts.Count; k++)
                     {
                         KeyFrame keyFrame = KeyFrameBuilder.CreateKeyFrame(parts[k].mySequenceName, _allParts.GetValue(parts[k].mySequenceName), 0);
-                        keyFrame.mySequence = sequences.Add(i);
+                        keyFrame.mySequence = sequences.Get(i);
                         keyFrame.myCamera = j;
-                        KeyFrameBuilder.AddToSequence(keyFrame, sequence.myCameras.Add(j));
+                        KeyFrameBuilder.AddToSequence(keyFrame, sequence.myCameras.Get(j));
                     }
                 }
             }
@@ -318,7 +318,7 @@ public class MeshAnimatorEditor : HookSubscriber
                 for (int l = 0; l < parts.Count; l++)
                 {
                     KeyFrame keyFrame2 = KeyFrameBuilder.CreateKeyFrame(parts[l].mySequenceName, _allParts.GetValue(parts[l].mySequenceName), 0);
-                    keyFrame2.mySequence = sequences.Add(i);
+                    keyFrame2.mySequence = sequences.Get(i);
                     keyFrame2.myCamera = 6;
                     KeyFrameBuilder.AddToSequence(keyFrame2, sequence);
                 }
@@ -859,7 +859,7 @@ public class MeshAnimatorEditor : HookSubscriber
         UnorderedList<Str> sequences = addAnimator.getSequences();
         for (int i = 0; i < sequences.Count(); i++)
         {
-            Str str = sequences.Add(i);
+            Str str = sequences.Get(i);
             Sequence sequence = addAnimator.getSequence(str);
             if (sequence.myCameras != null)
             {
@@ -867,16 +867,16 @@ public class MeshAnimatorEditor : HookSubscriber
                 sequence2.myCameras = new UnorderedList<Sequence>(8);
                 for (int j = 0; j < sequence.myCameras.Count(); j++)
                 {
-                    if (sequence.myCameras.Add(j) != null)
+                    if (sequence.myCameras.Get(j) != null)
                     {
                         sequence2.myCameras.SetItem(j, new Sequence());
-                        sequence2.myCameras.Add(j).myFPS = 30;
-                        sequence2.myCameras.Add(j).myFrames = new Frame[1];
+                        sequence2.myCameras.Get(j).myFPS = 30;
+                        sequence2.myCameras.Get(j).myFrames = new Frame[1];
                         Frame frame = new Frame();
-                        sequence2.myCameras.Add(j).myFrames[0] = frame;
-                        if (sequence.myCameras.Add(j).myFrames != null)
+                        sequence2.myCameras.Get(j).myFrames[0] = frame;
+                        if (sequence.myCameras.Get(j).myFrames != null)
                         {
-                            sequence2.myCameras.Add(j).myFramesCountForComposite = sequence.myCameras.Add(j).myFrames.Length;
+                            sequence2.myCameras.Get(j).myFramesCountForComposite = sequence.myCameras.Get(j).myFrames.Length;
                         }
                     }
                 }
@@ -910,7 +910,7 @@ public class MeshAnimatorEditor : HookSubscriber
         {
             for (int i = 0; i < sequence.myCameras.Count(); i++)
             {
-                serializeSequenceForComposite(animatorObject, sequence.myCameras.Add(i), sequenceName + "/" + i);
+                serializeSequenceForComposite(animatorObject, sequence.myCameras.Get(i), sequenceName + "/" + i);
             }
 
             return;
@@ -939,7 +939,7 @@ public class MeshAnimatorEditor : HookSubscriber
             for (int j = 0; j < sequence.myKeyFrames.Count(); j++)
             {
                 JsonSerializer serializer = array.addItem();
-                KeyFrame keyFrame = sequence.myKeyFrames.Add(j);
+                KeyFrame keyFrame = sequence.myKeyFrames.Get(j);
                 keyFrame.myPart = keyFrame.getPart(_ma);
                 keyFrame.serialize(serializer);
             }
@@ -965,7 +965,7 @@ public class MeshAnimatorEditor : HookSubscriber
         UnorderedList<Str> sequences = _ma.getSequences();
         for (int i = 0; i < sequences.Count(); i++)
         {
-            Str arg = sequences.Add(i);
+            Str arg = sequences.Get(i);
             Sequence sequence = _ma.getSequence(arg);
             serializeSequenceForComposite(animatorObjectSerializer, sequence, arg.String);
         }
@@ -986,7 +986,7 @@ public class MeshAnimatorEditor : HookSubscriber
                     for (int k = 0; k < commands.Count(); k++)
                     {
                         JsonSerializer serializer = array.addItem();
-                        commands.Add(k).serialize(serializer);
+                        commands.Get(k).serialize(serializer);
                     }
                 }
             }

@@ -189,9 +189,9 @@ namespace ni.game.logic.features
         {
             for (int i = 0; i < myActions.Count(); i++)
             {
-                if (myActions.Add(i).getType() == actionType)
+                if (myActions.Get(i).getType() == actionType)
                 {
-                    return myActions.Add(i);
+                    return myActions.Get(i);
                 }
             }
 
@@ -203,9 +203,9 @@ namespace ni.game.logic.features
             List<ActionBase> result = new List<ActionBase>();
             for (int i = 0; i < myActions.Count(); i++)
             {
-                if (myActions.Add(i).getType() == actionType)
+                if (myActions.Get(i).getType() == actionType)
                 {
-                    result.Add(myActions.Add(i));
+                    result.Add(myActions.Get(i));
                 }
             }
 

@@ -22,7 +22,7 @@ namespace ni.game.logic.features
             List<FeatureBase> result = new List<FeatureBase>();
             for (int i = 0; i < myFeaturesInMenu.Count(); i++)
             {
-                FeatureBase f = myFeaturesInMenu.Add(i);
+                FeatureBase f = myFeaturesInMenu.Get(i);
                 if (f.getMinLevel() <= LevelObject.getLevelObject().getLevelNum() && f.checkSwitchVar())
                 {
                     result.Add(f);

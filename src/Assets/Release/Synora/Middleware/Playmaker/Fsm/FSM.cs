@@ -388,7 +388,7 @@ namespace hermes
 				if (evt.TRIGGER_ACTION == "altarposeidon") {
 					IIndexedCollection<App.Caching.Entity> fastList = Globals.Text.GetGroup(Globals.Text.AllOf(typeof (NameBinding), typeof (MeshAnimation), typeof (LabelData), typeof (global::Events.TweenManager)).GetMatcher());
 					for (int i = 0; i < fastList.Count(); ++i) {
-						Entity entity = (Entity) (object) fastList.Add (i).GetTail ();
+						Entity entity = (Entity) (object) fastList.Get (i).GetTail ();
 						{
 							NameBinding selectableComponent = entity.GetComponentById<NameBinding>(NameBinding.TypeId);
 							if (selectableComponent.BoundName == HermesStrings.str_altarposeidonwater) {
@@ -1052,7 +1052,7 @@ namespace hermes
 				if (featuresMenu != null) {
 					UnorderedList<FeatureBase> features = featuresMenu.getFeaturesInMenu();
 					for (int i = 0; i < features.Count(); ++i) {
-						FeatureBase basefeature = features.Add(i);
+						FeatureBase basefeature = features.Get(i);
 						{
 							if (basefeature.getName() == SystemStrings.str_queueForWork && basefeature.getMinLevel () <= getLevelNum() && 
 							basefeature.getPresentationName().Contains("upgrade") && basefeature.checkSwitchVar())
@@ -1088,7 +1088,7 @@ namespace hermes
 			List<Entity> ret = new List<Entity>();
 			IIndexedCollection<App.Caching.Entity> fastList = Globals.Text.GetGroup(Globals.Text.AllOf(typeof (FeatureCallbackRegistry), typeof (WorkBlackboard)).GetMatcher());
 			for (int i = 0; i < fastList.Count(); ++i) {
-				Entity entity = (Entity) (object) fastList.Add (i).GetTail ();
+				Entity entity = (Entity) (object) fastList.Get (i).GetTail ();
 				if (isUpgradableObject (entity) && !EntityUtils.isUnderConstruction (entity)) {
 					ret.Add (entity);
 				}
@@ -1103,7 +1103,7 @@ namespace hermes
 				if (featuresMenu != null) {
 					UnorderedList<FeatureBase> features = featuresMenu.getFeaturesInMenu();
 					for (int i = 0; i < features.Count(); ++i) {
-						FeatureBase basefeature = features.Add(i);
+						FeatureBase basefeature = features.Get(i);
 						{
 							if (basefeature.getName() == SystemStrings.str_queueForWork && basefeature.getMinLevel () <= LevelObject.getLevelObject().getLevelNum() && 
 							basefeature.getPresentationName().Contains("upgrade") && basefeature.checkSwitchVar())
@@ -1362,9 +1362,9 @@ namespace hermes
 							UnorderedList<FeatureBase> features = featuresMenuFeature.getFeaturesInMenu();
 							QueueForWorkFeature feature = null;
 							for (int j = 0; j < features.Count(); j++)
-								if (features.Add(j).GetType() == typeof(QueueForWorkFeature))
+								if (features.Get(j).GetType() == typeof(QueueForWorkFeature))
 								{
-									feature = (QueueForWorkFeature)features.Add(j);
+									feature = (QueueForWorkFeature)features.Get(j);
 									break;
 								}
 							if (feature != null)

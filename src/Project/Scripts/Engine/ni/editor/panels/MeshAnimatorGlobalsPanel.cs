@@ -92,7 +92,7 @@ namespace App.Editor.Panels
             UnorderedList<Str> sequences = _animator.getSequences();
             for (int i = 0; i < sequences.Count(); i++)
             {
-                AnimatorRegistry.setFPSToRegistry(_animator.getName().String, sequences.Add(i).String, 30);
+                AnimatorRegistry.setFPSToRegistry(_animator.getName().String, sequences.Get(i).String, 30);
             }
             AnimatorRegistry.removeObjectCategoryFromRegistry(_animator.getName().String);
             AnimatorRegistry.saveRegistry();

@@ -172,7 +172,7 @@ namespace ni.animation.mesh
 
             for (int i = keyFrameIndex + 1; i < keyFrames.Count(); ++i)
             {
-                KeyFrame target = keyFrames.Add(i);
+                KeyFrame target = keyFrames.Get(i);
                 if (keyFrame.myPartName == target.myPartName)
                 {
                     param = _findEndKeyParameter(target, key);
@@ -184,7 +184,7 @@ namespace ni.animation.mesh
             }
             for (int i = 0; i < keyFrameIndex; ++i)
             {
-                KeyFrame target = keyFrames.Add(i);
+                KeyFrame target = keyFrames.Get(i);
                 if (keyFrame.myPartName == target.myPartName)
                 {
                     param = _findEndKeyParameter(target, key);
@@ -313,7 +313,7 @@ namespace ni.animation.mesh
                 for (int i = 0; i < commands.Count(); ++i)
                 {
                     JsonSerializer ser = commandsArray.addItem();
-                    commands.Add(i).serialize(ser);
+                    commands.Get(i).serialize(ser);
                 }
             }
         }
@@ -351,7 +351,7 @@ namespace ni.animation.mesh
             {
                 for (int i = 0; i < commands.Count(); ++i)
                 {
-                    commands.Add(i).doCommand(composite, part);
+                    commands.Get(i).doCommand(composite, part);
                 }
             }
         }

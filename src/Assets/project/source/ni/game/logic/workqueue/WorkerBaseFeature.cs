@@ -234,7 +234,7 @@ namespace ni.game.logic.workqueue {
 			minSqrMagnitude = Single.MaxValue;
 
 			for ( int i = 0; i < interactionDots.Count(); i++ ) {
-				Vector2 vector2 = new Vector2( point.x - interactionDots.Add( i ).x, point.y - interactionDots.Add( i ).y );
+				Vector2 vector2 = new Vector2( point.x - interactionDots.Get( i ).x, point.y - interactionDots.Get( i ).y );
 				if ( vector2.sqrMagnitude < minSqrMagnitude ) {
 					minSqrMagnitude = vector2.sqrMagnitude;
 					nearestDot = i;
@@ -330,7 +330,7 @@ namespace ni.game.logic.workqueue {
 						int dotIndex = cutPathToInteractionDots( path, myDotsPositionsResult );
 						uid.AddId( myDotsResult[dotIndex].myId );
 
-						destinationPos = myDotsPositionsResult.Add( dotIndex );
+						destinationPos = myDotsPositionsResult.Get( dotIndex );
 						useInteractionDots = true;
 					}
 				}

@@ -32,7 +32,7 @@ namespace ni.game.logic.actions {
         public override void process(FeatureBase feature, Entity entity, VoidCallback complete) {
             if (checkAllConditions(entity)) {
                 int randomIndex = NIMathUtils.randomNormal(0, myActions.Count());
-                myActions.Add(randomIndex).process(feature, entity, complete);
+                myActions.Get(randomIndex).process(feature, entity, complete);
             } else {
                 complete();
             }

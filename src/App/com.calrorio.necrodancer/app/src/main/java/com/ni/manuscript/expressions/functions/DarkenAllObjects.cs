@@ -19,7 +19,7 @@ namespace ni.manuscript.expressions.functions {
         public override bool execute(Manuscript script, float deltaTime) {
             var views = Globals.Text.GetGroup(Globals.Text.AllOf(new System.Type[]{typeof(C.RendererReference)}).GetMatcher());
             for(int i = 0; i < views.Count(); i++) {
-                var entity = (D.Entity)views.Add(i).GetTail();
+                var entity = (D.Entity)views.Get(i).GetTail();
 
                 ni.game.tutorial.TutorialManager.setDarkenHSBA(entity);
             }

@@ -24,7 +24,7 @@ namespace ni.manuscript.expressions.functions {
         public override bool execute(Manuscript script, float deltaTime) {
             var views = Globals.Text.GetGroup(Globals.Text.AllOf(new System.Type[]{typeof(C.RendererReference)}).GetMatcher());
             for(int i = 0; i < views.Count(); i++) {
-                Globals.PrimaryTicker.CreateJob(0, createJob((D.Entity)views.Add(i).GetTail()), "123", false, 0);
+                Globals.PrimaryTicker.CreateJob(0, createJob((D.Entity)views.Get(i).GetTail()), "123", false, 0);
             }
             Globals.PrimaryTicker.CreateJob(0, new VoidAction(() => {
                 ni.game.tutorial.TutorialManager.isDarkenMode = false;
