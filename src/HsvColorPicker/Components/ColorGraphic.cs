@@ -6,17 +6,17 @@ namespace HsvColorPicker.Components
 {
     [AddComponentMenu("HsvColorPicker/Color Graphic")]
     [RequireComponent(typeof (UnityEngine.UI.Graphic))]
-    public class ColorGraphic : lr
+    public class ColorGraphic : ColorPickerListener
     {
         public bool Grayscale;
         private UnityEngine.UI.Graphic graphic;
 
-        public override void A()
+        public override void Initialize()
         {
             this.graphic = this.GetComponent<UnityEngine.UI.Graphic>();
         }
 
-        public override void b()
+        public override void OnColorChanged()
         {
             this.graphic.color = !this.Grayscale ? cqo.GetColor() : cqo.GetColor().getGrayscaleColor();
         }

@@ -7,18 +7,18 @@ namespace HsvColorPicker.Components
 {
     [AddComponentMenu("HsvColorPicker/Color Value View")]
     [RequireComponent(typeof (InputField))]
-    public class ColorValueView : lr
+    public class ColorValueView : ColorPickerListener
     {
         private InputField myField;
         private bool mySilent;
 
-        public override void A()
+        public override void Initialize()
         {
             this.myField = GetComponent<InputField>();
             this.myField.onValueChanged.AddListener(this.onTextChanged);
         }
 
-        public override void b()
+        public override void OnColorChanged()
         {
             if (this.mySilent) return;
             setTextWithoutNotification(SerializerHelper.stringFromColor(cqo.GetColor()));

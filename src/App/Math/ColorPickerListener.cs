@@ -2,25 +2,25 @@ using UnityEngine;
 
 namespace App.Math
 {
-    public abstract class lr : MonoBehaviour
+    public abstract class ColorPickerListener : MonoBehaviour
     {
         public ColorPicker cqo;
 
-        public abstract void A();
+        public abstract void Initialize();
 
-        public abstract void b();
+        public abstract void OnColorChanged();
 
         private void Awake()
         {
-            A();
+            Initialize();
         }
 
         private void OnEnable()
         {
             if (cqo != null)
             {
-                cqo.AddChangedListener(b);
-                b();
+                cqo.AddChangedListener(OnColorChanged);
+                OnColorChanged();
             }
         }
 
@@ -28,7 +28,7 @@ namespace App.Math
         {
             if (cqo != null)
             {
-                cqo.RemoveChangedListener(b);
+                cqo.RemoveChangedListener(OnColorChanged);
             }
         }
     }
