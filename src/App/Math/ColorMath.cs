@@ -4,17 +4,17 @@ namespace App.Math
 {
     public static class ColorMath
     {
-        public static float A(float value)
+        public static float Clamp01(float value)
         {
             return Mathf.Clamp01(value);
         }
 
-        public static float a(float hue)
+        public static float WrapHue(float hue)
         {
             return hue - Mathf.Floor(hue);
         }
 
-        public static HsvColor A(float red, float green, float blue)
+        public static HsvColor RgbToHsv(float red, float green, float blue)
         {
             float max = Mathf.Max(red, Mathf.Max(green, blue));
             float delta = max - Mathf.Min(red, Mathf.Min(green, blue));
@@ -33,14 +33,14 @@ namespace App.Math
                 {
                     hue = 4f + (red - green) / delta;
                 }
-                hue = a(hue / 6f);
+                hue = WrapHue(hue / 6f);
             }
             return new HsvColor(hue, max > 0f ? delta / max : 0f, max);
         }
 
-        public static Color A(float hue, float saturation, float value, float alpha)
+        public static Color HsvToRgb(float hue, float saturation, float value, float alpha)
         {
-            float sector = a(hue) * 6f;
+            float sector = WrapHue(hue) * 6f;
             int index = Mathf.FloorToInt(sector);
             float fraction = sector - index;
             float p = value * (1f - saturation);

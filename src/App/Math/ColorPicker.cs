@@ -63,7 +63,7 @@ namespace App.Math
 
         public void SetRed(float value)
         {
-            value = ColorMath.A(value);
+            value = ColorMath.Clamp01(value);
             if (Red == value) return;
             Red = value;
             UpdateFromRgb();
@@ -76,7 +76,7 @@ namespace App.Math
 
         public void SetGreen(float value)
         {
-            value = ColorMath.A(value);
+            value = ColorMath.Clamp01(value);
             if (Green == value) return;
             Green = value;
             UpdateFromRgb();
@@ -89,7 +89,7 @@ namespace App.Math
 
         public void SetBlue(float value)
         {
-            value = ColorMath.A(value);
+            value = ColorMath.Clamp01(value);
             if (Blue == value) return;
             Blue = value;
             UpdateFromRgb();
@@ -102,7 +102,7 @@ namespace App.Math
 
         public void SetAlpha(float value)
         {
-            value = ColorMath.A(value);
+            value = ColorMath.Clamp01(value);
             if (alpha == value) return;
             alpha = value;
             UpdateFromRgb();
@@ -115,7 +115,7 @@ namespace App.Math
 
         public void SetHue(float value)
         {
-            value = ColorMath.a(value);
+            value = ColorMath.WrapHue(value);
             if (Hue == value) return;
             Hue = value;
             UpdateFromHsv();
@@ -128,7 +128,7 @@ namespace App.Math
 
         public void SetSaturation(float value)
         {
-            value = ColorMath.A(value);
+            value = ColorMath.Clamp01(value);
             if (Saturation == value) return;
             Saturation = value;
             UpdateFromHsv();
@@ -141,7 +141,7 @@ namespace App.Math
 
         public void SetValue(float value)
         {
-            value = ColorMath.A(value);
+            value = ColorMath.Clamp01(value);
             if (Value == value) return;
             Value = value;
             UpdateFromHsv();
@@ -150,7 +150,7 @@ namespace App.Math
         private void UpdateFromRgb()
         {
             CurrentColor = new Color(Red, Green, Blue, this.alpha);
-            CurrentHsv = ColorMath.A(Red, Green, Blue);
+            CurrentHsv = ColorMath.RgbToHsv(Red, Green, Blue);
             Hue = CurrentHsv.A;
             Saturation = CurrentHsv.a;
             Value = CurrentHsv.B;
@@ -159,7 +159,7 @@ namespace App.Math
 
         private void UpdateFromHsv()
         {
-            CurrentColor = ColorMath.A(Hue, Saturation, Value, 1f);
+            CurrentColor = ColorMath.HsvToRgb(Hue, Saturation, Value, 1f);
             CurrentColor.a = this.alpha;
             CurrentHsv = new HsvColor(Hue, Saturation, Value);
             Red = CurrentColor.r;
