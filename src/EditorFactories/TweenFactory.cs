@@ -101,7 +101,7 @@ namespace EditorFactories
         {
             if (target == null)
             {
-                return FloatTween.c();
+                return FloatTween.Empty();
             }
             float startScaleX = target.localScale.x;
             float startScaleY = target.localScale.y;
@@ -125,7 +125,7 @@ namespace EditorFactories
         {
             if (target == null)
             {
-                return FloatTween.c();
+                return FloatTween.Empty();
             }
             float startScaleX = target.localScale.x;
             float startScaleY = target.localScale.y;
@@ -157,7 +157,7 @@ namespace EditorFactories
         {
             if (target == null)
             {
-                return FloatTween.c();
+                return FloatTween.Empty();
             }
             float startX = target.position.x;
             float startY = target.position.y;
@@ -174,7 +174,7 @@ namespace EditorFactories
         {
             if (target == null)
             {
-                return FloatTween.c();
+                return FloatTween.Empty();
             }
             float startX = target.position.x;
             float startY = target.position.y;
@@ -285,7 +285,7 @@ namespace EditorFactories
         {
             if (entity == null || !entity.isAlive())
             {
-                return FloatTween.c();
+                return FloatTween.Empty();
             }
             TransformController transformController = entity.GetComponentById<TransformController>(TransformController.TypeId);
             float startScaleX = transformController != null ? transformController.GetScaleX() : 0;
@@ -293,7 +293,7 @@ namespace EditorFactories
             MeshAnimation meshAnimation = entity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
             if (meshAnimation == null)
             {
-                return FloatTween.c();
+                return FloatTween.Empty();
             }
             if (transformController == null)
             {
@@ -334,7 +334,7 @@ namespace EditorFactories
         {
             if (entity == null || !entity.isAlive())
             {
-                return FloatTween.c();
+                return FloatTween.Empty();
             }
             TransformController transformController = entity.GetComponentById<TransformController>(TransformController.TypeId);
             float startScaleX = transformController != null ? transformController.GetScaleX() : 0;
@@ -342,7 +342,7 @@ namespace EditorFactories
             MeshAnimation meshAnimation = entity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
             if (meshAnimation == null)
             {
-                return FloatTween.c();
+                return FloatTween.Empty();
             }
             if (transformController == null)
             {
@@ -404,13 +404,13 @@ namespace EditorFactories
         {
             if (!EntityUtils.isEntityValid(entity))
             {
-                return FloatTween.c();
+                return FloatTween.Empty();
             }
             TransformController transformController = entity.GetComponentById<TransformController>(TransformController.TypeId);
             MeshAnimation meshAnimation = entity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
             if (meshAnimation == null || transformController== null)
             {
-                return FloatTween.c();
+                return FloatTween.Empty();
             }
             Vector3 delta = to - from;
             IDisposableHandle[] tweens =
@@ -431,7 +431,7 @@ namespace EditorFactories
         {
             if (entity == null || !entity.isAlive())
             {
-                return FloatTween.c();
+                return FloatTween.Empty();
             }
             TransformController transformController = entity.GetComponentById<TransformController>(TransformController.TypeId);
             float startScaleX = transformController != null ? transformController.GetScaleX() : 0;
@@ -439,7 +439,7 @@ namespace EditorFactories
             MeshAnimation meshAnimation = entity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
             if (meshAnimation == null)
             {
-                return FloatTween.c();
+                return FloatTween.Empty();
             }
             if (transformController == null)
             {
@@ -482,7 +482,7 @@ namespace EditorFactories
         {
             if (target == null)
             {
-                return FloatTween.c();
+                return FloatTween.Empty();
             }
             Vector3 startScale = target.localScale;
 
@@ -512,7 +512,7 @@ namespace EditorFactories
         {
             if (entity == null || !entity.isAlive())
             {
-                return FloatTween.c();
+                return FloatTween.Empty();
             }
             TransformController transformController = entity.GetComponentById<TransformController>(TransformController.TypeId);
             float startScaleX = transformController != null ? transformController.GetScaleX() : 0;
@@ -520,7 +520,7 @@ namespace EditorFactories
             MeshAnimation meshAnimation = entity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
             if (meshAnimation == null)
             {
-                return FloatTween.c();
+                return FloatTween.Empty();
             }
             if (transformController == null)
             {
@@ -563,7 +563,7 @@ namespace EditorFactories
         {
             if (entity == null || !entity.isAlive())
             {
-                return FloatTween.c();
+                return FloatTween.Empty();
             }
             TransformController transformController = entity.GetComponentById<TransformController>(TransformController.TypeId);
             float startScaleX = transformController != null ? transformController.GetScaleX() : 0;
@@ -571,7 +571,7 @@ namespace EditorFactories
             MeshAnimation meshAnimation = entity.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
             if (meshAnimation == null)
             {
-                return FloatTween.c();
+                return FloatTween.Empty();
             }
             if (transformController == null)
             {
@@ -628,7 +628,7 @@ namespace EditorFactories
         {
             if (animator == null)
             {
-                return FloatTween.c();
+                return FloatTween.Empty();
             }
             IDisposableHandle[] tweens =
             {

@@ -23,7 +23,7 @@ namespace Events
 			myOnUpdate = onUpdate;
 		}
 
-		public static FloatTween c()
+		public static FloatTween Empty()
 		{
 			return new FloatTween(0f, 0f, 0f, null, null, false);
 		}
