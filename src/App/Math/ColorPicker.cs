@@ -50,9 +50,9 @@ namespace App.Math
         public void SetHsv(HsvColor hsv)
         {
             if (CurrentHsv == hsv) return;
-            Hue = hsv.A;
-            Saturation = hsv.a;
-            Value = hsv.B;
+            Hue = hsv.Hue;
+            Saturation = hsv.Saturation;
+            Value = hsv.Value;
             UpdateFromHsv();
         }
 
@@ -151,9 +151,9 @@ namespace App.Math
         {
             CurrentColor = new Color(Red, Green, Blue, this.alpha);
             CurrentHsv = ColorMath.RgbToHsv(Red, Green, Blue);
-            Hue = CurrentHsv.A;
-            Saturation = CurrentHsv.a;
-            Value = CurrentHsv.B;
+            Hue = CurrentHsv.Hue;
+            Saturation = CurrentHsv.Saturation;
+            Value = CurrentHsv.Value;
             this.changed?.Invoke();
         }
 

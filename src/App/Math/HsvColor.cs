@@ -2,20 +2,20 @@ namespace App.Math
 {
     public struct HsvColor
     {
-        public float A;
-        public float a;
-        public float B;
+        public float Hue;
+        public float Saturation;
+        public float Value;
 
         public HsvColor(float hue, float saturation, float value)
         {
-            A = hue;
-            a = saturation;
-            B = value;
+            Hue = hue;
+            Saturation = saturation;
+            Value = value;
         }
 
         public static bool operator ==(HsvColor left, HsvColor right)
         {
-            return left.A == right.A && left.a == right.a && left.B == right.B;
+            return left.Hue == right.Hue && left.Saturation == right.Saturation && left.Value == right.Value;
         }
 
         public static bool operator !=(HsvColor left, HsvColor right)
@@ -30,7 +30,7 @@ namespace App.Math
 
         public override int GetHashCode()
         {
-            return System.HashCode.Combine(A, a, B);
+            return System.HashCode.Combine(Hue, Saturation, Value);
         }
     }
 }
