@@ -40,9 +40,11 @@ namespace ni.manuscript.expressions.functions {
             if (obj != null) {
                 MeshAnimation 				meshAnimatorComponent = obj.GetComponentById<MeshAnimation>(MeshAnimation.TypeId);
 
-                if (meshAnimatorComponent != null) meshAnimatorComponent.Animator.stop(delegate {
-					meshAnimatorComponent.Animator.setSequence(mySequence, false);
-				});
+                if (meshAnimatorComponent != null) {
+                    meshAnimatorComponent.Animator.stop(delegate {
+						meshAnimatorComponent.Animator.setSequence(mySequence, false);
+					});
+                }
             }
 
             return true;
