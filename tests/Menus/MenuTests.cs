@@ -311,6 +311,14 @@ public class MapTests
 		Game.FramesUntil(() => Game.TopWindow<ComicsWindow>() != null);
 		ComicsWindow comics = Game.TopWindow<ComicsWindow>();
 		Assert.Equal("Zeus sends Hermes down to the land of men.", comics.getChildByName<TextObjectTMP>("ComicsText").getText());
+		// Skip asks again after a "no": the layout's buttons don't block a repeated click
+		for (int i = 0; i < 2; i++)
+		{
+			Game.Click(comics.getChildByName<NIButtonMesh>("SkipButton"));
+			Game.FramesUntil(() => Game.TopWindow<ConfirmationWindowMesh>() != null);
+			Game.Click(Game.TopWindow<ConfirmationWindowMesh>().getChildByName<NIButtonMesh>("Cancel_button"));
+			Game.FramesUntil(() => Game.TopWindow<ComicsWindow>() != null);
+		}
 		Game.Click(comics.getChildByName<NIButtonMesh>("NextButton"));
 		Game.Frames(5);
 		Assert.Equal("His temples wait for their faithful.", comics.getChildByName<TextObjectTMP>("ComicsText").getText());

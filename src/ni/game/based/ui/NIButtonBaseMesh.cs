@@ -145,7 +145,7 @@ namespace ni.game.based.ui
 
             myHoverSound = serializer.getString("hoverSound", string.Empty);
             myClickSound = serializer.getString("clickSound", string.Empty);
-            myBlockRepeatedClick = serializer.getBool("myBlockRepeatedClick", true);
+            myBlockRepeatedClick = serializer.getBool("myBlockRepeatedClick", false);
             myKeyCode = SerializerHelper.keyCodeFromString(serializer.getString("myKeyCode", string.Empty));
 
             if (callOnCreate)
