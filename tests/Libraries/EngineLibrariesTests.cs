@@ -73,6 +73,36 @@ public class EngineLibrariesTests
 		spinner.destroy();
 	}
 
+	[Fact]
+	public void AStopWithoutACallbackPlaysTheOutSequenceAndEndsThePlay()
+	{
+		Menu();
+		MeshAnimatorObject spinner = BaseObject.createObject<MeshAnimatorObject>(null, false);
+		spinner.unSerialize(JsonSerializer.createFromText("{\"name\": \"spinner\", \"resName\": \"libs_spinner\", \"sequenceName\": \"spin\", \"playAnimation\": true}"));
+		MeshAnimator animator = spinner.myMeshAnimator;
+		animator.stop();
+
+		Game.FramesUntil(() => !animator.isPlaying(), 60);
+		bool stopped = false;
+		animator.stop(() => stopped = true);
+		Assert.True(stopped);
+		spinner.destroy();
+	}
+
+	[Fact]
+	public void AnObjectsParentIsTheNearestObjectAboveIt()
+	{
+		Menu();
+		BaseObject outer = BaseObject.createObject<BaseObject>();
+		BaseObject middle = BaseObject.createObject<BaseObject>();
+		BaseObject inner = BaseObject.createObject<BaseObject>();
+		outer.addChild(middle);
+		middle.addChild(inner);
+
+		Assert.Same(middle, inner.getParent());
+		outer.destroy();
+	}
+
 	private class Collected : ILogger
 	{
 		public readonly List<LogMessage> Messages = new List<LogMessage>();

@@ -250,10 +250,10 @@ namespace ni.animation.mesh
         {
             VoidCallback ret = delegate
             {
+                base.stop();
+                isStopping = false;
                 if (endOfAnimation != null)
                 {
-                    base.stop();
-                    isStopping = false;
                     endOfAnimation();
                 }
             };

@@ -1003,6 +1003,7 @@ namespace ni.game.based
 				BaseObject owner = _transform.GetComponent<BaseObject>();
 				if(owner != null) {
 					result = owner;
+					break;
 				}
 				_transform = _transform.parent;
 			}
