@@ -8,10 +8,10 @@ using Xunit;
 [Collection("Game")]
 public class StartTests
 {
-	// The boot of these tests starts over a damaged profiles file.
+	// The boot of these tests starts over a damaged profiles file, away from the project's folder, as a built player runs.
 	public static void Boot()
 	{
-		Game.Boot("{ \"players\": [ damaged");
+		Game.Boot("{ \"players\": [ damaged", new System.Collections.Generic.Dictionary<string, string>());
 	}
 
 	[Fact]

@@ -555,7 +555,7 @@ namespace ni.core
             {
                 if ((!string.IsNullOrEmpty(GameSettings.ActionDelegate())))
                 {
-                    if (System.IO.File.Exists("Assets/Resources/Common/splash1.png") || System.IO.File.Exists("Assets/Resources/Common/splash1.jpg"))
+                    if (Resources.Load<Texture2D>("Common/splash1") != null)
                     {
                         Globals.Levels.loadLevelOrWindow(Str.create(GameSettings.ActionDelegate()), 0);
 
@@ -578,7 +578,7 @@ namespace ni.core
             {
                 if ((!string.IsNullOrEmpty(GameSettings.SecondSplashLevel())))
                 {
-                    if (System.IO.File.Exists("Assets/Resources/Common/splash2.png") || System.IO.File.Exists("Assets/Resources/Common/splash2.jpg"))
+                    if (Resources.Load<Texture2D>("Common/splash2") != null)
                     {
                         Globals.Levels.loadLevelOrWindow(Str.create(GameSettings.SecondSplashLevel()), 0);
 
@@ -601,7 +601,7 @@ namespace ni.core
             {
                 if ((!string.IsNullOrEmpty(GameSettings.ThirdSplashLevel())))
                 {
-                    if (System.IO.File.Exists("Assets/Resources/Common/splash3.png") || System.IO.File.Exists("Assets/Resources/Common/splash3.jpg"))
+                    if (Resources.Load<Texture2D>("Common/splash3") != null)
                     {
                         Globals.Levels.loadLevelOrWindow(Str.create(GameSettings.ThirdSplashLevel()), 0);
 
@@ -624,7 +624,7 @@ namespace ni.core
             {
                 if ((!string.IsNullOrEmpty(GameSettings.FourthSplashLevel())))
                 {
-                    if (System.IO.File.Exists("Assets/Resources/Common/splash4.png") || System.IO.File.Exists("Assets/Resources/Common/splash4.jpg"))
+                    if (Resources.Load<Texture2D>("Common/splash4") != null)
                     {
                         Globals.Levels.loadLevelOrWindow(Str.create(GameSettings.FourthSplashLevel()), 0);
 
