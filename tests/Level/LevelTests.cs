@@ -246,6 +246,27 @@ public class LevelTests
 	}
 
 	[Fact]
+	public void ADistanceCheckActsOnceForATargetNearAndNotForAnotherFar()
+	{
+		HermesLevel level = PlayLevel();
+		// a second rock beside the worker at the base; the level's rock stands 10 units off
+		ManuscriptEngine.loadScript(ni.serialization.JsonSerializer.createFromText("{\"name\": \"test.rock\", \"state\": \"autorun\", \"script\": [{\"cmd\": \"createMeshAnimator\", \"name\": \"rock\", \"x\": -4, \"y\": 0, \"bind\": true}]}"));
+		Game.FramesUntil(() => Globals.Descriptors.getEntitiesWithRole(Str.create("rock")).Count == 2);
+		Globals.MainLogic.addVariableInt(Str.create("nearRocks"), Str.Empty, 0);
+		Globals.MainLogic.addVariableInt(Str.create("farRocks"), Str.Empty, 0);
+		ni.game.logic.features.FeatureBase check = ni.game.logic.features.FeatureFabric.loadFromJson(ni.serialization.JsonSerializer.createFromText(
+			"{\"name\": \"checkDistance\", \"to\": \"rock\", \"label\": \"rocks\", \"distanceInPixels\": 300, " +
+			"\"actionsLess\": [{\"action\": \"changeVariables\", \"variables\": \"nearRocks+1\"}], \"actionsMore\": [{\"action\": \"changeVariables\", \"variables\": \"farRocks+1\"}]}"));
+		check.bind(Object("worker"));
+		Game.Frames(30);
+		check.unbind(Object("worker"));
+
+		Assert.Equal(1f, Var("nearRocks"));
+		Assert.Equal(0f, Var("farRocks"));
+		NoNewErrors();
+	}
+
+	[Fact]
 	public void TheLevelsScriptStartsItsMusic()
 	{
 		StartLevel();

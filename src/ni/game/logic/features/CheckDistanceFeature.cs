@@ -58,7 +58,7 @@ namespace ni.game.logic.features
 
         private FloatCallback createLambda(Events.Entity from)
         {
-            bool bMore = true;
+            System.Collections.Generic.HashSet<Events.Entity> f_Near = new System.Collections.Generic.HashSet<Events.Entity>();
             TransformController tdcFrom = from.GetComponentById<TransformController>(TransformController.TypeId);
 
             return (float elapsed)=>
@@ -71,6 +71,7 @@ namespace ni.game.logic.features
                 for (int i = 0; i < f_EntitiesWithRole.Count; i++) {
                     Events.Entity f_EntityWithRole = f_EntitiesWithRole[i];
                     TransformController tdcTo = f_EntityWithRole.GetComponentById<TransformController>(TransformController.TypeId);
+                    bool bMore = !f_Near.Contains(f_EntityWithRole);
                     if (tdcTo != null) {
 
                         Vector2 f_FromPos;
@@ -97,7 +98,7 @@ namespace ni.game.logic.features
 
                         if (f_SubPos.magnitude < myDistance && bMore)
                         {
-                            bMore = false;
+                            f_Near.Add(f_EntityWithRole);
                             ActionBase.processAllActions(this, myActionsLess, myActWithTo ? f_EntityWithRole : from, () =>
                             {
                             });
@@ -105,7 +106,7 @@ namespace ni.game.logic.features
                         else
                         if (f_SubPos.magnitude > myDistance && !bMore)
                         {
-                            bMore = true;
+                            f_Near.Remove(f_EntityWithRole);
                             ActionBase.processAllActions(this, myActionsMore, myActWithTo ? f_EntityWithRole : from, () =>
                             {
                             });
