@@ -13,9 +13,11 @@ using ni.game.based.text;
 using ni.game.based.ui;
 using ni.game.gameresources.events;
 using ni.game.logic;
+using ni.game.logic.features;
 using ni.game.logic.workqueue;
 using ni.game.tutorial;
 using ni.manuscript;
+using ni.serialization;
 using ni.ui;
 using ni.utils.calc;
 using ni.utils.math;
@@ -250,11 +252,11 @@ public class LevelTests
 	{
 		HermesLevel level = PlayLevel();
 		// a second rock beside the worker at the base; the level's rock stands 10 units off
-		ManuscriptEngine.loadScript(ni.serialization.JsonSerializer.createFromText("{\"name\": \"test.rock\", \"state\": \"autorun\", \"script\": [{\"cmd\": \"createMeshAnimator\", \"name\": \"rock\", \"x\": -4, \"y\": 0, \"bind\": true}]}"));
+		ManuscriptEngine.loadScript(JsonSerializer.createFromText("{\"name\": \"test.rock\", \"state\": \"autorun\", \"script\": [{\"cmd\": \"createMeshAnimator\", \"name\": \"rock\", \"x\": -4, \"y\": 0, \"bind\": true}]}"));
 		Game.FramesUntil(() => Globals.Descriptors.getEntitiesWithRole(Str.create("rock")).Count == 2);
 		Globals.MainLogic.addVariableInt(Str.create("nearRocks"), Str.Empty, 0);
 		Globals.MainLogic.addVariableInt(Str.create("farRocks"), Str.Empty, 0);
-		ni.game.logic.features.FeatureBase check = ni.game.logic.features.FeatureFabric.loadFromJson(ni.serialization.JsonSerializer.createFromText(
+		FeatureBase check = FeatureFabric.loadFromJson(JsonSerializer.createFromText(
 			"{\"name\": \"checkDistance\", \"to\": \"rock\", \"label\": \"rocks\", \"distanceInPixels\": 300, " +
 			"\"actionsLess\": [{\"action\": \"changeVariables\", \"variables\": \"nearRocks+1\"}], \"actionsMore\": [{\"action\": \"changeVariables\", \"variables\": \"farRocks+1\"}]}"));
 		check.bind(Object("worker"));
